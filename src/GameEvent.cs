@@ -1,0 +1,131 @@
+using UnityEngine;
+
+/// <summary>
+/// Each event reports a fixed type number. Those in this file use 3–11 and 13–16, so a new event
+/// should take a number not used here.
+/// </summary>
+public class SwitchSceneEvent : GameEvent
+{
+    public override int GetEventType()
+    {
+        return 3;
+    }
+}
+
+public class ActorCollideWithActor : GameEvent
+{
+    public Actor mActor;
+    public Actor mOther;
+    public override int GetEventType()
+    {
+        return 4;
+    }
+}
+
+public class ActorCollideWithProj : GameEvent
+{
+    public Actor mActor;
+    public Projectile mProj;
+    public override int GetEventType()
+    {
+        return 5;
+    }
+
+}
+
+public class ProjCollideWithProj : GameEvent
+{
+    public Projectile mProj;
+    public Projectile mOtherProj;
+    public override int GetEventType()
+    {
+        return 16;
+    }
+}
+
+public class SuperManCollideWithItem : GameEvent
+{
+    public SuperMan mSuperMan;
+    public Item mItem;
+    public override int GetEventType()
+    {
+        return 6;
+    }
+}
+
+public class WaveSpawnEvent : GameEvent
+{
+    public int mWaveIndex = 0;
+    public override int GetEventType()
+    {
+        return 13;
+    }
+}
+
+public class ActorSpawnEvent : GameEvent
+{
+    public Actor mActor;
+    public override int GetEventType()
+    {
+        return 7;
+    }
+}
+
+public class ActorDieEvent : GameEvent
+{
+    public Actor mActor;
+    /// <summary>
+    /// Defaults to false, so a die event does not request destruction unless the sender sets this.
+    /// </summary>
+    public bool Destroy = false;
+    public override int GetEventType()
+    {
+        return 8;
+    }
+}
+
+public class DoubleClickEvent : GameEvent
+{
+    public override int GetEventType()
+    {
+        return 9;
+    }
+}
+
+public class AllWavesSpawnedEvent : GameEvent
+{
+    public override int GetEventType()
+    {
+        return 10;
+    }
+}
+
+public class AllWavesDieEvent : GameEvent
+{
+    public override int GetEventType()
+    {
+        return 15;
+    }
+}
+
+public class RestartEvent : GameEvent
+{
+    public int actionType = 0;
+    public override int GetEventType()
+    {
+        return 11;
+    }
+}
+
+public class NotifyTutorialEvent : GameEvent
+{
+    /// <summary>
+    /// Both flags default to false and must be set by the sender.
+    /// </summary>
+    public bool mEnterOrLeave = false;
+    public bool mRestoreInput = false;
+    public override int GetEventType()
+    {
+        return 14;
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using KXUtils;
+
+/// <summary>
+/// Pickup reported as ItemType.Gem. gemValue defaults to 0.
+/// </summary>
+public class Gem : Item
+{
+	public int gemValue = 0;
+
+	public Gem()
+		: base()
+	{
+
+	}
+
+    public override ItemType GetItemType()
+	{
+		return ItemType.Gem;
+	}
+}

@@ -1,0 +1,139 @@
+using System.Collections;
+using UnityEngine;
+using LitJson;
+using DG.Tweening;
+
+/// <summary>
+/// Fills a grid with open, unclaimed missions of one type and keeps the rows in step with the
+/// mission data after claims.
+/// </summary>
+public class KXMissionContent : KXUI
+{
+    public string MissionType;
+    public UIGrid Grid;
+    public GameObject NetStatusGo;
+
+    KXMissionPanel mKXMissionPanel;
+    bool status;
+
+    protected override void UIStart()
+    {
+        // Types "3" and "4" need server time; with no STime they show only the network status
+        // object and build no rows.
+        if (MissionType == "4" || MissionType == "3")
+        {
+            status = GameData.Singleton.STime == null;
+        }else{
+            status = false;
+        }
+        SetGOActive(NetStatusGo , status);
+
+        if (!status)
+        {
+            ArrayList MissionList = GameData.Singleton.MissionContainer.getMissionList(MissionType);
+            if (MissionList != null)
+            {
+                int m = MissionList.Count;
+                for (int j = 0; j < m; j++)
+                {
+                    MissionModel mm = MissionList[j] as MissionModel;
+                    // Rows are built only for open missions whose reward has not been taken, so
+                    // grid children need not match list order one to one.
+                    if (mm.IsOpen && !mm.IsGetReward)
+                    {
+                        GameObject mission = BuildAndAddChild(Grid.gameObject, KXItemUIStruct.PREFAB_UI_ITEM_MISSION);
+                        if (mission != null && mm != null)
+                        {
+                            KXMissionItem mi = mission.GetComponent<KXMissionItem>();
+                            mi.SetMission(mm);
+                            mi.GoListener = GoCallback;
+                            mi.TakenListener = TakenCallback;
+                        }
+                    }
+                }
+                // Tells the grid to re-lay out its new children on its next update.
+                Grid.repositionNow = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Rebinds each grid row to the mission at the same index in the current list; this assumes the
+    /// list is at least as long as the grid.
+    /// </summary>
+    public void UpdateData()
+    {
+        if (!status)
+        {
+            ArrayList MissionList = GameData.Singleton.MissionContainer.getMissionList(MissionType);
+            int count = Grid.transform.childCount;
+            for (int i = 0; i < count; i++)
+            {
+                GameObject mission = Grid.transform.GetChild(i).gameObject;
+                KXMissionItem mi = mission.GetComponent<KXMissionItem>();
+                if (mi != null)
+                {
+                    mi.SetMission(MissionList[i] as MissionModel);
+                }
+            }
+        }
+    }
+
+    public void SetMissionPanel(KXMissionPanel m)
+    {
+        mKXMissionPanel = m;
+    }
+
+    void GoCallback(KXMissionItem mi)
+    {
+        if (mKXMissionPanel != null)
+        {
+            mKXMissionPanel.SwitchPanel(mi.MissionModel.SwitchId);
+        }
+    }
+
+    /// <summary>
+    /// After a claim, the row is destroyed if no mission of that ActionID remains in the full list,
+    /// otherwise every row is rebound.
+    /// </summary>
+    void TakenCallback(KXMissionItem mi)
+    {
+        int count = Grid.transform.childCount;
+        for (int i = 0; i < count; i++)
+        {
+            GameObject mission = Grid.transform.GetChild(i).gameObject;
+            KXMissionItem mia = mission.GetComponent<KXMissionItem>();
+            if (mia != null && mi.MissionModel.MissionId == mia.MissionModel.MissionId)
+            {
+                if (mission != null)
+                {
+                    ArrayList MissionList = GameData.Singleton.MissionContainer.getAllMissionList(MissionType);
+                    int tempInt = 0;
+                    foreach (MissionModel mm in MissionList)
+                    {
+                        if (mm.ActionID == mi.MissionModel.ActionID)
+                        {
+                            tempInt += 1;
+                        }
+                    }
+                    if (tempInt == 0)
+                    {
+                        GameObject.Destroy(mission);
+                        Grid.repositionNow = true;
+                    }else{
+                        UpdateData();
+                    }
+
+                    // The toast call below is outside this null check and fails if no panel was
+                    // set.
+                    if (mKXMissionPanel != null)
+                    {
+                        mKXMissionPanel.UpdateNotification();
+                    }
+                    mKXMissionPanel.ShowToast("[ffffff]" + mi.MissionModel.BonusItem + "[ffff00]*" + mi.MissionModel.Qty);
+                }
+                break;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CsvHelper;
+public class WaveItemContainer : DataLoder
+{
+    /// <summary>
+    /// Loads nothing.
+    /// </summary>
+    public void Load()
+    {
+
+    }
+}
