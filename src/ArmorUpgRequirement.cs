@@ -1,5 +1,4 @@
 using System;
-using KXUtils;
 
 public class ArmorUpgRequirement : IResolver
 {

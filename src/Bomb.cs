@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Pickup reported as ItemType.Bomb and carrying no state beyond Item.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DotEs;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using DotEs;
 
 public class BossItemDropModel : IResolver
 {

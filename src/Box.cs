@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Pickup reported as ItemType.Box and carrying no state beyond Item.

@@ -1,4 +1,3 @@
-using GameSetting;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;

@@ -1,9 +1,6 @@
 using UnityEngine;
-using GameDataEditor;
 using LitJson;
 using System.Collections.Generic;
-using Brilalio.GameData;
-using TinyUtility;
 using Object = UnityEngine.Object;
 
 public class EnemySkill_02_Summon : EnemyAbility

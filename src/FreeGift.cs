@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Gift pickup whose Pid selects the popup config it belongs to.

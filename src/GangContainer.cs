@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CsvHelper;
-using ES2Types;
 /// <summary>
 /// Owns fighter (gang), pilot, armor and pet tables, plus which fighter and pet are selected.
 /// </summary>

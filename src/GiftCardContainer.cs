@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ES2Types;
 using CsvHelper;
 public class GiftCardContainer : DataLoder
 {

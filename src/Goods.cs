@@ -1,5 +1,4 @@
 using UnityEngine;
-using FEExtension;
 public  class Goods
 {
     /// <summary>

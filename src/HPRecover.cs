@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Pickup reported as ItemType.HPRecover. percent defaults to 0.

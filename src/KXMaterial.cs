@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SQLiteExtension;
-using FEExtension;
 
 public class KXMaterial
 {

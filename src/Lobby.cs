@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HighlightingSystem;
 using DG.Tweening;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using CsvHelper;
-using ES2Types;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Pickup reported as ItemType.Power. Max defaults to false.

@@ -1,6 +1,5 @@
 #region
 
-using KXSGCodec;
 using UnityEngine;
 
 #endregion

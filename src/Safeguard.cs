@@ -1,5 +1,4 @@
 using UnityEngine;
-using KXUtils;
 
 /// <summary>
 /// Pickup reported as ItemType.Safeguard and carrying no state beyond Item.

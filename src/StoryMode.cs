@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using KXSGCodec;
 using LitJson;
 using UnityEngine;
 using Object = UnityEngine.Object;

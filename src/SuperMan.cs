@@ -5,7 +5,6 @@ using Object = UnityEngine.Object;
 
 #region
 
-using KXSGCodec;
 using String = System.String;
 
 #endregion
