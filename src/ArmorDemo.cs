@@ -289,7 +289,7 @@ public class ArmorDemo
 		// tick.
 		mAttackStateIndex = (int)SuperMan.AttackState.attack4;
 		mSuperMan.SwitchBulletEmitte(mAttackStateIndex);
-		mSuperMan.BehaviorFSM.Start((int)SuperMan.BehaviorState.Idle_1);
+		mSuperMan.BehaviorFSM.Start(BasicSuperManBehaviors.IDLE);
 
 		if (mSuperMan.PowerMax_Effect != null)
 		{
@@ -328,7 +328,7 @@ public class ArmorDemo
 		mSuperMan.SetRageDurationTime(10);
 		// Null schedules tell OnGameUpdate not to switch this hero's emitters.
 		mSuperManAttackStateSchedules = null;
-		mSuperMan.BehaviorFSM.Start((int)SuperMan.BehaviorState.Idle_1);
+		mSuperMan.BehaviorFSM.Start(BasicSuperManBehaviors.IDLE);
 	}
 
 	/// <summary>

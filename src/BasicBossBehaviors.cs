@@ -250,7 +250,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
             // player they face the boss's forward.
             be.SetOrientation(Quaternion.LookRotation(dir, Game.Up).eulerAngles.y);
             // Keeps each emitter on its Spine bone every frame.
-            be.transform.localPosition = new Vector3(bone.WorldX, bone.worldY, 0);
+            be.transform.localPosition = new Vector3(bone.WorldX, bone.WorldY, 0);
             be.OnGameUpdate(dt);
         });
         return ATTACK;
@@ -298,7 +298,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
             SuperMan hero = GameScene.Singleton.mSuperMan;
             Vector3 dir = hero != null ? (hero.transform.position - boss.transform.position).normalized : boss.transform.forward;
             be.SetOrientation(Quaternion.LookRotation(dir, Game.Up).eulerAngles.y);
-            be.transform.localPosition = new Vector3(bone.WorldX, bone.worldY, 0);
+            be.transform.localPosition = new Vector3(bone.WorldX, bone.WorldY, 0);
             be.OnGameUpdate(dt);
         });
 		return MOVE_ATTACK;

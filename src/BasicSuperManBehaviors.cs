@@ -313,7 +313,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 	
 	public static void MoveEnter(Actor ac, ActorBehavior last)
 	{
-		ac.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.ATTACK, 1.0f);
+		ac.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Attack, 1.0f);
 		SuperMan sm = ac as SuperMan;
 		sm.IteraterEmiters((be) =>
 		{
@@ -341,7 +341,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 #region ATTACK
 	public static void AttackEnter(Actor ac, ActorBehavior last)
 	{
-		ac.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.ATTACK, 1.0f);
+		ac.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Attack, 1.0f);
 	}
 	
 	public static int AttackUpdate(Actor ac)
@@ -373,7 +373,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 
     public static void MoveNAttackEnter(Actor ac, ActorBehavior last)
     {
-        ac.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.ATTACK, 1.0f);
+        ac.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Attack, 1.0f);
 	}
 
     public static int MoveNAttackUpdate(Actor ac)
@@ -408,7 +408,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
     public static void RageEnter(Actor ac , ActorBehavior last)
     {
 		SuperMan sm = ac as SuperMan;
-		sm.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.RAGE, 1.0f);
+		sm.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Rage, 1.0f);
 
         GameObject Eff_Item_PowerMax_Player = AssetsManager.Singleton.LoadGameObjectByResType("Eff_Item_PowerMax_Player", AssetsManager.RestType2PathName (AssetsManager.ResType.Effect), AssetsManager.ResType.Effect, true, false);
 		if (Eff_Item_PowerMax_Player != null)
@@ -452,7 +452,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 
         if (mRageDT <= 0f && sm.attackState == SuperMan.AttackState.attack4 && sm.attackState == SuperMan.AttackState.attack4)
         {
-            sm.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.RAGE, 1.0f);
+            sm.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Rage, 1.0f);
 
             // Both fields drop to attack3 so the attack states do not immediately re-enter rage.
             sm.mAttackState = SuperMan.AttackState.attack3;
@@ -478,7 +478,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 
         if (mRageDT <= 0f && sm.attackState == SuperMan.AttackState.attack4 && sm.attackState == SuperMan.AttackState.attack4)
         {
-            sm.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.RAGE, 1.0f);
+            sm.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Rage, 1.0f);
 
             sm.mAttackState = SuperMan.AttackState.attack3;
             sm.attackState = SuperMan.AttackState.attack3;
@@ -520,7 +520,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 		}
 		// Looping is turned off so the transform animation plays once.
 		sm.ActorAnimator_.SpineAnim.loop = false;
-		sm.ActorAnimator_.SwitchAnimation((int)SuperMan.AnimEvent.TRANSFORM, 1.0f);
+		sm.ActorAnimator_.SwitchAnimation((int)SuperManAnimator.AnimationName.Transform, 1.0f);
 		for (int i = 0; i < sm.Pet.Count; ++i)
 		{
 			// Pets are parented to the hero so the lerp below works in the hero's local space.

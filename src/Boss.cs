@@ -440,7 +440,7 @@ public class CurlyLifebar : Lifebar
         // bar visible. Full health gives 0.
         float width = v * Panel.baseClipRegion.z - Panel.baseClipRegion.z;
         Panel.clipOffset = new Vector2(width, 0);
-        base.SetValue(width);
+        base.SetValue(v);
     }
 
     public override bool ChangeColor()

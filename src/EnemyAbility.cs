@@ -29,7 +29,7 @@ public class EnemyAbility : Ability
             {
                 // Bone x maps to world x and bone y to world z. The result is an offset from the
                 // owner, with y kept at 0.
-                BonePosition.Set(mBone.WorldX, 0, mBone.worldY);
+                BonePosition.Set(mBone.WorldX, 0, mBone.WorldY);
             }
             return BonePosition;
         }

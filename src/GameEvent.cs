@@ -1,6 +1,32 @@
 using UnityEngine;
 
 /// <summary>
+/// Base of every game event: the type number is what handlers register under
+/// (Game.RegisterEventHandler) and what EventType names.
+/// </summary>
+public abstract class GameEvent
+{
+    public enum EventType
+    {
+        SwitchScene = 3,
+        ActorCollideWithActor = 4,
+        ActorCollideWithProj = 5,
+        SuperManCollideWithItem = 6,
+        ActorSpawn = 7,
+        ActorDie = 8,
+        DoubleClick = 9,
+        AllWavesSpawned = 10,
+        Restart = 11,
+        WaveSpawn = 13,
+        TUTORIAL_REQUEST = 14,
+        AllWavesDie = 15,
+        ProjCollideWithProj = 16
+    }
+
+    public abstract int GetEventType();
+}
+
+/// <summary>
 /// Each event reports a fixed type number. Those in this file use 3–11 and 13–16, so a new event
 /// should take a number not used here.
 /// </summary>

@@ -52,6 +52,12 @@ public class GameMode
     public virtual void ReconstructStage()
     { }
 
+    public virtual int GetDiffLevel() { return 1; }
+    public virtual StageDifficulty GetSDifficulty() { return StageDifficulty.EASY; }
+    public virtual float GetRecommendCombatPower() { return 0f; }
+    public virtual string GetStageBg() { return null; }
+    public virtual List<WaveItemInfo> GetStageItems() { return new List<WaveItemInfo>(); }
+
     protected AircraftGroupSpawnSchedule FindAircraftCrew(int crewId)
     {
         // Group schedules are searched before wave schedules, and the first match wins. Returns

@@ -38,8 +38,7 @@ public class HXSM_Boom_BlackHole : SuperMan_Boom
         Vector3 t = Camera.main.ScreenToWorldPoint(Vector3.zero);
         // Halfway between the camera's left edge and SceneWidth.
         float targetX = t.x + (Game.SceneWidth - t.x) / 2;
-        // Uses t.x, not a z value, as the base for the vertical target.
-        float targetZ = t.x + (Game.SceneHeight - Game.SceneZero.y) / 2;
+        float targetZ = t.z + (Game.SceneHeight - Game.SceneZero.y) / 2;
         Spawn(new Vector3(targetX, 0, targetZ));
         this.mCurAction = ApplyDelay;
     }

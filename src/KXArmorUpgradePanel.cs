@@ -590,6 +590,7 @@ public class KXArmorUpgradePanel : KXPanel
             Exp exp = (Exp)o;
             mLobby.ShowToast("选择" + exp.Name);
             RefreshExpSelect();
+            CurrentExp = exp;
             mLobby.DismissDialog();
         }
     }

@@ -40,6 +40,8 @@ public class KXDialog : KXPanel
         CLOSE,
         CLICK_BTN,
         REFRESH_UI,
+        LEFT,
+        DISMISS = CLOSE,
 
     }
 
@@ -393,7 +395,7 @@ public class KXDialog : KXPanel
     {
         if (TitleUISprite != null)
         {
-
+            Game.Singleton.SetSpriteName(TitleUISprite, spriteName);
         }
     }
 

@@ -9,6 +9,8 @@ public class KXPanel : KXUI
 	protected const int DEPTH_BOTTOM = 1;
 	protected const int DEPTH_MID = 5;
 	protected const int DEPTH_TOP = 10;
+	// Values of Game.CurrentPanelID: KXMainMenuPanel.Go2Shop sets 10 when the shop opens.
+	public static class PanelID { public const int Lobby = 0, Shop = 10; }
 
 	protected UIPanel UIPanel;
 	protected Lobby mLobby;

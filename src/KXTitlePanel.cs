@@ -27,7 +27,7 @@ public class Title
     public string text;
     public bool backStatus;
     public bool closeStatus;
-    public Title(bool bs, string text, bool cs)
+    public Title(bool bs, string text, bool cs = false)
     {
         backStatus = bs;
         this.text = text;
@@ -44,8 +44,8 @@ public class KXTitlePanel : KXPanel
     Title currentTitle;
 
     /// <summary>
-    /// Only a Title parameter changes the bar. Any other value leaves the buttons as they were. The
-    /// text is stored but not applied here.
+    /// Only a Title parameter changes the bar. Any other value leaves the buttons and text as they
+    /// were.
     /// </summary>
     protected override void PanelShow()
     {
@@ -58,6 +58,7 @@ public class KXTitlePanel : KXPanel
                 currentTitle = t;
                 SetGOActive(BackBtnGo, t.backStatus);
                 SetGOActive(CloaseBtnGo, t.closeStatus);
+                Game.Singleton.SetSpriteName(TextUISprite, t.text);
             }
 
         }

@@ -29,7 +29,7 @@ public class LaserEmitter : Emitter
     [Tooltip("激光寻找目标所需时间")]
     public float LockTime = 0f;
     [Tooltip("激光类型")]
-    public Laser.Type LaserType = Laser.Type.Normal;
+    public Laser.Type LaserType = Laser.Type.normal;
     [Tooltip("激光顶点数量")]
     private int VertexCount = 15;
     [Tooltip("锁定效果")]

@@ -621,7 +621,7 @@ public class Lobby : GameState {
 		{
 			LobbySwitchUI(BuildNull(UIID,UICallbackStatus.SWITCH));
 		}
-		else if(GameData.Singleton.BattleResultModel.BattleStatus == BattleStatusEnum.NONE)
+		else if(GameData.Singleton.BattleResultModel.BattleStatus == BattleResultModel.Status.Normal)
 		{
 			// The default of 1 means the sign panel is skipped unless the key was saved as 0.
 			int isSign = PlayerPrefs.GetInt("isSign",1);
@@ -1078,7 +1078,7 @@ public class Lobby : GameState {
 
 	public ArmorDemo mArmorDemo;
 	
-	public void SwitchArmorDemoEnum(ArmorDemo.DemoType type, int SuperManID, int PetId)
+	public void SwitchArmorDemoEnum(ArmorDemo.DemoType type, int SuperManID = 0, int PetId = 0)
 	{
 		mArmorDemo.ChangeArmor(type, SuperManID, PetId);
 	}

@@ -926,7 +926,7 @@ public class MissionContainer:DataLoder
 		{
 		}
 		
-		public int Compare(Object x, Object y)  {
+		public int Compare(object x, object y)  {
 			MissionModel m1=(MissionModel)x;
 			MissionModel m2=(MissionModel)y;
 			

@@ -45,8 +45,7 @@ public class Petbuff_73001 : Buff
     public override bool Remove()
     {
         SuperMan superman = ((Pet)Target).Owner;
-        // Adds 1 + value but passes only value here, so removal depends on SubDivisionScore.
-        superman.SubDivisionScore(value);
+        superman.SubDivisionScore(1 + value);
         return base.Remove();
     }
 }

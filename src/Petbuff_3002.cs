@@ -45,8 +45,7 @@ public class Petbuff_73003 : Buff
     public override bool Remove()
     {
         SuperMan superman = ((Pet)Target).Owner;
-        // Passes only value while 1 + value was added, so removal depends on SubMultipleExp.
-        superman.SubMultipleExp(value);
+        superman.SubMultipleExp(1 + value);
         return base.Remove();
     }
 }

@@ -79,7 +79,7 @@ public class StoryMode : GameMode
 
         int currentStageID = GameData.Singleton.CurrentStage.StageID;
 
-        foreach (var item in GameData.Singleton.WaveItems)
+        foreach (WaveItemInfo item in GameData.Singleton.WaveItems)
         {
             if (item.stageID == currentStageID)
             {

@@ -174,7 +174,7 @@ public class SuperMan : Aircraft
         mBehaviorFSM = new ActorBehaviorFSM(this);
         mBehaviorProvider = new BasicSuperManBehaviors();
         mBehaviorProvider.InitializeFSM(mBehaviorFSM);
-        mBehaviorFSM.Start((int)SuperManBehaviors.BehaviorName.STYLE_LEFTRIGHT);
+        mBehaviorFSM.Start(BasicSuperManBehaviors.SPAWN);
 
         GameScene.Singleton.OnPlayerActorSpawn(this);
 
@@ -672,7 +672,7 @@ public class SuperMan : Aircraft
                 _continue = new ItemSkill_Sprint(this);
             }
             _continue.Cast();
-            GameData.Singleton.EiContainer.DieSprint = new EndlessItem(GameData.Singleton.EiContainer.DieSprint.Num - 1);
+            GameData.Singleton.EiContainer.DieSprint = new EndlessItem(GameData.Singleton.EiContainer.DieSprint.Num - 1, 0);
             _continue.OnSpellStop += () =>
             {
                 DeathSprintBuff sprintBuff = GetBuff<DeathSprintBuff>();

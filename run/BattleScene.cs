@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Unity's part of the "Battle" scene: the main camera looking down on the play plane, the ground
+/// the drag raycast hits, the scroller, the UI root with the hero's HUD that SuperMan finds by path,
+/// and the Battle state with its HUD widgets. It also registers blank prefabs for what the battle
+/// loads by name: an object carrying the script, a trigger collider and the "body" Spine child the
+/// animators look for. Unset widget fields of a game script get a child object of their own.
+/// </summary>
+public static class BattleScene
+{
+    static readonly string[] HeroCodes = { "KXSM", "TXSM", "CXSM", "HXSM", "XXSM" };
+    static readonly int[] PetIds = { PetModel.MEIRENYU, PetModel.ZHIMAHU, PetModel.LELE, PetModel.HUANGJINFEINIAO, PetModel.LVQIUQIU, 74001 };
+
+    /// <summary>Items by id: the pick-up kind each prefab carries.</summary>
+    static readonly Dictionary<int, Type> Items = new Dictionary<int, Type>
+    {
+        { 10003, typeof(Gold) }, { 10004, typeof(Safeguard) }, { 10006, typeof(Bomb) }, { 10008, typeof(Gem) },
+        { 10009, typeof(Gold) }, { 10010, typeof(Gem) }, { 10011, typeof(Gem) }, { 10012, typeof(Gem) },
+        { 20001, typeof(Power) }, { 20002, typeof(HPRecover) }, { 20003, typeof(FreeGift) }, { 20004, typeof(Box) },
+        { 20007, typeof(Gem) }
+    };
+
+    static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
+        "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
+        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
+        "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
+
+    public static void Build()
+    {
+        RegisterPrefabs();
+
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        Camera camera = cam.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 10f;
+        cam.transform.position = new Vector3(0f, 20f, 0f);
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+
+        GameObject ground = new GameObject("Ground");
+        ground.AddComponent<BoxCollider>().size = new Vector3(200f, 0.1f, 200f);
+
+        GameObject scroller = new GameObject("BGScroller");
+        scroller.AddComponent<BGScroller>().Background = Child(scroller, "Background").AddComponent<BGLayer>();
+
+        GameObject root = new GameObject("UI Root");
+        root.AddComponent<UIRoot>();
+        Game.NGUIRoot = root;
+        Game.NGUICamera = Child(root, "Camera").AddComponent<Camera>();
+        ChildAt(root, "player/icon_bg/icon").AddComponent<UISprite>();
+        Add(ChildAt(root, "player/Player_lifebar"), typeof(Lifebar));
+        ChildAt(root, "player_damaged").AddComponent<TweenAlpha>();
+        ChildAt(root, "damaged_white").AddComponent<TweenAlpha>();
+
+        Battle battle = (Battle)Add(Child(root, "Battle"), typeof(Battle));
+        battle.ToastGo = (GameObject)Resources.Load(AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject) + "/Toast");
+        battle.SkillUse.SkillUseUI = battle.SkillUse.gameObject;
+        Child(battle.ContinuousKill.gameObject, "label").AddComponent<UILabel>();
+    }
+
+    static void RegisterPrefabs()
+    {
+        for (int i = 0; i < HeroCodes.Length; i++)
+        {
+            int id = 50001 + i;
+            Prefab(AssetsManager.ResType.Armor, "Armor_Prefab_" + id, typeof(SuperMan));
+            for (int level = 1; level <= 4; level++)
+            {
+                EmitterPrefab("Armor/Emitter_" + HeroCodes[i] + "_L0" + level);
+            }
+        }
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_KXSM", typeof(Bullet));
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_TXSM", typeof(Pop));
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_CXSM", typeof(Bullet_CXSM));
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_HXSM", typeof(BlackHole));
+        foreach (int id in PetIds)
+        {
+            Prefab(AssetsManager.ResType.Pet, "Pet_Prefab_" + id, typeof(Pet), go => go.GetComponent<Pet>().Polar = new Polar(1.7f, -118f));
+            EmitterPrefab("Pet/Emitter_Pet_" + id);
+            EmitterPrefab("Pet/Emitter_Pet_" + id + "_PUP");
+        }
+        Prefab(AssetsManager.ResType.Pet, "Pet_Prefab_Shield", typeof(PetShield));
+        Prefab(AssetsManager.ResType.Boss, "Warning_Prefab_86010", typeof(BossWarning));
+
+        // Enemies, their emitters and the bosses come from the loaded tables.
+        EnemySettingContainer settings = GameData.Singleton.EnemySettingContainer;
+        foreach (ArrayList rows in new[] { settings.GetEasySetting(), settings.GetNormalSetting(), settings.GetHardSetting(), GameData.Singleton.EndlessEnemySetting })
+        {
+            foreach (EnemySetting s in rows ?? new ArrayList())
+            {
+                string name = (s.enemyID >= 90000 ? "Boss_Prefab_" : "Enemy_Prefab_") + s.enemyID;
+                if (s.enemyID >= 90000)
+                {
+                    Prefab(AssetsManager.ResType.Boss, name, s.enemyID / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss));
+                }
+                else
+                {
+                    Prefab(AssetsManager.ResType.Aircraft, name, typeof(Aircraft));
+                }
+                if (s.emitterPrefab.Trim() != "null")
+                {
+                    EngineHost.RegisterPrefab("Prefabs/Projectiles/Enemy/" + s.emitterPrefab, () => Emitter(s.emitterPrefab));
+                }
+            }
+        }
+        foreach (KeyValuePair<int, Type> item in Items)
+        {
+            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value);
+        }
+        Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
+        foreach (string effect in Effects)
+        {
+            Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
+        }
+        Prefab(AssetsManager.ResType.UIObject, "Aircraft_lifebar", typeof(Lifebar));
+        Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
+        Prefab(AssetsManager.ResType.UIObject, "BuffItem", typeof(BuffItem));
+        Prefab(AssetsManager.ResType.UIObject, "BuffSlot", typeof(BuffSlot));
+    }
+
+    static void Prefab(AssetsManager.ResType type, string name, Type script, Action<GameObject> setup = null)
+    {
+        EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(type) + "/" + name, () =>
+        {
+            GameObject go = new GameObject(name);
+            Add(go, script);
+            if (typeof(Actor).IsAssignableFrom(script) || typeof(Projectile).IsAssignableFrom(script))
+            {
+                go.AddComponent<BoxCollider>().isTrigger = true;
+                Child(go, "body").AddComponent<SkeletonAnimation>();
+            }
+            if (typeof(SuperMan).IsAssignableFrom(script) || typeof(Pet).IsAssignableFrom(script) || script == typeof(PetShield))
+            {
+                go.tag = "Player";
+            }
+            else if (typeof(Aircraft).IsAssignableFrom(script))
+            {
+                go.layer = LayerMask.NameToLayer("LaserActive");
+            }
+            else if (typeof(Projectile).IsAssignableFrom(script))
+            {
+                go.tag = "Projectile";
+            }
+            if (setup != null)
+            {
+                setup(go);
+            }
+            return go;
+        });
+    }
+
+    static void EmitterPrefab(string name)
+    {
+        EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(AssetsManager.ResType.Projectile) + "/" + name, () => Emitter(name));
+    }
+
+    /// <summary>A bullet emitter whose bullet is a blank Bullet template of its own.</summary>
+    static GameObject Emitter(string name)
+    {
+        GameObject go = new GameObject(name);
+        BulletEmitter emitter = go.AddComponent<BulletEmitter>();
+        GameObject bullet = new GameObject(name + "_Bullet");
+        bullet.tag = "Projectile";
+        bullet.AddComponent<BoxCollider>().isTrigger = true;
+        bullet.SetActive(false);
+        emitter.BulletPrefab = bullet.AddComponent<Bullet>();
+        emitter.EmitInterval = 0.2f;
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localScale = Vector3.one;
+        return go;
+    }
+
+    static GameObject ChildAt(GameObject go, string path)
+    {
+        foreach (string name in path.Split('/'))
+        {
+            Transform t = go.transform.Find(name);
+            go = t != null ? t.gameObject : Child(go, name);
+        }
+        return go;
+    }
+
+    /// <summary>Adds the component; a game script gets a child for each unset widget field.</summary>
+    static Component Add(GameObject go, Type type)
+    {
+        Component c = go.AddComponent(type);
+        if (type.Assembly != typeof(Battle).Assembly)
+        {
+            return c;
+        }
+        foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            Type ft = f.FieldType;
+            if (f.DeclaringType.Assembly != typeof(Battle).Assembly || f.GetValue(c) != null || ft.IsAbstract
+                || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || typeof(Actor).IsAssignableFrom(ft)
+                || typeof(Projectile).IsAssignableFrom(ft) || ft == typeof(AudioSource))
+            {
+                continue;
+            }
+            GameObject child = Child(go, f.Name);
+            f.SetValue(c, ft == typeof(GameObject) ? (object)child : ft == typeof(Transform) ? child.transform : (object)Add(child, ft));
+        }
+        return c;
+    }
+}

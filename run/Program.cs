@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The program: Unity's part of the game. It builds the start scene, registers the scene
+/// builders, drives frames at 30 fps, taps where the game waits for a tap (the announcement) and
+/// stops once the lobby's first screen is up, or after the frame limit. The game's log goes to
+/// the console (EngineHost.Log). Engine settings come from the environment (see EngineHost).
+/// Arguments: --older (the Version.csv start), --frames N (frame limit, default 9000).
+/// </summary>
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    public static int Main(string[] args)
+    {
+        bool older = Array.IndexOf(args, "--older") >= 0;
+        int maxFrames = 9000;
+        int i = Array.IndexOf(args, "--frames");
+        if (i >= 0 && i + 1 < args.Length)
+        {
+            maxFrames = int.Parse(args[i + 1]);
+        }
+
+        // "Logo" is the scene the start switches to: the lobby scene.
+        EngineHost.RegisterScene("Logo", LobbyScene.Build);
+        EngineHost.RegisterScene("Battle", BattleScene.Build);
+        GameState start = StartScene.Build(older);
+
+        int frames = 0;
+        if (!older)
+        {
+            InitializingNew initializing = (InitializingNew)start;
+            frames += EngineHost.RunUntil(() => initializing.Annoce.activeSelf || initializing.ErrorDialog.activeSelf, maxFrames, FrameTime);
+            if (initializing.ErrorDialog.activeSelf)
+            {
+                Console.WriteLine("start failed: the error dialog is up");
+                initializing.ErrorDialogClick();
+                return 1;
+            }
+            if (!initializing.Annoce.activeSelf)
+            {
+                Console.WriteLine("start did not finish in " + frames + " frames");
+                return 1;
+            }
+            // The player taps the announcement.
+            initializing.AnnoceClickToLogo();
+        }
+
+        frames += EngineHost.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby) || EngineHost.QuitRequested,
+            maxFrames - frames, FrameTime);
+        if (!Game.Singleton.IsInCurrentState(GameState.States.Lobby))
+        {
+            Console.WriteLine("the lobby did not come up in " + frames + " frames");
+            return 1;
+        }
+        // One second for the lobby to put up its first screen.
+        frames += EngineHost.RunUntil(() => false, 30, FrameTime);
+        Console.WriteLine("lobby up after " + frames + " frames");
+        return 0;
+    }
+}

@@ -1,0 +1,6 @@
+public enum CombatantUnitType
+{
+    ARMOR,
+    SUPERMAN,
+    PET
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of SpecialEffect.
+/// </summary>
+public enum EffectType
+{
+    Normal,
+    SpineAnimation,
+    Particle,
+}

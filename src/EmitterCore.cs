@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// The rest of Emitter: what a plain emitter does when its turn to emit comes. A plain emitter
+/// only groups sub-emitters, which run on their own, so it has nothing to fire and stays idle.
+/// </summary>
+public partial class Emitter
+{
+    protected virtual void Emit(float dt)
+    {
+        mCurAction = null;
+    }
+
+    /// <summary>
+    /// Bullets per second of the whole group.
+    /// </summary>
+    public virtual float CalcBPS()
+    {
+        LoadSubEmiter();
+        float bps = 0;
+        for (int i = 0; i < mSubEmiters.Count; i++)
+        {
+            bps += mSubEmiters[i].CalcBPS();
+        }
+        return bps;
+    }
+
+    public virtual EmitterType GetEmitterType()
+    {
+        return EmitterType.None;
+    }
+}

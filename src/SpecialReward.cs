@@ -1,0 +1,7 @@
+/// <summary>
+/// Fighters given as special rewards, by gang id.
+/// </summary>
+public enum SpecialReward
+{
+    GangMuscle = Gang.XX
+}

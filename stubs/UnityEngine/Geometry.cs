@@ -1,0 +1,156 @@
+// Stands in for UnityEngine.Rect, Bounds, Ray, RaycastHit and LayerMask.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public float xMin { get { return x; } }
+        public float yMin { get { return y; } }
+        public float xMax { get { return x + width; } }
+        public float yMax { get { return y + height; } }
+
+        public void Set(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
+    }
+
+    public struct Bounds
+    {
+        private Vector3 mCenter;
+        private Vector3 mExtents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            mCenter = center;
+            mExtents = size * 0.5f;
+        }
+
+        public Vector3 center { get { return mCenter; } set { mCenter = value; } }
+        public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
+        public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
+        public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            mExtents = (max - min) * 0.5f;
+            mCenter = min + mExtents;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds other)
+        {
+            Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
+            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            SetMinMax(new Vector3(Mathf.Min(lo.x, point.x), Mathf.Min(lo.y, point.y), Mathf.Min(lo.z, point.z)),
+                new Vector3(Mathf.Max(hi.x, point.x), Mathf.Max(hi.y, point.y), Mathf.Max(hi.z, point.z)));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.min);
+            Encapsulate(bounds.max);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Center: {0}, Extents: {1}", mCenter, mExtents);
+        }
+    }
+
+    public struct Ray
+    {
+        private Vector3 mOrigin;
+        private Vector3 mDirection;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            mOrigin = origin;
+            mDirection = direction.normalized;
+        }
+
+        public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
+        public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
+
+        public Vector3 GetPoint(float distance)
+        {
+            return mOrigin + mDirection * distance;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Origin: {0}, Dir: {1}", mOrigin, mDirection);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider;
+
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+    }
+
+    // Layers are numbered as in the game's project: Unity's built-in ones and the game's own from 8.
+    public struct LayerMask
+    {
+        private static readonly string[] sNames = {
+            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+            "LaserActive", "Panel" };
+
+        public int value;
+
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
+
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName))
+            {
+                return -1;
+            }
+            return System.Array.IndexOf(sNames, layerName);
+        }
+
+        public static string LayerToName(int layer)
+        {
+            return layer >= 0 && layer < sNames.Length ? sNames[layer] : "";
+        }
+    }
+}

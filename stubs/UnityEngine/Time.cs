@@ -1,0 +1,44 @@
+// Stands in for UnityEngine.Time: the frame clock, advanced by EngineHost.Step. realtimeSinceStartup
+// is the sum of the hosts' unscaled frame times, so it moves with the frames as the other clocks do.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float msTimeScale = 1f;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static int frameCount { get; private set; }
+
+        public static float timeScale
+        {
+            get { return msTimeScale; }
+            set { msTimeScale = value < 0f ? 0f : value; }
+        }
+
+        internal static void BeginFrame(float dt)
+        {
+            unscaledDeltaTime = dt;
+            deltaTime = dt * msTimeScale;
+        }
+
+        internal static void EndFrame()
+        {
+            time += deltaTime;
+            realtimeSinceStartup += unscaledDeltaTime;
+            frameCount++;
+        }
+
+        internal static void Reset()
+        {
+            time = 0f;
+            deltaTime = 0f;
+            unscaledDeltaTime = 0f;
+            realtimeSinceStartup = 0f;
+            frameCount = 0;
+            msTimeScale = 1f;
+        }
+    }
+}
