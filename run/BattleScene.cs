@@ -30,7 +30,11 @@ public static class BattleScene
         "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
         "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
 
-    public static void Build()
+    /// <summary>
+    /// The world both scenes show: the actor prefabs, the main camera over the play plane, the
+    /// ground the drag raycast hits and the scrolling background (the lobby's preview runs on it).
+    /// </summary>
+    public static void BuildWorld()
     {
         RegisterPrefabs();
 
@@ -47,6 +51,11 @@ public static class BattleScene
 
         GameObject scroller = new GameObject("BGScroller");
         scroller.AddComponent<BGScroller>().Background = Child(scroller, "Background").AddComponent<BGLayer>();
+    }
+
+    public static void Build()
+    {
+        BuildWorld();
 
         GameObject root = new GameObject("UI Root");
         root.AddComponent<UIRoot>();

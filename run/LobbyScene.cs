@@ -161,6 +161,7 @@ public static class LobbyScene
 
     public static void Build()
     {
+        BattleScene.BuildWorld();
         RegisterPrefabs();
 
         // Awake waits until the builder returns, so the fields below are set before any script runs.

@@ -6,7 +6,8 @@ using UnityEngine;
 /// builders, drives frames at 30 fps, taps where the game waits for a tap (the announcement) and
 /// stops once the lobby's first screen is up, or after the frame limit. The game's log goes to
 /// the console (EngineHost.Log). Engine settings come from the environment (see EngineHost).
-/// Arguments: --older (the Version.csv start), --frames N (frame limit, default 9000).
+/// Arguments: --older (the Version.csv start), --frames N (frame limit, default 9000); or
+/// serve [configFolder] [port] to run the stand-in for the game's servers instead.
 /// </summary>
 public static class Program
 {
@@ -14,6 +15,11 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "serve")
+        {
+            GameServer.Serve(args);
+            return 0;
+        }
         bool older = Array.IndexOf(args, "--older") >= 0;
         int maxFrames = 9000;
         int i = Array.IndexOf(args, "--frames");
@@ -22,6 +28,15 @@ public static class Program
             maxFrames = int.Parse(args[i + 1]);
         }
 
+        return Start(older, maxFrames);
+    }
+
+    /// <summary>
+    /// Starts the game from the start scene and runs it until the lobby's first screen is up.
+    /// Returns 0 then, 1 when the start fails or runs out of frames.
+    /// </summary>
+    public static int Start(bool older, int maxFrames)
+    {
         // "Logo" is the scene the start switches to: the lobby scene.
         EngineHost.RegisterScene("Logo", LobbyScene.Build);
         EngineHost.RegisterScene("Battle", BattleScene.Build);
