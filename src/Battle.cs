@@ -32,10 +32,13 @@ public class Battle : GameState
         msLevelName = name;
     }
 
-    /// <summary>Battle data lives under StreamingAssets, e.g. ("Scenes/Ep001", "a") → .../Scenes/Ep001.a.</summary>
+    /// <summary>
+    /// The path of a battle data file relative to StreamingAssets, e.g. ("Scenes/Ep001", "a") →
+    /// "Scenes/Ep001.a": BinaryReadNWrite reads it from there.
+    /// </summary>
     public static string MakeFileName(string name, string ext)
     {
-        return Application.streamingAssetsPath + "/" + name + "." + ext;
+        return name + "." + ext;
     }
 
     public override GameState.States GetStateEnum()
@@ -222,7 +225,11 @@ public class Battle : GameState
         SkillUse.SkillUseUI.SetActive(false);
     }
 
-    /// <summary>Back to the lobby, which opens its result panel (GameData.BattleResultModel).</summary>
+    /// <summary>
+    /// Back to the lobby, which opens the panel of Lobby.UIID: the card flip after a story win, the
+    /// chests after an endless run (both go back to the result), otherwise the result panel
+    /// (GameData.BattleResultModel).
+    /// </summary>
     public void ShowResult()
     {
         if (mLeaving)
@@ -230,7 +237,19 @@ public class Battle : GameState
             return;
         }
         mLeaving = true;
-        Lobby.UIID = Lobby.BATTLE_RESULT;
+        if (Game._GameMode == Game.GameMode.Endless)
+        {
+            Lobby.UIID = Lobby.ChEST_REWARD;
+        }
+        else if (Game._GameMode == Game.GameMode.Story
+            && GameData.Singleton.BattleResultModel.BattleStatus == BattleResultModel.Status.Success)
+        {
+            Lobby.UIID = Lobby.ROUND_REWARD;
+        }
+        else
+        {
+            Lobby.UIID = Lobby.BATTLE_RESULT;
+        }
         GameScene.Singleton.OnGameUninitialize();
         Game.Singleton.SwitchScene(LobbySceneName);
     }
