@@ -274,10 +274,39 @@ public class GameScene
         mWaveTime = 0f;
         mCurrentWave = int.MaxValue;
         mTotalEnemies = GameMode.AllAircraftSpawnSchedules.Count;
+        AssignWaveDrops();
         ForEachGroup(g => mCurrentWave = Mathf.Min(mCurrentWave, g.mWaveIndex));
         if (mCurrentWave == int.MaxValue)
         {
             mCurrentWave = 0;
+        }
+    }
+
+    /// <summary>
+    /// One aircraft of each wave carries that wave's item drop (the mode's WaveItemInfo rows);
+    /// those items and the gems enemies leave (Aircraft.ItemsDropped) are preloaded.
+    /// </summary>
+    private void AssignWaveDrops()
+    {
+        for (int id = 10008; id <= 10012; id++)
+        {
+            PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(id, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
+        }
+        foreach (WaveItemInfo w in GameMode.GetStageItems())
+        {
+            List<AircraftSpawnSchedule> wave = GameMode.AllAircraftSpawnSchedules.FindAll(a => a.mWaveIndex == w.mWaveIndex);
+            if (wave.Count == 0)
+            {
+                continue;
+            }
+            wave[UnityEngine.Random.Range(0, wave.Count)].mDropInfo = w.mDropInfo;
+            foreach (int item in new[] { w.mDropInfo.mBonusItem01, w.mDropInfo.mBonusItem02, w.mDropInfo.mBonusItem03 })
+            {
+                if (item > 0)
+                {
+                    PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(item, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
+                }
+            }
         }
     }
 
@@ -469,7 +498,7 @@ public class GameScene
             {
                 mProjectiles.Remove(p);
             }
-            else if (mProjectileCliper != null && mProjectileCliper(p))
+            else if ((mProjectileCliper != null && mProjectileCliper(p)) || (mInBattle && OutOfPlay(p.transform.position)))
             {
                 mProjectiles.Remove(p);
                 p.Destroy();
@@ -479,6 +508,14 @@ public class GameScene
                 p.OnGameUpdate(dt);
             }
         }
+    }
+
+    /// <summary>Well outside the play area: a shot there can hit nothing any more.</summary>
+    private static bool OutOfPlay(Vector3 pos)
+    {
+        const float margin = 5f;
+        return pos.x < Game.SceneZero.x - margin || pos.x > Game.SceneWidth + margin
+            || pos.z < Game.SceneZero.y - margin || pos.z > Game.SceneHeight + margin;
     }
 
     private void UpdateItems(float dt)
@@ -1227,6 +1264,13 @@ public class GameScene
             {
                 mHeroReady = false;
                 sm.SetBehavior2Switch(BasicSuperManBehaviors.MOVE_ATTACK);
+            }
+            else if (mHeroReady && sm.BehaviorFSM != null && sm.BehaviorFSM.CurrentBehavior == BasicSuperManBehaviors.SPAWN
+                && Vector3.Distance(sm.transform.position, SuperStayPoint) <= 0.15f)
+            {
+                // The entrance's zoom-out only nears its target size (a Lerp by a fraction a frame),
+                // so a hero back on its stay point after Ready-Go has ended the entrance.
+                sm.SetBehavior2Switch(BasicSuperManBehaviors.IDLE);
             }
             return;
         }
