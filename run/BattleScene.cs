@@ -27,8 +27,11 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
+        "Eff_CloudWall", "Eff_Audio", "Rescue_Bar", "BGLayer",
         "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
+
+    /// <summary>Prefab references the prefabs leave empty (the code checks them for null).</summary>
+    static readonly HashSet<string> Unset = new HashSet<string> { "Item.Effect" };
 
     /// <summary>
     /// The world both scenes show: the actor prefabs, the main camera over the play plane, the
@@ -113,19 +116,51 @@ public static class BattleScene
                 }
                 if (s.emitterPrefab.Trim() != "null")
                 {
-                    EngineHost.RegisterPrefab("Prefabs/Projectiles/Enemy/" + s.emitterPrefab, () => Emitter(s.emitterPrefab));
+                    // Enemy emitters fire down the screen, at the hero.
+                    EngineHost.RegisterPrefab("Prefabs/Projectiles/Enemy/" + s.emitterPrefab, () =>
+                    {
+                        GameObject go = Emitter(s.emitterPrefab);
+                        go.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+                        return go;
+                    });
                 }
             }
         }
+        // A drop scatters a little, stays a moment, then falls down the screen.
         foreach (KeyValuePair<int, Type> item in Items)
         {
-            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value);
+            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, go =>
+            {
+                go.GetComponent<Item>().ScatterDistance = 1f;
+                go.GetComponent<Item>().StayTime = 0.5f;
+                ItemValue(go);
+            });
+        }
+        // The bonus gems an endless round lays out between rounds (BonusMapImport's gem cells) fall
+        // in their pattern.
+        foreach (BonusMapImport.GemCell gem in new[] { BonusMapImport.GemRed, BonusMapImport.GemYellow, BonusMapImport.GemBlue,
+            BonusMapImport.GemPurple, BonusMapImport.GemGreen })
+        {
+            Prefab(AssetsManager.ResType.Item, gem.mPrefab, Items[int.Parse(gem.mPrefab.Substring(gem.mPrefab.Length - 5))],
+                go =>
+                {
+                    go.GetComponent<Item>().InitAction = Item.InitialAction.Drop;
+                    ItemValue(go);
+                });
         }
         Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
         foreach (string effect in Effects)
         {
             Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
         }
+        // The wind around a sprinting hero is a particle effect.
+        Prefab(AssetsManager.ResType.Effect, "Eff_Item_Rush", typeof(ParticleEffect));
+        // The speed lines RushLine drops down the screen while the background rushes.
+        Prefab(AssetsManager.ResType.Effect, "Eff_UI_SpeedLine", typeof(Rigidbody), go =>
+        {
+            go.rigidbody.useGravity = false;
+            Child(go, "body").AddComponent<TweenAlpha>();
+        });
         Prefab(AssetsManager.ResType.UIObject, "Aircraft_lifebar", typeof(Lifebar));
         Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
         Prefab(AssetsManager.ResType.UIObject, "BuffItem", typeof(BuffItem));
@@ -161,6 +196,19 @@ public static class BattleScene
             }
             return go;
         });
+    }
+
+    /// <summary>What a coin or gem is worth when picked up.</summary>
+    static void ItemValue(GameObject go)
+    {
+        if (go.GetComponent<Gold>() != null)
+        {
+            go.GetComponent<Gold>().goldValue = 10;
+        }
+        if (go.GetComponent<Gem>() != null)
+        {
+            go.GetComponent<Gem>().gemValue = 10;
+        }
     }
 
     static void EmitterPrefab(string name)
@@ -213,6 +261,7 @@ public static class BattleScene
         {
             Type ft = f.FieldType;
             if (f.DeclaringType.Assembly != typeof(Battle).Assembly || f.GetValue(c) != null || ft.IsAbstract
+                || Unset.Contains(f.DeclaringType.Name + "." + f.Name)
                 || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || typeof(Actor).IsAssignableFrom(ft)
                 || typeof(Projectile).IsAssignableFrom(ft) || ft == typeof(AudioSource))
             {
