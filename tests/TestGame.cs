@@ -62,6 +62,8 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        // A new process starts with no battle result pending.
+        Lobby.UIID = Lobby.BACK_LOCKED;
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>
