@@ -146,7 +146,6 @@ public class PopConfigContainer:DataLoder
         // fixedPopup is read by every fallback block below; if id 18 is absent or disabled it is
         // null and the first field copy throws a NullReferenceException.
         PopupConfig fixedPopup = GetFixedPCById(18);
-        if (fixedPopup == null) return;
 
         //优先使用弹窗组中的配置，如果为空则使用本地固化的配置
         if (luckyVip != null && !IsLocalConfig)
