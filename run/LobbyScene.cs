@@ -41,6 +41,13 @@ public static class LobbyScene
         { "KXViewPager.GoList", 0 }  // filled by KXShopPanel
     };
 
+    /// <summary>Fields whose object sits at a path the code also finds it by (the others are children named after the field).</summary>
+    static readonly Dictionary<string, string> FieldPaths = new Dictionary<string, string>
+    {
+        { "KXEndlessItem.Price", "Purchase/Price" }, { "KXEndlessItem.diaIcon", "Purchase/PriceIcon" },
+        { "KXEndlessItem.OwnNum", "Sprite/OwnNum" }
+    };
+
     /// <summary>
     /// Per script: entries "path[:Type,...][=label text][@button method][~tween end method]". The
     /// path is below the script's object ("" is the object itself); a method runs on the script.
@@ -69,8 +76,7 @@ public static class LobbyScene
         { typeof(KXBossSelectPanel), new[] { "LeftArrow@LeftArrow", "RightArrow@RightArrow" } },
         { typeof(KXBossChallengeItem), new[] { "ChallengeBtn@BtnClick" } },
         { typeof(KXEndlessPanel), new[] { "mUIDragScrollView:BoxCollider", "mUIDragScrollView/Scroll View", "StratBattle@StratBattle" } },
-        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Purchase/Price:UILabel=0", "Purchase/PriceIcon:UISprite",
-            "Sprite/OwnNum:UILabel=0" } },
+        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Purchase/Price=0", "Sprite:UISprite", "Sprite/OwnNum=0" } },
         { typeof(KXMissionPanel), new[] { "MainGO/Notification:UISprite", "DailyGO:UIToggle", "DailyGO/Notification:UISprite",
             "DailyGO/Select:UISprite", "AchieveGO/Notification:UISprite", "EventGO:UIToggle", "EventGO/Notification:UISprite",
             "EventGO/Select:UISprite" } },
@@ -297,7 +303,9 @@ public static class LobbyScene
             }
             else if (IsWidget(ft) && value == null && !ft.IsAbstract)
             {
-                f.SetValue(c, Widget(Child(c.gameObject, f.Name), ft));
+                string path;
+                GameObject go = FieldPaths.TryGetValue(c.GetType().Name + "." + f.Name, out path) ? ChildAt(c.gameObject, path) : Child(c.gameObject, f.Name);
+                f.SetValue(c, Widget(go, ft));
             }
         }
     }

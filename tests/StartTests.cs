@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using CsvHelper;
 using UnityEngine;
@@ -17,5 +18,46 @@ public class StartTests
         }
         Assert.NotNull(lobby);
         Assert.True(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
+    }
+
+    [Fact]
+    public void SecondStartTakesTheTablesFromTheCache()
+    {
+        string assets = TestGame.CopyOfAssets();
+        string save = TestGame.NewFolder();
+        TestGame.StartToLobby(save, assets);
+        File.Delete(CsvFile(assets, "Base-SignReward.csv"));
+        File.Delete(CsvFile(assets, "Config.csv"));
+
+        Lobby lobby = TestGame.StartToLobby(save, assets);
+
+        Assert.Equal(7, ((ArrayList)CsvMgr.GetInstance().CsvParserCollection["Base-SignReward.csv"]).Count);
+        Assert.Equal(1000, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
+        Assert.NotNull(lobby);
+    }
+
+    [Fact]
+    public void OlderStartLoadsATableWhoseMd5MatchesAndNotOneWhoseMd5DoesNot()
+    {
+        string assets = TestGame.CopyOfAssets();
+        string version = CsvFile(assets, "Version.csv");
+        File.WriteAllText(version, File.ReadAllText(version).Replace("7fb95be3e06a7e198fbac2326151fe53", "0123456789abcdef0123456789abcdef"));
+        string save = TestGame.NewFolder();
+        TestGame.Reset(save, assets);
+
+        // The table that fails is asked of the server three more times; offline that fails and the game quits.
+        Assert.Equal(1, Program.Start(true, 3000));
+
+        Assert.True(CsvMgr.GetInstance().CsvParserCollection.ContainsKey("Base-ArmorAttribute.csv"));
+        Assert.True(File.Exists(Path.Combine(save, "Base-ArmorAttribute.csv")));
+        Assert.False(CsvMgr.GetInstance().CsvParserCollection.ContainsKey("Base-SignReward.csv"));
+        Assert.False(File.Exists(Path.Combine(save, "Base-SignReward.csv")));
+        Assert.False(GameData.Singleton.IsLoad);
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    static string CsvFile(string assets, string name)
+    {
+        return Path.Combine(assets, "StreamingAssets", "CSV", name);
     }
 }

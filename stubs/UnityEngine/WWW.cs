@@ -39,7 +39,8 @@ namespace UnityEngine
                 thread.Start();
                 return;
             }
-            string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
+            // "file:///" + an absolute path (as the game builds it) names that path too.
+            string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring("file://".Length) : url;
             if (File.Exists(path))
             {
                 Complete(File.ReadAllBytes(path), null);
