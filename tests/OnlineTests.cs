@@ -59,6 +59,18 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void OnlineStartWithTheServerDownTakesTheLocalTables()
+    {
+        mServer.Stop();
+        Lobby lobby = Start();
+
+        Assert.NotNull(lobby);
+        Assert.Equal(1000, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
+        // Only what was downloaded is cached.
+        Assert.False(ES2.Exists(ES2Manager.FileNameHashCode("Base-SignReward.csv"), ES2Manager.OPEN_SETTING));
+    }
+
+    [Fact]
     public void OlderOnlineStartDownloadsTheTablesOfANewerVersionAndChecksTheirMd5()
     {
         Assert.Equal(0, StartOlder());

@@ -1,7 +1,7 @@
 // Stands in for UnityEngine.WWW. A plain path or a file:// url is read from disk at once. An http(s)
-// url is fetched on a background thread, through EngineHost.Proxy when set (the http_proxy setting);
-// with EngineHost.Reachability NotReachable it fails as a device without network does. A coroutine
-// can yield it (it resumes once isDone).
+// url is fetched on a background thread through EngineHost.Proxy (the http_proxy setting); with
+// EngineHost.Reachability NotReachable it fails as a device without network does, and with no proxy
+// it fails as a host that cannot be found. A coroutine can yield it (it resumes once isDone).
 using System;
 using System.IO;
 using System.Net;
@@ -30,9 +30,15 @@ namespace UnityEngine
                     Complete(null, "Cannot connect to destination host");
                     return;
                 }
+                // The addresses in the game's code are never called: without a proxy the request
+                // fails as one to a host that cannot be found.
+                if (EngineHost.Proxy == null)
+                {
+                    Complete(null, "Cannot resolve destination host");
+                    return;
+                }
                 mRequest = (HttpWebRequest)WebRequest.Create(url);
-                mRequest.Proxy = EngineHost.Proxy == null ? null
-                    : new WebProxy(EngineHost.Proxy.Contains("://") ? EngineHost.Proxy : "http://" + EngineHost.Proxy);
+                mRequest.Proxy = new WebProxy(EngineHost.Proxy.Contains("://") ? EngineHost.Proxy : "http://" + EngineHost.Proxy);
                 mRequest.Timeout = 20000;
                 Thread thread = new Thread(Fetch);
                 thread.IsBackground = true;
