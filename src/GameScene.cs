@@ -130,6 +130,12 @@ public class GameScene
 
     public void OnGameInitialize()
     {
+        if (Game._RunMode == Game.RunMode.OfflineTest)
+        {
+            // A developer's test scene (BulletTester): no stage and no hero, only what it spawns.
+            OnGameInitializeFake();
+            return;
+        }
         ClearWorld();
         Gang = GameData.Singleton.CurrentGang;
         CurrentRound = 1;

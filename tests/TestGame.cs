@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -52,8 +53,9 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Forgets the engine's world and points it at the given data and save folders (new ones when
-    /// null), offline unless a proxy is given.
+    /// Forgets the engine's world and the game's static state, as a new process of the game starts,
+    /// and points it at the given data and save folders (new ones when null), offline unless a proxy
+    /// is given.
     /// </summary>
     public static void Reset(string saveFolder = null, string dataFolder = null, string proxy = null)
     {
@@ -62,6 +64,36 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        ResetStatics();
+    }
+
+    /// <summary>
+    /// Clears every static field of the game's classes, then runs their static initializers again:
+    /// singletons, the config cache and the paths taken from the engine at start are made anew.
+    /// BasicBossBehaviors is left as it is: its initializer reads the battle's view size, so it may
+    /// run only at its first use.
+    /// </summary>
+    static void ResetStatics()
+    {
+        BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        Type[] types = Array.FindAll(typeof(Game).Assembly.GetTypes(), t => !t.ContainsGenericParameters && t != typeof(BasicBossBehaviors));
+        foreach (Type t in types)
+        {
+            foreach (FieldInfo f in t.GetFields(statics))
+            {
+                if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
+                {
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                }
+            }
+        }
+        foreach (Type t in types)
+        {
+            if (t.TypeInitializer != null)
+            {
+                t.TypeInitializer.Invoke(null, null);
+            }
+        }
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>
