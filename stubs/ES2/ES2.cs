@@ -155,9 +155,9 @@ public static class ES2
             List<string> fields = new List<string>();
             for (int i = 1; i < cells.Length; i++)
             {
-                fields.Add(Unescape(cells[i]));
+                fields.Add(PlayerPrefs.Unescape(cells[i]));
             }
-            entries[Unescape(cells[0])] = fields;
+            entries[PlayerPrefs.Unescape(cells[0])] = fields;
         }
         return entries;
     }
@@ -167,38 +167,14 @@ public static class ES2
         StringBuilder sb = new StringBuilder();
         foreach (KeyValuePair<string, List<string>> e in entries)
         {
-            sb.Append(Escape(e.Key));
+            sb.Append(PlayerPrefs.Escape(e.Key));
             foreach (string field in e.Value)
             {
-                sb.Append('\t').Append(Escape(field));
+                sb.Append('\t').Append(PlayerPrefs.Escape(field));
             }
             sb.Append('\n');
         }
         Directory.CreateDirectory(Application.persistentDataPath);
         File.WriteAllText(PathOf(file), sb.ToString(), new UTF8Encoding(false));
-    }
-
-    private static string Escape(string s)
-    {
-        return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n");
-    }
-
-    private static string Unescape(string s)
-    {
-        StringBuilder sb = new StringBuilder(s.Length);
-        for (int i = 0; i < s.Length; i++)
-        {
-            char c = s[i];
-            if (c == '\\' && i + 1 < s.Length)
-            {
-                char n = s[++i];
-                sb.Append(n == 't' ? '\t' : n == 'r' ? '\r' : n == 'n' ? '\n' : n);
-            }
-            else
-            {
-                sb.Append(c);
-            }
-        }
-        return sb.ToString();
     }
 }

@@ -105,12 +105,13 @@ namespace UnityEngine
             Save();
         }
 
-        private static string Escape(string s)
+        // Also the line format of the Easy Save stand-in's files.
+        internal static string Escape(string s)
         {
             return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
         }
 
-        private static string Unescape(string s)
+        internal static string Unescape(string s)
         {
             StringBuilder sb = new StringBuilder(s.Length);
             for (int i = 0; i < s.Length; i++)
