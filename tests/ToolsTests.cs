@@ -59,6 +59,11 @@ public class ToolsTests
         TestGame.Run(30);
         // path_default runs 6 units along -z at 3 per second; turned by 90 degrees that is -x.
         AssertNear(new Vector3(-1f, 0f, 1f), go.transform.position);
+        // The scene view's gizmos: one point a path point, the first at the start pose.
+        Gizmos.SphereCenters.Clear();
+        EngineHost.SendToObject(go, "OnDrawGizmos", null);
+        Assert.True(Gizmos.SphereCenters.Count > 2);
+        AssertNear(new Vector3(2f, 0f, 1f), Gizmos.SphereCenters[0]);
 
         TestGame.Run(30);
         PressL();

@@ -190,9 +190,13 @@ namespace UnityEngine
     {
         public static Color color = Color.white;
 
-        // Gizmos draw only in the editor's scene view; a player draws nothing, and neither does this.
+        // Gizmos draw only in the editor's scene view, which calls a script's OnDrawGizmos; the centre of
+        // each sphere asked for is kept here (the host clears the list before it asks).
+        public static readonly List<Vector3> SphereCenters = new List<Vector3>();
+
         public static void DrawSphere(Vector3 center, float radius)
         {
+            SphereCenters.Add(center);
         }
     }
 }
