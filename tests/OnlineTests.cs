@@ -86,7 +86,7 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
-    public void OlderOnlineStartKeepsTheLocalTablesForTheSameOrADamagedVersionAndRetriesABadDownloadThreeTimes()
+    public void OlderOnlineStartComparesTheVersionsAndRetriesABadDownloadThreeTimes()
     {
         Assert.Equal(0, StartOlder());
         string local = Path.Combine(mSave, "Version.csv");
@@ -102,12 +102,19 @@ public class OnlineTests : IDisposable
         Assert.Equal(1234, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
         Assert.StartsWith("versionCode,versionName,fileName,md5,needUpdate\r\n0,", File.ReadAllText(local));
 
-        // A damaged Version.csv on the server: the local one is kept and its tables are read.
+        // A damaged copy on the server: the local one is kept and its tables are read.
         File.WriteAllText(ServerFile("Version.csv"), "damaged");
         Assert.Equal(0, StartOlder());
         Assert.StartsWith("versionCode,versionName,fileName,md5,needUpdate\r\n0,", File.ReadAllText(local));
 
-        // A download that does not match its MD5 is fetched three more times, then the game quits.
+        // A damaged local copy: the server's is taken.
+        ServeVersion(1, null);
+        File.WriteAllText(local, "damaged");
+        Assert.Equal(0, StartOlder());
+        Assert.Equal(File.ReadAllText(ServerFile("Version.csv")), File.ReadAllText(local));
+
+        // A download that does not match its MD5 (of the table as it was) is fetched three more times,
+        // then the game quits.
         ServeVersion(3, "Base-SignReward.csv");
         File.WriteAllText(ServerFile("Base-SignReward.csv"), "day,itemId,name,qty\r\n1,10003,金币,99\r\n");
         Assert.Equal(1, StartOlder());
