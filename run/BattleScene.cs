@@ -14,7 +14,7 @@ using UnityEngine;
 public static class BattleScene
 {
     static readonly string[] HeroCodes = { "KXSM", "TXSM", "CXSM", "HXSM", "XXSM" };
-    static readonly int[] PetIds = { PetModel.MEIRENYU, PetModel.ZHIMAHU, PetModel.LELE, PetModel.HUANGJINFEINIAO, PetModel.LVQIUQIU, 74001 };
+    static readonly int[] PetIds = { 70001, 71001, PetModel.MEIRENYU, PetModel.ZHIMAHU, PetModel.LELE, PetModel.HUANGJINFEINIAO, PetModel.LVQIUQIU, 74001 };
 
     /// <summary>Items by id: the pick-up kind each prefab carries.</summary>
     static readonly Dictionary<int, Type> Items = new Dictionary<int, Type>

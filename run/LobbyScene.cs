@@ -42,6 +42,16 @@ public static class LobbyScene
     };
 
     /// <summary>
+    /// Fields whose object sits deeper than a child named after the field: "Class.field" to the
+    /// path below the script's object (the code finds the same object by that path).
+    /// </summary>
+    static readonly Dictionary<string, string> FieldPaths = new Dictionary<string, string>
+    {
+        { "KXEndlessItem.Price", "Purchase/Price" }, { "KXEndlessItem.diaIcon", "Purchase/PriceIcon" },
+        { "KXEndlessItem.OwnNum", "Sprite/OwnNum" }
+    };
+
+    /// <summary>
     /// Per script: entries "path[:Type,...][=label text][@button method][~tween end method]". The
     /// path is below the script's object ("" is the object itself); a method runs on the script.
     /// A button on an object with a KXButton goes to its onSpineClick, otherwise to a UIButton.
@@ -63,14 +73,14 @@ public static class LobbyScene
             "ShowTestUpgrade@ShowTestUpgrade", "VipGroup@ShowVip", "Option@Option", "ExtremeGo@PurchaseExtremeGift" } },
         { typeof(KXSignPanel), new[] { "TakenRewardGo@Taken" } },
         { typeof(KXDialog), new[] { "DialogBackground:BoxCollider", "BottomButtonUISprite@ButtonOnClick", "CloseGo@Close", "CloseCloneGo@Close" } },
-        { typeof(KXStageSelectPanel), new[] { "SelectEasyGo@EasyClick", "SelectNormalGo@NormalClick", "SelectHardGo@HardClick",
+        // The tabs are the difficulty sprites (hidden while locked); Select*Go only mark the chosen one.
+        { typeof(KXStageSelectPanel), new[] { "StageSprites0@EasyClick", "StageSprites1@NormalClick", "StageSprites2@HardClick",
             "LuckyGiftGo@PurchaseLuckyGift" } },
         { typeof(KXStageItem), new[] { "mAnimationGo:UISprite,TweenScale,TweenAlpha", "kxButton@OnClickListener" } },
         { typeof(KXBossSelectPanel), new[] { "LeftArrow@LeftArrow", "RightArrow@RightArrow" } },
         { typeof(KXBossChallengeItem), new[] { "ChallengeBtn@BtnClick" } },
         { typeof(KXEndlessPanel), new[] { "mUIDragScrollView:BoxCollider", "mUIDragScrollView/Scroll View", "StratBattle@StratBattle" } },
-        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Purchase/Price:UILabel=0", "Purchase/PriceIcon:UISprite",
-            "Sprite/OwnNum:UILabel=0" } },
+        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Purchase/Price=0", "Sprite:UISprite", "Sprite/OwnNum=0" } },
         { typeof(KXMissionPanel), new[] { "MainGO/Notification:UISprite", "DailyGO:UIToggle", "DailyGO/Notification:UISprite",
             "DailyGO/Select:UISprite", "AchieveGO/Notification:UISprite", "EventGO:UIToggle", "EventGO/Notification:UISprite",
             "EventGO/Select:UISprite" } },
@@ -84,7 +94,7 @@ public static class LobbyScene
         { typeof(KXGiftbagitem), new[] { ":UISprite" } },
         { typeof(KXArmorUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase/RMB:UISprite", "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax",
-            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "CheckClick@CheckClick" } },
+            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "ExpCard2@ChoiceExp", "ExpCard3@ChoiceExp", "CheckClick@CheckClick" } },
         { typeof(KXPetUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax", "CheckClick@CheckClick" } },
         { typeof(KXArmorListItem), new[] { ":KXButton" } },
@@ -297,7 +307,10 @@ public static class LobbyScene
             }
             else if (IsWidget(ft) && value == null && !ft.IsAbstract)
             {
-                f.SetValue(c, Widget(Child(c.gameObject, f.Name), ft));
+                string path;
+                GameObject go = FieldPaths.TryGetValue(c.GetType().Name + "." + f.Name, out path)
+                    ? ChildAt(c.gameObject, path) : Child(c.gameObject, f.Name);
+                f.SetValue(c, Widget(go, ft));
             }
         }
     }

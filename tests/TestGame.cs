@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +63,38 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        ForgetGameStatics();
+    }
+
+    /// <summary>
+    /// Puts the static fields of the game and the program back as a new process has them (the
+    /// game keeps its tables, progress and singletons in statics): zeroed, then each type's static
+    /// initializer run again.
+    /// </summary>
+    static void ForgetGameStatics()
+    {
+        const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (Assembly assembly in new[] { typeof(Game).Assembly, typeof(Program).Assembly })
+        {
+            Type[] types = Array.FindAll(assembly.GetTypes(), t => !t.ContainsGenericParameters);
+            foreach (Type t in types)
+            {
+                foreach (FieldInfo f in t.GetFields(Statics))
+                {
+                    if (!f.IsLiteral)
+                    {
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    }
+                }
+            }
+            foreach (Type t in types)
+            {
+                if (t.TypeInitializer != null)
+                {
+                    t.TypeInitializer.Invoke(null, null);
+                }
+            }
+        }
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>

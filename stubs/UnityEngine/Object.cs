@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -311,7 +312,10 @@ namespace UnityEngine
             if (type.IsSerializable && type.IsClass && !typeof(Delegate).IsAssignableFrom(type)
                 && (type.Namespace == null || !type.Namespace.StartsWith("System")))
             {
-                object copy = Activator.CreateInstance(type, true);
+                // A class without a parameterless constructor is made without running one.
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, Type.EmptyTypes, null);
+                object copy = ctor != null ? ctor.Invoke(null) : FormatterServices.GetUninitializedObject(type);
                 foreach (FieldInfo f in GetCopyFields(type))
                 {
                     object e;
