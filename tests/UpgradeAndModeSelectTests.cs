@@ -280,7 +280,7 @@ public class UpgradeAndModeSelectTests : IDisposable
     }
 
     [Fact]
-    public void BossWithNoTryLeftSellsOneForTenDiamondsAndBelowItsPowerOffersTheUpgrade()
+    public void BossWithNoTryLeftSellsOneAndShortOfStaminaOrPowerIsNotFought()
     {
         WithServer(proxy =>
         {
@@ -294,6 +294,14 @@ public class UpgradeAndModeSelectTests : IDisposable
             Assert.Equal(1, GameData.Singleton.BossChallengeCount);
             Assert.Equal(5, PlayerInfo.Singleton.TotalDiamond);
             Assert.Equal("今日剩余挑战次数：[ffff00]1/3", panel.ChallengeCountLabel.text);
+
+            // Short of the 10 stamina the fight costs: the stamina dialog, and the try is kept.
+            GameData.Singleton.ConsumeStamina(Game.MAX_STAMINA - 5);
+            Tap(panel.ChallengeItems[0].ChallengeBtn.gameObject);
+            Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject);
+            Dialog<KXDialogItemFast>(lobby, KXDialog.Style.MAIN_PURCHASE_STAMINA);
+            Assert.Equal(5, PlayerInfo.Singleton.CurStamina);
+            Tap(lobby.LobbyDialog.CloseCloneGo);
 
             // The hard boss suggests 600: the gift offer, and once it closes, the upgrade dialog.
             Tap(panel.ChallengeItems[2].ChallengeBtn.gameObject);
