@@ -70,7 +70,8 @@ public static class LobbyScene
             "ShowTestUpgrade@ShowTestUpgrade", "VipGroup@ShowVip", "Option@Option", "ExtremeGo@PurchaseExtremeGift" } },
         { typeof(KXSignPanel), new[] { "TakenRewardGo@Taken" } },
         { typeof(KXDialog), new[] { "DialogBackground:BoxCollider", "BottomButtonUISprite@ButtonOnClick", "CloseGo@Close", "CloseCloneGo@Close" } },
-        { typeof(KXStageSelectPanel), new[] { "SelectEasyGo@EasyClick", "SelectNormalGo@NormalClick", "SelectHardGo@HardClick",
+        // The tabs are the difficulty sprites (hidden while locked); Select*Go only mark the chosen one.
+        { typeof(KXStageSelectPanel), new[] { "StageSprites0@EasyClick", "StageSprites1@NormalClick", "StageSprites2@HardClick",
             "LuckyGiftGo@PurchaseLuckyGift" } },
         { typeof(KXStageItem), new[] { "mAnimationGo:UISprite,TweenScale,TweenAlpha", "kxButton@OnClickListener" } },
         { typeof(KXBossSelectPanel), new[] { "LeftArrow@LeftArrow", "RightArrow@RightArrow" } },
@@ -90,7 +91,7 @@ public static class LobbyScene
         { typeof(KXGiftbagitem), new[] { ":UISprite" } },
         { typeof(KXArmorUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase/RMB:UISprite", "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax",
-            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "CheckClick@CheckClick" } },
+            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "ExpCard2@ChoiceExp", "ExpCard3@ChoiceExp", "CheckClick@CheckClick" } },
         { typeof(KXPetUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax", "CheckClick@CheckClick" } },
         { typeof(KXArmorListItem), new[] { ":KXButton" } },
