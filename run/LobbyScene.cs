@@ -41,11 +41,9 @@ public static class LobbyScene
         { "KXViewPager.GoList", 0 }  // filled by KXShopPanel
     };
 
-    /// <summary>Widget fields whose object sits deeper in the prefab than a child named after the field.</summary>
+    /// <summary>Fields whose object sits at a path the code also finds it by (the others are children named after the field).</summary>
     static readonly Dictionary<string, string> FieldPaths = new Dictionary<string, string>
     {
-        // The row's price sits on its purchase button; the owned count's parent widget is hidden
-        // for the global gain row.
         { "KXEndlessItem.Price", "Purchase/Price" }, { "KXEndlessItem.diaIcon", "Purchase/PriceIcon" },
         { "KXEndlessItem.OwnNum", "Sprite/OwnNum" }
     };
@@ -72,13 +70,14 @@ public static class LobbyScene
             "ShowTestUpgrade@ShowTestUpgrade", "VipGroup@ShowVip", "Option@Option", "ExtremeGo@PurchaseExtremeGift" } },
         { typeof(KXSignPanel), new[] { "TakenRewardGo@Taken" } },
         { typeof(KXDialog), new[] { "DialogBackground:BoxCollider", "BottomButtonUISprite@ButtonOnClick", "CloseGo@Close", "CloseCloneGo@Close" } },
-        { typeof(KXStageSelectPanel), new[] { "SelectEasyGo@EasyClick", "SelectNormalGo@NormalClick", "SelectHardGo@HardClick",
+        // The tabs are the difficulty sprites (hidden while locked); Select*Go only mark the chosen one.
+        { typeof(KXStageSelectPanel), new[] { "StageSprites0@EasyClick", "StageSprites1@NormalClick", "StageSprites2@HardClick",
             "LuckyGiftGo@PurchaseLuckyGift" } },
         { typeof(KXStageItem), new[] { "mAnimationGo:UISprite,TweenScale,TweenAlpha", "kxButton@OnClickListener" } },
         { typeof(KXBossSelectPanel), new[] { "LeftArrow@LeftArrow", "RightArrow@RightArrow" } },
         { typeof(KXBossChallengeItem), new[] { "ChallengeBtn@BtnClick" } },
         { typeof(KXEndlessPanel), new[] { "mUIDragScrollView:BoxCollider", "mUIDragScrollView/Scroll View", "StratBattle@StratBattle" } },
-        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Sprite:UISprite", "Sprite/OwnNum=0" } },
+        { typeof(KXEndlessItem), new[] { ":KXButton", "Purchase:KXButton", "Purchase/Price=0", "Sprite:UISprite", "Sprite/OwnNum=0" } },
         { typeof(KXMissionPanel), new[] { "MainGO/Notification:UISprite", "DailyGO:UIToggle", "DailyGO/Notification:UISprite",
             "DailyGO/Select:UISprite", "AchieveGO/Notification:UISprite", "EventGO:UIToggle", "EventGO/Notification:UISprite",
             "EventGO/Select:UISprite" } },
@@ -92,7 +91,7 @@ public static class LobbyScene
         { typeof(KXGiftbagitem), new[] { ":UISprite" } },
         { typeof(KXArmorUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase/RMB:UISprite", "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax",
-            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "CheckClick@CheckClick" } },
+            "SkillGo@SkillOnClick", "ExpCard1@ChoiceExp", "ExpCard2@ChoiceExp", "ExpCard3@ChoiceExp", "CheckClick@CheckClick" } },
         { typeof(KXPetUpgradePanel), new[] { "ItemParent:UIScrollView", "Purchase/Unit:UISprite", "Purchase/PriceText:UILabel",
             "Purchase@Buy", "UpgradePanel/Upgrade@Upgrade", "UpgradePanel/UpgradeMax@UpgradeMax", "CheckClick@CheckClick" } },
         { typeof(KXArmorListItem), new[] { ":KXButton" } },
@@ -306,8 +305,7 @@ public static class LobbyScene
             else if (IsWidget(ft) && value == null && !ft.IsAbstract)
             {
                 string path;
-                GameObject go = FieldPaths.TryGetValue(c.GetType().Name + "." + f.Name, out path) ? ChildAt(c.gameObject, path)
-                    : Child(c.gameObject, f.Name);
+                GameObject go = FieldPaths.TryGetValue(c.GetType().Name + "." + f.Name, out path) ? ChildAt(c.gameObject, path) : Child(c.gameObject, f.Name);
                 f.SetValue(c, Widget(go, ft));
             }
         }

@@ -33,8 +33,8 @@ public class Battle : GameState
     }
 
     /// <summary>
-    /// The path of a battle data file relative to StreamingAssets, e.g. ("Scenes/Ep001", "a") →
-    /// "Scenes/Ep001.a": BinaryReadNWrite reads it from there.
+    /// Battle data lives under StreamingAssets; the name is relative to it, as BinaryReadNWrite
+    /// reads it, e.g. ("Scenes/Ep001", "a") → Scenes/Ep001.a.
     /// </summary>
     public static string MakeFileName(string name, string ext)
     {
