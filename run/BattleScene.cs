@@ -27,11 +27,8 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_CloudWall", "Eff_Audio", "Rescue_Bar", "BGLayer",
+        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
         "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
-
-    /// <summary>Prefab references the prefabs leave empty (the code checks them for null).</summary>
-    static readonly HashSet<string> Unset = new HashSet<string> { "Item.Effect" };
 
     /// <summary>
     /// The world both scenes show: the actor prefabs, the main camera over the play plane, the
@@ -73,6 +70,9 @@ public static class BattleScene
         battle.ToastGo = (GameObject)Resources.Load(AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject) + "/Toast");
         battle.SkillUse.SkillUseUI = battle.SkillUse.gameObject;
         Child(battle.ContinuousKill.gameObject, "label").AddComponent<UILabel>();
+        // The endless settlement's row: a name and a number.
+        Child(battle.Settlement.Line, "text").AddComponent<UILabel>();
+        Child(battle.Settlement.Line, "num").AddComponent<UILabel>();
     }
 
     static void RegisterPrefabs()
@@ -126,32 +126,25 @@ public static class BattleScene
                 }
             }
         }
-        // A drop scatters a little, stays a moment, then falls down the screen.
         foreach (KeyValuePair<int, Type> item in Items)
         {
-            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, go =>
-            {
-                go.GetComponent<Item>().ScatterDistance = 1f;
-                go.GetComponent<Item>().StayTime = 0.5f;
-                ItemValue(go);
-            });
+            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, ItemValues);
+        }
+        Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
+        foreach (string effect in Effects)
+        {
+            Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
         }
         // The bonus gems an endless round lays out between rounds (BonusMapImport's gem cells) fall
         // in their pattern.
         foreach (BonusMapImport.GemCell gem in new[] { BonusMapImport.GemRed, BonusMapImport.GemYellow, BonusMapImport.GemBlue,
             BonusMapImport.GemPurple, BonusMapImport.GemGreen })
         {
-            Prefab(AssetsManager.ResType.Item, gem.mPrefab, Items[int.Parse(gem.mPrefab.Substring(gem.mPrefab.Length - 5))],
-                go =>
-                {
-                    go.GetComponent<Item>().InitAction = Item.InitialAction.Drop;
-                    ItemValue(go);
-                });
-        }
-        Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
-        foreach (string effect in Effects)
-        {
-            Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
+            Prefab(AssetsManager.ResType.Item, gem.mPrefab, Items[int.Parse(gem.mPrefab.Substring(gem.mPrefab.Length - 5))], go =>
+            {
+                ItemValues(go);
+                go.GetComponent<Item>().InitAction = Item.InitialAction.Drop;
+            });
         }
         // The wind around a sprinting hero is a particle effect.
         Prefab(AssetsManager.ResType.Effect, "Eff_Item_Rush", typeof(ParticleEffect));
@@ -165,6 +158,30 @@ public static class BattleScene
         Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
         Prefab(AssetsManager.ResType.UIObject, "BuffItem", typeof(BuffItem));
         Prefab(AssetsManager.ResType.UIObject, "BuffSlot", typeof(BuffSlot));
+    }
+
+    /// <summary>
+    /// An item's inspector values: it scatters a little, stays a moment, then falls; a pick-up is
+    /// worth something; it has no pick-up effect.
+    /// </summary>
+    static void ItemValues(GameObject go)
+    {
+        Item item = go.GetComponent<Item>();
+        item.ScatterDistance = 0.5f;
+        item.StayTime = 0.3f;
+        item.Effect = null;
+        if (item is Gem)
+        {
+            ((Gem)item).gemValue = 100;
+        }
+        else if (item is Gold)
+        {
+            ((Gold)item).goldValue = 10;
+        }
+        else if (item is HPRecover)
+        {
+            ((HPRecover)item).percent = 20f;
+        }
     }
 
     static void Prefab(AssetsManager.ResType type, string name, Type script, Action<GameObject> setup = null)
@@ -196,19 +213,6 @@ public static class BattleScene
             }
             return go;
         });
-    }
-
-    /// <summary>What a coin or gem is worth when picked up.</summary>
-    static void ItemValue(GameObject go)
-    {
-        if (go.GetComponent<Gold>() != null)
-        {
-            go.GetComponent<Gold>().goldValue = 10;
-        }
-        if (go.GetComponent<Gem>() != null)
-        {
-            go.GetComponent<Gem>().gemValue = 10;
-        }
     }
 
     static void EmitterPrefab(string name)
@@ -261,7 +265,6 @@ public static class BattleScene
         {
             Type ft = f.FieldType;
             if (f.DeclaringType.Assembly != typeof(Battle).Assembly || f.GetValue(c) != null || ft.IsAbstract
-                || Unset.Contains(f.DeclaringType.Name + "." + f.Name)
                 || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || typeof(Actor).IsAssignableFrom(ft)
                 || typeof(Projectile).IsAssignableFrom(ft) || ft == typeof(AudioSource))
             {

@@ -151,6 +151,7 @@ public class GameScene
         {
             GameMode = new StoryMode();
         }
+        mProjectileCliper = OutOfView;
         LoadAircraftInfo();
         ResetResult();
         RegisterEventHandlers();
@@ -280,39 +281,53 @@ public class GameScene
         mWaveTime = 0f;
         mCurrentWave = int.MaxValue;
         mTotalEnemies = GameMode.AllAircraftSpawnSchedules.Count;
-        AssignWaveDrops();
         ForEachGroup(g => mCurrentWave = Mathf.Min(mCurrentWave, g.mWaveIndex));
         if (mCurrentWave == int.MaxValue)
         {
             mCurrentWave = 0;
         }
+        DistributeDrops();
     }
 
+    private static readonly int[] StoneIds = { 10008, 10009, 10010, 10011, 10012 };
+
     /// <summary>
-    /// One aircraft of each wave carries that wave's item drop (the mode's WaveItemInfo rows);
-    /// those items and the gems enemies leave (Aircraft.ItemsDropped) are preloaded.
+    /// The drop table of the stage or round (GetStageItems): each wave's items ride one aircraft
+    /// of that wave. Those items and the stones any enemy may drop are preloaded, as
+    /// Aircraft.ItemsDropped only takes preloaded items.
     /// </summary>
-    private void AssignWaveDrops()
+    private void DistributeDrops()
     {
-        for (int id = 10008; id <= 10012; id++)
+        for (int i = 0; i < StoneIds.Length; i++)
         {
-            PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(id, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
+            PreloadItem(StoneIds[i]);
         }
-        foreach (WaveItemInfo w in GameMode.GetStageItems())
+        // The tutorial's stage is built in code with no difficulty, so it has no drop table.
+        if (GameMode is StoryMode && !Enum.IsDefined(typeof(StageDifficulty), GameMode.GetSDifficulty()))
         {
+            return;
+        }
+        List<WaveItemInfo> items = GameMode.GetStageItems();
+        for (int i = 0; i < items.Count; i++)
+        {
+            WaveItemInfo w = items[i];
             List<AircraftSpawnSchedule> wave = GameMode.AllAircraftSpawnSchedules.FindAll(a => a.mWaveIndex == w.mWaveIndex);
             if (wave.Count == 0)
             {
                 continue;
             }
             wave[UnityEngine.Random.Range(0, wave.Count)].mDropInfo = w.mDropInfo;
-            foreach (int item in new[] { w.mDropInfo.mBonusItem01, w.mDropInfo.mBonusItem02, w.mDropInfo.mBonusItem03 })
-            {
-                if (item > 0)
-                {
-                    PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(item, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
-                }
-            }
+            PreloadItem(w.mDropInfo.mBonusItem01);
+            PreloadItem(w.mDropInfo.mBonusItem02);
+            PreloadItem(w.mDropInfo.mBonusItem03);
+        }
+    }
+
+    private void PreloadItem(int id)
+    {
+        if (id > 0)
+        {
+            PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(id, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
         }
     }
 
@@ -423,6 +438,15 @@ public class GameScene
         }
     }
 
+    /// <summary>A shot that left the play area (with a margin for big ones) is gone.</summary>
+    private static bool OutOfView(Projectile p)
+    {
+        Vector3 pos = p.transform.position;
+        const float margin = 3f;
+        return pos.x < Game.SceneZero.x - margin || pos.x > Game.SceneWidth + margin
+            || pos.z < Game.SceneZero.y - margin || pos.z > Game.SceneHeight + margin;
+    }
+
     /// <summary>Projectiles the predicate accepts are removed at the next update.</summary>
     public void SetProjectileCliper(Predicate<Projectile> cliper)
     {
@@ -504,7 +528,7 @@ public class GameScene
             {
                 mProjectiles.Remove(p);
             }
-            else if ((mProjectileCliper != null && mProjectileCliper(p)) || (mInBattle && OutOfPlay(p.transform.position)))
+            else if (mProjectileCliper != null && mProjectileCliper(p))
             {
                 mProjectiles.Remove(p);
                 p.Destroy();
@@ -514,14 +538,6 @@ public class GameScene
                 p.OnGameUpdate(dt);
             }
         }
-    }
-
-    /// <summary>Well outside the play area: a shot there can hit nothing any more.</summary>
-    private static bool OutOfPlay(Vector3 pos)
-    {
-        const float margin = 5f;
-        return pos.x < Game.SceneZero.x - margin || pos.x > Game.SceneWidth + margin
-            || pos.z < Game.SceneZero.y - margin || pos.z > Game.SceneHeight + margin;
     }
 
     private void UpdateItems(float dt)
@@ -1270,13 +1286,6 @@ public class GameScene
             {
                 mHeroReady = false;
                 sm.SetBehavior2Switch(BasicSuperManBehaviors.MOVE_ATTACK);
-            }
-            else if (mHeroReady && sm.BehaviorFSM != null && sm.BehaviorFSM.CurrentBehavior == BasicSuperManBehaviors.SPAWN
-                && Vector3.Distance(sm.transform.position, SuperStayPoint) <= 0.15f)
-            {
-                // The entrance's zoom-out only nears its target size (a Lerp by a fraction a frame),
-                // so a hero back on its stay point after Ready-Go has ended the entrance.
-                sm.SetBehavior2Switch(BasicSuperManBehaviors.IDLE);
             }
             return;
         }
