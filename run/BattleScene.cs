@@ -70,9 +70,12 @@ public static class BattleScene
         battle.ToastGo = (GameObject)Resources.Load(AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject) + "/Toast");
         battle.SkillUse.SkillUseUI = battle.SkillUse.gameObject;
         Child(battle.ContinuousKill.gameObject, "label").AddComponent<UILabel>();
-        // The endless settlement's row: a name and a number.
+        // The endless settlement's row: a name and a number. A tap closes the settlement; a tap on
+        // the item prompt uses the item.
         Child(battle.Settlement.Line, "text").AddComponent<UILabel>();
         Child(battle.Settlement.Line, "num").AddComponent<UILabel>();
+        battle.Settlement.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(battle.Settlement, "OnChick"));
+        battle.SkillUse.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(battle.SkillUse, "SkillUseClick"));
     }
 
     static void RegisterPrefabs()

@@ -1,0 +1,369 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CsvHelper;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The endless battle, and the screens the lobby opens after a battle: the card flip after a story
+/// win, the chests after an endless run, and the result (story, endless, fail). Each battle is
+/// started as the lobby starts it and run by frames; the buttons are tapped as the scenes wire them.
+/// </summary>
+public class EndlessAndResultTests : IDisposable
+{
+    private readonly List<string> mExceptions = new List<string>();
+
+    public void Dispose()
+    {
+        EngineHost.Log = Console.WriteLine;
+    }
+
+    [Fact]
+    public void EndlessRunUsesTheBoostsBuysABuffBetweenRoundsAndEndsWithItsResult()
+    {
+        Lobby lobby = Start();
+        PlayerInfo.Singleton.TotalCoin = 10000;
+        PlayerInfo.Singleton.TotalDiamond = 100;
+        KXEndlessPanel panel = OpenEndless(lobby);
+        // The global gain and the four boosts: start sprint, death sprint, relay, start shield.
+        foreach (Transform row in panel.mUIDragScrollView.transform.Find("Scroll View"))
+        {
+            Tap(row.Find("Purchase").gameObject);
+        }
+        Assert.Equal(new[] { 7000, 75 }, new[] { PlayerInfo.Singleton.TotalCoin, PlayerInfo.Singleton.TotalDiamond });
+        Battle battle = StartEndless(panel);
+
+        // The shield, the death sprint and the gain act at once; the gain pays at the settlement.
+        SuperMan hero = GameScene.Singleton.mSuperMan;
+        EndlessItemContainer boosts = GameData.Singleton.EiContainer;
+        BattleResultModel brm = GameData.Singleton.BattleResultModel;
+        Assert.True(hero.Invincible);
+        Assert.Equal(0, boosts.GameStartGod.Num);
+        Assert.True(hero.ContainsBuff<DeathSprintBuff>());
+        Assert.Equal(0.1f, brm.SettleCoinIncrease + brm.SettleExpIncrease + brm.SettleScoreIncrease, 3);
+        Assert.StartsWith("结算", battle.GlobalBuffInfo.text);
+
+        // Ready-Go offers the start sprint, then the relay: a tap uses each.
+        TestGame.RunUntil(() => battle.SkillUse.gameObject.activeSelf, 300);
+        Assert.Equal("点击使用[ffff00]开场冲锋", battle.SkillUse.content.text);
+        Tap(battle.SkillUse.gameObject);
+        Assert.Equal(0, boosts.GameStartSprint.Num);
+        Assert.NotNull(hero.GetAbility<ItemSkill_Sprint>());
+        Assert.Equal("点击使用[ffff00]战机接力", battle.SkillUse.content.text);
+        Tap(battle.SkillUse.gameObject);
+        Assert.Equal(0, boosts.AircraftRelay.Num);
+        Assert.NotNull(hero.GetAbility<ItemSkill_DeathRelay>());
+
+        // Round 1 over: the settlement holds the battle until it is tapped away.
+        TestGame.RunUntil(() => battle.Settlement.gameObject.activeSelf);
+        Assert.Equal(0f, GameScene.Singleton.GameTimeScale);
+        Assert.Equal(new[] { "1", brm.RoundKill.ToString() }, new[] { SettlementRow(battle, "回合"), SettlementRow(battle, "击杀") });
+        Assert.True(brm.RoundKill > 0);
+        Tap(battle.Settlement.gameObject);
+
+        // Three offers; the second tier's (an enemy debuff, 1000 coins) is bought.
+        BuffItem[] offers = OpenShop(battle);
+        Assert.Equal(3, offers.Length);
+        Assert.Equal(new[] { "500", "1000", "10" }, Array.ConvertAll(offers, o => o.MoneyValue.text));
+        Tap(offers[1].Button.gameObject);
+        Assert.Equal(6000, PlayerInfo.Singleton.TotalCoin);
+        Assert.False(battle.BuyBuff.gameObject.activeSelf);
+        Assert.StartsWith("敌机", battle.BuffInfo.text);
+        Assert.Equal(20, battle.BuyBuff.mEndlessBuff.Percent);
+
+        // Round 2: the debuff's halo weakens its enemies (once a second); it is too hard, and the
+        // run ends.
+        TestGame.RunUntil(() => GameScene.Singleton.CurrentRound == 2 && Enemies().Count > 0);
+        TestGame.RunUntil(() => Enemies().Exists(e => e.ForceIncrease < 1f || e.DefIncrease < 1f), 45);
+        RunToLobby();
+        Assert.Equal(BattleResultModel.Status.Fail, brm.BattleStatus);
+        Assert.Equal(2, brm.EndlessRoundNum);
+        Assert.Equal(brm.RoundTotalCoin * (1 + brm.SettleCoinIncrease), brm.FinalSettleCoin, 3);
+        Assert.Equal(Lobby.ChEST_REWARD.ToString(), Lobby.LocationName);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void BuffBoughtWithTooFewCoinsOrDiamondsIsNotGivenAndTheTopUpIsOffered()
+    {
+        Lobby lobby = Start();
+        Battle battle = StartEndless(OpenEndless(lobby));
+        TestGame.RunUntil(() => battle.Settlement.gameObject.activeSelf);
+        Tap(battle.Settlement.gameObject);
+        BuffItem[] offers = OpenShop(battle);
+        PlayerInfo.Singleton.TotalCoin = 499;
+        PlayerInfo.Singleton.TotalDiamond = 9;
+
+        Tap(offers[0].Button.gameObject);
+        Assert.True(battle.BattlePurchaseCoin.gameObject.activeSelf);
+        Tap(offers[2].Button.gameObject);
+        Assert.True(battle.BattlePurchase.gameObject.activeSelf);
+        Assert.Equal(new[] { 499, 9 }, new[] { PlayerInfo.Singleton.TotalCoin, PlayerInfo.Singleton.TotalDiamond });
+        Assert.True(battle.BuyBuff.gameObject.activeSelf);
+        Assert.Null(battle.BuyBuff.mEndlessBuff);
+        Assert.Equal(0f, GameScene.Singleton.GameTimeScale);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void StoryWinResultShowsTheRoundAndGrantsCoinsExpTheStageAndItsRecord()
+    {
+        string save = TestGame.NewFolder();
+        Start(save);
+        StageInfo stage = EasyStage1();
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        Lobby lobby = Fight(stage);
+        // The card flip comes first; Back leads to the result.
+        Assert.Equal(Lobby.ROUND_REWARD.ToString(), Lobby.LocationName);
+        lobby.Back();
+        TestGame.Run(2);
+
+        BattleResultModel brm = GameData.Singleton.BattleResultModel;
+        KXBattleResultPanel result = (KXBattleResultPanel)lobby.BattleResultPanel;
+        Transform win = result.mStoryWinCount.transform;
+        Assert.Equal(BattleResultModel.Status.Success, brm.BattleStatus);
+        Assert.Equal(3, brm.RoundStars);
+        Assert.Equal("2/2", Label(win, "Result/KillEnemy/KillText"));
+        Assert.Equal(brm.RoundTotalScore.ToString(), Label(win, "Score/Group/ScoreText"));
+        Assert.Equal(brm.RoundTotalCoin.ToString(), Label(win, "Coin/Group/Text"));
+        Assert.Equal(((int)brm.RoundExp).ToString(), Label(win, "Exp/Group/Text"));
+
+        Tap(win.Find("Buttons/BackHome").gameObject);
+        Assert.Equal(coins + (int)brm.RoundCoin, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(brm.RoundExp, GameData.Singleton.CurrentGang.ExpLeft);
+        Assert.Equal(1, PlayerInfo.Singleton.StageClearedEasy);
+        Assert.Equal(new[] { 1, 3 }, new[] { stage.Result.StageReplayed, stage.Result.StageBestStars });
+        Assert.Equal(Lobby.MAIN.ToString(), Lobby.LocationName);
+        NoExceptions();
+
+        // Saved: the next start reads the cleared stage and its record back.
+        Start(save);
+        Assert.Equal(1, PlayerInfo.Singleton.StageClearedEasy);
+        Assert.Equal(3, EasyStage1().Result.StageBestStars);
+    }
+
+    [Fact]
+    public void CardFlipGrantsTheFlippedCardShowsTheVipCardAndTakesAllOnlyWhenPaid()
+    {
+        Start();
+        Lobby lobby = Fight(EasyStage1());
+        KXLotteryCardPanel cards = (KXLotteryCardPanel)lobby.RoundRewardPanel;
+        KXLotteryCardItem[] items = cards.GoItems.GetComponentsInChildren<KXLotteryCardItem>();
+        Assert.Equal(6, items.Length);
+
+        // The VIP card is not for a player without the monthly card.
+        Tap(items[5].gameObject);
+        Assert.True(Toasted("你还不是月卡用户，请去商店购买月卡礼包。"));
+        Assert.False(items[5].RewardItem.gameObject.activeSelf);
+
+        // One card flipped: its reward (the first flip's is 2000 coins) is granted, then all open.
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        Tap(items[1].gameObject, 60);
+        Assert.Equal(coins + 2000, PlayerInfo.Singleton.TotalCoin);
+        Assert.True(Array.TrueForAll(items, i => i.RewardItem.gameObject.activeSelf));
+        Assert.True(items[1].GetTipsGo.activeSelf);
+        Assert.False(items[2].GetTipsGo.activeSelf);
+
+        // Take all is bought with real money: unpaid it grants nothing, paid it grants the others.
+        int diamonds = PlayerInfo.Singleton.TotalDiamond;
+        Tap(cards.BtnSprite.gameObject);
+        Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
+        Assert.True(cards.BtnSprite.gameObject.activeSelf);
+        TestGame.Run((int)(Game.PURCHASE_CD * 30) + 1);
+        Billing.AnswerPaidOnce();
+        Tap(cards.BtnSprite.gameObject);
+        Assert.Equal(diamonds + 5, PlayerInfo.Singleton.TotalDiamond);
+        Assert.False(cards.BtnSprite.gameObject.activeSelf);
+        Assert.True(items[2].GetTipsGo.activeSelf);
+
+        Tap(((KXTitlePanel)lobby.TitlePanel).CloaseBtnGo);
+        Assert.Equal(Lobby.BATTLE_RESULT.ToString(), Lobby.LocationName);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void EndlessRunEarnsChestsFilledFromThePoolGrantedBeforeTheSettledResult()
+    {
+        Lobby lobby = Start();
+        Battle battle = StartEndless(OpenEndless(lobby));
+        TestGame.RunUntil(() => battle.Settlement.gameObject.activeSelf);
+        Tap(battle.Settlement.gameObject);
+        lobby = RunToLobby();
+        BattleResultModel brm = GameData.Singleton.BattleResultModel;
+        KXRewardChestPanel panel = (KXRewardChestPanel)lobby.ChestRewardPanel;
+        TestGame.RunUntil(() => panel.BtnSprite.gameObject.activeSelf, 150);
+
+        // One chest for each box picked up, each showing an item of Mode02-ChestItemPool.csv.
+        Dictionary<string, EndlessChestItemPool> pool = new Dictionary<string, EndlessChestItemPool>();
+        foreach (EndlessChestItemPool row in (ArrayList)CsvMgr.GetInstance().CsvParserCollection["Mode02-ChestItemPool.csv"])
+        {
+            pool[row.name] = row;
+        }
+        KXRewardChestItem[] chests = panel.GoItems.GetComponentsInChildren<KXRewardChestItem>();
+        Assert.True(brm.BoxCount > 1);
+        Assert.Equal(brm.BoxCount, chests.Length);
+        Dictionary<int, int> expected = new Dictionary<int, int> { { 10003, PlayerInfo.Singleton.TotalCoin + (int)brm.FinalSettleCoin } };
+        foreach (KXRewardChestItem chest in chests)
+        {
+            EndlessChestItemPool item = pool[Label(chest.RewardItem.transform, "RewardName")];
+            Assert.Equal("[ffff00]" + item.qty, Label(chest.RewardItem.transform, "RewardInfo"));
+            expected[item.itemID] = (expected.ContainsKey(item.itemID) ? expected[item.itemID] : Owned(item.itemID)) + item.qty;
+        }
+
+        // Continue grants them and goes back to the result, which settles the run's coins.
+        Tap(panel.BtnSprite.gameObject);
+        foreach (KeyValuePair<int, int> owned in expected)
+        {
+            Assert.Equal(owned.Value, Owned(owned.Key));
+        }
+        Assert.Equal(Lobby.BATTLE_RESULT.ToString(), Lobby.LocationName);
+        Transform endless = ((KXBattleResultPanel)lobby.BattleResultPanel).mEndlessWinCount.transform;
+        Assert.True(endless.gameObject.activeSelf);
+        Assert.Equal(brm.EndlessRoundNum.ToString(), Label(endless, "Result/CompleteTurn/TimeText"));
+        Assert.Equal(brm.FinalSettleCoin.ToString(), Label(endless, "Coin/Group/ScoreText"));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void LostStoryBattleOffersTheUpgradesAndContinuesToTheStagesGrantingNothing()
+    {
+        Lobby lobby = Start();
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        // Hard stage 1 suggests far more combat power than the first fighter has: the hero falls.
+        lobby = Fight(GameData.Singleton.HardStageContainer.GetStageInfoByIndex(0));
+        Assert.Equal(BattleResultModel.Status.Fail, GameData.Singleton.BattleResultModel.BattleStatus);
+        KXDialogItemFast fail = lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemFast>();
+        Assert.Equal(Lobby.DIALOG + KXDialog.Style.UPGRADE_ARMOR_PET.ToString(), Lobby.LocationName);
+        Assert.True(fail.UpgradePetGo.activeSelf);
+
+        Tap(fail.UpgradeGo.transform.Find("Left").gameObject);
+        Assert.Equal(Lobby.STAGE_SELECT.ToString(), Lobby.LocationName);
+        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(0, PlayerInfo.Singleton.StageClearedHard);
+        NoExceptions();
+    }
+
+    // ---------------------------------------------------------------- helpers
+
+    /// <summary>Starts the game into the lobby and from then on keeps the exceptions it logs.</summary>
+    private Lobby Start(string save = null)
+    {
+        Lobby lobby = TestGame.StartToLobby(save);
+        mExceptions.Clear();
+        EngineHost.Log = line =>
+        {
+            if (line.StartsWith("[Exception]"))
+            {
+                mExceptions.Add(line);
+            }
+        };
+        return lobby;
+    }
+
+    private static StageInfo EasyStage1()
+    {
+        return GameData.Singleton.EastStageContainer.GetStageInfoByIndex(0);
+    }
+
+    /// <summary>
+    /// No exception since the start, but the lucky draw panel's at each lobby load: offline it reads
+    /// a server time that only the online start sets (left as the code has it).
+    /// </summary>
+    private void NoExceptions()
+    {
+        List<string> others = mExceptions.FindAll(e => !e.Contains("KXLuckyDrawPanel.UIStart"));
+        Assert.True(others.Count == 0, string.Join("\n", others));
+    }
+
+    private static bool Toasted(string text)
+    {
+        return Array.Exists(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text == text);
+    }
+
+    private static void Tap(GameObject go, int frames = 2)
+    {
+        Assert.True(UITap.Tap(go), go.name);
+        TestGame.Run(frames);
+    }
+
+    private static KXEndlessPanel OpenEndless(Lobby lobby)
+    {
+        PlayerInfo.Singleton.EndlessModeIsOpen = true;
+        PlayerPrefs.SetInt("tutorial_event_430", 1);
+        Tap(((KXMainPanel)lobby.MainPanel).EndlessSprite.gameObject);
+        return (KXEndlessPanel)lobby.EndlessPanel;
+    }
+
+    private static Battle StartEndless(KXEndlessPanel panel)
+    {
+        Tap(panel.transform.Find("StratBattle").gameObject, 0);
+        TestGame.RunUntil(() => GameScene.Singleton.mBattle != null && GameScene.Singleton.mSuperMan != null, 300);
+        return GameScene.Singleton.mBattle;
+    }
+
+    /// <summary>
+    /// A story stage started as the stage map's fight starts it (Ep001: one wave of two enemies),
+    /// run until the lobby is back.
+    /// </summary>
+    private static Lobby Fight(StageInfo stage)
+    {
+        Game._GameMode = Game.GameMode.Story;
+        Battle.SetLevelName("Ep001");
+        GameData.Singleton.CurrentStage = stage;
+        GameScene.Singleton.OnGameUninitialize();
+        GameData.Singleton.ConsumeStamina(stage.RequiredStamina);
+        Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
+        TestGame.RunUntil(() => GameScene.Singleton.mBattle != null, 300);
+        return RunToLobby();
+    }
+
+    private static Lobby RunToLobby()
+    {
+        TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby));
+        TestGame.Run(30);
+        return UnityEngine.Object.FindObjectOfType<Lobby>();
+    }
+
+    private static BuffItem[] OpenShop(Battle battle)
+    {
+        TestGame.RunUntil(() => battle.BuyBuff.gameObject.activeSelf, 300);
+        return battle.BuyBuff.GetComponentsInChildren<BuffItem>();
+    }
+
+    private static List<Aircraft> Enemies()
+    {
+        return new List<Aircraft>(Array.FindAll(UnityEngine.Object.FindObjectsOfType<Aircraft>(), a => a.FactionId != 0 && a.IsAlive));
+    }
+
+    /// <summary>The number on the settlement row of this name.</summary>
+    private static string SettlementRow(Battle battle, string name)
+    {
+        foreach (Transform row in battle.Settlement.Line.transform.parent)
+        {
+            if (row.gameObject != battle.Settlement.Line && row.Find("text") != null && Label(row, "text") == name)
+            {
+                return Label(row, "num");
+            }
+        }
+        return null;
+    }
+
+    private static string Label(Transform t, string path)
+    {
+        return t.Find(path).GetComponent<UILabel>().text;
+    }
+
+    /// <summary>How many of an item the player owns.</summary>
+    private static int Owned(int id)
+    {
+        switch (id)
+        {
+            case 10003: return PlayerInfo.Singleton.TotalCoin;
+            case 10004: return PlayerInfo.Singleton.TotalShield;
+            case 10006: return PlayerInfo.Singleton.TotalBomb;
+            case 10007: return PlayerInfo.Singleton.TotalDiamond;
+            default: return GameData.Singleton.MaterialPackage.GetQtyById(id);
+        }
+    }
+}
