@@ -195,7 +195,12 @@ public static class LobbyScene
         missions.AchieveMC.MissionType = MissionContainer.ACHIEVE_MISSION;
         missions.EventMC.MissionType = MissionContainer.EVENT_MISSION;
         missions.DailyMC.MissionType = MissionContainer.DAILY_MISSION;
+        // Saved inactive: the main menu activates it, so that its lists are built once the
+        // server time (which the daily and event lists need) is known.
+        missions.gameObject.SetActive(false);
 
+        // The feedback form's forbidden words.
+        ((KXMainMenuPanel)lobby.MainMenuPanel).FeedBackGo.GetComponent<SendEmailMessage>().Filter.s_filters = new[] { "fuck", "傻逼" };
     }
 
     static void RegisterPrefabs()

@@ -4,9 +4,12 @@ using UnityEngine;
 /// The dialog (or bubble) that tells the player a mode has opened. "Go" takes the player to the
 /// lobby panel given by switchId (13 endless, 14 boss, 23 stage select) the way the mission "Go"
 /// does, and closes the dialog. The bubble form points at highlightRect (x, y, width, height).
+/// Showing it finishes the second tutorial (event 430), after which the modes can be entered.
 /// </summary>
 public class DialogueSecondTutorial : MonoBehaviour
 {
+    private const int SECOND_TUTORIAL_EVENT = 430;
+
     public UILabel TitleLabel;
     public UILabel TextLabel;
     [Tooltip("高亮框")]
@@ -32,6 +35,7 @@ public class DialogueSecondTutorial : MonoBehaviour
             HighlightWidget.height = (int)highlightRect.w;
         }
         go.SetActive(true);
+        KXTutorial.Singleton.IsEventFinished(SECOND_TUTORIAL_EVENT, true);
     }
 
     public void Go()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -52,8 +53,9 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Forgets the engine's world and points it at the given data and save folders (new ones when
-    /// null), offline unless a proxy is given.
+    /// Forgets the engine's world and the game's static state (each start of the game is a new
+    /// process) and points the engine at the given data and save folders (new ones when null),
+    /// offline unless a proxy is given.
     /// </summary>
     public static void Reset(string saveFolder = null, string dataFolder = null, string proxy = null)
     {
@@ -62,6 +64,40 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        NewProcess();
+    }
+
+    /// <summary>
+    /// Gives the game's classes the static state of a new process: every static field its default,
+    /// then the static initializers again (twice, so that one reading another's static sees it set).
+    /// </summary>
+    static void NewProcess()
+    {
+        Type[] types = typeof(Game).Assembly.GetTypes();
+        foreach (Type t in types)
+        {
+            if (t.ContainsGenericParameters)
+            {
+                continue;
+            }
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsLiteral)
+                {
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                }
+            }
+        }
+        for (int pass = 0; pass < 2; pass++)
+        {
+            foreach (Type t in types)
+            {
+                if (!t.ContainsGenericParameters && t.TypeInitializer != null)
+                {
+                    t.TypeInitializer.Invoke(null, null);
+                }
+            }
+        }
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>
