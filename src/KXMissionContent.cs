@@ -98,6 +98,7 @@ public class KXMissionContent : KXUI
     /// </summary>
     void TakenCallback(KXMissionItem mi)
     {
+        MissionModel taken = mi.MissionModel;
         int count = Grid.transform.childCount;
         for (int i = 0; i < count; i++)
         {
@@ -130,7 +131,7 @@ public class KXMissionContent : KXUI
                     {
                         mKXMissionPanel.UpdateNotification();
                     }
-                    mKXMissionPanel.ShowToast("[ffffff]" + mi.MissionModel.BonusItem + "[ffff00]*" + mi.MissionModel.Qty);
+                    mKXMissionPanel.ShowToast("[ffffff]" + taken.BonusItem + "[ffff00]*" + taken.Qty);
                 }
                 break;
             }

@@ -152,13 +152,266 @@ public class LobbyTests
         Assert.Equal("Scene_OuterSpace", GameData.Singleton.CurrentStage.StageBg);
     }
 
+    // ---------------------------------------------------------------- main menu
+
+    [Fact]
+    public void MainMenuSlidesSettingsTogglesSoundAsksTheDeviceSendsFeedbackAndShowsTheMissionDot()
+    {
+        // About and more games are in the telecom build only.
+        Device.IsTelecomBuild = true;
+        try
+        {
+            Lobby lobby = StartSigned();
+            KXMainMenuPanel menu = (KXMainMenuPanel)lobby.MainMenuPanel;
+            Assert.False(menu.MissionNotification.activeSelf);
+
+            UITap.Tap(menu.SettingGO);
+            TestGame.Run(10);
+            Assert.True(menu.SettingGO.activeSelf);
+            Assert.Equal(50f, menu.SettingTrf.localPosition.y);
+            UITap.Tap(menu.SoundSprite.gameObject);
+            Assert.True(AudioListener.pause);
+            Assert.Equal("Subtn_Sound_Off", menu.SoundSprite.spriteName);
+            UITap.Tap(menu.SoundSprite.gameObject);
+            Assert.False(AudioListener.pause);
+            Assert.Equal("Subtn_Sound_On", menu.SoundSprite.spriteName);
+            UITap.Tap(Button(menu, "SettingGO/HideSetting"));
+            TestGame.Run(12);
+            Assert.False(menu.SettingGO.activeSelf);
+
+            UITap.Tap(menu.AboutSprite.gameObject);
+            TestGame.Run(1);
+            Assert.True(Shown(lobby.LobbyDialog));
+            Assert.Equal("0ABOUT", Lobby.LocationName);
+            PressEscape();
+            Assert.False(Shown(lobby.LobbyDialog));
+            Assert.Equal("1", Lobby.LocationName);
+
+            string[] device = Logged(() =>
+            {
+                UITap.Tap(menu.MoreSprite.gameObject);
+                UITap.Tap(Button(menu, "ComplainGo/StartComplain"));
+            });
+            Assert.Contains("device: more games " + Device.MoreGamesUrl, device);
+            Assert.Contains("device: dial " + Device.ComplaintTel, device);
+
+            // The feedback form takes neither an empty text nor a forbidden word.
+            SendEmailMessage feedback = menu.FeedBackGo.GetComponent<SendEmailMessage>();
+            foreach (string text in new[] { " ", "你是傻逼", "很好玩" })
+            {
+                feedback.ContentLabel.text = text;
+                UITap.Tap(Button(feedback, "Send"));
+            }
+            Assert.Equal(new[] { ToastTextUtil.TOAST_SENDEMAIL_CANT_NULL, ToastTextUtil.TOAST_SENDEMAIL_CONTENT_ERROR,
+                ToastTextUtil.TOAST_SENDEMAIL_SUCESS }, Toasts());
+            Assert.Equal("event(反馈意见:很好玩)", DCAgent.Events.Last());
+            Assert.Equal("", feedback.ContentLabel.text);
+
+            // A mission done while away shows the red dot when the menu comes back with the main panel.
+            GangContainer gangs = GameData.Singleton.GangContainer;
+            gangs.PurchasePet((PetModel)gangs.PetList[0]);
+            gangs.PurchasePet((PetModel)gangs.PetList[1]);
+            UITap.Tap(Button(menu, "Go2Shop"));
+            TestGame.Run(2);
+            Assert.Equal("17", Lobby.LocationName);
+            Assert.True(Shown(lobby.ShopPanel));
+            Assert.Equal("event(store_enter)", DCAgent.Events.Last());
+            PressEscape();
+            TestGame.Run(1);
+            Assert.True(menu.MissionNotification.activeSelf);
+
+            UITap.Tap(menu.ExitSprite.gameObject);
+            Assert.True(EngineHost.QuitRequested);
+        }
+        finally
+        {
+            Device.IsTelecomBuild = false;
+        }
+    }
+
+    // ---------------------------------------------------------------- daily sign-in
+
+    [Fact]
+    public void TakingTodaysSignInRewardGrantsItAndTheVipDiamondsMarksTheDayAndMovesToTheMainPanel()
+    {
+        Lobby lobby = TestGame.StartToLobby();
+        PlayerInfo.Singleton.PurchaseVipSuc();
+        KXSignPanel sign = (KXSignPanel)lobby.SignPanel;
+        KXSignItem[] days = SignDays(sign);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, days.Select(d => d.SignModel.day));
+        Assert.Equal("[ffff00]1000", days[0].KXRewardItemUI.RewardInfo.text);
+        Assert.Equal("[ffffff]2", days[1].KXRewardItemUI.RewardInfo.text);
+        Assert.DoesNotContain(days, d => d.MarkReward.activeSelf);
+
+        UITap.Tap(sign.TakenRewardGo);
+        Assert.False(sign.TakenRewardGo.activeSelf);
+        KXRewardShowPanel reward = (KXRewardShowPanel)lobby.RewardShowPanel;
+        Assert.True(Shown(reward));
+        Assert.Equal("[ffffff]金币[ffff00]+1000", reward.RewardInfo.text);
+
+        TestGame.Run(35);
+        Assert.False(Shown(reward));
+        Assert.True(days[0].MarkReward.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("isSign"));
+        Assert.Equal(1000, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(80, PlayerInfo.Singleton.TotalDiamond);
+        Assert.Contains("你已经获得今天的月卡福利：钻石[ffff00]x80\n[ffffff]还可以领取：[ffff00]30[ffffff]天", Toasts());
+
+        TestGame.RunUntil(() => Shown(lobby.MainPanel));
+        Assert.False(sign);
+        TestGame.Run(1);
+        Assert.Equal("1000", Num(((KXPlayerPropertyPanel)lobby.PlayerProperty).Coin));
+        Assert.Equal("80", Num(((KXPlayerPropertyPanel)lobby.PlayerProperty).Diamond));
+    }
+
+    [Fact]
+    public void SigningInTwiceOnOneDayGrantsTheRewardOnceAndTheNextStartThatDayOpensTheMainPanel()
+    {
+        string save = TestGame.NewFolder();
+        Lobby lobby = TestGame.StartToLobby(save);
+        GameObject taken = ((KXSignPanel)lobby.SignPanel).TakenRewardGo;
+        Assert.True(UITap.Tap(taken));
+        Assert.False(UITap.Tap(taken));
+        TestGame.RunUntil(() => Shown(lobby.MainPanel));
+        TestGame.Run(60);
+        Assert.Equal(1000, PlayerInfo.Singleton.TotalCoin);
+
+        lobby = TestGame.StartToLobby(save);
+        Assert.True(Shown(lobby.MainPanel));
+        Assert.False(Shown(lobby.SignPanel));
+        Assert.Equal(1, PlayerInfo.Singleton.ContinuousSign);
+        Assert.Equal(1000, PlayerInfo.Singleton.TotalCoin);
+    }
+
+    // ---------------------------------------------------------------- missions
+
+    [Fact]
+    public void MissionsProgressFromBattleResultsAndSpendingAreClaimedWithTheirDotsAndTheBossModeOpens()
+    {
+        Lobby lobby = StartSigned(proxy: Online());
+        KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
+        KXMainMenuPanel menu = (KXMainMenuPanel)lobby.MainMenuPanel;
+        MissionContainer mc = GameData.Singleton.MissionContainer;
+        UITap.Tap(Button(menu, "GO2Mission"));
+        TestGame.Run(2);
+        Assert.Equal(6, Rows(missions.MainMC).Length);
+        Assert.Equal(6, Rows(missions.DailyMC).Length);
+        Assert.Equal(8, Rows(missions.AchieveMC).Length);
+        KXMissionItem chapter = Row(missions.MainMC, 1100001);
+        Assert.Equal("0/1", chapter.MissionProgress.text);
+        Assert.False(chapter.TakenGameObject.activeSelf);
+
+        // The result screen of the first chapter's last stage completes the chapter mission and
+        // opens the boss mode with its dialog.
+        mc.CheckBattleResultMission(GameData.Singleton.EastStageContainer.GetStageInfoByIndex(3));
+        Assert.True(PlayerInfo.Singleton.BossModeIsOpen);
+        Assert.Equal("[ffff00]任务[ffffff]简单难度通关第 1章[ffff00]已完成！", Named("ToastForTask(Clone)").Single()
+            .GetComponent<ToastForTask>().u.text);
+        DialogueSecondTutorial bossDialog = Named("Dialog_SecondTutorial(Clone)").Single().GetComponent<DialogueSecondTutorial>();
+        Assert.Equal("BOSS模式", bossDialog.TitleLabel.text);
+
+        PressEscape();
+        Assert.True(menu.MissionNotification.activeSelf);
+        UITap.Tap(Button(menu, "GO2Mission"));
+        TestGame.Run(2);
+        Assert.True(missions.MainGO.transform.Find("Notification").gameObject.activeSelf);
+        Assert.True(UITap.Tap(chapter.TakenGameObject));
+        Assert.Equal(20, PlayerInfo.Singleton.TotalDiamond);
+        Assert.Contains("[ffffff]钻石[ffff00]*20", Toasts());
+        // The next chapter mission takes the row.
+        Assert.Equal(1100002, chapter.MissionModel.MissionId);
+        Assert.Equal("1/2", chapter.MissionProgress.text);
+        Assert.False(missions.MainGO.transform.Find("Notification").gameObject.activeSelf);
+
+        // Spending the 20 diamonds completes today's spending mission.
+        Assert.True(lobby.Purchase((int)CardTypeUtil.CardTypeEnum.DIAMOND_BAG, 20, "test"));
+        missions.UpdateList();
+        Assert.True(missions.DailyGO.transform.Find("Notification").gameObject.activeSelf);
+        KXMissionItem spend = Row(missions.DailyMC, 4900001);
+        Assert.Equal("20/20", spend.MissionProgress.text);
+        Assert.Equal("20/100", Row(missions.AchieveMC, 2350001).MissionProgress.text);
+        UITap.Tap(spend.TakenGameObject);
+        TestGame.Run(1);
+        Assert.Equal(1000 + 2000, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(5, Rows(missions.DailyMC).Length);
+        Assert.False(missions.DailyGO.transform.Find("Notification").gameObject.activeSelf);
+
+        UITap.Tap(Button(bossDialog, "Go"));
+        TestGame.Run(2);
+        Assert.True(Shown(lobby.BossSelectPanel));
+        Assert.Empty(Named("Dialog_SecondTutorial(Clone)"));
+    }
+
+    [Fact]
+    public void AMissionNotCompleteCannotBeClaimedAndAClaimedOneGivesItsRewardOnce()
+    {
+        Lobby lobby = StartSigned();
+        UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
+        TestGame.Run(2);
+        KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
+        KXMissionItem pets = Row(missions.AchieveMC, 2500001);
+        Assert.False(UITap.Tap(pets.TakenGameObject));
+        pets.MissionModel.GetReward();
+        Assert.False(pets.MissionModel.IsGetReward);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalDiamond);
+
+        GangContainer gangs = GameData.Singleton.GangContainer;
+        gangs.PurchasePet((PetModel)gangs.PetList[0]);
+        gangs.PurchasePet((PetModel)gangs.PetList[1]);
+        missions.UpdateList();
+        // A completed mission moves up its list, and its row with it.
+        pets = Row(missions.AchieveMC, 2500001);
+        Assert.Same(pets, Rows(missions.AchieveMC)[0]);
+        Assert.True(UITap.Tap(pets.TakenGameObject));
+        pets.MissionModel.GetReward();
+        TestGame.Run(1);
+        Assert.True(pets.MissionModel.IsGetReward);
+        Assert.Equal(20, PlayerInfo.Singleton.TotalDiamond);
+
+        Assert.Null(Row(missions.AchieveMC, 2500001));
+    }
+
     // ---------------------------------------------------------------- helpers
+
+    static KXMissionItem[] Rows(KXMissionContent tab)
+    {
+        return tab.Grid.GetComponentsInChildren<KXMissionItem>();
+    }
+
+    static KXMissionItem Row(KXMissionContent tab, int missionId)
+    {
+        return Rows(tab).FirstOrDefault(r => r.MissionModel.MissionId == missionId);
+    }
+
+    static KXSignItem[] SignDays(KXSignPanel sign)
+    {
+        return sign.ItemTotal.GetComponentsInChildren<KXSignItem>();
+    }
+
+    /// <summary>The lines the game logs while the action runs.</summary>
+    static string[] Logged(Action action)
+    {
+        Action<string> log = EngineHost.Log;
+        System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+        EngineHost.Log = lines.Add;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            EngineHost.Log = log;
+        }
+        return lines.ToArray();
+    }
 
     static Lobby StartSigned(string saveFolder = null, string proxy = null)
     {
         Lobby lobby = TestGame.StartToLobby(saveFolder, proxy: proxy);
         UITap.Tap(((KXSignPanel)lobby.SignPanel).TakenRewardGo);
         TestGame.RunUntil(() => Shown(lobby.MainPanel));
+        // The overlays the main panel asks for come up a frame later.
+        TestGame.Run(1);
         return lobby;
     }
 

@@ -56,7 +56,9 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null)
+            // Only a value that is not an Object differs at once: a destroyed Object, which "==
+            // null", still equals itself (List.Remove and IndexOf find it).
+            if (ReferenceEquals(o, null) && other != null)
             {
                 return false;
             }
