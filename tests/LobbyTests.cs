@@ -26,6 +26,9 @@ public class LobbyTests
         Assert.False(Shown(lobby.MainPanel));
         Assert.True(Shown(title));
         Assert.False(title.BackBtnGo.activeSelf);
+        // The sign-in panel locks the back key.
+        PressEscape();
+        Assert.True(Shown(sign));
 
         UITap.Tap(sign.TakenRewardGo);
         TestGame.RunUntil(() => Shown(lobby.MainPanel));
@@ -106,9 +109,9 @@ public class LobbyTests
         Assert.False(main.ExtremeGo.activeSelf);
 
         // Locked endless and boss modes tell how to open them.
-        main.Go2EndlessMode();
+        UITap.Tap(main.EndlessSprite.gameObject);
         Assert.Contains("开心战机4级或拥有其他战机就可以进入啦！", Toasts());
-        main.Go2BossMode();
+        UITap.Tap(main.BossSprite.gameObject);
         Assert.Contains("通关故事模式第一章节就可以进入啦！", Toasts());
         Assert.Equal("1", Lobby.LocationName);
 
@@ -137,7 +140,7 @@ public class LobbyTests
         TestGame.Run(31);
         Assert.Matches(@"^(01:59:\d\d|02:00:00)$", main.ExtremeTime.text);
 
-        Assert.Equal("13", LocationAfter(main.Go2EndlessMode));
+        Assert.Equal("13", LocationAfter(() => UITap.Tap(main.EndlessSprite.gameObject)));
         PressEscape();
         Assert.Equal("16", LocationAfter(() => UITap.Tap(Button(main, "Go2LuckyDraw"))));
         PressEscape();
@@ -145,8 +148,8 @@ public class LobbyTests
         PressEscape();
         // The boss mode stays shut (a VIP gets no offer), and before its first stage the story
         // starts at once.
-        Assert.Equal("1", LocationAfter(main.Go2BossMode));
-        main.Go2StoryMode();
+        Assert.Equal("1", LocationAfter(() => UITap.Tap(main.BossSprite.gameObject)));
+        UITap.Tap(Button(main, "Go2StoryMode"));
         TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Battle));
         Assert.Equal(Game.GameMode.Story, Game._GameMode);
         Assert.Equal("Scene_OuterSpace", GameData.Singleton.CurrentStage.StageBg);
@@ -367,8 +370,72 @@ public class LobbyTests
         TestGame.Run(1);
         Assert.True(pets.MissionModel.IsGetReward);
         Assert.Equal(20, PlayerInfo.Singleton.TotalDiamond);
-
         Assert.Null(Row(missions.AchieveMC, 2500001));
+    }
+
+    // ---------------------------------------------------------------- saved progress and the new day
+
+    [Fact]
+    public void ASecondStartReadsBackCurrenciesStaminaFightersPetsMaterialsMissionsAndTheSignIn()
+    {
+        string save = TestGame.NewFolder();
+        StartSigned(save);
+        GangContainer gangs = GameData.Singleton.GangContainer;
+        Gang second = (Gang)gangs.GangList[1];
+        gangs.PurchaseGang(second);
+        gangs.SelectGang(second);
+        MaterialPackageContainer goods = GameData.Singleton.MaterialPackage;
+        goods.CheckGoods(0, 1);
+        goods.CheckGoods(10007, 50);
+        goods.CheckGoods(30301, 3);
+        GameData.Singleton.ConsumeStamina(10);
+
+        Lobby lobby = TestGame.StartToLobby(save);
+        Assert.True(Shown(lobby.MainPanel));
+        KXPlayerPropertyPanel property = (KXPlayerPropertyPanel)lobby.PlayerProperty;
+        Assert.Equal(new[] { "90", "1000", "50" }, new[] { Num(property.Stamina), Num(property.Coin), Num(property.Diamond) });
+        Assert.Same(GameData.Singleton.GangContainer.GangList[1], GameData.Singleton.CurrentGang);
+        Assert.Equal("charname_" + second.SuperManId, ((KXMainPanel)lobby.MainPanel).SmNameSprite.spriteName);
+        Assert.True(((PetModel)GameData.Singleton.GangContainer.PetList[0]).IsBuy);
+        Assert.Equal(3, GameData.Singleton.MaterialPackage.GetQtyById(30301));
+        Assert.True(GameData.Singleton.MissionContainer.GetMissionById(2450001).IsComplete);
+        Assert.True(GameData.Singleton.MissionContainer.AchieveNotification);
+        Assert.Equal(1, PlayerInfo.Singleton.ContinuousSign);
+    }
+
+    [Fact]
+    public void ANewDayOpensTheNextSignInDayAndResetsTheDailyMissionsAndTheBossAndEndlessTries()
+    {
+        string save = TestGame.NewFolder();
+        Lobby lobby = StartSigned(save);
+        GameData data = GameData.Singleton;
+        data.BossChallengeCount--;
+        data.EndlessChallengeCount--;
+        data.MaterialPackage.CheckGoods(10007, 20);
+        lobby.Purchase((int)CardTypeUtil.CardTypeEnum.DIAMOND_BAG, 20, "test");
+        MissionModel spend = data.MissionContainer.GetMissionById(4900001);
+        data.MissionContainer.GetMissionReward(spend);
+        Assert.True(spend.IsGetReward);
+
+        ES2.Save<string>(DateTime.Now.Date.AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ES2Manager.FileNameHashCode(ES2Manager.TABLE_PLAYER) + "?tag=LastLoginDate", ES2Manager.OPEN_SETTING);
+        lobby = TestGame.StartToLobby(save);
+        Assert.Equal(3, GameData.Singleton.BossChallengeCount);
+        Assert.Equal(3, GameData.Singleton.EndlessChallengeCount);
+        spend = GameData.Singleton.MissionContainer.GetMissionById(4900001);
+        Assert.False(spend.IsComplete || spend.IsGetReward);
+        Assert.Equal(0, spend.CompleteProgress);
+        Assert.Equal(20, GameData.Singleton.MissionContainer.GetMissionById(2350001).CompleteProgress);
+
+        KXSignPanel sign = (KXSignPanel)lobby.SignPanel;
+        Assert.True(Shown(sign));
+        KXSignItem[] days = SignDays(sign);
+        Assert.True(days[0].MarkReward.activeSelf);
+        Assert.Equal("[ffff00]2", days[1].KXRewardItemUI.RewardInfo.text);
+        UITap.Tap(sign.TakenRewardGo);
+        TestGame.RunUntil(() => Shown(lobby.MainPanel));
+        Assert.Equal(2, PlayerInfo.Singleton.TotalShield);
+        Assert.Equal(2, PlayerInfo.Singleton.ContinuousSign);
     }
 
     // ---------------------------------------------------------------- helpers
@@ -453,9 +520,9 @@ public class LobbyTests
         return Named("Toast(Clone)").Select(go => go.GetComponent<Toast>().u.text).ToArray();
     }
 
-    static string LocationAfter(Action tap)
+    static string LocationAfter(Func<bool> tap)
     {
-        tap();
+        Assert.True(tap());
         TestGame.Run(2);
         return Lobby.LocationName;
     }
