@@ -53,9 +53,9 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Forgets the engine's world and the game's static state (each start of the game is a new
-    /// process) and points the engine at the given data and save folders (new ones when null),
-    /// offline unless a proxy is given.
+    /// Forgets the engine's world and the game's static state, as a new process of the game starts,
+    /// and points it at the given data and save folders (new ones when null), offline unless a proxy
+    /// is given.
     /// </summary>
     public static void Reset(string saveFolder = null, string dataFolder = null, string proxy = null)
     {
@@ -64,38 +64,34 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
-        NewProcess();
+        ResetStatics();
     }
 
     /// <summary>
-    /// Gives the game's classes the static state of a new process: every static field its default,
-    /// then the static initializers again (twice, so that one reading another's static sees it set).
+    /// Clears every static field of the game's classes, then runs their static initializers again:
+    /// singletons, the config cache and the paths taken from the engine at start are made anew.
+    /// BasicBossBehaviors is left as it is: its initializer reads the battle's view size, so it may
+    /// run only at its first use.
     /// </summary>
-    static void NewProcess()
+    static void ResetStatics()
     {
-        Type[] types = typeof(Game).Assembly.GetTypes();
+        BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        Type[] types = Array.FindAll(typeof(Game).Assembly.GetTypes(), t => !t.ContainsGenericParameters && t != typeof(BasicBossBehaviors));
         foreach (Type t in types)
         {
-            if (t.ContainsGenericParameters)
+            foreach (FieldInfo f in t.GetFields(statics))
             {
-                continue;
-            }
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsLiteral)
+                if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
                 {
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                 }
             }
         }
-        for (int pass = 0; pass < 2; pass++)
+        foreach (Type t in types)
         {
-            foreach (Type t in types)
+            if (t.TypeInitializer != null)
             {
-                if (!t.ContainsGenericParameters && t.TypeInitializer != null)
-                {
-                    t.TypeInitializer.Invoke(null, null);
-                }
+                t.TypeInitializer.Invoke(null, null);
             }
         }
     }
