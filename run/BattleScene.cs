@@ -50,7 +50,16 @@ public static class BattleScene
         ground.AddComponent<BoxCollider>().size = new Vector3(200f, 0.1f, 200f);
 
         GameObject scroller = new GameObject("BGScroller");
-        scroller.AddComponent<BGScroller>().Background = Child(scroller, "Background").AddComponent<BGLayer>();
+        BGLayer background = Child(scroller, "Background").AddComponent<BGLayer>();
+        // The backdrop: two tiles of 20 units, one above the other, that BGScroller wraps round.
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject tile = Child(background.gameObject, "Tile" + i);
+            tile.AddComponent<Renderer>();
+            tile.transform.localPosition = Vector3.forward * 20f * i;
+            tile.transform.localScale = new Vector3(20f, 20f, 1f);
+        }
+        scroller.AddComponent<BGScroller>().Background = background;
     }
 
     public static void Build()

@@ -43,6 +43,8 @@ public class EndlessAndResultTests : IDisposable
         Assert.True(hero.ContainsBuff<DeathSprintBuff>());
         Assert.Equal(0.1f, brm.SettleCoinIncrease + brm.SettleExpIncrease + brm.SettleScoreIncrease, 3);
         Assert.StartsWith("结算", battle.GlobalBuffInfo.text);
+        // Round 1's first wave flies the three-enemy formation EnemySetup/setup_01.es.
+        Assert.Equal(3, GameScene.Singleton.GameMode.AllAircraftSpawnSchedules.FindAll(a => a.mWaveIndex == 1).Count);
 
         // Ready-Go offers the start sprint, then the relay: a tap uses each.
         TestGame.RunUntil(() => battle.SkillUse.gameObject.activeSelf, 300);
@@ -55,8 +57,14 @@ public class EndlessAndResultTests : IDisposable
         Assert.Equal(0, boosts.AircraftRelay.Num);
         Assert.NotNull(hero.GetAbility<ItemSkill_DeathRelay>());
 
-        // Round 1 over: the settlement holds the battle until it is tapped away.
-        TestGame.RunUntil(() => battle.Settlement.gameObject.activeSelf);
+        // Round 1 over: a bonus gem map falls, then the settlement holds the battle until tapped.
+        bool bonus = false;
+        TestGame.RunUntil(() =>
+        {
+            bonus |= Array.Exists(UnityEngine.Object.FindObjectsOfType<Gem>(), g => g.name.StartsWith("Item_Bonus_"));
+            return battle.Settlement.gameObject.activeSelf;
+        });
+        Assert.True(bonus);
         Assert.Equal(0f, GameScene.Singleton.GameTimeScale);
         Assert.Equal(new[] { "1", brm.RoundKill.ToString() }, new[] { SettlementRow(battle, "回合"), SettlementRow(battle, "击杀") });
         Assert.True(brm.RoundKill > 0);
