@@ -137,6 +137,22 @@ public static class LobbyScene
         { typeof(ToastForTask), new[] { "Bg:UISprite", "Label:UILabel", ":TweenPosition~AnimationOnFinish" } }
     };
 
+    /// <summary>
+    /// Inspector values that entries cannot give: tweens the code plays itself are off until played
+    /// and fade in from transparent.
+    /// </summary>
+    static readonly Dictionary<Type, Action<Component>> Inspector = new Dictionary<Type, Action<Component>>
+    {
+        { typeof(KXRewardItem), c => FadeIn(c.gameObject) }
+    };
+
+    static void FadeIn(GameObject go)
+    {
+        go.GetComponent<TweenAlpha>().from = 0f;
+        go.GetComponent<TweenAlpha>().enabled = false;
+        go.GetComponent<TweenScale>().enabled = false;
+    }
+
     /// <summary>UI prefabs the lobby loads by name, with the script each carries (null: none).</summary>
     static readonly Dictionary<string, Type> UIPrefabs = new Dictionary<string, Type>
     {
@@ -259,6 +275,11 @@ public static class LobbyScene
                         Apply(c, entry);
                     }
                 }
+            }
+            Action<Component> inspector;
+            if (Inspector.TryGetValue(type, out inspector))
+            {
+                inspector(c);
             }
         }
         return c;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +63,33 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        ResetStatics(typeof(Game).Assembly);
+    }
+
+    /// <summary>
+    /// A new process for the game: its static fields get their first values again (the static
+    /// constructors run anew), so singletons, caches and paths of an earlier start are forgotten.
+    /// </summary>
+    static void ResetStatics(Assembly assembly)
+    {
+        Type[] types = Array.FindAll(assembly.GetTypes(), t => !t.ContainsGenericParameters);
+        foreach (Type type in types)
+        {
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsLiteral)
+                {
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                }
+            }
+        }
+        foreach (Type type in types)
+        {
+            if (type.TypeInitializer != null)
+            {
+                type.TypeInitializer.Invoke(null, null);
+            }
+        }
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>
