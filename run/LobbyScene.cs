@@ -206,6 +206,10 @@ public static class LobbyScene
         Fill(lobby);
         lobby.LobbyDialogTrs = lobby.LobbyDialog.transform;
 
+        // The shop's touch rect buys the page on show (the pager itself when popup 15 turns it off).
+        KXShopPanel shop = (KXShopPanel)lobby.ShopPanel;
+        shop.ConfigTouchRectGo.AddComponent<UIButton>().onClick.Add(new EventDelegate(shop.ViewPager, "ClickCallback"));
+
         KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
         missions.MainMC.MissionType = MissionContainer.MAIN_MISSION;
         missions.AchieveMC.MissionType = MissionContainer.ACHIEVE_MISSION;

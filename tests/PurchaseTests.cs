@@ -153,4 +153,79 @@ public class PurchaseTests : IDisposable
         Assert.Equal(After(before, 10, shown), Saved());
         Assert.Empty(mExceptions);
     }
+
+    static string[] Toasts()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Toast>().Select(t => t.u.text).ToArray();
+    }
+
+    static BigGiftBag Page(KXShopPanel shop)
+    {
+        return shop.ViewPager.GoList[shop.ViewPager.Position].GetComponent<KXGiftbagitem>().GiftData;
+    }
+
+    /// <summary>Waits for the page on show to be the bag and the last order's cooldown to end, and taps it.</summary>
+    static void BuyPage(KXShopPanel shop, int productId)
+    {
+        TestGame.RunUntil(() => Page(shop).ProductId == productId && Game.Singleton.PurchaseCDTime == "0秒", 1200);
+        Tap(shop.ConfigTouchRectGo);
+    }
+
+    static void Cooldown()
+    {
+        TestGame.RunUntil(() => Game.Singleton.PurchaseCDTime == "0秒", 400);
+    }
+
+    [Fact]
+    public void ShopSellsTheBagsLeftAndDiamondPacksOnlyWhenPaid()
+    {
+        Lobby lobby = StartOnline();
+        KXShopPanel shop = (KXShopPanel)lobby.ShopPanel;
+        Tap(lobby.MainMenuPanel.transform.Find("Go2Shop"));
+        TestGame.RunUntil(() => Shown(shop));
+        Assert.Equal(new[] { 9, 10, 14, 11 }, shop.ViewPager.GoList.Select(g => g.GetComponent<KXGiftbagitem>().GiftData.ProductId));
+        Assert.Equal("¥1.00", shop.ViewPager.GoList[0].GetComponent<KXGiftbagitem>().PriceLable.text);
+
+        // Unpaid: nothing granted, the novice bag stays on sale.
+        Dictionary<int, int> before = Holdings();
+        BuyPage(shop, 9);
+        Assert.Equal(before, Holdings());
+        Assert.Equal(4, shop.ViewPager.GoList.Count);
+
+        Billing.AnswerPaidOnce();
+        BuyPage(shop, 9);
+        Dictionary<int, int> after = new Dictionary<int, int>(before);
+        after[10004] += 1;
+        after[10006] += 1;
+        after[30302] += 1;
+        Assert.Equal(after, Holdings());
+        Assert.Contains(BigGiftBag.GetGiftByProductId(9).BuySucString, Toasts());
+        Assert.Equal(0, PlayerPrefs.GetInt("banner_Package_09"));
+        Assert.Equal(new[] { 10, 14, 11 }, shop.ViewPager.GoList.Select(g => g.GetComponent<KXGiftbagitem>().GiftData.ProductId).OrderBy(i => i == 11 ? 99 : i));
+
+        // The monthly card starts VIP, shown on the main panel.
+        Billing.AnswerPaidOnce();
+        BuyPage(shop, 11);
+        Assert.True(PlayerInfo.Singleton.IsVip());
+        Assert.Equal(30, PlayerInfo.Singleton.VipDueDate);
+        Assert.Equal(2, shop.ViewPager.GoList.Count);
+        Assert.Contains("30", ((KXMainPanel)lobby.MainPanel).VipLabel.text);
+
+        // A diamond pack: unpaid nothing, paid 150 diamonds with 3 shields and 3 bombs.
+        before = Holdings();
+        Cooldown();
+        Tap(shop.transform.Find("BSetOnClick"));
+        Assert.Equal(before, Holdings());
+        Cooldown();
+        Billing.AnswerPaidOnce();
+        Tap(shop.transform.Find("BSetOnClick"));
+        after = new Dictionary<int, int>(before);
+        after[10007] += 150;
+        after[10004] += 3;
+        after[10006] += 3;
+        Assert.Equal(after, Holdings());
+        Assert.Equal(after, Saved());
+        Assert.Equal("150", shop.transform.root.GetComponentsInChildren<KXPlayerPropertyPanel>()[0].Diamond.transform.Find("Num").GetComponent<UILabel>().text);
+        Assert.Empty(mExceptions);
+    }
 }

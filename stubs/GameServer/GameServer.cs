@@ -86,7 +86,9 @@ public class GameServer
             {
                 return;
             }
-            ThreadPool.QueueUserWorkItem(o => Handle((TcpClient)o), client);
+            // A thread of its own: under Mono, blocking web requests of the game hold the thread
+            // pool, and a pooled handler waited seconds for a thread.
+            new Thread(o => Handle((TcpClient)o)) { IsBackground = true, Name = "GameServer client" }.Start(client);
         }
     }
 
