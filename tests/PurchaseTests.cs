@@ -29,6 +29,10 @@ public class PurchaseTests : IDisposable
                 mExceptions.Add(line);
             }
         };
+        // The day's sign-in reward taken, the main screen is up.
+        Tap(lobby.SignPanel.transform.Find("TakenRewardGo"));
+        TestGame.RunUntil(() => Shown(lobby.MainPanel));
+        Console.WriteLine("main up, coins " + PlayerInfo.Singleton.TotalCoin);
         return lobby;
     }
 
@@ -227,5 +231,145 @@ public class PurchaseTests : IDisposable
         Assert.Equal(after, Saved());
         Assert.Equal("150", shop.transform.root.GetComponentsInChildren<KXPlayerPropertyPanel>()[0].Diamond.transform.Find("Num").GetComponent<UILabel>().text);
         Assert.Empty(mExceptions);
+    }
+
+    static int Bag(KXGiftPackagePanel gift)
+    {
+        return Shown(gift) ? gift.gItem.GiftData.ProductId : 0;
+    }
+
+    [Fact]
+    public void GiftOffersWalkTheirBagsAndGrantOnlyWhenPaid()
+    {
+        Lobby lobby = StartOnline();
+        KXGiftPackagePanel gift = lobby.GiftPackagePanel;
+        KXMainPanel main = (KXMainPanel)lobby.MainPanel;
+        PlayerPrefs.SetInt("tutorial_event_430", 1);
+
+        // Back on the main screen after the tutorial: popup 1 offers bag 9, then bag 10.
+        Tap(main.transform.Find("Go2LuckyDraw"));
+        TestGame.Run(2);
+        Tap(lobby.TitlePanel.transform.Find("BackBtnGo"));
+        TestGame.Run(2);
+        Assert.Equal(9, Bag(gift));
+        Assert.True(gift.fingerGo.activeSelf);
+        Assert.Equal(Lobby.BACK_LOCKED, lobby.BackId);
+        Assert.False(gift.closeButtonGo.activeSelf);
+        TestGame.Run(95);
+        Tap(gift.closeButtonGo);
+        TestGame.Run(1);
+        Assert.Equal(10, Bag(gift));
+
+        Dictionary<int, int> before = Holdings();
+        Billing.AnswerPaidOnce();
+        Tap(gift.getItSprite);
+        TestGame.Run(1);
+        Assert.False(Shown(gift));
+        Assert.Equal(Lobby.BACK_EXIT_GAME, lobby.BackId);
+        Assert.True(GameData.Singleton.GangContainer.IsByGangById(1002));
+        Assert.Equal(before[10004] + 3, Holding(10004));
+
+        // The VIP offer: unpaid, nothing; closed by its close button.
+        Cooldown();
+        Tap(main.VipGroup);
+        TestGame.Run(1);
+        Assert.Equal(11, Bag(gift));
+        Tap(gift.getItSprite);
+        Assert.False(PlayerInfo.Singleton.IsVip());
+        TestGame.Run(95);
+        Tap(gift.closeButtonGo);
+        TestGame.Run(1);
+        Assert.False(Shown(gift));
+
+        // The extreme offer: paid, the fighter 1005 is owned and the offer leaves the main screen.
+        Assert.True(main.ExtremeGo.activeSelf);
+        Cooldown();
+        Tap(main.ExtremeGo);
+        TestGame.Run(1);
+        Assert.Equal(13, Bag(gift));
+        Billing.AnswerPaidOnce();
+        Tap(gift.getItSprite);
+        TestGame.Run(1);
+        Assert.True(GameData.Singleton.GangContainer.IsByGangById(1005));
+        Assert.False(main.ExtremeGo.activeSelf);
+        Assert.Empty(mExceptions);
+    }
+
+    static KXPurchaseCardItem Card(Lobby lobby, int index)
+    {
+        Assert.True(Shown(lobby.LobbyDialog));
+        return lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemPurchase>().CardItems[index];
+    }
+
+    static string Label(Component panel, string path)
+    {
+        return panel.transform.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void ExchangesChargeDiamondsAndOpenTheDiamondShopWhenShort()
+    {
+        Lobby lobby = StartOnline();
+        KXPanel property = (KXPanel)lobby.PlayerProperty;
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        Tap(property.transform.Find("Coin"));
+        TestGame.Run(1);
+        Assert.Equal("10", Card(lobby, 2).CoinPriceLabel.text);
+
+        // 10 diamonds for 1000 coins, with none: a toast and the diamond shop in its place.
+        Tap(Card(lobby, 2).kxButton);
+        Assert.Contains("钻石不足。", Toasts());
+        TestGame.Run(1);
+        Assert.Equal("¥6.00", Card(lobby, 2).DiamondPriceLabel.text);
+        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
+
+        // The diamond shop goes through the billing: unpaid nothing, paid 60 diamonds.
+        Tap(Card(lobby, 2).kxButton);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalDiamond);
+        Cooldown();
+        Billing.AnswerPaidOnce();
+        Tap(Card(lobby, 2).kxButton);
+        Assert.Equal(60, PlayerInfo.Singleton.TotalDiamond);
+        Assert.Contains("购买成功!\n钻石[ffff00]*60", Toasts());
+        Assert.Equal("60", Label(property, "Diamond/Num"));
+
+        // 50 diamonds for 5000 coins and 150 more; the dialog stays for another exchange.
+        Tap(property.transform.Find("Coin"));
+        TestGame.Run(1);
+        Tap(Card(lobby, 1).kxButton);
+        Assert.Equal(coins + 5150, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal((coins + 5150).ToString(), Label(property, "Coin/Num"));
+        Assert.True(Shown(lobby.LobbyDialog));
+
+        // Stamina for 10 diamonds.
+        int stamina = PlayerInfo.Singleton.CurStamina;
+        Tap(property.transform.Find("Stamina"));
+        TestGame.Run(1);
+        Tap(lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemFast>().PurchaseGo);
+        Assert.Equal(stamina + Lobby.BATTLE_RESULT, PlayerInfo.Singleton.CurStamina);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalDiamond);
+        TestGame.Run(1);
+        Assert.False(Shown(lobby.LobbyDialog));
+        PlayerInfo.Singleton.Load();
+        Assert.Equal(new[] { coins + 5150, 0, stamina + 30 }, new[] { PlayerInfo.Singleton.TotalCoin, PlayerInfo.Singleton.TotalDiamond, PlayerInfo.Singleton.CurStamina });
+        Assert.Empty(mExceptions);
+    }
+
+    [Fact]
+    public void FreeCoinGift()
+    {
+        Lobby lobby = StartOnline();
+        KXGiftPackagePanel gift = lobby.GiftPackagePanel;
+        PlayerPrefs.SetInt("tutorial_event_480", 1);
+        Tap(lobby.MainPanel.transform.Find("SuperManSprite"));
+        TestGame.Run(2);
+        Console.WriteLine("bag " + Bag(gift) + " " + gift.gItem.ItemSprite.spriteName + " " + gift.gItem.QtySprite.spriteName + " close " + gift.closeGo.activeSelf + gift.closeButtonGo.activeSelf);
+        Tap(gift.getItSprite);
+        Console.WriteLine("unpaid bag " + Bag(gift) + " coins " + PlayerInfo.Singleton.TotalCoin);
+        Cooldown();
+        GameData.Singleton.CurrentStage = new StageInfo { SDifficulty = StageDifficulty.NORMAL };
+        Billing.AnswerPaidOnce();
+        Tap(gift.getItSprite);
+        Console.WriteLine("paid bag " + Bag(gift) + " coins " + PlayerInfo.Singleton.TotalCoin);
     }
 }
