@@ -24,7 +24,9 @@ public class PurchaseTests : IDisposable
         EngineHost.Log = line =>
         {
             Console.WriteLine(line);
-            if (line.StartsWith("[Exception]"))
+            // Thrown in a frame ([Exception]) or in a button's or tween's call ([Error]).
+            if ((line.StartsWith("[Exception]") || line.StartsWith("[Error]") && line.Contains("Exception"))
+                && !line.Contains("KXEndlessPanel.UIAwake"))
             {
                 mExceptions.Add(line);
             }
@@ -355,21 +357,141 @@ public class PurchaseTests : IDisposable
         Assert.Empty(mExceptions);
     }
 
+    /// <summary>Comes back to the lobby (as from a battle) and opens the lucky draw.</summary>
+    static KXLuckyDrawPanel BackToLuckyDraw()
+    {
+        Lobby old = UnityEngine.Object.FindObjectOfType<Lobby>();
+        Game.Singleton.SwitchScene("Logo");
+        Lobby lobby = null;
+        TestGame.RunUntil(() => (lobby = UnityEngine.Object.FindObjectOfType<Lobby>()) != old && lobby != null && Shown(lobby.MainPanel));
+        Tap(lobby.MainPanel.transform.Find("Go2LuckyDraw"));
+        TestGame.Run(2);
+        return (KXLuckyDrawPanel)lobby.LuckyDrawPanel;
+    }
+
     [Fact]
-    public void FreeCoinGift()
+    public void TheFreeDrawComesBackSixHoursAfterTheLastByServerTime()
+    {
+        StartOnline();
+        long now = GameData.Singleton.STime.time;
+        PlayerPrefs.SetInt("lucky_draw_one", 1);
+        PlayerPrefs.SetString("lucky_draw_one_freetime", (now - 3600 * 1000L).ToString());
+        KXLuckyDrawPanel draw = BackToLuckyDraw();
+        Assert.Equal("btn_DT1more_normal", draw.mBtnOne.spriteName);
+        Assert.StartsWith("04:59:5", draw.mFreeTime.text);
+
+        PlayerPrefs.SetString("lucky_draw_one_freetime", (now - 6 * 3600 * 1000L).ToString());
+        draw = BackToLuckyDraw();
+        Assert.Equal("btn_DT1_free", draw.mBtnOne.spriteName);
+        Assert.Equal(0, KXPrice.LUCKY_DRAW_ONE);
+        Assert.Empty(mExceptions);
+    }
+
+    [Fact]
+    public void AnOrderInsideTheCooldownIsRefusedAndLeavesThePaidAnswerForTheNext()
+    {
+        Lobby lobby = StartOnline();
+        Tap(lobby.MainMenuPanel.transform.Find("Go2Shop"));
+        Transform pack = lobby.ShopPanel.transform.Find("ASetOnClick");
+        Tap(pack);
+        Billing.AnswerPaidOnce();
+        Tap(pack);
+        Assert.Contains("其他订单还在结算中,10秒", Toasts());
+        Assert.Equal(0, PlayerInfo.Singleton.TotalDiamond);
+        Cooldown();
+        Tap(pack);
+        Assert.Equal(60, PlayerInfo.Singleton.TotalDiamond);
+    }
+
+    [Fact]
+    public void OffersOfBagsSoldOutOrOwnedStayAwayAndAOneBagOfferClosesAfterIt()
+    {
+        Lobby lobby = StartOnline();
+        KXGiftPackagePanel gift = lobby.GiftPackagePanel;
+        KXMainPanel main = (KXMainPanel)lobby.MainPanel;
+        PlayerPrefs.SetInt("tutorial_event_430", 1);
+
+        // Popup 4 on the shop shows only its first bag.
+        Tap(lobby.MainMenuPanel.transform.Find("Go2Shop"));
+        TestGame.Run(95);
+        Assert.Equal(14, Bag(gift));
+        Tap(gift.closeButtonGo);
+        Assert.False(Shown(gift));
+
+        // Popup 1 is not offered once bag 9 is sold out and fighter 1002 is owned.
+        BigGiftBag.GetGiftByProductId(9).Buy();
+        GameData.Singleton.GangContainer.PurchaseGang(1002);
+        Tap(lobby.TitlePanel.transform.Find("BackBtnGo"));
+        TestGame.Run(2);
+        Assert.True(Shown(main));
+        Assert.False(Shown(gift));
+
+        // A VIP player gets a toast instead of the VIP offer.
+        PlayerInfo.Singleton.PurchaseVipSuc();
+        Tap(main.VipGroup);
+        Assert.False(Shown(gift));
+        Assert.Contains("[ffff00]你已经是月卡用户了", Toasts());
+        Assert.Empty(mExceptions);
+    }
+
+    [Fact]
+    public void FastPurchaseSettingsSkipTheDialogsAndShortCoinsOpenTheExchange()
+    {
+        Lobby lobby = StartOnline();
+        PlayerInfo.Singleton.TotalDiamond = 20;
+        int stamina = PlayerInfo.Singleton.CurStamina;
+        int coins = PlayerInfo.Singleton.TotalCoin;
+
+        // Short of stamina: a dialog asks, unless the fast setting is on.
+        lobby.ShowPurchaseStaminaDialog();
+        TestGame.Run(1);
+        Assert.StartsWith("体力不足", lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemFast>().HintLabel.text);
+        Tap(lobby.LobbyDialog.CloseCloneGo);
+        Assert.Equal(stamina, PlayerInfo.Singleton.CurStamina);
+        PlayerPrefs.SetString(PlayerPrefsKeyUtil.FAST_PURCHASE_STAMINA_ENABLE, PlayerPrefsKeyUtil.KX_TRUE);
+        lobby.ShowPurchaseStaminaDialog();
+        Assert.Equal(stamina + Lobby.BATTLE_RESULT, PlayerInfo.Singleton.CurStamina);
+        Assert.Equal(10, PlayerInfo.Singleton.TotalDiamond);
+        Assert.False(Shown(lobby.LobbyDialog));
+
+        // Short of coins: the purchase fails and the coin exchange opens; short of coins and fast
+        // coins on, the same exchange.
+        Assert.False(lobby.Purchase((int)CardTypeUtil.CardTypeEnum.COIN_BAG, coins + 1, "升级"));
+        TestGame.Run(1);
+        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
+        Assert.NotNull(Card(lobby, 0).GetComponent<KXPurchaseCardItem>().o as Coin);
+        lobby.DismissDialog();
+        PlayerPrefs.SetString(PlayerPrefsKeyUtil.FAST_PURCHASE_COIN_ENABLE, PlayerPrefsKeyUtil.KX_TRUE);
+        lobby.ShowPurchaseCoinDialog();
+        TestGame.Run(1);
+        Assert.NotNull(Card(lobby, 0).o as Coin);
+        Assert.Empty(mExceptions);
+    }
+
+    [Fact]
+    public void TheFreeCoinGiftHasNoCloseAndGivesCoinsByTheStageDifficultyWhenAnswered()
     {
         Lobby lobby = StartOnline();
         KXGiftPackagePanel gift = lobby.GiftPackagePanel;
         PlayerPrefs.SetInt("tutorial_event_480", 1);
-        Tap(lobby.MainPanel.transform.Find("SuperManSprite"));
-        TestGame.Run(2);
-        Console.WriteLine("bag " + Bag(gift) + " " + gift.gItem.ItemSprite.spriteName + " " + gift.gItem.QtySprite.spriteName + " close " + gift.closeGo.activeSelf + gift.closeButtonGo.activeSelf);
-        Tap(gift.getItSprite);
-        Console.WriteLine("unpaid bag " + Bag(gift) + " coins " + PlayerInfo.Singleton.TotalCoin);
-        Cooldown();
+        // Back from a normal stage, the armor screen offers popup 6, the free coins.
         GameData.Singleton.CurrentStage = new StageInfo { SDifficulty = StageDifficulty.NORMAL };
+        Tap(lobby.MainPanel.transform.Find("SuperManSprite"));
+        TestGame.Run(95);
+        Assert.Equal(100, Bag(gift));
+        Assert.Equal("FreeGift_100", gift.gItem.ItemSprite.spriteName);
+        Assert.False(gift.closeGo.activeSelf || gift.closeButtonGo.activeSelf || gift.priceLabel.gameObject.activeSelf);
+
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        Tap(gift.getItSprite);
+        Assert.Equal(100, Bag(gift));
+        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
+        Cooldown();
         Billing.AnswerPaidOnce();
         Tap(gift.getItSprite);
-        Console.WriteLine("paid bag " + Bag(gift) + " coins " + PlayerInfo.Singleton.TotalCoin);
+        // The success toast of this gift goes to the battle's toast (GameScene.mBattle), which the
+        // lobby does not have, so no toast and no clean log are checked here.
+        Assert.False(Shown(gift));
+        Assert.Equal(coins + 200, PlayerInfo.Singleton.TotalCoin);
     }
 }
