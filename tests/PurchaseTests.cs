@@ -34,7 +34,6 @@ public class PurchaseTests : IDisposable
         // The day's sign-in reward taken, the main screen is up.
         Tap(lobby.SignPanel.transform.Find("TakenRewardGo"));
         TestGame.RunUntil(() => Shown(lobby.MainPanel));
-        Console.WriteLine("main up, coins " + PlayerInfo.Singleton.TotalCoin);
         return lobby;
     }
 
@@ -45,8 +44,7 @@ public class PurchaseTests : IDisposable
 
     static void Tap(Component c)
     {
-        Assert.True(UITap.Tap(c.gameObject), c.name);
-        TestGame.Run(1);
+        Tap(c.gameObject);
     }
 
     static void Tap(GameObject go)
@@ -207,7 +205,7 @@ public class PurchaseTests : IDisposable
         Assert.Equal(after, Holdings());
         Assert.Contains(BigGiftBag.GetGiftByProductId(9).BuySucString, Toasts());
         Assert.Equal(0, PlayerPrefs.GetInt("banner_Package_09"));
-        Assert.Equal(new[] { 10, 14, 11 }, shop.ViewPager.GoList.Select(g => g.GetComponent<KXGiftbagitem>().GiftData.ProductId).OrderBy(i => i == 11 ? 99 : i));
+        Assert.Equal(new[] { 10, 11, 14 }, shop.ViewPager.GoList.Select(g => g.GetComponent<KXGiftbagitem>().GiftData.ProductId).OrderBy(i => i));
 
         // The monthly card starts VIP, shown on the main panel.
         Billing.AnswerPaidOnce();
@@ -231,7 +229,7 @@ public class PurchaseTests : IDisposable
         after[10006] += 3;
         Assert.Equal(after, Holdings());
         Assert.Equal(after, Saved());
-        Assert.Equal("150", shop.transform.root.GetComponentsInChildren<KXPlayerPropertyPanel>()[0].Diamond.transform.Find("Num").GetComponent<UILabel>().text);
+        Assert.Equal("150", Label(lobby.PlayerProperty, "Diamond/Num"));
         Assert.Empty(mExceptions);
     }
 
@@ -459,7 +457,7 @@ public class PurchaseTests : IDisposable
         Assert.False(lobby.Purchase((int)CardTypeUtil.CardTypeEnum.COIN_BAG, coins + 1, "升级"));
         TestGame.Run(1);
         Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
-        Assert.NotNull(Card(lobby, 0).GetComponent<KXPurchaseCardItem>().o as Coin);
+        Assert.NotNull(Card(lobby, 0).o as Coin);
         lobby.DismissDialog();
         PlayerPrefs.SetString(PlayerPrefsKeyUtil.FAST_PURCHASE_COIN_ENABLE, PlayerPrefsKeyUtil.KX_TRUE);
         lobby.ShowPurchaseCoinDialog();
