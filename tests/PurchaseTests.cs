@@ -230,6 +230,13 @@ public class PurchaseTests : IDisposable
         Assert.Equal(after, Holdings());
         Assert.Equal(after, Saved());
         Assert.Equal("150", Label(lobby.PlayerProperty, "Diamond/Num"));
+
+        // Back in the shop later: the two bags left, laid out alone.
+        Tap(lobby.TitlePanel.transform.Find("BackBtnGo"));
+        Tap(lobby.MainMenuPanel.transform.Find("Go2Shop"));
+        TestGame.Run(1);
+        Assert.Equal(new[] { 10, 14 }, shop.ViewPager.GoList.Select(g => g.GetComponent<KXGiftbagitem>().GiftData.ProductId).OrderBy(i => i));
+        Assert.Equal(2, shop.ViewPager.ItemsParentsGo.transform.childCount);
         Assert.Empty(mExceptions);
     }
 

@@ -56,7 +56,9 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null)
+            // Not the overloaded ==: a destroyed object (== null) is still equal to itself, so
+            // lists find it, e.g. its parent's children when it is destroyed.
+            if (ReferenceEquals(o, null) && other != null)
             {
                 return false;
             }
