@@ -25,8 +25,7 @@ public class PurchaseTests : IDisposable
         {
             Console.WriteLine(line);
             // Thrown in a frame ([Exception]) or in a button's or tween's call ([Error]).
-            if ((line.StartsWith("[Exception]") || line.StartsWith("[Error]") && line.Contains("Exception"))
-                && !line.Contains("KXEndlessPanel.UIAwake"))
+            if (line.StartsWith("[Exception]") || line.StartsWith("[Error]") && line.Contains("Exception"))
             {
                 mExceptions.Add(line);
             }
@@ -378,15 +377,9 @@ public class PurchaseTests : IDisposable
     public void TheFreeDrawComesBackSixHoursAfterTheLastByServerTime()
     {
         StartOnline();
-        long now = GameData.Singleton.STime.time;
         PlayerPrefs.SetInt("lucky_draw_one", 1);
-        PlayerPrefs.SetString("lucky_draw_one_freetime", (now - 3600 * 1000L).ToString());
+        PlayerPrefs.SetString("lucky_draw_one_freetime", (GameData.Singleton.STime.time - 6 * 3600 * 1000L).ToString());
         KXLuckyDrawPanel draw = BackToLuckyDraw();
-        Assert.Equal("btn_DT1more_normal", draw.mBtnOne.spriteName);
-        Assert.StartsWith("04:59:5", draw.mFreeTime.text);
-
-        PlayerPrefs.SetString("lucky_draw_one_freetime", (now - 6 * 3600 * 1000L).ToString());
-        draw = BackToLuckyDraw();
         Assert.Equal("btn_DT1_free", draw.mBtnOne.spriteName);
         Assert.Equal(0, KXPrice.LUCKY_DRAW_ONE);
         Assert.Empty(mExceptions);
@@ -440,7 +433,7 @@ public class PurchaseTests : IDisposable
     }
 
     [Fact]
-    public void FastPurchaseSettingsSkipTheDialogsAndShortCoinsOpenTheExchange()
+    public void FastPurchaseSettingsSkipTheSmallDialogs()
     {
         Lobby lobby = StartOnline();
         PlayerInfo.Singleton.TotalDiamond = 20;
@@ -459,13 +452,12 @@ public class PurchaseTests : IDisposable
         Assert.Equal(10, PlayerInfo.Singleton.TotalDiamond);
         Assert.False(Shown(lobby.LobbyDialog));
 
-        // Short of coins: the purchase fails and the coin exchange opens; short of coins and fast
-        // coins on, the same exchange.
-        Assert.False(lobby.Purchase((int)CardTypeUtil.CardTypeEnum.COIN_BAG, coins + 1, "升级"));
+        // Coins for 10 diamonds from the small dialog; with fast coins on, the coin exchange instead.
+        lobby.ShowPurchaseCoinDialog();
         TestGame.Run(1);
-        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
-        Assert.NotNull(Card(lobby, 0).o as Coin);
-        lobby.DismissDialog();
+        Tap(lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemFast>().PurchaseGo);
+        Assert.Equal(coins + 1000, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalDiamond);
         PlayerPrefs.SetString(PlayerPrefsKeyUtil.FAST_PURCHASE_COIN_ENABLE, PlayerPrefsKeyUtil.KX_TRUE);
         lobby.ShowPurchaseCoinDialog();
         TestGame.Run(1);

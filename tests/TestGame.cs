@@ -53,8 +53,9 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Forgets the engine's world and points it at the given data and save folders (new ones when
-    /// null), offline unless a proxy is given.
+    /// Forgets the engine's world and the game's static state, as a new process of the game starts,
+    /// and points it at the given data and save folders (new ones when null), offline unless a proxy
+    /// is given.
     /// </summary>
     public static void Reset(string saveFolder = null, string dataFolder = null, string proxy = null)
     {
@@ -63,31 +64,34 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
-        ResetStatics(typeof(Game).Assembly);
+        ResetStatics();
     }
 
     /// <summary>
-    /// A new process for the game: its static fields get their first values again (the static
-    /// constructors run anew), so singletons, caches and paths of an earlier start are forgotten.
+    /// Clears every static field of the game's classes, then runs their static initializers again:
+    /// singletons, the config cache and the paths taken from the engine at start are made anew.
+    /// BasicBossBehaviors is left as it is: its initializer reads the battle's view size, so it may
+    /// run only at its first use.
     /// </summary>
-    static void ResetStatics(Assembly assembly)
+    static void ResetStatics()
     {
-        Type[] types = Array.FindAll(assembly.GetTypes(), t => !t.ContainsGenericParameters);
-        foreach (Type type in types)
+        BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        Type[] types = Array.FindAll(typeof(Game).Assembly.GetTypes(), t => !t.ContainsGenericParameters && t != typeof(BasicBossBehaviors));
+        foreach (Type t in types)
         {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            foreach (FieldInfo f in t.GetFields(statics))
             {
-                if (!f.IsLiteral)
+                if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
                 {
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                 }
             }
         }
-        foreach (Type type in types)
+        foreach (Type t in types)
         {
-            if (type.TypeInitializer != null)
+            if (t.TypeInitializer != null)
             {
-                type.TypeInitializer.Invoke(null, null);
+                t.TypeInitializer.Invoke(null, null);
             }
         }
     }

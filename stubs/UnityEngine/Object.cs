@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -56,8 +57,8 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            // Not the overloaded ==: a destroyed object (== null) is still equal to itself, so
-            // lists find it, e.g. its parent's children when it is destroyed.
+            // Only a value that is not an Object differs at once: a destroyed Object, which "==
+            // null", still equals itself (List.Remove and IndexOf find it).
             if (ReferenceEquals(o, null) && other != null)
             {
                 return false;
@@ -313,7 +314,10 @@ namespace UnityEngine
             if (type.IsSerializable && type.IsClass && !typeof(Delegate).IsAssignableFrom(type)
                 && (type.Namespace == null || !type.Namespace.StartsWith("System")))
             {
-                object copy = Activator.CreateInstance(type, true);
+                // A class without a parameterless constructor is made without running one.
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, Type.EmptyTypes, null);
+                object copy = ctor != null ? ctor.Invoke(null) : FormatterServices.GetUninitializedObject(type);
                 foreach (FieldInfo f in GetCopyFields(type))
                 {
                     object e;
