@@ -465,6 +465,7 @@ public class Game : MonoBehaviour
     #region billing
     /// <summary>
     /// Starts a real-money order. Returns false while the previous order is inside its cooldown.
+    /// A bag that costs nothing (the free packages) needs no order and is answered as paid.
     /// </summary>
     public bool RMBPay(int productId, RMBResponse response)
     {
@@ -473,8 +474,9 @@ public class Game : MonoBehaviour
             return false;
         }
         mPurchaseCD = PURCHASE_CD;
-        int payResult = Billing.Pay(productId);
-        response(payResult, BigGiftBag.GetGiftByProductId(productId));
+        BigGiftBag bag = BigGiftBag.GetGiftByProductId(productId);
+        int payResult = bag != null && bag.Price == 0 ? Billing.PAID : Billing.Pay(productId);
+        response(payResult, bag);
         return true;
     }
 

@@ -466,7 +466,7 @@ public class PurchaseTests : IDisposable
     }
 
     [Fact]
-    public void TheFreeCoinGiftHasNoCloseAndGivesCoinsByTheStageDifficultyWhenAnswered()
+    public void TheFreeCoinGiftHasNoCloseAndGivesCoinsByTheStageDifficultyWithoutAnOrder()
     {
         Lobby lobby = StartOnline();
         KXGiftPackagePanel gift = lobby.GiftPackagePanel;
@@ -479,12 +479,8 @@ public class PurchaseTests : IDisposable
         Assert.Equal("FreeGift_100", gift.gItem.ItemSprite.spriteName);
         Assert.False(gift.closeGo.activeSelf || gift.closeButtonGo.activeSelf || gift.priceLabel.gameObject.activeSelf);
 
+        // A free package needs no order: the tap grants it.
         int coins = PlayerInfo.Singleton.TotalCoin;
-        Tap(gift.getItSprite);
-        Assert.Equal(100, Bag(gift));
-        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
-        Cooldown();
-        Billing.AnswerPaidOnce();
         Tap(gift.getItSprite);
         // The success toast of this gift goes to the battle's toast (GameScene.mBattle), which the
         // lobby does not have, so no toast and no clean log are checked here.
