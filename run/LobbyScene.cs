@@ -144,6 +144,22 @@ public static class LobbyScene
         { typeof(ToastForTask), new[] { "Bg:UISprite", "Label:UILabel", ":TweenPosition~AnimationOnFinish" } }
     };
 
+    /// <summary>
+    /// Inspector values that entries cannot give: tweens the code plays itself are off until played
+    /// and fade in from transparent.
+    /// </summary>
+    static readonly Dictionary<Type, Action<Component>> Inspector = new Dictionary<Type, Action<Component>>
+    {
+        { typeof(KXRewardItem), c => FadeIn(c.gameObject) }
+    };
+
+    static void FadeIn(GameObject go)
+    {
+        go.GetComponent<TweenAlpha>().from = 0f;
+        go.GetComponent<TweenAlpha>().enabled = false;
+        go.GetComponent<TweenScale>().enabled = false;
+    }
+
     /// <summary>UI prefabs the lobby loads by name, with the script each carries (null: none).</summary>
     static readonly Dictionary<string, Type> UIPrefabs = new Dictionary<string, Type>
     {
@@ -196,6 +212,10 @@ public static class LobbyScene
         }
         Fill(lobby);
         lobby.LobbyDialogTrs = lobby.LobbyDialog.transform;
+
+        // The shop's touch rect buys the page on show (the pager itself when popup 15 turns it off).
+        KXShopPanel shop = (KXShopPanel)lobby.ShopPanel;
+        shop.ConfigTouchRectGo.AddComponent<UIButton>().onClick.Add(new EventDelegate(shop.ViewPager, "ClickCallback"));
 
         KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
         missions.MainMC.MissionType = MissionContainer.MAIN_MISSION;
@@ -271,6 +291,11 @@ public static class LobbyScene
                         Apply(c, entry);
                     }
                 }
+            }
+            Action<Component> inspector;
+            if (Inspector.TryGetValue(type, out inspector))
+            {
+                inspector(c);
             }
         }
         return c;
