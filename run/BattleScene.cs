@@ -119,7 +119,7 @@ public static class BattleScene
         }
         foreach (KeyValuePair<int, Type> item in Items)
         {
-            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value);
+            Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, ItemValues);
         }
         Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
         foreach (string effect in Effects)
@@ -130,6 +130,30 @@ public static class BattleScene
         Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
         Prefab(AssetsManager.ResType.UIObject, "BuffItem", typeof(BuffItem));
         Prefab(AssetsManager.ResType.UIObject, "BuffSlot", typeof(BuffSlot));
+    }
+
+    /// <summary>
+    /// An item's inspector values: it scatters a little, stays a moment, then falls; a pick-up is
+    /// worth something; it has no pick-up effect.
+    /// </summary>
+    static void ItemValues(GameObject go)
+    {
+        Item item = go.GetComponent<Item>();
+        item.ScatterDistance = 0.5f;
+        item.StayTime = 0.3f;
+        item.Effect = null;
+        if (item is Gem)
+        {
+            ((Gem)item).gemValue = 100;
+        }
+        else if (item is Gold)
+        {
+            ((Gold)item).goldValue = 10;
+        }
+        else if (item is HPRecover)
+        {
+            ((HPRecover)item).percent = 20f;
+        }
     }
 
     static void Prefab(AssetsManager.ResType type, string name, Type script, Action<GameObject> setup = null)
@@ -201,7 +225,10 @@ public static class BattleScene
         return go;
     }
 
-    /// <summary>Adds the component; a game script gets a child for each unset widget field.</summary>
+    /// <summary>
+    /// Adds the component; a game script gets a child for each unset widget field, and its unset
+    /// strings are empty, as the inspector saves them.
+    /// </summary>
     static Component Add(GameObject go, Type type)
     {
         Component c = go.AddComponent(type);
@@ -212,6 +239,10 @@ public static class BattleScene
         foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             Type ft = f.FieldType;
+            if (ft == typeof(string) && f.GetValue(c) == null)
+            {
+                f.SetValue(c, string.Empty);
+            }
             if (f.DeclaringType.Assembly != typeof(Battle).Assembly || f.GetValue(c) != null || ft.IsAbstract
                 || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || typeof(Actor).IsAssignableFrom(ft)
                 || typeof(Projectile).IsAssignableFrom(ft) || ft == typeof(AudioSource))

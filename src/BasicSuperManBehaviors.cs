@@ -102,7 +102,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 			float distance=Vector3.Distance(sm.transform.position,StayPiont);
 			// Both conditions must hold. If the zoom finishes first, the hero keeps homing, and
 			// the reverse also holds.
-			if(distance<=0.15f && Camera.main.orthographicSize>=orthographicSize){
+			if(distance<=0.15f && Camera.main.orthographicSize>=orthographicSize-0.01f){
 				SMback=false;
 				return IDLE;
 

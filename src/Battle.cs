@@ -32,10 +32,13 @@ public class Battle : GameState
         msLevelName = name;
     }
 
-    /// <summary>Battle data lives under StreamingAssets, e.g. ("Scenes/Ep001", "a") → .../Scenes/Ep001.a.</summary>
+    /// <summary>
+    /// Battle data paths relative to StreamingAssets, as BinaryReadNWrite reads them, e.g.
+    /// ("Scenes/Ep001", "a") → Scenes/Ep001.a.
+    /// </summary>
     public static string MakeFileName(string name, string ext)
     {
-        return Application.streamingAssetsPath + "/" + name + "." + ext;
+        return name + "." + ext;
     }
 
     public override GameState.States GetStateEnum()

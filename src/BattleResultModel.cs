@@ -46,6 +46,7 @@ public class BattleResultModel
 	
 	public float RoundAircraftScore{
 		get{return mAircraftScore;}
+		set{mAircraftScore = value;}
 	}
 
 	public float RoundBossScore{
@@ -55,6 +56,7 @@ public class BattleResultModel
 	
 	public float RoundGemScore{
 		get{return mGemScore;}
+		set{mGemScore = value;}
 	}
 
 	//该轮获得的金币值

@@ -36,6 +36,9 @@ public class GameScene
 
     // Seconds from the win to the result, so a boss's death explosions can play out.
     private const float WinDelay = 4f;
+    // The tutorial stage KXMainPanel.Go2StoryMode starts until its event is finished.
+    private const string TutorialLevel = "Ep000";
+    private const int TutorialEvent = 180;
     // Seconds the hero stays down (no relay, sprint or revive) before the battle is lost.
     private const float FailDelay = 2f;
 
@@ -279,6 +282,49 @@ public class GameScene
         {
             mCurrentWave = 0;
         }
+        DistributeDrops();
+    }
+
+    private static readonly int[] StoneIds = { 10008, 10009, 10010, 10011, 10012 };
+
+    /// <summary>
+    /// The drop table of the stage or round (GetStageItems): each wave's items ride one aircraft
+    /// of that wave. Those items and the stones any enemy may drop are preloaded, as
+    /// Aircraft.ItemsDropped only takes preloaded items.
+    /// </summary>
+    private void DistributeDrops()
+    {
+        for (int i = 0; i < StoneIds.Length; i++)
+        {
+            PreloadItem(StoneIds[i]);
+        }
+        // The tutorial's stage is built in code with no difficulty, so it has no drop table.
+        if (GameMode is StoryMode && !Enum.IsDefined(typeof(StageDifficulty), GameMode.GetSDifficulty()))
+        {
+            return;
+        }
+        List<WaveItemInfo> items = GameMode.GetStageItems();
+        for (int i = 0; i < items.Count; i++)
+        {
+            WaveItemInfo w = items[i];
+            List<AircraftSpawnSchedule> wave = GameMode.AllAircraftSpawnSchedules.FindAll(a => a.mWaveIndex == w.mWaveIndex);
+            if (wave.Count == 0)
+            {
+                continue;
+            }
+            wave[UnityEngine.Random.Range(0, wave.Count)].mDropInfo = w.mDropInfo;
+            PreloadItem(w.mDropInfo.mBonusItem01);
+            PreloadItem(w.mDropInfo.mBonusItem02);
+            PreloadItem(w.mDropInfo.mBonusItem03);
+        }
+    }
+
+    private void PreloadItem(int id)
+    {
+        if (id > 0)
+        {
+            PreloadStuff.AddLoadTask(ResourceNameUtil.BuildResourceName(id, ResourceCatelog.ITEM, ResourceDetail.PREFAB), AssetsManager.ResType.Item);
+        }
     }
 
     /// <summary>Enemy data by enemy id from the EnemySetting table of the mode's difficulty.</summary>
@@ -331,9 +377,10 @@ public class GameScene
         brm.RoundTime = brm.RoundDistance = 0;
         brm.RoundKill = brm.RoundDeath = brm.RoundBossDeath = brm.RoundResurrect = brm.RoundRescue = 0;
         brm.RoundShieldConsumed = brm.RoundBombConsumed = brm.RoundMaxCombo = brm.RoundHitCount = brm.BoxCount = 0;
+        brm.RoundBerserkCount = 0;
         brm.RoundStars = 0;
         brm.CurrentCombo = -1;
-        brm.RoundBossScore = 0f;
+        brm.RoundBossScore = brm.RoundAircraftScore = brm.RoundGemScore = 0f;
         brm.SettleCoinIncrease = brm.SettleExpIncrease = brm.SettleScoreIncrease = brm.KillBossScoreIncrease = 0f;
     }
 
@@ -1091,7 +1138,8 @@ public class GameScene
         SuperManCollideWithItem c = (SuperManCollideWithItem)e;
         SuperMan sm = c.mSuperMan;
         Item item = c.mItem;
-        if (!InBattle || sm == null || item == null || !item.gameObject.activeSelf || sm.IsDead)
+        // Drops still fall to the hero while a won battle waits to leave.
+        if (!mInBattle || sm == null || item == null || !item.gameObject.activeSelf || sm.IsDead)
         {
             return;
         }
@@ -1260,6 +1308,7 @@ public class GameScene
             mEndTimer += Time.deltaTime;
             if (mEndTimer > (mWon ? WinDelay : 0f))
             {
+                FillResult();
                 mEnded = false;
                 mInBattle = false;
                 if (mBattle != null)
@@ -1298,14 +1347,25 @@ public class GameScene
         }
     }
 
-    /// <summary>Fills the result the lobby's result panel reads; the battle leaves after a delay.</summary>
+    /// <summary>The battle is decided; it leaves after a delay (see CheckEnd).</summary>
     private void EndBattle(bool success)
     {
         mEnded = true;
         mWon = success;
         mEndTimer = 0f;
+        Result.BattleStatus = success ? BattleResultModel.Status.Success : BattleResultModel.Status.Fail;
+        // Winning the tutorial stage finishes its tutorial event: the story mode then opens the stage map.
+        if (success && Battle.LevelName == TutorialLevel)
+        {
+            KXTutorial.Singleton.IsEventFinished(TutorialEvent, true);
+        }
+    }
+
+    /// <summary>The totals the lobby's result panel reads, with what was picked up until leaving.</summary>
+    private void FillResult()
+    {
+        bool success = mWon;
         BattleResultModel brm = Result;
-        brm.BattleStatus = success ? BattleResultModel.Status.Success : BattleResultModel.Status.Fail;
         brm.RoundTime = mBattleTime;
         brm.RoundTotalScore = (int)(brm.RoundAircraftScore + brm.RoundBossScore + brm.RoundGemScore);
         brm.RoundScore = brm.RoundTotalScore;
