@@ -28,7 +28,11 @@ public static class BattleScene
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
         "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
-        "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
+        "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5",
+        "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
+
+    /// <summary>The emitters the bosses' skill sets (EnemySkillSet/*.json) fire from.</summary>
+    static readonly string[] BossEmitters = { "Boss/Emitter_Boss_01", "Boss/Emitter_Boss_02", "Boss/Emitter_Turret" };
 
     /// <summary>
     /// The world both scenes show: the actor prefabs, the main camera over the play plane, the
@@ -94,7 +98,8 @@ public static class BattleScene
             EmitterPrefab("Pet/Emitter_Pet_" + id + "_PUP");
         }
         Prefab(AssetsManager.ResType.Pet, "Pet_Prefab_Shield", typeof(PetShield));
-        Prefab(AssetsManager.ResType.Boss, "Warning_Prefab_86010", typeof(BossWarning));
+        // The warning banner plays its clip once and goes.
+        Prefab(AssetsManager.ResType.Boss, "Warning_Prefab_86010", typeof(BossWarning), go => go.GetComponentInChildren<SkeletonAnimation>().AnimationName = "Warning");
 
         // Enemies, their emitters and the bosses come from the loaded tables.
         EnemySettingContainer settings = GameData.Singleton.EnemySettingContainer;
@@ -105,7 +110,7 @@ public static class BattleScene
                 string name = (s.enemyID >= 90000 ? "Boss_Prefab_" : "Enemy_Prefab_") + s.enemyID;
                 if (s.enemyID >= 90000)
                 {
-                    Prefab(AssetsManager.ResType.Boss, name, s.enemyID / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss));
+                    Prefab(AssetsManager.ResType.Boss, name, s.enemyID / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss), BossValues);
                 }
                 else
                 {
@@ -117,6 +122,11 @@ public static class BattleScene
                 }
             }
         }
+        foreach (string emitter in BossEmitters)
+        {
+            EmitterPrefab(emitter);
+        }
+        Prefab(AssetsManager.ResType.Projectile, "Boss/Bullet_Rain", typeof(Bullet));
         foreach (KeyValuePair<int, Type> item in Items)
         {
             Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, ItemValues);
@@ -156,6 +166,27 @@ public static class BattleScene
         }
     }
 
+    /// <summary>A boss explodes in three sizes as it dies; the tank boss has a turning cabin.</summary>
+    static void BossValues(GameObject go)
+    {
+        Boss boss = go.GetComponent<Boss>();
+        boss.SmallDieEffect = "Eff_Boss_Die_Small";
+        boss.NormalDieEffect = "Eff_Boss_Die_Normal";
+        boss.DieEffect = "Eff_Boss_Die";
+        if (boss is Boss_90019)
+        {
+            Skeleton(Child(go, "cabin"), "Boss_TANKCabin");
+        }
+    }
+
+    /// <summary>A Spine skeleton with the data asset it would be given (art is blank).</summary>
+    static void Skeleton(GameObject go, string data)
+    {
+        SkeletonAnimation skeleton = go.AddComponent<SkeletonAnimation>();
+        skeleton.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+        skeleton.skeletonDataAsset.name = data + " SkeletonData";
+    }
+
     static void Prefab(AssetsManager.ResType type, string name, Type script, Action<GameObject> setup = null)
     {
         EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(type) + "/" + name, () =>
@@ -165,7 +196,7 @@ public static class BattleScene
             if (typeof(Actor).IsAssignableFrom(script) || typeof(Projectile).IsAssignableFrom(script))
             {
                 go.AddComponent<BoxCollider>().isTrigger = true;
-                Child(go, "body").AddComponent<SkeletonAnimation>();
+                Skeleton(Child(go, "body"), name);
             }
             if (typeof(SuperMan).IsAssignableFrom(script) || typeof(Pet).IsAssignableFrom(script) || script == typeof(PetShield))
             {

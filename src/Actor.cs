@@ -63,12 +63,13 @@ public class Actor : MonoBehaviour
     public bool IsAlive { get { return !mIsDead; } }
 
     /// <summary>
-    /// Kept within 0..MaxHP; reaching 0 kills the actor.
+    /// Kept within 0..MaxHP; reaching 0 kills the actor, once it has a maximum (a boss fills its
+    /// bars from its entrance on, before the spawner gives it its life).
     /// </summary>
     public virtual void SetHP(float hp)
     {
         mHP.Reset(Mathf.Clamp(hp, 0f, mMaxHP));
-        if (mHP.Value <= 0f && !mIsDead)
+        if (mHP.Value <= 0f && !mIsDead && mMaxHP > 0f)
         {
             Die();
         }

@@ -121,6 +121,13 @@ public class Boss : Aircraft
     }
 
     /// <summary>
+    /// The boss's own behaviours drive it; the behaviours its path's nodes carry are an aircraft's.
+    /// </summary>
+    public override void OnNodeNotify(NPPath.Pt pt)
+    {
+    }
+
+    /// <summary>
     /// The boss stays where its entrance path ends.
     /// </summary>
     public override void OnPathEnd(GameObject g)

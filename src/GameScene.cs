@@ -148,6 +148,7 @@ public class GameScene
         {
             GameMode = new StoryMode();
         }
+        mProjectileCliper = OutOfView;
         LoadAircraftInfo();
         ResetResult();
         RegisterEventHandlers();
@@ -433,6 +434,15 @@ public class GameScene
                 return;
             }
         }
+    }
+
+    /// <summary>A shot that left the play area (with a margin for big ones) is gone.</summary>
+    private static bool OutOfView(Projectile p)
+    {
+        Vector3 pos = p.transform.position;
+        const float margin = 3f;
+        return pos.x < Game.SceneZero.x - margin || pos.x > Game.SceneWidth + margin
+            || pos.z < Game.SceneZero.y - margin || pos.z > Game.SceneHeight + margin;
     }
 
     /// <summary>Projectiles the predicate accepts are removed at the next update.</summary>
@@ -731,6 +741,12 @@ public class GameScene
             info = new AircraftInfo();
         }
         ac.SetAircraftInfo(info);
+        Boss boss = ac as Boss;
+        if (boss != null)
+        {
+            // The skill set a story stage stored with the boss's info, else the boss's own file.
+            boss.OnLoadedJSON(key, info.EmitterSchedules ?? BinaryReadNWrite.ReadAsString(Battle.MakeFileName("EnemySkillSet/" + key, "json")));
+        }
         ac.SetDropInfo(a.mDropInfo != null ? a.mDropInfo : new ItemDropInfo());
         ac.ParameterId = a.mParameterId;
         ac.WaveIndex = a.mWaveIndex;
