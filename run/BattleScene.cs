@@ -28,7 +28,7 @@ public static class BattleScene
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
         "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
-        "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5",
+        "Skillcutin_60001", "Skillcutin_60002", "Skillcutin_60003", "Skillcutin_60004", "Skillcutin_60005",
         "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
 
     /// <summary>The emitters the bosses' skill sets (EnemySkillSet/*.json) fire from.</summary>
@@ -69,11 +69,25 @@ public static class BattleScene
         Add(ChildAt(root, "player/Player_lifebar"), typeof(Lifebar));
         ChildAt(root, "player_damaged").AddComponent<TweenAlpha>();
         ChildAt(root, "damaged_white").AddComponent<TweenAlpha>();
+        // The whole screen takes the double tap that casts the hero's bomb.
+        GameObject tap = Child(root, "DoubleClick");
+        tap.AddComponent<BoxCollider>().size = new Vector3(Screen.width, Screen.height, 1f);
+        tap.AddComponent<DoubleClick>();
 
         Battle battle = (Battle)Add(Child(root, "Battle"), typeof(Battle));
         battle.ToastGo = (GameObject)Resources.Load(AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject) + "/Toast");
         battle.SkillUse.SkillUseUI = battle.SkillUse.gameObject;
         Child(battle.ContinuousKill.gameObject, "label").AddComponent<UILabel>();
+        battle.BattlePurchaseCoin.ForCoins = true;
+        foreach (BattlePurchasePanel panel in new[] { battle.BattlePurchase, battle.BattlePurchaseCoin })
+        {
+            // The three packs of GameData.DiamondList or CoinList.
+            panel.Items.CardItems = new List<KXPurchaseCardItem>();
+            for (int i = 0; i < 3; i++)
+            {
+                panel.Items.CardItems.Add((KXPurchaseCardItem)Add(Child(panel.Items.gameObject, "Card" + i), typeof(KXPurchaseCardItem)));
+            }
+        }
     }
 
     static void RegisterPrefabs()

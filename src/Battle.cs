@@ -12,6 +12,7 @@ public class Battle : GameState
     public ContinuousKill ContinuousKill;
     public BattlePurchasePanel BattlePurchase;
     public BattlePurchasePanel BattlePurchaseCoin;
+    public KXGiftPackagePanel GiftPackagePanel;
     public GameObject Shade;
     public EndlessSettlementUI Settlement;
     public EndlessBuyBuff BuyBuff;
@@ -56,6 +57,8 @@ public class Battle : GameState
         GameScene.Singleton.OnGameInitialize();
         SetActive(Shade, false);
         SetActive(ReadyGo, false);
+        if (BattlePurchase != null) SetActive(BattlePurchase.gameObject, false);
+        if (BattlePurchaseCoin != null) SetActive(BattlePurchaseCoin.gameObject, false);
         if (Settlement != null) SetActive(Settlement.gameObject, false);
         if (BuyBuff != null) SetActive(BuyBuff.gameObject, false);
         if (SkillUse != null)
@@ -110,6 +113,27 @@ public class Battle : GameState
             go.SetActive(true);
             GameScene.Singleton.SceneToastNum++;
         }
+    }
+
+    /// <summary>
+    /// A gift pack offered in battle, as the lobby offers one (Lobby.ShowGift): the battle pauses
+    /// until the pack closes (KXGiftPackagePanel.GiftClose resumes it).
+    /// </summary>
+    public bool ShowGift(PopupConfig p)
+    {
+        if (p == null || KXTutorial.Singleton.HasEvent)
+        {
+            return false;
+        }
+        p.Filter();
+        if (!p.Enabled)
+        {
+            return false;
+        }
+        GameScene.Singleton.SetGameTimeScale(0f);
+        GiftPackagePanel.SetParams(p);
+        GiftPackagePanel.GiftShow();
+        return true;
     }
 
     public void ClearEnemyAllBullet()

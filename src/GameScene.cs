@@ -812,6 +812,10 @@ public class GameScene
             case 3: sm.SuperUlt = new HXSM_Boom_BlackHole(sm); break;
             default: sm.SuperUlt = new XXSM_Clone(sm); break;
         }
+        if (Gang != null)
+        {
+            sm.SuperUlt.SetForce(Gang.BombDamage);
+        }
         sm.mAttackStateArgs += OnHeroAttackState;
         sm.OnGameInitialize();
         sm.SetFaction(0);
@@ -1192,6 +1196,12 @@ public class GameScene
                 break;
             case Item.ItemType.Box:
                 brm.BoxCount++;
+                break;
+            case Item.ItemType.Gift:
+                if (mBattle != null)
+                {
+                    mBattle.ShowGift(GameData.Singleton.PopContainer.GetPCById(((FreeGift)item).Pid));
+                }
                 break;
         }
         item.CreateAudio(sm);

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +64,34 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
+        ResetGameStatics();
+    }
+
+    /// <summary>
+    /// Forgets the game's static state (singletons, loaded tables, the lobby's next screen ...),
+    /// as a new process would: every static field of the game back to its default, then each
+    /// class's static initializer run again.
+    /// </summary>
+    static void ResetGameStatics()
+    {
+        Type[] types = typeof(Game).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+        foreach (Type t in types)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsLiteral && !f.IsInitOnly)
+                {
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                }
+            }
+        }
+        foreach (Type t in types)
+        {
+            if (t.TypeInitializer != null)
+            {
+                t.TypeInitializer.Invoke(null, null);
+            }
+        }
     }
 
     /// <summary>Starts the game through the program and returns the lobby once its first screen is up.</summary>
