@@ -94,4 +94,109 @@ public class BattleTests
         Assert.Equal(0, Result.RoundStars);
         Assert.Equal(100 - 5, stamina);
     }
+
+    [Fact]
+    public void BossChallengeIsWonThroughItsLifeBarsAndPhases()
+    {
+        // A boss of difficulty level 2 with 600 life: three bars of 200.
+        TestGame.StartToLobby(dataFolder: AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0"));
+        // The boss panel's fight (KXBossSelectPanel.BossFight) for the first boss, easy.
+        BossConfig bc = GameData.Singleton.BcContainer.ConfigList[0].DiffList[0];
+        GameData.Singleton.CurrentBC = bc;
+        Game._GameMode = Game.GameMode.BossMode;
+        GameScene.Singleton.OnGameUninitialize();
+        Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
+        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<BossWarning>() != null, 600);
+
+        Boss boss = null;
+        TestGame.RunUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss>()) != null, 300);
+        Assert.Equal("Boss_Prefab_" + bc.BossId, boss.name);
+        Boss.AttackState last = boss.attackState;
+        TestGame.RunUntil(() => boss.IsDead || (last = boss.attackState) < 0, 1200);
+        Assert.Equal(Boss.AttackState.attack3, last);
+        Assert.Equal(0, boss.lifebar.Index);
+
+        RunUntilLobby();
+
+        Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
+        Assert.Equal(1, Result.RoundBossDeath);
+        Assert.Equal(5000f, Result.RoundBossScore);
+    }
+
+    [Fact]
+    public void BombIsCastOnADoubleTapOnceAndPickUpsCount()
+    {
+        TestGame.StartToLobby();
+        // One bomb in the player's stock, as a reward grants it.
+        GameData.Singleton.MaterialPackage.CheckGoods(10006, 1, "test");
+        UnityEngine.Object.FindObjectOfType<KXMainPanel>().Go2StoryMode();
+        WaitForHeroInControl();
+        SuperMan hero = Scene.mSuperMan;
+        Assert.Equal(1, hero.BombNum);
+        GameObject screen = UnityEngine.Object.FindObjectOfType<DoubleClick>().gameObject;
+
+        UITap.Tap(screen);
+        UITap.Tap(screen);
+        TestGame.Run(5);
+
+        Assert.Equal(0, hero.BombNum);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalBomb);
+        Assert.Equal(1, Result.RoundBombConsumed);
+        Assert.True(Scene.Bombing);
+        Assert.NotNull(UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault(p => p.name == "Armor/Bomb_KXSM"));
+
+        // None left: a second double tap does nothing.
+        TestGame.Run(90);
+        UITap.Tap(screen);
+        UITap.Tap(screen);
+        TestGame.Run(5);
+        Assert.False(Scene.Bombing);
+        Assert.Equal(1, Result.RoundBombConsumed);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalBomb);
+
+        // The stones the enemies drop fall to the hero.
+        TestGame.RunUntil(() => Result.RoundGemScore > 0, 900);
+    }
+
+    [Fact]
+    public void GiftPackPausesTheBattleAndTopUpsGoToBillingUnpaid()
+    {
+        GameServer server = new GameServer();
+        server.Start(Path.Combine(TestGame.AssetsFolder, "StreamingAssets/CSV"), 0);
+        try
+        {
+            // Easy stage 1 drops a gift in its first wave; online, it offers popup 7.
+            FightEasyStage(1, proxy: "http://127.0.0.1:" + server.Port);
+            KXGiftPackagePanel gift = Scene.mBattle.GiftPackagePanel;
+            TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
+            Assert.Equal(0f, Scene.GameTimeScale);
+            int diamonds = PlayerInfo.Singleton.TotalDiamond;
+            Vector3 hero = Scene.mSuperMan.transform.position;
+            TestGame.Run(30);
+            Assert.Equal(hero, Scene.mSuperMan.transform.position);
+
+            gift.Purchase();
+            Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
+            while (gift.transform.localPosition.x == KXUI.ShowV3X)
+            {
+                gift.Close();
+            }
+            Assert.Equal(1f, Scene.GameTimeScale);
+
+            // The diamond top-up: its packs are paid with money, which is not paid.
+            BattlePurchasePanel topUp = Scene.mBattle.BattlePurchase;
+            topUp.Show();
+            Assert.Equal(0f, Scene.GameTimeScale);
+            TestGame.Run(310);
+            topUp.Items.CardItems[0].Purchase();
+            Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
+            Assert.True(topUp.gameObject.activeSelf);
+            topUp.Close();
+            Assert.Equal(1f, Scene.GameTimeScale);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
 }
