@@ -27,7 +27,7 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
+        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar",
         "Skillcutin_60001", "Skillcutin_60002", "Skillcutin_60003", "Skillcutin_60004", "Skillcutin_60005",
         "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
 
@@ -136,6 +136,11 @@ public static class BattleScene
                 }
             }
         }
+        // The lobby's boss preview shows each boss by its sprite id (ArmorDemo.CreateBoss).
+        foreach (BossConfig boss in GameData.Singleton.BcContainer.ConfigList)
+        {
+            Prefab(AssetsManager.ResType.Boss, "Boss_Prefab_" + boss.SpriteNameEnd, boss.SpriteNameEnd / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss), BossValues);
+        }
         foreach (string emitter in BossEmitters)
         {
             EmitterPrefab(emitter);
@@ -150,6 +155,14 @@ public static class BattleScene
         {
             Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
         }
+        // A drifting background layer: one quad.
+        EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(AssetsManager.ResType.Effect) + "/BGLayer", () =>
+        {
+            GameObject go = new GameObject("BGLayer");
+            go.AddComponent<BGLayer>();
+            Child(go, "Quad").AddComponent<Renderer>();
+            return go;
+        });
         Prefab(AssetsManager.ResType.UIObject, "Aircraft_lifebar", typeof(Lifebar));
         Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
         Prefab(AssetsManager.ResType.UIObject, "BuffItem", typeof(BuffItem));

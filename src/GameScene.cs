@@ -398,8 +398,13 @@ public class GameScene
         }
     }
 
+    /// <summary>The hero and its pets; a hero spawning is the scene's hero (the lobby's preview too).</summary>
     public void OnPlayerActorSpawn(Aircraft ac)
     {
+        if (ac is SuperMan)
+        {
+            mSuperMan = (SuperMan)ac;
+        }
         if (!mPlayerActors.Contains(ac))
         {
             mPlayerActors.Add(ac);
@@ -472,8 +477,8 @@ public class GameScene
                 mPlayerActors[i].gameObject.SetActive(false);
             }
         }
+        // mSuperMan stays: a preview boss's entrance still tells the last hero to attack.
         mPlayerActors.Clear();
-        mSuperMan = null;
     }
 
     public void RemoveAllAircrafts()

@@ -199,4 +199,30 @@ public class BattleTests
             server.Stop();
         }
     }
+
+    [Fact]
+    public void LobbyPreviewShowsTheHeroPetsAndBossOverAScrollingBackground()
+    {
+        Lobby lobby = TestGame.StartToLobby();
+        Transform background = BGScroller.Singleton.Background.transform;
+        float z = background.localPosition.z;
+        TestGame.Run(100);
+        Assert.True(background.localPosition.z < z);
+        // A drifting layer comes every 3 s.
+        Assert.True(UnityEngine.Object.FindObjectsOfType<BGLayer>().Length > 1);
+
+        // The armor panel's preview: the hero with its two wingmen.
+        lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, 50001, PetModel.MEIRENYU);
+        TestGame.Run(10);
+        SuperMan hero = UnityEngine.Object.FindObjectOfType<SuperMan>();
+        Assert.Equal(2, hero.Pet.Count);
+        Assert.True(hero.Pet.All(p => p.gameObject.activeInHierarchy));
+
+        // The boss panel's preview: the boss of the first sprite, firing its first order.
+        lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Boss, 90010, 0);
+        TestGame.Run(30);
+        Assert.False(hero.gameObject.activeSelf);
+        Assert.StartsWith("Boss_Prefab_90010", UnityEngine.Object.FindObjectOfType<Boss>().name);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Projectile>(), p => p.FactionId == 1);
+    }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -311,7 +312,9 @@ namespace UnityEngine
             if (type.IsSerializable && type.IsClass && !typeof(Delegate).IsAssignableFrom(type)
                 && (type.Namespace == null || !type.Namespace.StartsWith("System")))
             {
-                object copy = Activator.CreateInstance(type, true);
+                // A class with no parameterless constructor is made without one, as Unity does.
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : FormatterServices.GetUninitializedObject(type);
                 foreach (FieldInfo f in GetCopyFields(type))
                 {
                     object e;
