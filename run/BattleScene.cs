@@ -102,7 +102,10 @@ public static class BattleScene
             }
         }
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_KXSM", typeof(Bullet));
-        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_TXSM", typeof(Pop));
+        // The bubble grows to its target's size.
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_TXSM", typeof(Pop), go => go.AddComponent<TweenScale>());
+        // XXSM's bomb: five firing clones of the hero.
+        Prefab(AssetsManager.ResType.Armor, "Armor_Prefab_50005_Clone", typeof(Aircraft), go => Emitter("Armor/Emitter_XXSM_Clone").transform.parent = go.transform);
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_CXSM", typeof(Bullet_CXSM));
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_HXSM", typeof(BlackHole));
         foreach (int id in PetIds)

@@ -358,9 +358,16 @@ public class Boss : Aircraft
                 Type t = Type.GetType(abilityName);
                 if (t != null)
                 {
-                    EnemyAbility ability = (EnemyAbility)Activator.CreateInstance(t, this, (string)jd["Bullet"]);
-                    ability.ReconstructCrews(id);
-                    s.Ability = ability;
+                    // An actor holds one ability of a kind, with every level of its skill file:
+                    // the phases that name it share it.
+                    BasicAbility held;
+                    if (!mAbilityMap.TryGetValue(t, out held))
+                    {
+                        EnemyAbility ability = (EnemyAbility)Activator.CreateInstance(t, this, (string)jd["Bullet"]);
+                        ability.ReconstructCrews(id);
+                        held = ability;
+                    }
+                    s.Ability = (Ability)held;
                 }
                 else
                 {

@@ -825,6 +825,8 @@ public class GameScene
         sm.OnGameInitialize();
         sm.SetFaction(0);
         sm.SetRageDurationTime(5);
+        // The shield, a relay or a revive keeps the hero invincible this long.
+        sm.SetInvulnerableDurationTime(3f);
 
         List<AttackStateSchedule> schedules = new List<AttackStateSchedule>();
         string code = HeroCodes[Mathf.Clamp(hero, 0, HeroCodes.Length - 1)];
@@ -1336,7 +1338,7 @@ public class GameScene
     {
         if (mEnded)
         {
-            mEndTimer += Time.deltaTime;
+            mEndTimer += dt;
             if (mEndTimer > (mWon ? WinDelay : 0f))
             {
                 FillResult();

@@ -191,6 +191,9 @@ public class BattleTests
             topUp.Items.CardItems[0].Purchase();
             Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
             Assert.True(topUp.gameObject.activeSelf);
+            // A second order while the first settles is refused with a toast.
+            topUp.Items.CardItems[1].Purchase();
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text.StartsWith("其他订单还在结算中"));
             topUp.Close();
             Assert.Equal(1f, Scene.GameTimeScale);
         }

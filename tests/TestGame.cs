@@ -99,6 +99,9 @@ public static class TestGame
     {
         Reset(saveFolder, dataFolder, proxy);
         Assert.Equal(0, Program.Start(older, 9000));
+        // The one static initializer that reads the play area (BasicBossBehaviors) runs again now
+        // that the lobby has measured it, as its first use would in a new process.
+        typeof(BasicBossBehaviors).TypeInitializer.Invoke(null, null);
         return UnityEngine.Object.FindObjectOfType<Lobby>();
     }
 
