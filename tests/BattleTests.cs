@@ -50,6 +50,11 @@ public class BattleTests
     static void FightEasyStage(int stageId, string assets = null, string proxy = null)
     {
         TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+        FightEasyStage(stageId);
+    }
+
+    static void FightEasyStage(int stageId)
+    {
         StageInfo stage = (StageInfo)GameData.Singleton.EastStageContainer.StageList[stageId - 1];
         Battle.SetLevelName("Ep" + stageId.ToString("000"));
         GameData.Singleton.CurrentStage = stage;
@@ -66,7 +71,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void TutorialStageOfTwoWavesAndTwoKindsIsWonAndTheStoryMapOpensNext()
+    public void TutorialStageOfTwoWavesAndTwoKindsIsWonThenTheMapOpensAndTheNextBattleStartsAfresh()
     {
         StartStory();
         Assert.Equal("Ep000", Battle.LevelName);
@@ -79,6 +84,15 @@ public class BattleTests
         Assert.Equal(500f, Result.RoundAircraftScore);
         Assert.Equal(3, Result.RoundStars);
         Assert.True(KXTutorial.Singleton.IsEventFinished(180));
+
+        // The story button now opens the stage map; a stage fought from it starts from nothing.
+        UnityEngine.Object.FindObjectOfType<KXMainPanel>().Go2StoryMode();
+        TestGame.Run(5);
+        Assert.True(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
+        FightEasyStage(1);
+        Assert.Equal(BattleResultModel.Status.Normal, Result.BattleStatus);
+        Assert.Equal(0, Result.RoundKill);
+        Assert.Equal(0f, Result.RoundAircraftScore + Result.RoundGemScore);
     }
 
     [Fact]
