@@ -34,8 +34,8 @@ public class Battle : GameState
     }
 
     /// <summary>
-    /// Battle data paths relative to StreamingAssets, as BinaryReadNWrite reads them, e.g.
-    /// ("Scenes/Ep001", "a") → Scenes/Ep001.a.
+    /// Battle data lives under StreamingAssets; the name is relative to it, as BinaryReadNWrite
+    /// reads it, e.g. ("Scenes/Ep001", "a") → Scenes/Ep001.a.
     /// </summary>
     public static string MakeFileName(string name, string ext)
     {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -54,8 +53,9 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Forgets the engine's world and points it at the given data and save folders (new ones when
-    /// null), offline unless a proxy is given.
+    /// Forgets the engine's world and the game's static state, as a new process of the game starts,
+    /// and points it at the given data and save folders (new ones when null), offline unless a proxy
+    /// is given.
     /// </summary>
     public static void Reset(string saveFolder = null, string dataFolder = null, string proxy = null)
     {
@@ -64,22 +64,24 @@ public static class TestGame
         Environment.SetEnvironmentVariable("http_proxy", proxy);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", null);
         EngineHost.Reset();
-        ResetGameStatics();
+        ResetStatics();
     }
 
     /// <summary>
-    /// Forgets the game's static state (singletons, loaded tables, the lobby's next screen ...),
-    /// as a new process would: every static field of the game back to its default, then each
-    /// class's static initializer run again.
+    /// Clears every static field of the game's classes, then runs their static initializers again:
+    /// singletons, the config cache and the paths taken from the engine at start are made anew.
+    /// BasicBossBehaviors is left as it is: its initializer reads the battle's view size, so it may
+    /// run only at its first use.
     /// </summary>
-    static void ResetGameStatics()
+    static void ResetStatics()
     {
-        Type[] types = typeof(Game).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+        BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        Type[] types = Array.FindAll(typeof(Game).Assembly.GetTypes(), t => !t.ContainsGenericParameters && t != typeof(BasicBossBehaviors));
         foreach (Type t in types)
         {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            foreach (FieldInfo f in t.GetFields(statics))
             {
-                if (!f.IsLiteral && !f.IsInitOnly)
+                if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
                 {
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                 }
@@ -99,9 +101,6 @@ public static class TestGame
     {
         Reset(saveFolder, dataFolder, proxy);
         Assert.Equal(0, Program.Start(older, 9000));
-        // The one static initializer that reads the play area (BasicBossBehaviors) runs again now
-        // that the lobby has measured it, as its first use would in a new process.
-        typeof(BasicBossBehaviors).TypeInitializer.Invoke(null, null);
         return UnityEngine.Object.FindObjectOfType<Lobby>();
     }
 

@@ -5,8 +5,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -57,7 +57,9 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null)
+            // Only a value that is not an Object differs at once: a destroyed Object, which "==
+            // null", still equals itself (List.Remove and IndexOf find it).
+            if (ReferenceEquals(o, null) && other != null)
             {
                 return false;
             }
@@ -312,9 +314,10 @@ namespace UnityEngine
             if (type.IsSerializable && type.IsClass && !typeof(Delegate).IsAssignableFrom(type)
                 && (type.Namespace == null || !type.Namespace.StartsWith("System")))
             {
-                // A class with no parameterless constructor is made without one, as Unity does.
-                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true) : FormatterServices.GetUninitializedObject(type);
+                // A class without a parameterless constructor is made without running one.
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, Type.EmptyTypes, null);
+                object copy = ctor != null ? ctor.Invoke(null) : FormatterServices.GetUninitializedObject(type);
                 foreach (FieldInfo f in GetCopyFields(type))
                 {
                     object e;
