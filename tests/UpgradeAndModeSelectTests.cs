@@ -488,6 +488,8 @@ public class UpgradeAndModeSelectTests : IDisposable
         GameData.Singleton.CurrentGang.Count();
         PlayerInfo.Singleton.BossModeIsOpen = true;
         PlayerPrefs.SetInt("tutorial_event_430", 1);
+        // The main screen shows the fighter behind it before its boss button is tapped.
+        lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, GameData.Singleton.CurrentGang.ArmorM.Id, 0);
         Tap(((KXMainPanel)lobby.MainPanel).BossSprite.gameObject);
         return (KXBossSelectPanel)lobby.BossSelectPanel;
     }
