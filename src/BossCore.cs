@@ -121,10 +121,13 @@ public class Boss : Aircraft
     }
 
     /// <summary>
-    /// The boss's own behaviours drive it; the behaviours its path's nodes carry are an aircraft's.
+    /// The boss's own behaviours drive it: of a path node it takes the pace, not the behaviour an
+    /// aircraft would switch to.
     /// </summary>
     public override void OnNodeNotify(NPPath.Pt pt)
     {
+        mDisturbMovement = pt.Disturbance;
+        mPathVelocity = pt.Veloc;
     }
 
     /// <summary>

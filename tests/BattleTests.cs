@@ -5,9 +5,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Battles started as the lobby starts them: the story button (KXMainPanel.Go2StoryMode, the
-/// tutorial stage on a new save), the stage and boss panels' fight (their steps up to
-/// Game.SwitchSceneAsyncWaitSignal), then frames driven until the game is back in the lobby.
+/// Battles started as the lobby starts them: the story button (the tutorial stage on a new save),
+/// a stage of the story map or a boss of the boss panel and the fight button of their details;
+/// then frames driven until the game is back in the lobby.
 /// </summary>
 public class BattleTests
 {
@@ -38,30 +38,45 @@ public class BattleTests
         TestGame.RunUntil(() => Scene.mSuperMan != null && Scene.mSuperMan.BehaviorFSM.CurrentBehavior == BasicSuperManBehaviors.MOVE_ATTACK, 600);
     }
 
-    /// <summary>The story button of the lobby's main panel.</summary>
-    static void StartStory(string assets = null)
+    /// <summary>The story button of the lobby's main panel: the tutorial stage, or else the story map.</summary>
+    static void TapStory(Lobby lobby)
     {
-        TestGame.StartToLobby(dataFolder: assets);
-        UnityEngine.Object.FindObjectOfType<KXMainPanel>().Go2StoryMode();
+        UITap.Tap(lobby.MainPanel.transform.Find("Go2StoryMode").gameObject);
+        TestGame.Run(2);
+    }
+
+    /// <summary>An easy stage fought from the story map: the stage, then the fight button of its details.</summary>
+    static void FightEasyStage(Lobby lobby, int stageId)
+    {
+        TapStory(lobby);
+        KXStageSelectPanel map = (KXStageSelectPanel)lobby.StagePanel;
+        UITap.Tap(map.mScrollViews[0].GetComponentsInChildren<KXStageItem>().First(s => s.StageInfo.StageID == stageId).kxButton.gameObject);
+        TestGame.Run(2);
+        UITap.Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject);
         WaitForHeroInControl();
     }
 
-    /// <summary>What the stage panel's fight does for an easy stage (KXStageSelectPanel.Fight, FightAnimation).</summary>
+    /// <summary>A player past the tutorial battle fights an easy stage.</summary>
     static void FightEasyStage(int stageId, string assets = null, string proxy = null)
     {
-        TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
-        FightEasyStage(stageId);
+        Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+        PlayerPrefs.SetInt("tutorial_event_180", 1);
+        FightEasyStage(lobby, stageId);
     }
 
-    static void FightEasyStage(int stageId)
+    /// <summary>The game's servers serving the tables of the given Assets, as the proxy the game is pointed at.</summary>
+    static void Online(string assets, Action<string> test)
     {
-        StageInfo stage = (StageInfo)GameData.Singleton.EastStageContainer.StageList[stageId - 1];
-        Battle.SetLevelName("Ep" + stageId.ToString("000"));
-        GameData.Singleton.CurrentStage = stage;
-        GameScene.Singleton.OnGameUninitialize();
-        GameData.Singleton.ConsumeStamina(stage.RequiredStamina);
-        Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
-        WaitForHeroInControl();
+        GameServer server = new GameServer();
+        server.Start(Path.Combine(assets ?? TestGame.AssetsFolder, "StreamingAssets/CSV"), 0);
+        try
+        {
+            test("http://127.0.0.1:" + server.Port);
+        }
+        finally
+        {
+            server.Stop();
+        }
     }
 
     static void RunUntilLobby()
@@ -73,7 +88,9 @@ public class BattleTests
     [Fact]
     public void TutorialStageOfTwoWavesAndTwoKindsIsWonThenTheMapOpensAndTheNextBattleStartsAfresh()
     {
-        StartStory();
+        Lobby lobby = TestGame.StartToLobby();
+        TapStory(lobby);
+        WaitForHeroInControl();
         Assert.Equal("Ep000", Battle.LevelName);
 
         RunUntilLobby();
@@ -86,10 +103,8 @@ public class BattleTests
         Assert.True(KXTutorial.Singleton.IsEventFinished(180));
 
         // The story button now opens the stage map; a stage fought from it starts from nothing.
-        UnityEngine.Object.FindObjectOfType<KXMainPanel>().Go2StoryMode();
-        TestGame.Run(5);
-        Assert.True(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
-        FightEasyStage(1);
+        FightEasyStage(UnityEngine.Object.FindObjectOfType<Lobby>(), 1);
+        Assert.Equal("Ep001", Battle.LevelName);
         Assert.Equal(BattleResultModel.Status.Normal, Result.BattleStatus);
         Assert.Equal(0, Result.RoundKill);
         Assert.Equal(0f, Result.RoundAircraftScore + Result.RoundGemScore);
@@ -113,37 +128,47 @@ public class BattleTests
     public void BossChallengeIsWonThroughItsLifeBarsAndPhases()
     {
         // A boss of difficulty level 2 with 600 life: three bars of 200.
-        TestGame.StartToLobby(dataFolder: AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0"));
-        // The boss panel's fight (KXBossSelectPanel.BossFight) for the first boss, easy.
-        BossConfig bc = GameData.Singleton.BcContainer.ConfigList[0].DiffList[0];
-        GameData.Singleton.CurrentBC = bc;
-        Game._GameMode = Game.GameMode.BossMode;
-        GameScene.Singleton.OnGameUninitialize();
-        Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
-        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<BossWarning>() != null, 600);
+        string assets = AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0");
+        Online(assets, proxy =>
+        {
+            Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+            // A player with the boss mode open and a fighter of level 5, on the main screen.
+            PlayerInfo.Singleton.BossModeIsOpen = true;
+            PlayerPrefs.SetInt("tutorial_event_430", 1);
+            GameData.Singleton.CurrentGang.SetArmorLevel(5);
+            GameData.Singleton.CurrentGang.Count();
+            lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, GameData.Singleton.CurrentGang.ArmorM.Id, 0);
+            UITap.Tap(((KXMainPanel)lobby.MainPanel).BossSprite.gameObject);
+            TestGame.Run(2);
+            UITap.Tap(((KXBossSelectPanel)lobby.BossSelectPanel).ChallengeItems[0].ChallengeBtn.gameObject);
+            TestGame.Run(2);
+            UITap.Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject);
+            BossConfig bc = GameData.Singleton.CurrentBC;
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<BossWarning>() != null, 600);
 
-        Boss boss = null;
-        TestGame.RunUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss>()) != null, 300);
-        Assert.Equal("Boss_Prefab_" + bc.BossId, boss.name);
-        Boss.AttackState last = boss.attackState;
-        TestGame.RunUntil(() => boss.IsDead || (last = boss.attackState) < 0, 1200);
-        Assert.Equal(Boss.AttackState.attack3, last);
-        Assert.Equal(0, boss.lifebar.Index);
+            Boss boss = null;
+            TestGame.RunUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss>()) != null, 300);
+            Assert.Equal("Boss_Prefab_" + bc.BossId, boss.name);
+            Boss.AttackState last = boss.attackState;
+            TestGame.RunUntil(() => boss.IsDead || (last = boss.attackState) < 0, 1200);
+            Assert.Equal(Boss.AttackState.attack3, last);
+            Assert.Equal(0, boss.lifebar.Index);
 
-        RunUntilLobby();
+            RunUntilLobby();
 
-        Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
-        Assert.Equal(1, Result.RoundBossDeath);
-        Assert.Equal(5000f, Result.RoundBossScore);
+            Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
+            Assert.Equal(1, Result.RoundBossDeath);
+            Assert.Equal(5000f, Result.RoundBossScore);
+        });
     }
 
     [Fact]
     public void BombIsCastOnADoubleTapOnceAndPickUpsCount()
     {
-        TestGame.StartToLobby();
+        Lobby lobby = TestGame.StartToLobby();
         // One bomb in the player's stock, as a reward grants it.
         GameData.Singleton.MaterialPackage.CheckGoods(10006, 1, "test");
-        UnityEngine.Object.FindObjectOfType<KXMainPanel>().Go2StoryMode();
+        TapStory(lobby);
         WaitForHeroInControl();
         SuperMan hero = Scene.mSuperMan;
         Assert.Equal(1, hero.BombNum);
@@ -175,12 +200,10 @@ public class BattleTests
     [Fact]
     public void GiftPackPausesTheBattleAndTopUpsGoToBillingUnpaid()
     {
-        GameServer server = new GameServer();
-        server.Start(Path.Combine(TestGame.AssetsFolder, "StreamingAssets/CSV"), 0);
-        try
+        // Easy stage 1 drops a gift in its first wave; online, it offers popup 7.
+        Online(null, proxy =>
         {
-            // Easy stage 1 drops a gift in its first wave; online, it offers popup 7.
-            FightEasyStage(1, proxy: "http://127.0.0.1:" + server.Port);
+            FightEasyStage(1, proxy: proxy);
             KXGiftPackagePanel gift = Scene.mBattle.GiftPackagePanel;
             TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
             Assert.Equal(0f, Scene.GameTimeScale);
@@ -210,11 +233,7 @@ public class BattleTests
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text.StartsWith("其他订单还在结算中"));
             topUp.Close();
             Assert.Equal(1f, Scene.GameTimeScale);
-        }
-        finally
-        {
-            server.Stop();
-        }
+        });
     }
 
     [Fact]
