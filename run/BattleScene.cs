@@ -27,8 +27,12 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar", "BGLayer",
-        "Skillcutin_1", "Skillcutin_2", "Skillcutin_3", "Skillcutin_4", "Skillcutin_5" };
+        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar",
+        "Skillcutin_60001", "Skillcutin_60002", "Skillcutin_60003", "Skillcutin_60004", "Skillcutin_60005",
+        "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
+
+    /// <summary>The emitters the bosses' skill sets (EnemySkillSet/*.json) fire from.</summary>
+    static readonly string[] BossEmitters = { "Boss/Emitter_Boss_01", "Boss/Emitter_Boss_02", "Boss/Emitter_Turret" };
 
     /// <summary>
     /// The world both scenes show: the actor prefabs, the main camera over the play plane, the
@@ -74,6 +78,10 @@ public static class BattleScene
         Add(ChildAt(root, "player/Player_lifebar"), typeof(Lifebar));
         ChildAt(root, "player_damaged").AddComponent<TweenAlpha>();
         ChildAt(root, "damaged_white").AddComponent<TweenAlpha>();
+        // The whole screen takes the double tap that casts the hero's bomb.
+        GameObject tap = Child(root, "DoubleClick");
+        tap.AddComponent<BoxCollider>().size = new Vector3(Screen.width, Screen.height, 1f);
+        tap.AddComponent<DoubleClick>();
 
         Battle battle = (Battle)Add(Child(root, "Battle"), typeof(Battle));
         battle.ToastGo = (GameObject)Resources.Load(AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject) + "/Toast");
@@ -85,6 +93,16 @@ public static class BattleScene
         Child(battle.Settlement.Line, "num").AddComponent<UILabel>();
         battle.Settlement.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(battle.Settlement, "OnChick"));
         battle.SkillUse.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(battle.SkillUse, "SkillUseClick"));
+        battle.BattlePurchaseCoin.ForCoins = true;
+        foreach (BattlePurchasePanel panel in new[] { battle.BattlePurchase, battle.BattlePurchaseCoin })
+        {
+            // The three packs of GameData.DiamondList or CoinList.
+            panel.Items.CardItems = new List<KXPurchaseCardItem>();
+            for (int i = 0; i < 3; i++)
+            {
+                panel.Items.CardItems.Add((KXPurchaseCardItem)Add(Child(panel.Items.gameObject, "Card" + i), typeof(KXPurchaseCardItem)));
+            }
+        }
     }
 
     static void RegisterPrefabs()
@@ -99,7 +117,10 @@ public static class BattleScene
             }
         }
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_KXSM", typeof(Bullet));
-        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_TXSM", typeof(Pop));
+        // The bubble grows to its target's size.
+        Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_TXSM", typeof(Pop), go => go.AddComponent<TweenScale>());
+        // XXSM's bomb: five firing clones of the hero.
+        Prefab(AssetsManager.ResType.Armor, "Armor_Prefab_50005_Clone", typeof(Aircraft), go => Emitter("Armor/Emitter_XXSM_Clone").transform.parent = go.transform);
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_CXSM", typeof(Bullet_CXSM));
         Prefab(AssetsManager.ResType.Projectile, "Armor/Bomb_HXSM", typeof(BlackHole));
         foreach (int id in PetIds)
@@ -109,7 +130,8 @@ public static class BattleScene
             EmitterPrefab("Pet/Emitter_Pet_" + id + "_PUP");
         }
         Prefab(AssetsManager.ResType.Pet, "Pet_Prefab_Shield", typeof(PetShield));
-        Prefab(AssetsManager.ResType.Boss, "Warning_Prefab_86010", typeof(BossWarning));
+        // The warning banner plays its clip once and goes.
+        Prefab(AssetsManager.ResType.Boss, "Warning_Prefab_86010", typeof(BossWarning), go => go.GetComponentInChildren<SkeletonAnimation>().AnimationName = "Warning");
 
         // Enemies, their emitters and the bosses come from the loaded tables.
         EnemySettingContainer settings = GameData.Singleton.EnemySettingContainer;
@@ -120,7 +142,7 @@ public static class BattleScene
                 string name = (s.enemyID >= 90000 ? "Boss_Prefab_" : "Enemy_Prefab_") + s.enemyID;
                 if (s.enemyID >= 90000)
                 {
-                    Prefab(AssetsManager.ResType.Boss, name, s.enemyID / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss));
+                    Prefab(AssetsManager.ResType.Boss, name, s.enemyID / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss), BossValues);
                 }
                 else
                 {
@@ -138,6 +160,16 @@ public static class BattleScene
                 }
             }
         }
+        // The lobby's boss preview shows each boss by its sprite id (ArmorDemo.CreateBoss).
+        foreach (BossConfig boss in GameData.Singleton.BcContainer.ConfigList)
+        {
+            Prefab(AssetsManager.ResType.Boss, "Boss_Prefab_" + boss.SpriteNameEnd, boss.SpriteNameEnd / 10 == 9001 ? typeof(Boss_90019) : typeof(Boss), BossValues);
+        }
+        foreach (string emitter in BossEmitters)
+        {
+            EmitterPrefab(emitter);
+        }
+        Prefab(AssetsManager.ResType.Projectile, "Boss/Bullet_Rain", typeof(Bullet));
         foreach (KeyValuePair<int, Type> item in Items)
         {
             Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, ItemValues);
@@ -165,6 +197,14 @@ public static class BattleScene
         {
             go.rigidbody.useGravity = false;
             Child(go, "body").AddComponent<TweenAlpha>();
+        });
+        // A drifting background layer: one quad.
+        EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(AssetsManager.ResType.Effect) + "/BGLayer", () =>
+        {
+            GameObject go = new GameObject("BGLayer");
+            go.AddComponent<BGLayer>();
+            Child(go, "Quad").AddComponent<Renderer>();
+            return go;
         });
         Prefab(AssetsManager.ResType.UIObject, "Aircraft_lifebar", typeof(Lifebar));
         Prefab(AssetsManager.ResType.UIObject, "boss_lifebar", typeof(CurlyLifebar));
@@ -196,6 +236,27 @@ public static class BattleScene
         }
     }
 
+    /// <summary>A boss explodes in three sizes as it dies; the tank boss has a turning cabin.</summary>
+    static void BossValues(GameObject go)
+    {
+        Boss boss = go.GetComponent<Boss>();
+        boss.SmallDieEffect = "Eff_Boss_Die_Small";
+        boss.NormalDieEffect = "Eff_Boss_Die_Normal";
+        boss.DieEffect = "Eff_Boss_Die";
+        if (boss is Boss_90019)
+        {
+            Skeleton(Child(go, "cabin"), "Boss_TANKCabin");
+        }
+    }
+
+    /// <summary>A Spine skeleton with the data asset it would be given (art is blank).</summary>
+    static void Skeleton(GameObject go, string data)
+    {
+        SkeletonAnimation skeleton = go.AddComponent<SkeletonAnimation>();
+        skeleton.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+        skeleton.skeletonDataAsset.name = data + " SkeletonData";
+    }
+
     static void Prefab(AssetsManager.ResType type, string name, Type script, Action<GameObject> setup = null)
     {
         EngineHost.RegisterPrefab(AssetsManager.RestType2PathName(type) + "/" + name, () =>
@@ -205,7 +266,7 @@ public static class BattleScene
             if (typeof(Actor).IsAssignableFrom(script) || typeof(Projectile).IsAssignableFrom(script))
             {
                 go.AddComponent<BoxCollider>().isTrigger = true;
-                Child(go, "body").AddComponent<SkeletonAnimation>();
+                Skeleton(Child(go, "body"), name);
             }
             if (typeof(SuperMan).IsAssignableFrom(script) || typeof(Pet).IsAssignableFrom(script) || script == typeof(PetShield))
             {
@@ -265,7 +326,10 @@ public static class BattleScene
         return go;
     }
 
-    /// <summary>Adds the component; a game script gets a child for each unset widget field.</summary>
+    /// <summary>
+    /// Adds the component; a game script gets a child for each unset widget field, and its unset
+    /// strings are empty, as the inspector saves them.
+    /// </summary>
     static Component Add(GameObject go, Type type)
     {
         Component c = go.AddComponent(type);
@@ -276,6 +340,10 @@ public static class BattleScene
         foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             Type ft = f.FieldType;
+            if (ft == typeof(string) && f.GetValue(c) == null)
+            {
+                f.SetValue(c, string.Empty);
+            }
             if (f.DeclaringType.Assembly != typeof(Battle).Assembly || f.GetValue(c) != null || ft.IsAbstract
                 || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || typeof(Actor).IsAssignableFrom(ft)
                 || typeof(Projectile).IsAssignableFrom(ft) || ft == typeof(AudioSource))

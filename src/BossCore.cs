@@ -121,6 +121,16 @@ public class Boss : Aircraft
     }
 
     /// <summary>
+    /// The boss's own behaviours drive it: of a path node it takes the pace, not the behaviour an
+    /// aircraft would switch to.
+    /// </summary>
+    public override void OnNodeNotify(NPPath.Pt pt)
+    {
+        mDisturbMovement = pt.Disturbance;
+        mPathVelocity = pt.Veloc;
+    }
+
+    /// <summary>
     /// The boss stays where its entrance path ends.
     /// </summary>
     public override void OnPathEnd(GameObject g)
@@ -351,9 +361,16 @@ public class Boss : Aircraft
                 Type t = Type.GetType(abilityName);
                 if (t != null)
                 {
-                    EnemyAbility ability = (EnemyAbility)Activator.CreateInstance(t, this, (string)jd["Bullet"]);
-                    ability.ReconstructCrews(id);
-                    s.Ability = ability;
+                    // An actor holds one ability of a kind, with every level of its skill file:
+                    // the phases that name it share it.
+                    BasicAbility held;
+                    if (!mAbilityMap.TryGetValue(t, out held))
+                    {
+                        EnemyAbility ability = (EnemyAbility)Activator.CreateInstance(t, this, (string)jd["Bullet"]);
+                        ability.ReconstructCrews(id);
+                        held = ability;
+                    }
+                    s.Ability = (Ability)held;
                 }
                 else
                 {

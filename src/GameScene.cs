@@ -36,6 +36,9 @@ public class GameScene
 
     // Seconds from the win to the result, so a boss's death explosions can play out.
     private const float WinDelay = 4f;
+    // The tutorial stage KXMainPanel.Go2StoryMode starts until its event is finished.
+    private const string TutorialLevel = "Ep000";
+    private const int TutorialEvent = 180;
     // Seconds the hero stays down (no relay, sprint or revive) before the battle is lost.
     private const float FailDelay = 2f;
 
@@ -381,9 +384,10 @@ public class GameScene
         brm.RoundTime = brm.RoundDistance = 0;
         brm.RoundKill = brm.RoundDeath = brm.RoundBossDeath = brm.RoundResurrect = brm.RoundRescue = 0;
         brm.RoundShieldConsumed = brm.RoundBombConsumed = brm.RoundMaxCombo = brm.RoundHitCount = brm.BoxCount = 0;
+        brm.RoundBerserkCount = 0;
         brm.RoundStars = 0;
         brm.CurrentCombo = -1;
-        brm.RoundBossScore = 0f;
+        brm.RoundBossScore = brm.RoundAircraftScore = brm.RoundGemScore = 0f;
         brm.SettleCoinIncrease = brm.SettleExpIncrease = brm.SettleScoreIncrease = brm.KillBossScoreIncrease = 0f;
     }
 
@@ -400,8 +404,13 @@ public class GameScene
         }
     }
 
+    /// <summary>The hero and its pets; a hero spawning is the scene's hero (the lobby's preview too).</summary>
     public void OnPlayerActorSpawn(Aircraft ac)
     {
+        if (ac is SuperMan)
+        {
+            mSuperMan = (SuperMan)ac;
+        }
         if (!mPlayerActors.Contains(ac))
         {
             mPlayerActors.Add(ac);
@@ -474,8 +483,8 @@ public class GameScene
                 mPlayerActors[i].gameObject.SetActive(false);
             }
         }
+        // mSuperMan stays: a preview boss's entrance still tells the last hero to attack.
         mPlayerActors.Clear();
-        mSuperMan = null;
     }
 
     public void RemoveAllAircrafts()
@@ -743,6 +752,12 @@ public class GameScene
             info = new AircraftInfo();
         }
         ac.SetAircraftInfo(info);
+        Boss boss = ac as Boss;
+        if (boss != null)
+        {
+            // The skill set a story stage stored with the boss's info, else the boss's own file.
+            boss.OnLoadedJSON(key, info.EmitterSchedules ?? BinaryReadNWrite.ReadAsString(Battle.MakeFileName("EnemySkillSet/" + key, "json")));
+        }
         ac.SetDropInfo(a.mDropInfo != null ? a.mDropInfo : new ItemDropInfo());
         ac.ParameterId = a.mParameterId;
         ac.WaveIndex = a.mWaveIndex;
@@ -808,10 +823,16 @@ public class GameScene
             case 3: sm.SuperUlt = new HXSM_Boom_BlackHole(sm); break;
             default: sm.SuperUlt = new XXSM_Clone(sm); break;
         }
+        if (Gang != null)
+        {
+            sm.SuperUlt.SetForce(Gang.BombDamage);
+        }
         sm.mAttackStateArgs += OnHeroAttackState;
         sm.OnGameInitialize();
         sm.SetFaction(0);
         sm.SetRageDurationTime(5);
+        // The shield, a relay or a revive keeps the hero invincible this long.
+        sm.SetInvulnerableDurationTime(3f);
 
         List<AttackStateSchedule> schedules = new List<AttackStateSchedule>();
         string code = HeroCodes[Mathf.Clamp(hero, 0, HeroCodes.Length - 1)];
@@ -1150,7 +1171,8 @@ public class GameScene
         SuperManCollideWithItem c = (SuperManCollideWithItem)e;
         SuperMan sm = c.mSuperMan;
         Item item = c.mItem;
-        if (!InBattle || sm == null || item == null || !item.gameObject.activeSelf || sm.IsDead)
+        // Drops still fall to the hero while a won battle waits to leave.
+        if (!mInBattle || sm == null || item == null || !item.gameObject.activeSelf || sm.IsDead)
         {
             return;
         }
@@ -1187,6 +1209,12 @@ public class GameScene
                 break;
             case Item.ItemType.Box:
                 brm.BoxCount++;
+                break;
+            case Item.ItemType.Gift:
+                if (mBattle != null)
+                {
+                    mBattle.ShowGift(GameData.Singleton.PopContainer.GetPCById(((FreeGift)item).Pid));
+                }
                 break;
         }
         item.CreateAudio(sm);
@@ -1316,9 +1344,10 @@ public class GameScene
     {
         if (mEnded)
         {
-            mEndTimer += Time.deltaTime;
+            mEndTimer += dt;
             if (mEndTimer > (mWon ? WinDelay : 0f))
             {
+                FillResult();
                 mEnded = false;
                 mInBattle = false;
                 if (mBattle != null)
@@ -1357,14 +1386,25 @@ public class GameScene
         }
     }
 
-    /// <summary>Fills the result the lobby's result panel reads; the battle leaves after a delay.</summary>
+    /// <summary>The battle is decided; it leaves after a delay (see CheckEnd).</summary>
     private void EndBattle(bool success)
     {
         mEnded = true;
         mWon = success;
         mEndTimer = 0f;
+        Result.BattleStatus = success ? BattleResultModel.Status.Success : BattleResultModel.Status.Fail;
+        // Winning the tutorial stage finishes its tutorial event: the story mode then opens the stage map.
+        if (success && Battle.LevelName == TutorialLevel)
+        {
+            KXTutorial.Singleton.IsEventFinished(TutorialEvent, true);
+        }
+    }
+
+    /// <summary>The totals the lobby's result panel reads, with what was picked up until leaving.</summary>
+    private void FillResult()
+    {
+        bool success = mWon;
         BattleResultModel brm = Result;
-        brm.BattleStatus = success ? BattleResultModel.Status.Success : BattleResultModel.Status.Fail;
         brm.RoundTime = mBattleTime;
         brm.RoundTotalScore = (int)(brm.RoundAircraftScore + brm.RoundBossScore + brm.RoundGemScore);
         brm.RoundScore = brm.RoundTotalScore;

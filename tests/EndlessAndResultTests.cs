@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using CsvHelper;
 using UnityEngine;
 using Xunit;
@@ -118,10 +119,10 @@ public class EndlessAndResultTests : IDisposable
     public void StoryWinResultShowsTheRoundAndGrantsCoinsExpTheStageAndItsRecord()
     {
         string save = TestGame.NewFolder();
-        Start(save);
+        Lobby lobby = Start(save);
         StageInfo stage = EasyStage1();
         int coins = PlayerInfo.Singleton.TotalCoin;
-        Lobby lobby = Fight(stage);
+        lobby = FightEasyStage1(lobby);
         // The card flip comes first; Back leads to the result.
         Assert.Equal(Lobby.ROUND_REWARD.ToString(), Lobby.LocationName);
         lobby.Back();
@@ -132,7 +133,7 @@ public class EndlessAndResultTests : IDisposable
         Transform win = result.mStoryWinCount.transform;
         Assert.Equal(BattleResultModel.Status.Success, brm.BattleStatus);
         Assert.Equal(3, brm.RoundStars);
-        Assert.Equal("2/2", Label(win, "Result/KillEnemy/KillText"));
+        Assert.Equal(brm.RoundKill + "/" + brm.StageTotalEnemy, Label(win, "Result/KillEnemy/KillText"));
         Assert.Equal(brm.RoundTotalScore.ToString(), Label(win, "Score/Group/ScoreText"));
         Assert.Equal(brm.RoundTotalCoin.ToString(), Label(win, "Coin/Group/Text"));
         Assert.Equal(((int)brm.RoundExp).ToString(), Label(win, "Exp/Group/Text"));
@@ -154,8 +155,7 @@ public class EndlessAndResultTests : IDisposable
     [Fact]
     public void CardFlipGrantsTheFlippedCardShowsTheVipCardAndTakesAllOnlyWhenPaid()
     {
-        Start();
-        Lobby lobby = Fight(EasyStage1());
+        Lobby lobby = FightEasyStage1(Start());
         KXLotteryCardPanel cards = (KXLotteryCardPanel)lobby.RoundRewardPanel;
         KXLotteryCardItem[] items = cards.GoItems.GetComponentsInChildren<KXLotteryCardItem>();
         Assert.Equal(6, items.Length);
@@ -234,12 +234,67 @@ public class EndlessAndResultTests : IDisposable
     }
 
     [Fact]
+    public void BossWinResultGrantsTheRewardDoubledForVipAndSavesTheBossRecord()
+    {
+        // The first boss with 600 life, fought online (the boss panel reads the server time).
+        string assets = AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0");
+        GameServer server = new GameServer();
+        server.Start(Path.Combine(assets, "StreamingAssets/CSV"), 0);
+        try
+        {
+            string save = TestGame.NewFolder();
+            Lobby lobby = Start(save, assets, "http://127.0.0.1:" + server.Port);
+            // A player with the monthly card, the boss mode open and a fighter of level 5.
+            PlayerInfo.Singleton.PurchaseVipSuc();
+            PlayerInfo.Singleton.BossModeIsOpen = true;
+            PlayerPrefs.SetInt("tutorial_event_430", 1);
+            GameData.Singleton.CurrentGang.SetArmorLevel(5);
+            GameData.Singleton.CurrentGang.Count();
+            int coins = PlayerInfo.Singleton.TotalCoin;
+            // The fighter shows behind the main screen, as the lobby shows it, before the boss button.
+            lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, GameData.Singleton.CurrentGang.ArmorM.Id, 0);
+            Tap(((KXMainPanel)lobby.MainPanel).BossSprite.gameObject);
+            Tap(((KXBossSelectPanel)lobby.BossSelectPanel).ChallengeItems[0].ChallengeBtn.gameObject);
+            Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject, 0);
+            TestGame.RunUntil(() => GameScene.Singleton.mBattle != null, 300);
+            lobby = RunToLobby();
+
+            BossConfig bc = GameData.Singleton.CurrentBC;
+            BattleResultModel brm = GameData.Singleton.BattleResultModel;
+            Transform win = ((KXBattleResultPanel)lobby.BattleResultPanel).mBossWinCount.transform;
+            Assert.Equal(Lobby.BATTLE_RESULT.ToString(), Lobby.LocationName);
+            Assert.Equal(BattleResultModel.Status.Success, brm.BattleStatus);
+            Assert.Equal(10003, bc.RewardItem);
+            Assert.Equal(coins + bc.RewardQty * 2, PlayerInfo.Singleton.TotalCoin);
+            Assert.True(win.Find("ChallengeSuccess/Vip").gameObject.activeSelf);
+            TestGame.Run(45);
+            Assert.True(win.Find("Double").gameObject.activeSelf);
+            Assert.Equal("+" + bc.RewardQty * 2, Label(win, "Buttons/RewardIcon/RewardQty"));
+            Assert.Equal(new[] { (double)(int)brm.RoundTotalScore, brm.RoundTime }, new[] { (double)bc.BestScore, (double)bc.BestTime });
+
+            // Home: the main screen (online, a gift offer comes over it).
+            Tap(win.Find("Buttons/BackHome").gameObject);
+            Assert.Equal(KXUI.ShowV3X, lobby.MainPanel.transform.localPosition.x);
+            Assert.Equal(1, PlayerInfo.Singleton.TotalKillBoss);
+            NoExceptions();
+
+            // The boss record is saved: the next start reads it back.
+            Start(save, assets, "http://127.0.0.1:" + server.Port);
+            Assert.Equal(bc.BestScore, GameData.Singleton.BcContainer.ConfigList[0].DiffList[0].BestScore);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
     public void LostStoryBattleOffersTheUpgradesAndContinuesToTheStagesGrantingNothing()
     {
-        Lobby lobby = Start();
+        // Enemies of the first level hit as hard as they can: the hero falls.
+        Lobby lobby = Start(null, AssetsWith("Base-EnemyAtk.csv", "\r\n10.0,12.0,", "\r\n5000.0,5000.0,"));
         int coins = PlayerInfo.Singleton.TotalCoin;
-        // Hard stage 1 suggests far more combat power than the first fighter has: the hero falls.
-        lobby = Fight(GameData.Singleton.HardStageContainer.GetStageInfoByIndex(0));
+        lobby = FightEasyStage1(lobby);
         Assert.Equal(BattleResultModel.Status.Fail, GameData.Singleton.BattleResultModel.BattleStatus);
         KXDialogItemFast fail = lobby.LobbyDialog.CurrentChild.GetComponent<KXDialogItemFast>();
         Assert.Equal(Lobby.DIALOG + KXDialog.Style.UPGRADE_ARMOR_PET.ToString(), Lobby.LocationName);
@@ -248,16 +303,16 @@ public class EndlessAndResultTests : IDisposable
         Tap(fail.UpgradeGo.transform.Find("Left").gameObject);
         Assert.Equal(Lobby.STAGE_SELECT.ToString(), Lobby.LocationName);
         Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
-        Assert.Equal(0, PlayerInfo.Singleton.StageClearedHard);
+        Assert.Equal(0, PlayerInfo.Singleton.StageClearedEasy);
         NoExceptions();
     }
 
     // ---------------------------------------------------------------- helpers
 
     /// <summary>Starts the game into the lobby and from then on keeps the exceptions it logs.</summary>
-    private Lobby Start(string save = null)
+    private Lobby Start(string save = null, string assets = null, string proxy = null)
     {
-        Lobby lobby = TestGame.StartToLobby(save);
+        Lobby lobby = TestGame.StartToLobby(save, assets, proxy);
         mExceptions.Clear();
         EngineHost.Log = line =>
         {
@@ -267,6 +322,15 @@ public class EndlessAndResultTests : IDisposable
             }
         };
         return lobby;
+    }
+
+    /// <summary>A copy of Assets with a table's text replaced.</summary>
+    private static string AssetsWith(string table, string text, string with)
+    {
+        string assets = TestGame.CopyOfAssets();
+        string file = Path.Combine(assets, "StreamingAssets/CSV/" + table);
+        File.WriteAllText(file, File.ReadAllText(file).Replace(text, with));
+        return assets;
     }
 
     private static StageInfo EasyStage1()
@@ -311,17 +375,16 @@ public class EndlessAndResultTests : IDisposable
     }
 
     /// <summary>
-    /// A story stage started as the stage map's fight starts it (Ep001: one wave of two enemies),
-    /// run until the lobby is back.
+    /// Easy stage 1 (Ep001) fought from the story map by a player past the tutorial battle: the
+    /// stage, then the fight button of its details; run until the lobby is back.
     /// </summary>
-    private static Lobby Fight(StageInfo stage)
+    private static Lobby FightEasyStage1(Lobby lobby)
     {
-        Game._GameMode = Game.GameMode.Story;
-        Battle.SetLevelName("Ep001");
-        GameData.Singleton.CurrentStage = stage;
-        GameScene.Singleton.OnGameUninitialize();
-        GameData.Singleton.ConsumeStamina(stage.RequiredStamina);
-        Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
+        PlayerPrefs.SetInt("tutorial_event_180", 1);
+        Tap(lobby.MainPanel.transform.Find("Go2StoryMode").gameObject);
+        KXStageSelectPanel map = (KXStageSelectPanel)lobby.StagePanel;
+        Tap(Array.Find(map.mScrollViews[0].GetComponentsInChildren<KXStageItem>(), i => i.StageInfo.StageID == 1).kxButton.gameObject);
+        Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject, 0);
         TestGame.RunUntil(() => GameScene.Singleton.mBattle != null, 300);
         return RunToLobby();
     }

@@ -1,0 +1,268 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Battles started as the lobby starts them: the story button (the tutorial stage on a new save),
+/// a stage of the story map or a boss of the boss panel and the fight button of their details;
+/// then frames driven until the game is back in the lobby.
+/// </summary>
+public class BattleTests
+{
+    static BattleResultModel Result { get { return GameData.Singleton.BattleResultModel; } }
+
+    static GameScene Scene { get { return GameScene.Singleton; } }
+
+    /// <summary>A copy of Assets with each (table, old text, new text) replaced.</summary>
+    static string AssetsWith(params string[] edits)
+    {
+        string assets = TestGame.CopyOfAssets();
+        for (int i = 0; i < edits.Length; i += 3)
+        {
+            string file = Path.Combine(assets, "StreamingAssets/CSV/" + edits[i]);
+            File.WriteAllText(file, File.ReadAllText(file).Replace(edits[i + 1], edits[i + 2]));
+        }
+        return assets;
+    }
+
+    /// <summary>Enemies of the first difficulty level hit as hard as they can and live long.</summary>
+    static string StrongEnemies()
+    {
+        return AssetsWith("Base-EnemyAtk.csv", "\r\n10.0,12.0,", "\r\n5000.0,5000.0,", "Base-EnemyHP.csv", "\r\n50.0,80.0,", "\r\n5000.0,5000.0,");
+    }
+
+    /// <summary>Until the hero has control after its entrance (or has fallen before).</summary>
+    static void WaitForHeroInControl()
+    {
+        TestGame.RunUntil(() => Scene.mSuperMan != null
+            && (Scene.mSuperMan.BehaviorFSM.CurrentBehavior == BasicSuperManBehaviors.MOVE_ATTACK || Scene.mSuperMan.IsDead), 600);
+    }
+
+    /// <summary>The story button of the lobby's main panel: the tutorial stage, or else the story map.</summary>
+    static void TapStory(Lobby lobby)
+    {
+        UITap.Tap(lobby.MainPanel.transform.Find("Go2StoryMode").gameObject);
+        TestGame.Run(2);
+    }
+
+    /// <summary>An easy stage fought from the story map: the stage, then the fight button of its details.</summary>
+    static void FightEasyStage(Lobby lobby, int stageId)
+    {
+        TapStory(lobby);
+        KXStageSelectPanel map = (KXStageSelectPanel)lobby.StagePanel;
+        UITap.Tap(map.mScrollViews[0].GetComponentsInChildren<KXStageItem>().First(s => s.StageInfo.StageID == stageId).kxButton.gameObject);
+        TestGame.Run(2);
+        UITap.Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject);
+        WaitForHeroInControl();
+    }
+
+    /// <summary>A player past the tutorial battle fights an easy stage.</summary>
+    static void FightEasyStage(int stageId, string assets = null, string proxy = null)
+    {
+        Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+        PlayerPrefs.SetInt("tutorial_event_180", 1);
+        FightEasyStage(lobby, stageId);
+    }
+
+    /// <summary>The game's servers serving the tables of the given Assets, as the proxy the game is pointed at.</summary>
+    static void Online(string assets, Action<string> test)
+    {
+        GameServer server = new GameServer();
+        server.Start(Path.Combine(assets ?? TestGame.AssetsFolder, "StreamingAssets/CSV"), 0);
+        try
+        {
+            test("http://127.0.0.1:" + server.Port);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    /// <summary>Until the lobby is back with the screen it opens after the battle.</summary>
+    static void RunUntilLobby(int screen = Lobby.BATTLE_RESULT)
+    {
+        TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby), 2400);
+        Assert.Equal(screen, Lobby.UIID);
+    }
+
+    [Fact]
+    public void TutorialStageOfTwoWavesAndTwoKindsIsWonThenTheMapOpensAndTheNextBattleStartsAfresh()
+    {
+        Lobby lobby = TestGame.StartToLobby();
+        TapStory(lobby);
+        WaitForHeroInControl();
+        Assert.Equal("Ep000", Battle.LevelName);
+
+        // A story win opens the card flip first.
+        RunUntilLobby(Lobby.ROUND_REWARD);
+
+        Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
+        Assert.Equal(4, Result.RoundKill);
+        // Two of each kind: 100 and 150 points a kill (Mode00-EnemySettingEasy.csv).
+        Assert.Equal(500f, Result.RoundAircraftScore);
+        Assert.Equal(3, Result.RoundStars);
+        Assert.True(KXTutorial.Singleton.IsEventFinished(180));
+
+        // The story button now opens the stage map; a stage fought from it starts from nothing.
+        FightEasyStage(UnityEngine.Object.FindObjectOfType<Lobby>(), 1);
+        Assert.Equal("Ep001", Battle.LevelName);
+        Assert.Equal(BattleResultModel.Status.Normal, Result.BattleStatus);
+        Assert.Equal(0, Result.RoundKill);
+        Assert.Equal(0f, Result.RoundAircraftScore + Result.RoundGemScore);
+    }
+
+    [Fact]
+    public void StoryStageIsLostWhenTheHeroDies()
+    {
+        FightEasyStage(1, StrongEnemies());
+        int stamina = PlayerInfo.Singleton.CurStamina;
+
+        RunUntilLobby();
+
+        Assert.Equal(BattleResultModel.Status.Fail, Result.BattleStatus);
+        Assert.Equal(1, Result.RoundDeath);
+        Assert.Equal(0, Result.RoundStars);
+        Assert.Equal(100 - 5, stamina);
+    }
+
+    [Fact]
+    public void BossChallengeIsWonThroughItsLifeBarsAndPhases()
+    {
+        // A boss of difficulty level 2 with 600 life: three bars of 200.
+        string assets = AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0");
+        Online(assets, proxy =>
+        {
+            Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+            // A player with the boss mode open and a fighter of level 5, on the main screen.
+            PlayerInfo.Singleton.BossModeIsOpen = true;
+            PlayerPrefs.SetInt("tutorial_event_430", 1);
+            GameData.Singleton.CurrentGang.SetArmorLevel(5);
+            GameData.Singleton.CurrentGang.Count();
+            lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, GameData.Singleton.CurrentGang.ArmorM.Id, 0);
+            UITap.Tap(((KXMainPanel)lobby.MainPanel).BossSprite.gameObject);
+            TestGame.Run(2);
+            UITap.Tap(((KXBossSelectPanel)lobby.BossSelectPanel).ChallengeItems[0].ChallengeBtn.gameObject);
+            TestGame.Run(2);
+            UITap.Tap(lobby.LobbyDialog.BottomButtonUISprite.gameObject);
+            BossConfig bc = GameData.Singleton.CurrentBC;
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<BossWarning>() != null, 600);
+
+            Boss boss = null;
+            TestGame.RunUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss>()) != null, 300);
+            Assert.Equal("Boss_Prefab_" + bc.BossId, boss.name);
+            Boss.AttackState last = boss.attackState;
+            TestGame.RunUntil(() => boss.IsDead || (last = boss.attackState) < 0, 1200);
+            Assert.Equal(Boss.AttackState.attack3, last);
+            Assert.Equal(0, boss.lifebar.Index);
+
+            RunUntilLobby();
+
+            Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
+            Assert.Equal(1, Result.RoundBossDeath);
+            Assert.Equal(5000f, Result.RoundBossScore);
+        });
+    }
+
+    [Fact]
+    public void BombIsCastOnADoubleTapOnceAndPickUpsCount()
+    {
+        Lobby lobby = TestGame.StartToLobby();
+        // One bomb in the player's stock, as a reward grants it.
+        GameData.Singleton.MaterialPackage.CheckGoods(10006, 1, "test");
+        TapStory(lobby);
+        WaitForHeroInControl();
+        SuperMan hero = Scene.mSuperMan;
+        Assert.Equal(1, hero.BombNum);
+        GameObject screen = UnityEngine.Object.FindObjectOfType<DoubleClick>().gameObject;
+
+        UITap.Tap(screen);
+        UITap.Tap(screen);
+        TestGame.Run(5);
+
+        Assert.Equal(0, hero.BombNum);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalBomb);
+        Assert.Equal(1, Result.RoundBombConsumed);
+        Assert.True(Scene.Bombing);
+        Assert.NotNull(UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault(p => p.name == "Armor/Bomb_KXSM"));
+
+        // None left: a second double tap does nothing.
+        TestGame.Run(90);
+        UITap.Tap(screen);
+        UITap.Tap(screen);
+        TestGame.Run(5);
+        Assert.False(Scene.Bombing);
+        Assert.Equal(1, Result.RoundBombConsumed);
+        Assert.Equal(0, PlayerInfo.Singleton.TotalBomb);
+
+        // The stones the enemies drop fall to the hero.
+        TestGame.RunUntil(() => Result.RoundGemScore > 0, 900);
+    }
+
+    [Fact]
+    public void GiftPackPausesTheBattleAndTopUpsGoToBillingUnpaid()
+    {
+        // Easy stage 1 drops a gift in its first wave; online, it offers popup 7.
+        Online(null, proxy =>
+        {
+            FightEasyStage(1, proxy: proxy);
+            KXGiftPackagePanel gift = Scene.mBattle.GiftPackagePanel;
+            TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
+            Assert.Equal(0f, Scene.GameTimeScale);
+            int diamonds = PlayerInfo.Singleton.TotalDiamond;
+            Vector3 hero = Scene.mSuperMan.transform.position;
+            TestGame.Run(30);
+            Assert.Equal(hero, Scene.mSuperMan.transform.position);
+
+            gift.Purchase();
+            Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
+            while (gift.transform.localPosition.x == KXUI.ShowV3X)
+            {
+                gift.Close();
+            }
+            Assert.Equal(1f, Scene.GameTimeScale);
+
+            // The diamond top-up: its packs are paid with money, which is not paid.
+            BattlePurchasePanel topUp = Scene.mBattle.BattlePurchase;
+            topUp.Show();
+            Assert.Equal(0f, Scene.GameTimeScale);
+            TestGame.Run(310);
+            topUp.Items.CardItems[0].Purchase();
+            Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
+            Assert.True(topUp.gameObject.activeSelf);
+            // A second order while the first settles is refused with a toast.
+            topUp.Items.CardItems[1].Purchase();
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text.StartsWith("其他订单还在结算中"));
+            topUp.Close();
+            Assert.Equal(1f, Scene.GameTimeScale);
+        });
+    }
+
+    [Fact]
+    public void LobbyPreviewShowsTheHeroPetsAndBossOverAScrollingBackground()
+    {
+        Lobby lobby = TestGame.StartToLobby();
+        Transform background = BGScroller.Singleton.Background.transform;
+        float z = background.localPosition.z;
+        TestGame.Run(100);
+        Assert.True(background.localPosition.z < z);
+        // A drifting layer comes every 3 s.
+        Assert.True(UnityEngine.Object.FindObjectsOfType<BGLayer>().Length > 1);
+
+        // The armor panel's preview: the hero with its two wingmen.
+        lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, 50001, PetModel.MEIRENYU);
+        TestGame.Run(10);
+        SuperMan hero = UnityEngine.Object.FindObjectOfType<SuperMan>();
+        Assert.Equal(2, hero.Pet.Count);
+        Assert.True(hero.Pet.All(p => p.gameObject.activeInHierarchy));
+
+        // The boss panel's preview: the boss of the first sprite, firing its first order.
+        lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Boss, 90010, 0);
+        TestGame.Run(30);
+        Assert.False(hero.gameObject.activeSelf);
+        Assert.StartsWith("Boss_Prefab_90010", UnityEngine.Object.FindObjectOfType<Boss>().name);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Projectile>(), p => p.FactionId == 1);
+    }
+}
