@@ -307,7 +307,8 @@ public static class BattleScene
         return go;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    /// <summary>A child object at the parent's origin (also used by the other scene builders).</summary>
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;
@@ -316,9 +317,10 @@ public static class BattleScene
         return go;
     }
 
-    static GameObject ChildAt(GameObject go, string path)
+    /// <summary>The child at a path of names, made where missing.</summary>
+    internal static GameObject ChildAt(GameObject go, string path)
     {
-        foreach (string name in path.Split('/'))
+        foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
         {
             Transform t = go.transform.Find(name);
             go = t != null ? t.gameObject : Child(go, name);

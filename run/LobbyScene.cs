@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using static BattleScene;
 
 /// <summary>
 /// Unity's part of the lobby scene: the objects the scene and the lobby prefabs would hold. Every
@@ -250,26 +251,6 @@ public static class LobbyScene
         if (script != null)
         {
             Add(go, script);
-        }
-        return go;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        go.transform.localPosition = Vector3.zero;
-        go.transform.localScale = Vector3.one;
-        return go;
-    }
-
-    /// <summary>The child at a path of names, made where missing.</summary>
-    static GameObject ChildAt(GameObject go, string path)
-    {
-        foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-        {
-            Transform t = go.transform.Find(name);
-            go = t != null ? t.gameObject : Child(go, name);
         }
         return go;
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static BattleScene;
 
 /// <summary>
 /// Unity's part of the start scene: the Game object (kept across scenes, with its loading
@@ -48,12 +49,5 @@ public static class StartScene
         state.ErrorDialog = Child(root, "ErrorDialog");
         state.ErrorDialog.SetActive(false);
         return state;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
     }
 }
