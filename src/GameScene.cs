@@ -112,9 +112,11 @@ public class GameScene
 
     private BattleResultModel Result { get { return GameData.Singleton.BattleResultModel; } }
 
+    /// <summary>Pauses (0) or resumes (1) the battle from this moment on, this frame included.</summary>
     public void SetGameTimeScale(float scale)
     {
         mGameTimeScale = scale;
+        TimeDelta = Time.deltaTime * scale;
     }
 
     #region Lifecycle
@@ -1344,7 +1346,8 @@ public class GameScene
     {
         if (mEnded)
         {
-            mEndTimer += dt;
+            // TimeDelta: a pause that the battle's end brings up (the fail packs) holds it already.
+            mEndTimer += TimeDelta;
             if (mEndTimer > (mWon ? WinDelay : 0f))
             {
                 FillResult();
@@ -1393,6 +1396,12 @@ public class GameScene
         mWon = success;
         mEndTimer = 0f;
         Result.BattleStatus = success ? BattleResultModel.Status.Success : BattleResultModel.Status.Fail;
+        // A lost battle offers the fail packs (PopConfigContainer.GameFailConfig: the free coins by
+        // difficulty, then the full-price pack); the battle waits while they show.
+        if (!success && mBattle != null)
+        {
+            mBattle.ShowGift(GameData.Singleton.PopContainer.GameFailConfig);
+        }
         // Winning the tutorial stage finishes its tutorial event: the story mode then opens the stage map.
         if (success && Battle.LevelName == TutorialLevel)
         {

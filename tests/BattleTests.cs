@@ -115,10 +115,22 @@ public class BattleTests
     }
 
     [Fact]
-    public void StoryStageIsLostWhenTheHeroDies()
+    public void StoryStageIsLostWhenTheHeroDiesAndOffersTheFailPacks()
     {
         FightEasyStage(1, StrongEnemies());
         int stamina = PlayerInfo.Singleton.CurStamina;
+
+        // The fail packs pause the battle: the free coins of an easy stage first (the popup's
+        // sequence shows one pack), taken, and the battle goes on to the lobby.
+        KXGiftPackagePanel gift = Scene.mBattle.GiftPackagePanel;
+        TestGame.RunUntil(() => Scene.GameTimeScale == 0f, 2400);
+        Assert.Equal(BigGiftBag.COIN_GIFT, gift.gItem.GiftData.ProductId);
+        int coins = PlayerInfo.Singleton.TotalCoin;
+        TestGame.Run(30);
+        Assert.False(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
+        gift.Purchase();
+        Assert.Equal(coins + 100, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal(1f, Scene.GameTimeScale);
 
         RunUntilLobby();
 

@@ -391,6 +391,12 @@ public class EndlessAndResultTests : IDisposable
 
     private static Lobby RunToLobby()
     {
+        // A lost battle offers its fail packs first: all declined.
+        TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby) || GameScene.Singleton.GameTimeScale == 0f);
+        while (GameScene.Singleton.mBattle != null && GameScene.Singleton.GameTimeScale == 0f)
+        {
+            GameScene.Singleton.mBattle.GiftPackagePanel.Close();
+        }
         TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby));
         TestGame.Run(30);
         return UnityEngine.Object.FindObjectOfType<Lobby>();
