@@ -26,7 +26,6 @@ public class UIToggle : MonoBehaviour
 
     public int group;
     public bool startsActive;
-    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     private bool mIsActive;
     private bool mStartDone;
@@ -90,7 +89,6 @@ public class UIToggle : MonoBehaviour
             }
         }
         mIsActive = state;
-        EventDelegate.Execute(onChange);
     }
 }
 

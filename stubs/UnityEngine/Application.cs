@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Application (paths, reachability, platform, level loading and quitting,
-// answered from EngineHost's settings) and UnityEngine.AsyncOperation.
+// answered from EngineHost's settings).
 using System;
 using System.IO;
 
@@ -24,11 +24,6 @@ namespace UnityEngine
     public static class Application
     {
         internal static string msLoadedLevelName = "";
-
-        public static string dataPath
-        {
-            get { return EngineHost.DataPath; }
-        }
 
         public static string streamingAssetsPath
         {
@@ -76,34 +71,10 @@ namespace UnityEngine
             EngineHost.LoadScene(name);
         }
 
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            return EngineHost.LoadSceneAsync(name);
-        }
-
         public static void Quit()
         {
             EngineHost.QuitRequested = true;
             Debug.Log("Application.Quit");
-        }
-    }
-
-    // A level loading in the background: done at the first frame that finds allowSceneActivation true.
-    public sealed class AsyncOperation : YieldInstruction
-    {
-        internal bool mIsDone;
-        internal float mProgress;
-
-        public bool allowSceneActivation = true;
-
-        public bool isDone
-        {
-            get { return mIsDone; }
-        }
-
-        public float progress
-        {
-            get { return mProgress; }
         }
     }
 }

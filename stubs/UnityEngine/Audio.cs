@@ -12,9 +12,7 @@ namespace UnityEngine
         private bool mPlaying;
 
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
-        public bool mute;
 
         // True from Play until Stop.
         public bool isPlaying
@@ -36,6 +34,5 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static bool pause;
-        public static float volume = 1f;
     }
 }

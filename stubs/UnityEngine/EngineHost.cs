@@ -44,7 +44,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Func<GameObject>> msPrefabBuilders = new Dictionary<string, Func<GameObject>>();
         private static readonly Dictionary<string, GameObject> msPrefabs = new Dictionary<string, GameObject>();
         private static string msPendingScene;
-        private static AsyncOperation msPendingOperation;
 
         internal sealed class InvokeEntry
         {
@@ -133,7 +132,6 @@ namespace UnityEngine
             msPrefabs.Clear();
             Resources.msCache.Clear();
             msPendingScene = null;
-            msPendingOperation = null;
             msBuildingPrefab = false;
             msDeferActivation = false;
             QuitRequested = false;
@@ -203,18 +201,6 @@ namespace UnityEngine
                 return;
             }
             msPendingScene = name;
-            msPendingOperation = null;
-        }
-
-        internal static AsyncOperation LoadSceneAsync(string name)
-        {
-            LoadScene(name);
-            if (msPendingScene != name)
-            {
-                return null;
-            }
-            msPendingOperation = new AsyncOperation();
-            return msPendingOperation;
         }
 
         public static void SetKey(KeyCode key, bool down)
@@ -315,15 +301,8 @@ namespace UnityEngine
 
         private static void LoadPendingScene()
         {
-            if (msPendingOperation != null && !msPendingOperation.allowSceneActivation)
-            {
-                msPendingOperation.mProgress = 0.9f;
-                return;
-            }
             string name = msPendingScene;
-            AsyncOperation operation = msPendingOperation;
             msPendingScene = null;
-            msPendingOperation = null;
             foreach (GameObject go in msObjects.ToArray())
             {
                 if (!go.mDestroyed && go.transform.mParent == null && !go.mDontDestroyOnLoad)
@@ -347,11 +326,6 @@ namespace UnityEngine
                 {
                     RefreshTree(go);
                 }
-            }
-            if (operation != null)
-            {
-                operation.mProgress = 1f;
-                operation.mIsDone = true;
             }
         }
 

@@ -18,11 +18,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public float xMin { get { return x; } }
-        public float yMin { get { return y; } }
-        public float xMax { get { return x + width; } }
-        public float yMax { get { return y + height; } }
-
         public void Set(float x, float y, float width, float height)
         {
             this.x = x;
@@ -50,7 +45,6 @@ namespace UnityEngine
 
         public Vector3 center { get { return mCenter; } set { mCenter = value; } }
         public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
-        public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
         public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
 
@@ -106,11 +100,6 @@ namespace UnityEngine
         public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
         public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
 
-        public Vector3 GetPoint(float distance)
-        {
-            return mOrigin + mDirection * distance;
-        }
-
         public override string ToString()
         {
             return string.Format("Origin: {0}, Dir: {1}", mOrigin, mDirection);
@@ -146,11 +135,6 @@ namespace UnityEngine
                 return -1;
             }
             return System.Array.IndexOf(sNames, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < sNames.Length ? sNames[layer] : "";
         }
     }
 }

@@ -137,10 +137,6 @@ namespace UnityEngine
             {
                 return ((Coroutine)mWait).mDone;
             }
-            if (mWait is AsyncOperation)
-            {
-                return ((AsyncOperation)mWait).isDone;
-            }
             return true;
         }
 

@@ -44,11 +44,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return mInstanceID;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";

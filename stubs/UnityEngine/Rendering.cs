@@ -19,16 +19,6 @@ namespace UnityEngine
 
         public int sortingOrder;
 
-        public Material sharedMaterial
-        {
-            get { return mSharedMaterial; }
-            set
-            {
-                mSharedMaterial = value;
-                mMaterial = null;
-            }
-        }
-
         // As in Unity, the first read makes this renderer its own copy of the shared material, so a
         // change through it does not reach other renderers (a clone of this object copies the
         // reference, so the owner is checked too).
@@ -71,8 +61,6 @@ namespace UnityEngine
         public float startWidth = 1f;
         public float endWidth = 1f;
 
-        public int positionCount { get { return mPositions.Length; } }
-
         public void SetVertexCount(int count)
         {
             System.Array.Resize(ref mPositions, count < 0 ? 0 : count);
@@ -86,11 +74,6 @@ namespace UnityEngine
                 return;
             }
             mPositions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return mPositions[index];
         }
 
         public void SetWidth(float start, float end)
@@ -124,12 +107,6 @@ namespace UnityEngine
         public void SetFloat(string propertyName, float value)
         {
             mFloats[propertyName] = value;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            return mFloats.TryGetValue(propertyName, out value) ? value : 0f;
         }
     }
 

@@ -1,20 +1,15 @@
-// Stands in for UnityEngine.Rigidbody: holds its settings, and PhysicsWorld moves a non-kinematic body
-// by its velocity (and gravity when useGravity) every frame.
+// Stands in for UnityEngine.Rigidbody: holds its settings, and PhysicsWorld moves the body by its
+// velocity (and gravity when useGravity) every frame.
 namespace UnityEngine
 {
     public class Rigidbody : Component
     {
         public Vector3 velocity = Vector3.zero;
-        public bool isKinematic;
         public bool useGravity = true;
 
         // One frame of motion: gravity changes the velocity, the velocity moves the object.
         internal void Integrate(float dt)
         {
-            if (isKinematic)
-            {
-                return;
-            }
             if (useGravity)
             {
                 velocity += Physics.gravity * dt;

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Screen: the display size, 1280 x 720 unless SCREEN_WIDTH / SCREEN_HEIGHT say
-// otherwise (read at first use) or the host calls SetResolution.
+// otherwise (read at first use).
 using System;
 
 namespace UnityEngine
@@ -31,12 +31,6 @@ namespace UnityEngine
                 }
                 return mHeight;
             }
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            mWidth = width;
-            mHeight = height;
         }
 
         private static int FromEnvironment(string name, int fallback)

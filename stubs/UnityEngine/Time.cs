@@ -1,5 +1,4 @@
-// Stands in for UnityEngine.Time: the frame clock, advanced by EngineHost.Step. realtimeSinceStartup
-// is the sum of the hosts' unscaled frame times, so it moves with the frames as the other clocks do.
+// Stands in for UnityEngine.Time: the frame clock, advanced by EngineHost.Step.
 namespace UnityEngine
 {
     public static class Time
@@ -8,8 +7,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -20,14 +17,12 @@ namespace UnityEngine
 
         internal static void BeginFrame(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * msTimeScale;
         }
 
         internal static void EndFrame()
         {
             time += deltaTime;
-            realtimeSinceStartup += unscaledDeltaTime;
             frameCount++;
         }
 
@@ -35,8 +30,6 @@ namespace UnityEngine
         {
             time = 0f;
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
-            realtimeSinceStartup = 0f;
             frameCount = 0;
             msTimeScale = 1f;
         }
