@@ -12,7 +12,6 @@ namespace UnityEngine
         private bool mPlaying;
 
         public AudioClip clip;
-        public bool loop;
 
         // True from Play until Stop.
         public bool isPlaying

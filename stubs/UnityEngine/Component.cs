@@ -37,11 +37,6 @@ namespace UnityEngine
             return mGameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return mGameObject.GetComponentInParent<T>();
-        }
-
         // Unity's old shortcuts to the first component of a kind on the same object.
         public Collider collider
         {
@@ -51,11 +46,6 @@ namespace UnityEngine
         public Renderer renderer
         {
             get { return mGameObject.renderer; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return mGameObject.rigidbody; }
         }
 
         public ParticleSystem particleSystem

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.ParticleSystem. Nothing is emitted; it holds its settings and whether it plays.
+// Stands in for UnityEngine.ParticleSystem. Nothing is emitted; it holds its settings and whether it was played.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -8,20 +8,9 @@ namespace UnityEngine
         public float startSize = 1f;
         public float startSpeed = 5f;
 
-        // True from Play until Stop.
-        public bool isPlaying
-        {
-            get { return mPlaying; }
-        }
-
         public void Play()
         {
             mPlaying = true;
-        }
-
-        public void Stop()
-        {
-            mPlaying = false;
         }
     }
 }

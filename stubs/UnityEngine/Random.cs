@@ -1,14 +1,9 @@
-// Stands in for UnityEngine.Random: the game's random numbers, over System.Random (seed sets it anew).
+// Stands in for UnityEngine.Random: the game's random numbers, over System.Random.
 namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random msRandom = new System.Random();
-
-        public static int seed
-        {
-            set { msRandom = new System.Random(value); }
-        }
+        private static readonly System.Random msRandom = new System.Random();
 
         // Both ends included.
         public static float Range(float min, float max)

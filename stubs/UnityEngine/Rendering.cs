@@ -6,16 +6,9 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private bool mEnabled = true;
         private Material mSharedMaterial;
         private Material mMaterial;
         private Renderer mMaterialOwner;
-
-        public bool enabled
-        {
-            get { return mEnabled; }
-            set { mEnabled = value; }
-        }
 
         public int sortingOrder;
 

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.TextAsset: a text or binary file that Resources.Load hands back.
+// Stands in for UnityEngine.TextAsset: a file that Resources.Load hands back, read as UTF-8 text.
 using System.Text;
 
 namespace UnityEngine
@@ -6,11 +6,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] mBytes;
-
-        public TextAsset(string text)
-        {
-            mBytes = Encoding.UTF8.GetBytes(text ?? "");
-        }
 
         public TextAsset(byte[] bytes)
         {
@@ -20,11 +15,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(mBytes); }
-        }
-
-        public byte[] bytes
-        {
-            get { return mBytes; }
         }
 
         public override string ToString()

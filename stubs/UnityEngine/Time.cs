@@ -3,21 +3,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        private static float msTimeScale = 1f;
-
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
 
-        public static float timeScale
-        {
-            get { return msTimeScale; }
-            set { msTimeScale = value < 0f ? 0f : value; }
-        }
-
         internal static void BeginFrame(float dt)
         {
-            deltaTime = dt * msTimeScale;
+            deltaTime = dt;
         }
 
         internal static void EndFrame()
@@ -31,7 +23,6 @@ namespace UnityEngine
             time = 0f;
             deltaTime = 0f;
             frameCount = 0;
-            msTimeScale = 1f;
         }
     }
 }

@@ -69,11 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public Transform root
-        {
-            get { return mParent == null ? this : mParent.root; }
-        }
-
         public int childCount
         {
             get { return mChildren.Count; }
@@ -155,11 +150,6 @@ namespace UnityEngine
             set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-        }
-
         public Vector3 lossyScale
         {
             get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
@@ -168,16 +158,6 @@ namespace UnityEngine
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
         }
 
         // ---------------------------------------------------------------- conversions and motion

@@ -118,11 +118,6 @@ namespace UnityEngine
             get { return mIsDone ? mError : null; }
         }
 
-        public byte[] bytes
-        {
-            get { return mIsDone ? mBytes : new byte[0]; }
-        }
-
         // The bytes as UTF-8 (a byte order mark dropped).
         public string text
         {
