@@ -1,6 +1,6 @@
 // Stand-in for NGUI's input controls: UIButton, UIToggle, UIProgressBar, UISlider and
-// UIEventListener. They react to the OnPress/OnClick/OnDrag messages that UITap sends, as
-// UICamera sends them in NGUI.
+// UIEventListener. UIButton and UIEventListener react to the OnPress/OnClick/OnDrag messages that
+// UITap sends, as UICamera sends them in NGUI.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,78 +18,11 @@ public class UIButton : MonoBehaviour
 }
 
 /// <summary>
-/// A check box; toggles of the same non-zero group act as radio buttons, one of them on.
+/// A check box. The game only finds it and switches it off (nothing reads its state or listens to
+/// it), so it holds nothing of its own.
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
-    private static List<UIToggle> msList = new List<UIToggle>();
-
-    public int group;
-    public bool startsActive;
-
-    private bool mIsActive;
-    private bool mStartDone;
-
-    public bool value
-    {
-        get { return mStartDone ? mIsActive : startsActive; }
-        set
-        {
-            if (!mStartDone)
-            {
-                startsActive = value;
-            }
-            else if (group == 0 || value)
-            {
-                Set(value);
-            }
-        }
-    }
-
-    void OnEnable()
-    {
-        msList.Add(this);
-    }
-
-    void OnDisable()
-    {
-        msList.Remove(this);
-    }
-
-    void Start()
-    {
-        mIsActive = !startsActive;
-        mStartDone = true;
-        Set(startsActive);
-    }
-
-    void OnClick()
-    {
-        if (enabled)
-        {
-            value = !value;
-        }
-    }
-
-    private void Set(bool state)
-    {
-        if (mIsActive == state)
-        {
-            return;
-        }
-        if (group != 0 && state)
-        {
-            for (int i = 0; i < msList.Count; ++i)
-            {
-                UIToggle other = msList[i];
-                if (other != this && other != null && other.group == group)
-                {
-                    other.Set(false);
-                }
-            }
-        }
-        mIsActive = state;
-    }
 }
 
 public class UIProgressBar : MonoBehaviour

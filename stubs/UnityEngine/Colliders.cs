@@ -131,11 +131,8 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 n = Vector3.zero;
-            n[enterAxis] = d[enterAxis] > 0f ? -1f : 1f;
             hit.distance = tEnter;
             hit.point = origin + direction * tEnter;
-            hit.normal = rot * n;
             hit.collider = this;
             return true;
         }
@@ -204,7 +201,6 @@ namespace UnityEngine
             }
             hit.distance = t;
             hit.point = origin + direction * t;
-            hit.normal = (hit.point - c).normalized;
             hit.collider = this;
             return true;
         }
