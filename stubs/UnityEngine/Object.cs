@@ -103,32 +103,17 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Instantiate
 
-        public static Object Instantiate(Object original)
-        {
-            return InstantiateCore(original, null, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return InstantiateCore(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return InstantiateCore(original, parent, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return InstantiateCore(original, parent, true, position, rotation);
+            return InstantiateCore(original, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)InstantiateCore(original, null, false, Vector3.zero, Quaternion.identity);
+            return (T)InstantiateCore(original, false, Vector3.zero, Quaternion.identity);
         }
 
-        private static Object InstantiateCore(Object original, Transform parent, bool setPose, Vector3 position, Quaternion rotation)
+        private static Object InstantiateCore(Object original, bool setPose, Vector3 position, Quaternion rotation)
         {
             if (!original)
             {
@@ -157,16 +142,10 @@ namespace UnityEngine
                 CopyFields(src, (Component)map[src], map);
             }
 
+            // The clone is a root object placed where the original is in the world.
             Transform t = root.transform;
-            if (parent != null)
-            {
-                t.SetParentRaw(parent);
-            }
-            else
-            {
-                t.mLocalPosition = srcGo.transform.position;
-                t.mLocalRotation = srcGo.transform.rotation;
-            }
+            t.mLocalPosition = srcGo.transform.position;
+            t.mLocalRotation = srcGo.transform.rotation;
             if (setPose)
             {
                 t.position = position;
