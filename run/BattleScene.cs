@@ -27,7 +27,7 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_Item_Rush", "Eff_CloudWall", "Eff_UI_SpeedLine", "Eff_Audio", "Rescue_Bar",
+        "Eff_CloudWall", "Eff_Audio", "Rescue_Bar",
         "Skillcutin_60001", "Skillcutin_60002", "Skillcutin_60003", "Skillcutin_60004", "Skillcutin_60005",
         "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
 

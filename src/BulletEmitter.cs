@@ -17,11 +17,6 @@ public class BulletEmitter : Emitter
 
     private int mEmitCount;
 
-    public override EmitterType GetEmitterType()
-    {
-        return EmitterType.Bullet;
-    }
-
     public override void Initialize(bool resetTimer = true)
     {
         mEmitCount = 0;

@@ -3,17 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// Prefabs loaded ahead of a battle and handed out as active instances. AddLoadTask queues a load
-/// that AssetsManager.UpdateTasks runs on a later frame; IsDone tells when none is pending.
+/// that AssetsManager.UpdateTasks runs on a later frame.
 /// </summary>
 public class GamePreload
 {
     private Dictionary<string, GameObject> mPrefabs = new Dictionary<string, GameObject>();
     private HashSet<string> mPending = new HashSet<string>();
-
-    public bool IsDone
-    {
-        get { return mPending.Count == 0; }
-    }
 
     public void AddLoadTask(string name, AssetsManager.ResType t)
     {
