@@ -35,15 +35,9 @@ namespace UnityEngine
             mExtents = size * 0.5f;
         }
 
-        public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
-        public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            mExtents = (max - min) * 0.5f;
-            mCenter = min + mExtents;
-        }
+        public Vector3 size { get { return mExtents * 2f; } }
+        public Vector3 min { get { return mCenter - mExtents; } }
+        public Vector3 max { get { return mCenter + mExtents; } }
 
         public bool Intersects(Bounds other)
         {
@@ -68,8 +62,8 @@ namespace UnityEngine
             mDirection = direction.normalized;
         }
 
-        public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
-        public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
+        public Vector3 origin { get { return mOrigin; } }
+        public Vector3 direction { get { return mDirection; } }
 
         public override string ToString()
         {

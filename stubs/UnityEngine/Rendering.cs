@@ -12,9 +12,9 @@ namespace UnityEngine
 
         public int sortingOrder;
 
-        // As in Unity, the first read makes this renderer its own copy of the shared material, so a
-        // change through it does not reach other renderers (a clone of this object copies the
-        // reference, so the owner is checked too).
+        // As in Unity, the first read makes this renderer its own copy of the shared material (for a
+        // clone, the material of the renderer it was cloned from), so a change through it does not
+        // reach other renderers (a clone copies the reference, so the owner is checked too).
         public Material material
         {
             get
@@ -26,12 +26,6 @@ namespace UnityEngine
                     mSharedMaterial = mMaterial;
                 }
                 return mMaterial;
-            }
-            set
-            {
-                mSharedMaterial = value;
-                mMaterial = value;
-                mMaterialOwner = this;
             }
         }
 
