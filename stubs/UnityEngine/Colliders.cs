@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Collider, BoxCollider and SphereCollider: shapes placed by their transform,
+// Stands in for UnityEngine.Collider and BoxCollider: boxes placed by their transform,
 // which Physics queries and PhysicsWorld's trigger pass test against.
 using System;
 
@@ -133,74 +133,6 @@ namespace UnityEngine
             }
             hit.distance = tEnter;
             hit.point = origin + direction * tEnter;
-            hit.collider = this;
-            return true;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-
-        internal Vector3 WorldCenter
-        {
-            get { return transform.TransformPoint(center); }
-        }
-
-        // The sphere grows with the largest axis of the scale, as Unity's does.
-        internal float WorldRadius
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return Math.Abs(radius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            }
-        }
-
-        internal override Bounds WorldBounds()
-        {
-            float r = WorldRadius;
-            return new Bounds(WorldCenter, new Vector3(r, r, r) * 2f);
-        }
-
-        internal override Vector3 ClosestPoint(Vector3 p)
-        {
-            Vector3 c = WorldCenter;
-            float r = WorldRadius;
-            Vector3 d = p - c;
-            if (d.sqrMagnitude <= r * r)
-            {
-                return p;
-            }
-            return c + d.normalized * r;
-        }
-
-        internal override bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out RaycastHit hit)
-        {
-            hit = new RaycastHit();
-            Vector3 c = WorldCenter;
-            float r = WorldRadius;
-            Vector3 oc = origin - c;
-            float b = Vector3.Dot(oc, direction);
-            float k = Vector3.Dot(oc, oc) - r * r;
-            // A ray that starts inside the sphere does not hit it.
-            if (k <= 0f)
-            {
-                return false;
-            }
-            float disc = b * b - k;
-            if (disc < 0f)
-            {
-                return false;
-            }
-            float t = -b - (float)Math.Sqrt(disc);
-            if (t < 0f || t > maxDistance)
-            {
-                return false;
-            }
-            hit.distance = t;
-            hit.point = origin + direction * t;
             hit.collider = this;
             return true;
         }

@@ -6,9 +6,9 @@
 //                                                    passing the argument when the method takes one
 //   EngineHost.QuitRequested                        set by Application.Quit
 // Frame order (Step): scene load if pending, Start for new behaviours, Update, coroutines, Invoke,
-// PhysicsWorld.Step (triggers and collisions), LateUpdate, WaitForEndOfFrame coroutines, the destroy
-// queue; then Time advances. While a scene builder runs, Awake/OnEnable of its objects wait until it
-// returns (as Unity's after a scene load), so a builder may set the fields the inspector would.
+// PhysicsWorld.Step (triggers and collisions), LateUpdate, the destroy queue; then Time advances.
+// While a scene builder runs, Awake/OnEnable of its objects wait until it returns (as Unity's after a
+// scene load), so a builder may set the fields the inspector would.
 // Objects built by a prefab builder are templates: out of the scene, their scripts never run.
 // An http:// WWW that a coroutine waits on is given up to 20 s of real time at the frame it is
 // checked, so network answers arrive within one frame of the game's time.
@@ -281,7 +281,7 @@ namespace UnityEngine
                     Call(mb, "Update");
                 }
             }
-            RunCoroutines(false);
+            RunCoroutines();
             RunInvokes();
             PhysicsWorld.Step();
             foreach (MonoBehaviour mb in msBehaviours.ToArray())
@@ -291,7 +291,6 @@ namespace UnityEngine
                     Call(mb, "LateUpdate");
                 }
             }
-            RunCoroutines(true);
             RunDestroyQueue();
             Input.EndFrame();
             Time.EndFrame();
@@ -329,11 +328,11 @@ namespace UnityEngine
             }
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             foreach (Coroutine c in msCoroutines.ToArray())
             {
-                if (c.IsReady(endOfFrame))
+                if (c.IsReady())
                 {
                     c.Run();
                 }

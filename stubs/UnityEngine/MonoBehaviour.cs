@@ -86,10 +86,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     // A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what the top
     // one waits for.
     public sealed class Coroutine : YieldInstruction
@@ -109,17 +105,12 @@ namespace UnityEngine
             mStack.Push(routine);
         }
 
-        // endOfFrame: the pass after LateUpdate, for WaitForEndOfFrame. Everything else resumes in a
-        // later frame than the one it yielded in.
-        internal bool IsReady(bool endOfFrame)
+        // A coroutine resumes in a later frame than the one it yielded in.
+        internal bool IsReady()
         {
-            if (mDone || (mWait is WaitForEndOfFrame) != endOfFrame)
+            if (mDone)
             {
                 return false;
-            }
-            if (endOfFrame)
-            {
-                return true;
             }
             if (Time.frameCount <= mYieldFrame)
             {

@@ -159,19 +159,9 @@ namespace UnityEngine
             }
         }
 
-        // Spheres are tested exactly against spheres and boxes; two boxes by their world bounds.
+        // Two boxes overlap when their world bounds do.
         private static bool Overlaps(Collider a, Collider b)
         {
-            SphereCollider sa = a as SphereCollider;
-            if (!ReferenceEquals(sa, null))
-            {
-                return b.OverlapsSphere(sa.WorldCenter, sa.WorldRadius);
-            }
-            SphereCollider sb = b as SphereCollider;
-            if (!ReferenceEquals(sb, null))
-            {
-                return a.OverlapsSphere(sb.WorldCenter, sb.WorldRadius);
-            }
             return a.bounds.Intersects(b.bounds);
         }
     }
