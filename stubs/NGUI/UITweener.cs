@@ -10,7 +10,6 @@ public abstract class UITweener : MonoBehaviour
     {
         Once,
         Loop,
-        PingPong,
     }
 
     public Style style = Style.Once;
@@ -18,7 +17,6 @@ public abstract class UITweener : MonoBehaviour
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private float mFactor;
-    private float mDirection = 1f;
 
     protected virtual void Start()
     {
@@ -28,30 +26,13 @@ public abstract class UITweener : MonoBehaviour
     protected void Update()
     {
         float delta = (duration > 0f) ? Time.deltaTime / duration : 1000f;
-        mFactor += mDirection * delta;
-        if (style == Style.Loop)
+        mFactor += delta;
+        if (style == Style.Loop && mFactor > 1f)
         {
-            if (mFactor > 1f)
-            {
-                mFactor -= Mathf.Floor(mFactor);
-            }
-        }
-        else if (style == Style.PingPong)
-        {
-            if (mFactor > 1f)
-            {
-                mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-                mDirection = -mDirection;
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor = -mFactor;
-                mFactor -= Mathf.Floor(mFactor);
-                mDirection = -mDirection;
-            }
+            mFactor -= Mathf.Floor(mFactor);
         }
 
-        if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
+        if (style == Style.Once && (duration == 0f || mFactor > 1f))
         {
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
@@ -88,17 +69,16 @@ public abstract class UITweener : MonoBehaviour
 
     public void PlayForward()
     {
-        mDirection = 1f;
         enabled = true;
         Update();
     }
 
     /// <summary>
-    /// Back to the start of the current direction, applied at once.
+    /// Back to the start, applied at once.
     /// </summary>
     public void ResetToBeginning()
     {
-        mFactor = (mDirection < 0f) ? 1f : 0f;
+        mFactor = 0f;
         Sample(mFactor, false);
     }
 
@@ -114,7 +94,6 @@ public abstract class UITweener : MonoBehaviour
         }
         comp.duration = duration;
         comp.mFactor = 0f;
-        comp.mDirection = 1f;
         comp.style = Style.Once;
         comp.enabled = true;
         return comp;
