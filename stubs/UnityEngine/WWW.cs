@@ -40,6 +40,8 @@ namespace UnityEngine
                 mRequest = (HttpWebRequest)WebRequest.Create(url);
                 mRequest.Proxy = new WebProxy(EngineHost.Proxy.Contains("://") ? EngineHost.Proxy : "http://" + EngineHost.Proxy);
                 mRequest.Timeout = 20000;
+                // One connection a request, as the server closes each after its answer.
+                mRequest.KeepAlive = false;
                 Thread thread = new Thread(Fetch);
                 thread.IsBackground = true;
                 thread.Start();
