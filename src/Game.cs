@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
 
 /// <summary>
@@ -484,6 +486,43 @@ public class Game : MonoBehaviour
     public string PurchaseCDTime
     {
         get { return Mathf.CeilToInt(Mathf.Max(mPurchaseCD, 0f)) + "秒"; }
+    }
+    #endregion
+
+    #region server time
+    /// <summary>
+    /// Asks the game server for its time when the network is reachable. The start calls it before
+    /// its tables load, so that the event missions are checked against the server's time.
+    /// </summary>
+    public void GetServerTime()
+    {
+        if (GameData.Singleton.IsNetWork)
+        {
+            StartCoroutine(GetServerTime(ServerConfig.GET_TIME));
+        }
+    }
+
+    private IEnumerator GetServerTime(string url)
+    {
+        WWW www = new WWW(url);
+        yield return www;
+        if (StringUtil.IsNull(www.error) && www.isDone)
+        {
+            JsonData timeData = JsonMapper.ToObject(www.text);
+            if ((int)timeData["iRet"] == 0)
+            {
+                JsonData list = timeData["list"];
+                if (list.IsArray && list.Count > 0)
+                {
+                    GameData.Singleton.STime = new ServerTime((long)list[0]["serverTime"]);
+                    // Missions that have loaded already check their windows again.
+                    if (GameData.Singleton.MissionContainer != null)
+                    {
+                        GameData.Singleton.MissionContainer.HandlerEventMissionTime();
+                    }
+                }
+            }
+        }
     }
     #endregion
 

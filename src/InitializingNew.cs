@@ -70,6 +70,7 @@ public class InitializingNew : GameState
     public void Init()
     {
         GameData.Singleton.IsNetWork = ServerConfig.IsNetWork();
+        Game.Singleton.GetServerTime();
 
 
         BuglyInit.Init();

@@ -352,6 +352,9 @@ public class LobbyTests
         UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
         TestGame.Run(2);
         KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
+        // Offline the server time is unknown: the event tab stays locked and empty.
+        Assert.False(missions.EventGO.GetComponent<UIToggle>().enabled);
+        Assert.Empty(Rows(missions.EventMC));
         KXMissionItem pets = Row(missions.AchieveMC, 2500001);
         Assert.False(UITap.Tap(pets.TakenGameObject));
         pets.MissionModel.GetReward();
@@ -371,6 +374,37 @@ public class LobbyTests
         Assert.True(pets.MissionModel.IsGetReward);
         Assert.Equal(20, PlayerInfo.Singleton.TotalDiamond);
         Assert.Null(Row(missions.AchieveMC, 2500001));
+    }
+
+    [Fact]
+    public void OnlineTheStartFetchesTheServerTimeSoTheEventMissionsOpenCountAndAreClaimed()
+    {
+        Lobby lobby = StartSigned(proxy: Online());
+        Assert.NotNull(GameData.Singleton.STime);
+        KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
+        UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
+        TestGame.Run(2);
+        Assert.True(missions.EventGO.GetComponent<UIToggle>().enabled);
+        Assert.Equal(8, Rows(missions.EventMC).Length);
+        Assert.Equal("0/10", Row(missions.EventMC, 3610001).MissionProgress.text);
+
+        // Ten draws in the lucky draw complete the draw-count event mission.
+        PressEscape();
+        PlayerInfo.Singleton.TotalDiamond = 200;
+        UITap.Tap(Button(lobby.MainPanel, "Go2LuckyDraw"));
+        TestGame.RunUntil(() => Shown(lobby.LuckyDrawPanel));
+        UITap.Tap(Button(lobby.LuckyDrawPanel, "mStep1/TenStep2"));
+        PressEscape();
+        UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
+        TestGame.Run(2);
+        KXMissionItem draws = Row(missions.EventMC, 3610001);
+        Assert.Equal("10/10", draws.MissionProgress.text);
+        Assert.True(missions.EventGO.transform.Find("Notification").gameObject.activeSelf);
+        int diamonds = PlayerInfo.Singleton.TotalDiamond;
+        Assert.True(UITap.Tap(draws.TakenGameObject));
+        TestGame.Run(1);
+        Assert.True(GameData.Singleton.MissionContainer.GetMissionById(3610001).IsGetReward);
+        Assert.Equal(diamonds + 30, PlayerInfo.Singleton.TotalDiamond);
     }
 
     // ---------------------------------------------------------------- saved progress and the new day
