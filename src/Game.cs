@@ -465,7 +465,8 @@ public class Game : MonoBehaviour
     #region billing
     /// <summary>
     /// Starts a real-money order. Returns false while the previous order is inside its cooldown.
-    /// A bag that costs nothing (the free packages) needs no order and is answered as paid.
+    /// A bag that costs nothing (the free packages) needs no order: it is answered as paid and
+    /// starts no cooldown.
     /// </summary>
     public bool RMBPay(int productId, RMBResponse response)
     {
@@ -473,9 +474,13 @@ public class Game : MonoBehaviour
         {
             return false;
         }
-        mPurchaseCD = PURCHASE_CD;
         BigGiftBag bag = BigGiftBag.GetGiftByProductId(productId);
-        int payResult = bag != null && bag.Price == 0 ? Billing.PAID : Billing.Pay(productId);
+        int payResult = Billing.PAID;
+        if (bag == null || bag.Price != 0)
+        {
+            mPurchaseCD = PURCHASE_CD;
+            payResult = Billing.Pay(productId);
+        }
         response(payResult, bag);
         return true;
     }

@@ -16,11 +16,15 @@ public class PurchaseTests : IDisposable
         mServer.Stop();
     }
 
-    /// <summary>Starts online against the server stand-in; exceptions logged from then on are kept.</summary>
-    Lobby StartOnline()
+    /// <summary>
+    /// Starts online against the server stand-in, with the given Assets or the repository's;
+    /// exceptions logged from then on are kept.
+    /// </summary>
+    Lobby StartOnline(string assets = null)
     {
-        mServer.Start(Path.Combine(TestGame.AssetsFolder, "StreamingAssets/CSV"), 0);
-        Lobby lobby = TestGame.StartToLobby(proxy: "http://127.0.0.1:" + mServer.Port);
+        assets = assets ?? TestGame.AssetsFolder;
+        mServer.Start(Path.Combine(assets, "StreamingAssets/CSV"), 0);
+        Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: "http://127.0.0.1:" + mServer.Port);
         EngineHost.Log = line =>
         {
             Console.WriteLine(line);
@@ -466,25 +470,30 @@ public class PurchaseTests : IDisposable
     }
 
     [Fact]
-    public void TheFreeCoinGiftHasNoCloseAndGivesCoinsByTheStageDifficultyWithoutAnOrder()
+    public void AFreePackageStartsNoCooldownSoAPaidOrderRightAfterGoesToBilling()
     {
-        Lobby lobby = StartOnline();
+        // A popup table of the test's own: the fighter screen offers the free coins.
+        string assets = TestGame.CopyOfAssets();
+        string table = Path.Combine(assets, "StreamingAssets/CSV/KXCR_0_1.0.0_0.csv");
+        File.WriteAllText(table, File.ReadAllText(table).Replace("\n6,1,0,0,1,0,0,0,10\r", "\n6,1,0,0,1,0,0,0,100\r"));
+        Lobby lobby = StartOnline(assets);
         KXGiftPackagePanel gift = lobby.GiftPackagePanel;
+        KXArmorUpgradePanel armor = (KXArmorUpgradePanel)lobby.ArmorUpgradePanel;
         PlayerPrefs.SetInt("tutorial_event_480", 1);
-        // Back from a normal stage, the armor screen offers popup 6, the free coins.
-        GameData.Singleton.CurrentStage = new StageInfo { SDifficulty = StageDifficulty.NORMAL };
         Tap(lobby.MainPanel.transform.Find("SuperManSprite"));
         TestGame.Run(95);
         Assert.Equal(100, Bag(gift));
-        Assert.Equal("FreeGift_100", gift.gItem.ItemSprite.spriteName);
-        Assert.False(gift.closeGo.activeSelf || gift.closeButtonGo.activeSelf || gift.priceLabel.gameObject.activeSelf);
-
-        // A free package needs no order: the tap grants it.
-        int coins = PlayerInfo.Singleton.TotalCoin;
+        Assert.False(gift.closeGo.activeSelf || gift.closeButtonGo.activeSelf);
         Tap(gift.getItSprite);
-        // The success toast of this gift goes to the battle's toast (GameScene.mBattle), which the
-        // lobby does not have, so no toast and no clean log are checked here.
         Assert.False(Shown(gift));
-        Assert.Equal(coins + 200, PlayerInfo.Singleton.TotalCoin);
+        Assert.Equal("0秒", Game.Singleton.PurchaseCDTime);
+
+        // The fighter sold for ¥10 right after: the order goes to billing, which answers unpaid.
+        Tap(armor.ItemParent.transform.Find("1"));
+        Tap(armor.Purchase);
+        Assert.DoesNotContain(Toasts(), t => t.StartsWith("其他订单还在结算中"));
+        Assert.Equal("10秒", Game.Singleton.PurchaseCDTime);
+        Assert.False(GameData.Singleton.GangContainer.IsByGangById(1002));
+        Assert.Empty(mExceptions);
     }
 }

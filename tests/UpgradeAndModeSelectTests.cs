@@ -117,6 +117,25 @@ public class UpgradeAndModeSelectTests : IDisposable
     }
 
     [Fact]
+    public void FighterScreenAfterItsTutorialOffersTheTeamPackThatTheLobbySells()
+    {
+        WithServer(proxy =>
+        {
+            Lobby lobby = Start(proxy: proxy);
+            PlayerPrefs.SetInt("tutorial_event_480", 1);
+            Tap(((KXMainPanel)lobby.MainPanel).SuperManSprite.gameObject);
+            KXGiftPackagePanel gift = lobby.GiftPackagePanel;
+            Assert.Equal(Lobby.GIFI_PACKAGE + "_6", Lobby.LocationName);
+            Assert.Equal(BigGiftBag.TEAM_GIFT, gift.gItem.GiftData.ProductId);
+
+            Billing.AnswerPaidOnce();
+            Tap(gift.getItSprite.gameObject);
+            Assert.True(GameData.Singleton.GangContainer.IsByGangById(1002));
+            NoExceptions();
+        });
+    }
+
+    [Fact]
     public void PetIsBoughtSetToFightUpgradedByCoinsAndToTheMaximumByDiamonds()
     {
         Lobby lobby = Start();
@@ -330,6 +349,7 @@ public class UpgradeAndModeSelectTests : IDisposable
         Assert.False(gain.OwnNum.transform.parent.gameObject.activeSelf);
         Tap(gain.transform.Find("Purchase").gameObject);
         Assert.Equal(GameData.Singleton.EiContainer.currentRadGain.gainList, panel.RadGain.text);
+        Assert.Contains(panel.RadGain.text, new[] { "结算金币+10%", "结算经验+10%", "结算得分+10%" });
         Tap(sprint.transform.Find("Purchase").gameObject);
         Assert.Equal(0, PlayerInfo.Singleton.TotalCoin);
         Assert.Equal(1, GameData.Singleton.EiContainer.GameStartSprint.Num);
