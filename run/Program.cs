@@ -7,7 +7,8 @@ using UnityEngine;
 /// stops once the lobby's first screen is up, or after the frame limit. The game's log goes to
 /// the console (EngineHost.Log). Engine settings come from the environment (see EngineHost).
 /// Arguments: --older (the Version.csv start), --frames N (frame limit, default 9000); or
-/// serve [configFolder] [port] to run the stand-in for the game's servers instead.
+/// serve [configFolder] [port] to run the stand-in for the game's servers instead, or
+/// tool NAME args... to run a developer tool (ToolScene).
 /// </summary>
 public static class Program
 {
@@ -19,6 +20,10 @@ public static class Program
         {
             GameServer.Serve(args);
             return 0;
+        }
+        if (args.Length > 0 && args[0] == "tool")
+        {
+            return ToolScene.Run(args);
         }
         bool older = Array.IndexOf(args, "--older") >= 0;
         int maxFrames = 9000;
