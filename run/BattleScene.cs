@@ -9,7 +9,8 @@ using UnityEngine;
 /// the drag raycast hits, the scroller, the UI root with the hero's HUD that SuperMan finds by path,
 /// and the Battle state with its HUD widgets. It also registers blank prefabs for what the battle
 /// loads by name: an object carrying the script, a trigger collider and the "body" Spine child the
-/// animators look for. Unset widget fields of a game script get a child object of their own.
+/// animators look for. Unset widget fields of a game script get a child object of their own, then
+/// its entries of LobbyScene's table.
 /// </summary>
 public static class BattleScene
 {
@@ -355,6 +356,9 @@ public static class BattleScene
             GameObject child = Child(go, f.Name);
             f.SetValue(c, ft == typeof(GameObject) ? (object)child : ft == typeof(Transform) ? child.transform : (object)Add(child, ft));
         }
+        // The lobby's scripts the battle holds too (the gift pack, the top-ups and their cards)
+        // get the lobby's table entries: their buttons.
+        LobbyScene.Setup(c);
         return c;
     }
 }

@@ -130,6 +130,7 @@ public static class LobbyScene
             "mEndlessWinCount/Buttons/BackHome" + G + "@BackHome", "mEndlessWinCount/DoubleCoin", "mEndlessWinCount/DoubleExp",
             "mFail/BuyFailGift@BuyFailGift", "mFail/FailClose@FailClose" } },
         { typeof(KXPurchaseCardItem), new[] { "kxButton@Purchase" } },
+        { typeof(BattlePurchasePanel), new[] { "CloseGo@Close" } },
         { typeof(KXExpCard), new[] { "@Click" } },
         { typeof(KXDialogItemFast), new[] { "PurchaseGo@Purchase", "UpgradeGo/UpgradeArmor@UpgradeArmor", "UpgradePetGo@UpgradePet",
             "UpgradeGo/Left@Left" } },
@@ -147,11 +148,14 @@ public static class LobbyScene
 
     /// <summary>
     /// Inspector values that entries cannot give: tweens the code plays itself are off until played
-    /// and fade in from transparent.
+    /// and fade in from transparent; the result's double badges are saved hidden (DoubleReward
+    /// shows them to a VIP).
     /// </summary>
     static readonly Dictionary<Type, Action<Component>> Inspector = new Dictionary<Type, Action<Component>>
     {
-        { typeof(KXRewardItem), c => FadeIn(c.gameObject) }
+        { typeof(KXRewardItem), c => FadeIn(c.gameObject) },
+        { typeof(KXBattleResultPanel), c => Array.ForEach(new[] { "mBossWinCount/Double", "mEndlessWinCount/DoubleCoin",
+            "mEndlessWinCount/DoubleExp" }, path => c.transform.Find(path).gameObject.SetActive(false)) }
     };
 
     static void FadeIn(GameObject go)
@@ -262,24 +266,33 @@ public static class LobbyScene
         if (type.Assembly == typeof(Lobby).Assembly)
         {
             Fill(c);
-            for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                string[] entries;
-                if (Setups.TryGetValue(t, out entries))
-                {
-                    foreach (string entry in entries)
-                    {
-                        Apply(c, entry);
-                    }
-                }
-            }
-            Action<Component> inspector;
-            if (Inspector.TryGetValue(type, out inspector))
-            {
-                inspector(c);
-            }
+            Setup(c);
         }
         return c;
+    }
+
+    /// <summary>
+    /// Applies the script's table entries and inspector values (also to the battle's copies of the
+    /// lobby's scripts, once their fields are set).
+    /// </summary>
+    internal static void Setup(Component c)
+    {
+        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            string[] entries;
+            if (Setups.TryGetValue(t, out entries))
+            {
+                foreach (string entry in entries)
+                {
+                    Apply(c, entry);
+                }
+            }
+        }
+        Action<Component> inspector;
+        if (Inspector.TryGetValue(c.GetType(), out inspector))
+        {
+            inspector(c);
+        }
     }
 
     /// <summary>Gives every unset widget field of the script an object of its own.</summary>

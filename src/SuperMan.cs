@@ -536,10 +536,11 @@ public class SuperMan : Aircraft
                 return;
             }
             // In non-Endless modes a shield saves the player at 0 HP, and one shield is taken from
-            // the saved total.
+            // the saved total and counted in the round's result.
             if (Game._GameMode != Game.GameMode.Endless && StartSafeguard())
             {
                 PlayerInfo.Singleton.TotalShield--;
+                GameData.Singleton.BattleResultModel.RoundShieldConsumed++;
             }
             else
             {

@@ -128,7 +128,7 @@ public class BattleTests
         int coins = PlayerInfo.Singleton.TotalCoin;
         TestGame.Run(30);
         Assert.False(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
-        gift.Purchase();
+        UITap.Tap(gift.getItSprite.gameObject);
         Assert.Equal(coins + 100, PlayerInfo.Singleton.TotalCoin);
         Assert.Equal(1f, Scene.GameTimeScale);
 
@@ -175,6 +175,8 @@ public class BattleTests
             Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
             Assert.Equal(1, Result.RoundBossDeath);
             Assert.Equal(5000f, Result.RoundBossScore);
+            // The double badge is for the monthly card only.
+            Assert.False(((KXBattleResultPanel)UnityEngine.Object.FindObjectOfType<Lobby>().BattleResultPanel).mBossWinCount.transform.Find("Double").gameObject.activeSelf);
         });
     }
 
@@ -214,12 +216,31 @@ public class BattleTests
     }
 
     [Fact]
-    public void GiftPackPausesTheBattleAndTopUpsGoToBillingUnpaid()
+    public void ShieldSavesTheHeroFromEachFatalHitAndTheWonStageSavesTheCount()
     {
-        // Easy stage 1 drops a gift in its first wave; online, it offers popup 7.
-        Online(null, proxy =>
+        // Enemies that hit as hard as they can, and a shield for every hit.
+        Lobby lobby = TestGame.StartToLobby(dataFolder: AssetsWith("Base-EnemyAtk.csv", "\r\n10.0,12.0,", "\r\n5000.0,5000.0,"));
+        PlayerPrefs.SetInt("tutorial_event_180", 1);
+        GameData.Singleton.MaterialPackage.CheckGoods(10004, 50, "test");
+        FightEasyStage(lobby, 1);
+        RunUntilLobby(Lobby.ROUND_REWARD);
+        Assert.Equal(BattleResultModel.Status.Success, Result.BattleStatus);
+        Assert.True(Result.RoundShieldConsumed > 0);
+
+        // The result, after the card flip, saves the stage's record.
+        UITap.Tap(((KXTitlePanel)UnityEngine.Object.FindObjectOfType<Lobby>().TitlePanel).CloaseBtnGo);
+        TestGame.Run(2);
+        Assert.Equal(Result.RoundShieldConsumed, GameData.Singleton.CurrentStage.Result.StageTotalShieldConsumed);
+    }
+
+    [Fact]
+    public void GiftPackPausesTheBattleAndGrantsOnlyWhenPaid()
+    {
+        // Easy stage 1 drops a gift in each wave (the second added here); online, each offers popup 7.
+        string assets = AssetsWith("Mode00-ItemDropEasy.csv", "\r\n1,2,10003,3,0,0,", "\r\n1,2,10003,3,20003,1,");
+        Online(assets, proxy =>
         {
-            FightEasyStage(1, proxy: proxy);
+            FightEasyStage(1, assets, proxy);
             KXGiftPackagePanel gift = Scene.mBattle.GiftPackagePanel;
             TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
             Assert.Equal(0f, Scene.GameTimeScale);
@@ -228,26 +249,22 @@ public class BattleTests
             TestGame.Run(30);
             Assert.Equal(hero, Scene.mSuperMan.transform.position);
 
-            gift.Purchase();
+            // Unpaid, the buy button grants nothing; each pack's close, shown after 3 s, goes on to
+            // the next pack, and the last resumes the battle.
+            Assert.True(UITap.Tap(gift.getItSprite.gameObject));
             Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
             while (gift.transform.localPosition.x == KXUI.ShowV3X)
             {
-                gift.Close();
+                TestGame.Run(95);
+                Assert.True(UITap.Tap(gift.closeButtonGo));
             }
             Assert.Equal(1f, Scene.GameTimeScale);
 
-            // The diamond top-up: its packs are paid with money, which is not paid.
-            BattlePurchasePanel topUp = Scene.mBattle.BattlePurchase;
-            topUp.Show();
-            Assert.Equal(0f, Scene.GameTimeScale);
-            TestGame.Run(310);
-            topUp.Items.CardItems[0].Purchase();
-            Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
-            Assert.True(topUp.gameObject.activeSelf);
-            // A second order while the first settles is refused with a toast.
-            topUp.Items.CardItems[1].Purchase();
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text.StartsWith("其他订单还在结算中"));
-            topUp.Close();
+            // The second gift, paid: its 60 diamonds are granted and the battle resumes.
+            TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
+            Billing.AnswerPaidOnce();
+            UITap.Tap(gift.getItSprite.gameObject);
+            Assert.Equal(diamonds + 60, PlayerInfo.Singleton.TotalDiamond);
             Assert.Equal(1f, Scene.GameTimeScale);
         });
     }

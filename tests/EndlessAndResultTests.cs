@@ -106,6 +106,17 @@ public class EndlessAndResultTests : IDisposable
 
         Tap(offers[0].Button.gameObject);
         Assert.True(battle.BattlePurchaseCoin.gameObject.activeSelf);
+        // The coin packs cost diamonds: too few, and the diamond top-up comes instead. Its packs
+        // are paid with money, which is not paid; a second order while the first settles is
+        // refused with a toast; its close closes it.
+        Tap(battle.BattlePurchaseCoin.Items.CardItems[2].kxButton.gameObject);
+        Assert.False(battle.BattlePurchaseCoin.gameObject.activeSelf);
+        Tap(battle.BattlePurchase.Items.CardItems[0].kxButton.gameObject);
+        Assert.True(battle.BattlePurchase.gameObject.activeSelf);
+        Tap(battle.BattlePurchase.Items.CardItems[1].kxButton.gameObject);
+        Assert.True(Array.Exists(UnityEngine.Object.FindObjectsOfType<Toast>(), t => t.u.text.StartsWith("其他订单还在结算中")));
+        Tap(battle.BattlePurchase.transform.Find("CloseGo").gameObject);
+        Assert.False(battle.BattlePurchase.gameObject.activeSelf);
         Tap(offers[2].Button.gameObject);
         Assert.True(battle.BattlePurchase.gameObject.activeSelf);
         Assert.Equal(new[] { 499, 9 }, new[] { PlayerInfo.Singleton.TotalCoin, PlayerInfo.Singleton.TotalDiamond });
@@ -302,7 +313,8 @@ public class EndlessAndResultTests : IDisposable
 
         Tap(fail.UpgradeGo.transform.Find("Left").gameObject);
         Assert.Equal(Lobby.STAGE_SELECT.ToString(), Lobby.LocationName);
-        Assert.Equal(coins, PlayerInfo.Singleton.TotalCoin);
+        // Only the free fail pack's coins.
+        Assert.Equal(coins + 100, PlayerInfo.Singleton.TotalCoin);
         Assert.Equal(0, PlayerInfo.Singleton.StageClearedEasy);
         NoExceptions();
     }
@@ -391,11 +403,11 @@ public class EndlessAndResultTests : IDisposable
 
     private static Lobby RunToLobby()
     {
-        // A lost battle offers its fail packs first: all declined.
+        // A lost battle offers its fail pack first: the free coins, which have no close, are taken.
         TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby) || GameScene.Singleton.GameTimeScale == 0f);
-        while (GameScene.Singleton.mBattle != null && GameScene.Singleton.GameTimeScale == 0f)
+        if (GameScene.Singleton.mBattle != null && GameScene.Singleton.GameTimeScale == 0f)
         {
-            GameScene.Singleton.mBattle.GiftPackagePanel.Close();
+            Tap(GameScene.Singleton.mBattle.GiftPackagePanel.getItSprite.gameObject);
         }
         TestGame.RunUntil(() => Game.Singleton.IsInCurrentState(GameState.States.Lobby));
         TestGame.Run(30);
