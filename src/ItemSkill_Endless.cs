@@ -125,7 +125,7 @@ public class EndlessGlobalSettleScoreBuff : EndlessGlobalBuff
         base.AttachTarget(target);
         // This sets the bonus rather than adding to it, so a second buff of this kind overwrites
         // the first.
-        brm.SettleScoreIncrease = Percent * 0.01f;
+        brm.SettleScoreIncrease = Percent / 100f;
     }
 }
 
@@ -138,7 +138,7 @@ public class EndlessGlobalGoldBuff : EndlessGlobalBuff
     public override void AttachTarget(Actor target)
     {
         base.AttachTarget(target);
-        brm.SettleCoinIncrease = Percent * 0.01f;
+        brm.SettleCoinIncrease = Percent / 100f;
     }
 }
 
@@ -151,7 +151,7 @@ public class EndlessGlobalSettleExpBuff : EndlessGlobalBuff
     public override void AttachTarget(Actor target)
     {
         base.AttachTarget(target);
-        brm.SettleExpIncrease = Percent * 0.01f;
+        brm.SettleExpIncrease = Percent / 100f;
     }
 }
 

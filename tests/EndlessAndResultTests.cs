@@ -85,11 +85,26 @@ public class EndlessAndResultTests : IDisposable
         // run ends.
         TestGame.RunUntil(() => GameScene.Singleton.CurrentRound == 2 && Enemies().Count > 0);
         TestGame.RunUntil(() => Enemies().Exists(e => e.ForceIncrease < 1f || e.DefIncrease < 1f), 45);
-        RunToLobby();
+        lobby = RunToLobby();
         Assert.Equal(BattleResultModel.Status.Fail, brm.BattleStatus);
         Assert.Equal(2, brm.EndlessRoundNum);
         Assert.Equal(brm.RoundTotalCoin * (1 + brm.SettleCoinIncrease), brm.FinalSettleCoin, 3);
         Assert.Equal(Lobby.ChEST_REWARD.ToString(), Lobby.LocationName);
+
+        // Past the chests, the result lights the gain's addition row alone, with its percent.
+        KXRewardChestPanel chests = (KXRewardChestPanel)lobby.ChestRewardPanel;
+        TestGame.RunUntil(() => chests.BtnSprite.gameObject.activeSelf, 150);
+        Tap(chests.BtnSprite.gameObject);
+        Transform result = ((KXBattleResultPanel)lobby.BattleResultPanel).mEndlessWinCount.transform.Find("Result");
+        List<string> lit = new List<string>();
+        foreach (string row in new[] { "ScoreAddition", "CoinAddition", "ExpAddition" })
+        {
+            if (result.Find(row).gameObject.activeSelf)
+            {
+                lit.Add(Label(result, row + "/Num"));
+            }
+        }
+        Assert.Equal(new[] { "10%" }, lit);
         NoExceptions();
     }
 
