@@ -181,11 +181,11 @@ public static class BattleScene
             Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));
         }
         // The bonus gems an endless round lays out between rounds (BonusMapImport's gem cells) fall
-        // in their pattern.
+        // in their pattern; each is a gem, the green one too (Item_Prefab_10009 is a money bag).
         foreach (BonusMapImport.GemCell gem in new[] { BonusMapImport.GemRed, BonusMapImport.GemYellow, BonusMapImport.GemBlue,
             BonusMapImport.GemPurple, BonusMapImport.GemGreen })
         {
-            Prefab(AssetsManager.ResType.Item, gem.mPrefab, Items[int.Parse(gem.mPrefab.Substring(gem.mPrefab.Length - 5))], go =>
+            Prefab(AssetsManager.ResType.Item, gem.mPrefab, typeof(Gem), go =>
             {
                 ItemValues(go);
                 go.GetComponent<Item>().InitAction = Item.InitialAction.Drop;
