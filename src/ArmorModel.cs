@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 
@@ -15,33 +16,33 @@ public class ArmorModel : CombatantUnit, IResolver
     {
         int index = 0;
         // Twenty-three columns in fixed order: id, name, twenty stat fields, availability flag.
-        // float.Parse uses the current culture.
+        // The csv writes decimals with a dot, so float.Parse reads them in the invariant culture.
         return new ArmorModel
         {
             Id = int.Parse(values[index++]),
             Name = values[index++],
             Attribute =
             {
-                IntAtt = float.Parse(values[index++]),
-                AttUp = float.Parse(values[index++]),
-                AttTimes = float.Parse(values[index++]),
-                IntDef = float.Parse(values[index++]),
-                DefUp = float.Parse(values[index++]),
-                DefTimes = float.Parse(values[index++]),
-                IntHp = float.Parse(values[index++]),
-                HpUp = float.Parse(values[index++]),
-                HpTimes = float.Parse(values[index++]),
-                CrazyTime = float.Parse(values[index++]),
-                AttSpeed = float.Parse(values[index++]),
-                MoveSpeed = float.Parse(values[index++]),
-                AttRange = float.Parse(values[index++]),
+                IntAtt = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                AttUp = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                AttTimes = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                IntDef = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                DefUp = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                DefTimes = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                IntHp = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                HpUp = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                HpTimes = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                CrazyTime = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                AttSpeed = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                MoveSpeed = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                AttRange = float.Parse(values[index++], CultureInfo.InvariantCulture),
                 AttType = int.Parse(values[index++]),
                 BombType = int.Parse(values[index++]),
-                BombAtt = float.Parse(values[index++]),
-                AttMult = float.Parse(values[index++]),
-                DefMult = float.Parse(values[index++]),
-                HpMult = float.Parse(values[index++]),
-                BombUp = float.Parse(values[index++])
+                BombAtt = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                AttMult = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                DefMult = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                HpMult = float.Parse(values[index++], CultureInfo.InvariantCulture),
+                BombUp = float.Parse(values[index++], CultureInfo.InvariantCulture)
             },
             IsAvailability = int.Parse(values[index++]) == 0 ? false : true,
         };

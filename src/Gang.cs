@@ -560,7 +560,7 @@ public class Gang : IResolver
 
         g.ArmorId = int.Parse(values[index++]);
         g.PurchaseUnitId = int.Parse(values[index++]);
-        g.Price = float.Parse(values[index++]);
+        g.Price = float.Parse(values[index++], System.Globalization.CultureInfo.InvariantCulture);
         g.VipOnly = int.Parse(values[index++]) == 0 ? false : true;
         g.leftPetId = int.Parse(values[index++]);
         g.rightPetId = int.Parse(values[index++]);

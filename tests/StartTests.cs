@@ -1,5 +1,7 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using CsvHelper;
 using UnityEngine;
 using Xunit;
@@ -18,6 +20,25 @@ public class StartTests
         }
         Assert.NotNull(lobby);
         Assert.True(Game.Singleton.IsInCurrentState(GameState.States.Lobby));
+    }
+
+    [Fact]
+    public void StartOnAMachineWithCommaDecimalsReadsTheTablesDotDecimals()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.NotNull(TestGame.StartToLobby());
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        ArmorModel armor = GameData.Singleton.GangContainer.GetArmorById(50002);
+        Assert.Equal(2.5f, armor.Attribute.DefUp);
+        Assert.Equal(0.02f, armor.Attribute.AttMult);
     }
 
     [Fact]
