@@ -21,7 +21,7 @@ public class BossItemDropModel : IResolver
 		{
 			itemID = int.Parse(values[0]),
 			qty = int.Parse(values[1]),
-			weight = double.Parse(values[2])
+			weight = double.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture)
 		};
 
 		return bossItemDropModel;
