@@ -17,7 +17,7 @@ public class EndlessGainList : IResolver
                 groupID = int.Parse(values[0]),
                 gainList = values[1],
                 percent = int.Parse(values[2]),
-                weight = double.Parse(values[3]),
+                weight = double.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture),
                 unit = int.Parse(values[4]), 
                 price = int.Parse(values[5]) 
             };

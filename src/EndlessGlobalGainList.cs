@@ -15,7 +15,7 @@
                 id=int.Parse(values[0]),
                 gainList=values[1],
                 percent=int.Parse(values[2]),
-                weight=double.Parse(values[3])
+                weight=double.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture)
             };
         }
      
