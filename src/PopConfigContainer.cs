@@ -143,8 +143,8 @@ public class PopConfigContainer:DataLoder
         IsLocalConfig = !GameData.Singleton.IsNetWork;
 
         PopupConfig luckyVip = GetPCById(17);
-        // fixedPopup is read by every fallback block below; if id 18 is absent or disabled it is
-        // null and the first field copy throws a NullReferenceException.
+        // fixedPopup is read by every fallback block below; if id 18 is absent or disabled (or the
+        // channel disables popups) it is null and the fallback configs stay disabled.
         PopupConfig fixedPopup = GetFixedPCById(18);
 
         //优先使用弹窗组中的配置，如果为空则使用本地固化的配置
@@ -152,7 +152,7 @@ public class PopConfigContainer:DataLoder
         {
             LuckyConfig = luckyVip;
         }
-        else
+        else if (fixedPopup != null)
         {
             // Fallback settings; LuckyConfig is a fresh object built in the field initializer, so
             // Load adds package 12 to it each time it runs.
@@ -165,6 +165,10 @@ public class PopConfigContainer:DataLoder
             LuckyConfig.CloseStyle = fixedPopup.CloseStyle;
             LuckyConfig.ClickRect = fixedPopup.ClickRect;
             LuckyConfig.IsFinger = false;
+        }
+        if (fixedPopup == null)
+        {
+            return;
         }
         // Each config below copies the layout fields from id 18 and only differs in package group
         // and enable rule.

@@ -42,6 +42,23 @@ public class StartTests
     }
 
     [Fact]
+    public void ReviewBuildStartsWithThePopupsOff()
+    {
+        Device.IsReviewBuild = true;
+        try
+        {
+            Assert.NotNull(TestGame.StartToLobby());
+        }
+        finally
+        {
+            Device.IsReviewBuild = false;
+        }
+
+        Assert.False(GameData.Singleton.PopContainer.MainVipConfig.Enabled);
+        Assert.False(GameData.Singleton.PopContainer.LuckyConfig.Enabled);
+    }
+
+    [Fact]
     public void SecondStartTakesTheTablesFromTheCache()
     {
         string assets = TestGame.CopyOfAssets();
