@@ -228,12 +228,16 @@ public class Initializing : GameState
                     isSuc = false;
                     yield return new WaitForSeconds(1);
                 }
-
+                _www.Dispose();
             }
             else
             {
                 //调用附在本地的csv文件
                 version = CsvHelper.CsvMgr.GetInstance().ParserVersion(oldVersionString);
+                if (version == null)
+                {
+                    isSuc = false;
+                }
 
                 callbackValue.Add("intNeedUpdate", CsvHelper.Csv.ACTION_LOCAL);
             }
@@ -284,12 +288,16 @@ public class Initializing : GameState
                 isSuc = false;
                 yield return new WaitForSeconds(1);
             }
-
+            _www.Dispose();
         }
         else
         {
             //调用附在本地的csv文件
             version = CsvHelper.CsvMgr.GetInstance().ParserVersion(oldVersionString);
+            if (version == null)
+            {
+                isSuc = false;
+            }
 
             callbackValue.Add("intNeedUpdate", CsvHelper.Csv.ACTION_LOCAL);
         }

@@ -94,6 +94,20 @@ public class StartTests
         Assert.True(EngineHost.QuitRequested);
     }
 
+    [Fact]
+    public void OlderStartWithADamagedVersionFileAndNoServerQuits()
+    {
+        string save = TestGame.NewFolder();
+        File.WriteAllText(Path.Combine(save, "Version.csv"), "damaged");
+        // Offline, then online with the server out of reach.
+        foreach (string proxy in new[] { null, "http://127.0.0.1:1" })
+        {
+            TestGame.Reset(save, null, proxy);
+            Assert.Equal(1, Program.Start(true, 600));
+            Assert.True(EngineHost.QuitRequested);
+        }
+    }
+
     static string CsvFile(string assets, string name)
     {
         return Path.Combine(assets, "StreamingAssets", "CSV", name);
