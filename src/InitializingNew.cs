@@ -349,6 +349,12 @@ public class InitializingNew : GameState
             {
                 if (url.StartsWith("http"))
                 {
+                    //下载失败: 不留新的版本号, 下次启动再下载
+                    if (mLocalConfigDict.ContainsKey(fileName))
+                    {
+                        mLocalConfigDict[fileName] = -1;
+                        ES2.Save(mLocalConfigDict, ES2Manager.FileNameHashCode("Config.csv"), ES2Manager.OPEN_SETTING);
+                    }
                     //如果有本地缓存
                     if (ES2.Exists(ES2Manager.FileNameHashCode(fileName), ES2Manager.OPEN_SETTING))
                     {
@@ -400,6 +406,10 @@ public class InitializingNew : GameState
         if (c.CsvName.StartsWith("KXCR"))
         {
             c.IsComplete = true;
+        }
+        else if (!c.IsComplete)
+        {
+            ShowErrorDialog();
         }
 
         if (action != null)

@@ -56,6 +56,16 @@ public class OnlineTests : IDisposable
         Assert.Equal("[ffff00]1234", today.KXRewardItemUI.RewardInfo.text);
         // Its number unchanged, the gift card table comes from the cache.
         Assert.Equal("新手礼包", ((GiftCard)Parsed("Base-GiftCardList.csv")[0]).Comment);
+
+        // A new number whose download fails: the cached table is read, and the next start fetches it.
+        Edit("Base-SignReward.csv", "1,10003,金币,1234", "1,10003,金币,4321");
+        Edit("Config.csv", "Base-SignReward.csv,2", "Base-SignReward.csv,3");
+        File.Move(ServerFile("Base-SignReward.csv"), ServerFile("SignReward.bak"));
+        Start();
+        Assert.Equal(1234, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
+        File.Move(ServerFile("SignReward.bak"), ServerFile("Base-SignReward.csv"));
+        Start();
+        Assert.Equal(4321, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
     }
 
     [Fact]
@@ -68,6 +78,13 @@ public class OnlineTests : IDisposable
         Assert.Equal(1000, ((SignModel)GameData.Singleton.SignContainer.SignList[0]).qty);
         // Only what was downloaded is cached.
         Assert.False(ES2.Exists(ES2Manager.FileNameHashCode("Base-SignReward.csv"), ES2Manager.OPEN_SETTING));
+
+        // A table that the game's data lacks too: the error dialog is shown, and the game quits.
+        string assets = TestGame.CopyOfAssets();
+        File.Delete(Path.Combine(assets, "StreamingAssets", "CSV", "Base-SignReward.csv"));
+        TestGame.Reset(mSave, assets, "http://127.0.0.1:" + mServer.Port);
+        Assert.Equal(1, Program.Start(false, 600));
+        Assert.True(EngineHost.QuitRequested);
     }
 
     [Fact]
