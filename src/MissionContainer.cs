@@ -208,14 +208,14 @@ public class MissionContainer:DataLoder
 	}
 	
 	/// <summary>
-	/// Adds the single top-up amount to the progress of every open event mission, whatever its
-	/// ActionID. It does nothing when no event mission is open.
+	/// Adds the single top-up amount to the progress of every open top-up event mission. It does
+	/// nothing when no such mission is open.
 	/// </summary>
 	public void CheckEventMission(){
 		if(!CheckEventMissionTime())
 			return;
 		foreach(MissionModel mm in eventMissionList){
-			if(mm.IsOpen && mm.UpdateProgress(mm.CompleteProgress+PlayerInfo.Singleton.SingleTopup)){
+			if(mm.IsOpen && mm.ActionID == EVENT_REQUIREMENT_TOU_UP_RMB && mm.UpdateProgress(mm.CompleteProgress+PlayerInfo.Singleton.SingleTopup)){
 				SetNotification(EVENT_MISSION, true);
 			}
 		}
@@ -224,8 +224,8 @@ public class MissionContainer:DataLoder
 	/// <summary>
 	/// The pattern used by every check below. The display list decides the notification. The full
 	/// list then gets the same value so the hidden successors are already up to date when they
-	/// replace a claimed one. A display mission completed in the first loop is skipped in the
-	/// second, so it is not counted twice.
+	/// replace a claimed one. The top-up adds to the progress, so the second loop skips the display
+	/// missions, which the first has counted.
 	/// </summary>
 	public void CheckTopUpRmb(){
 		ArrayList list = getMissionList(MissionContainer.EVENT_MISSION);
@@ -241,7 +241,7 @@ public class MissionContainer:DataLoder
 		}
 		
 		foreach(MissionModel mission in allList){
-			if(!mission.IsComplete && mission.ActionID == EVENT_REQUIREMENT_TOU_UP_RMB){
+			if(!mission.IsComplete && mission.ActionID == EVENT_REQUIREMENT_TOU_UP_RMB && !list.Contains(mission)){
 				mission.UpdateProgress(mission.CompleteProgress+PlayerInfo.Singleton.SingleTopup);
 			}
 		}
