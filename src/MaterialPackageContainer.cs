@@ -180,7 +180,7 @@ public class MaterialPackageContainer : DataLoder {
 		
 		if(mater==null)
 		{
-			mater = new KXMaterial (id,consumeQty);
+			mater = new KXMaterial (id,-consumeQty);
 			materialList.Add(mater);
 		}
 		
