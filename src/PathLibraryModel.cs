@@ -14,7 +14,7 @@ public class PathLibraryModel : IResolver
         PathLibraryModel model = new PathLibraryModel();
 
         // [PRDLC_S01_1S]
-        string path = values[0].Substring(1, values[0].Length - 1);
+        string path = values[0].Substring(1, values[0].Length - 2);
         model.Path = path;
 
         // T1|T2
