@@ -55,11 +55,13 @@ public class WordFilter : MonoBehaviour {
                         break;
                     }
 
-                    //两个匹配相隔过度
+                    //两个匹配相隔过度: 从这次首字的下一个位置重新查找
                     if (i > 0 && pos - end > filter_deep + 1)
                     {
-                        loop = false;
-                        break;
+                        end = start;
+                        start = -1;
+                        i = -1;
+                        continue;
                     }
 
                     end = pos;

@@ -200,13 +200,13 @@ public class LobbyTests
 
             // The feedback form takes neither an empty text nor a forbidden word.
             SendEmailMessage feedback = menu.FeedBackGo.GetComponent<SendEmailMessage>();
-            foreach (string text in new[] { " ", "你是傻逼", "很好玩" })
+            foreach (string text in new[] { " ", "你是傻逼", "傻了吗你个傻逼", "很好玩" })
             {
                 feedback.ContentLabel.text = text;
                 UITap.Tap(Button(feedback, "Send"));
             }
             Assert.Equal(new[] { ToastTextUtil.TOAST_SENDEMAIL_CANT_NULL, ToastTextUtil.TOAST_SENDEMAIL_CONTENT_ERROR,
-                ToastTextUtil.TOAST_SENDEMAIL_SUCESS }, Toasts());
+                ToastTextUtil.TOAST_SENDEMAIL_CONTENT_ERROR, ToastTextUtil.TOAST_SENDEMAIL_SUCESS }, Toasts());
             Assert.Equal("event(反馈意见:很好玩)", DCAgent.Events.Last());
             Assert.Equal("", feedback.ContentLabel.text);
 
