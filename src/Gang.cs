@@ -484,8 +484,8 @@ public class Gang : IResolver
 
         if (am != null)
         {
-            // Pets get base values recomputed, but smm is only passed through to CountValue. The
-            // am argument is dereferenced for BombAtt below even when it is null.
+            // Pets get base values recomputed, but smm is only passed through to CountValue. A null
+            // am adds no BombAtt below.
             am.CountBaseValue();
         }
 
@@ -522,7 +522,7 @@ public class Gang : IResolver
         }
 
 
-        float finalBombAtk = FormulaUtil.BombDamageFormula(finalAtkTemp, am.Attribute.BombAtt, tmpBombUp, sm == null ? 1 : sm.Level);
+        float finalBombAtk = FormulaUtil.BombDamageFormula(finalAtkTemp, am == null ? 0 : am.Attribute.BombAtt, tmpBombUp, sm == null ? 1 : sm.Level);
 
         float finalCombatPowerTemp = FormulaUtil.GangsterCombatPowerFormula(finalAtkTemp, finalDefTemp, finalHpTemp, finalBombAtk);
 
