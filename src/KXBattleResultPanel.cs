@@ -110,11 +110,11 @@ public class KXBattleResultPanel : KXPanel
         }
     }
     /// <summary>
-    /// The animation always runs with star timing.
+    /// Star timing only where s is true (the story win); Boss and Endless pass false.
     /// </summary>
     void Play(bool s = true)
     {
-        StartCoroutine(PlayAnim(true));
+        StartCoroutine(PlayAnim(s));
     }
 
     public void SkipAnimation()
@@ -677,14 +677,14 @@ public class KXBattleResultPanel : KXPanel
     /// <summary>
     /// Recursive: each pass pays one level's requirement and re-reads the table at the new level,
     /// so one large gain can raise several levels. Example: 250 exp against requirements 100 then
-    /// 120 gives two level-ups and 30 left over. This recursion has no max-level check of its own;
-    /// only CountExp checks MaxLevel before the first level.
+    /// 120 gives two level-ups and 30 left over. It stops at MaxLevel, where what is left stays in
+    /// ExpLeft.
     /// </summary>
     private void ResumeExpToUpgradeGang(Gang g, float totalExp)
     {
         ArmorUpgRequirement r = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
         float expRequired = r.ExpRequired;
-        if (totalExp >= expRequired)
+        if (g.ArmorM.Level < g.ArmorM.MaxLevel && totalExp >= expRequired)
         {
             g.UpgradeArmorLevel();
             totalExp = totalExp - expRequired;

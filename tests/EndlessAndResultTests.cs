@@ -179,6 +179,26 @@ public class EndlessAndResultTests : IDisposable
     }
 
     [Fact]
+    public void StoryWinWithMoreExpThanTheLastLevelNeedsStopsAtTheMaxLevel()
+    {
+        // The first kind of enemy of Ep001 gives 5000 exp; the fighter is a level below the maximum.
+        Lobby lobby = Start(null, AssetsWith("Mode00-EnemySettingEasy.csv", "\r\n80010,Emitter_80010,10,", "\r\n80010,Emitter_80010,5000,"));
+        GameData.Singleton.CurrentGang.SetArmorLevel(44);
+        GameData.Singleton.CurrentGang.Count();
+        lobby = FightEasyStage1(lobby);
+        lobby.Back();
+        TestGame.Run(2);
+
+        // Level 44 needs 2250; the rest stays at the maximum, 45.
+        float exp = GameData.Singleton.BattleResultModel.RoundExp;
+        Assert.True(exp >= 2250 + 2300);
+        Tap(((KXBattleResultPanel)lobby.BattleResultPanel).mStoryWinCount.transform.Find("Buttons/BackHome").gameObject);
+        Assert.Equal(45, GameData.Singleton.CurrentGang.ArmorM.Level);
+        Assert.Equal(exp - 2250, GameData.Singleton.CurrentGang.ExpLeft);
+        NoExceptions();
+    }
+
+    [Fact]
     public void CardFlipGrantsTheFlippedCardShowsTheVipCardAndTakesAllOnlyWhenPaid()
     {
         Lobby lobby = FightEasyStage1(Start());
