@@ -285,8 +285,15 @@ public class KXGiftPackagePanel : KXPanel
                 {
                     b.Buy();
                     PlayerInfo.Singleton.PurchaseVipSuc();
-                    mLobby.RefreshVipInfo();
-                    mLobby.ShowToast("[ffff00]恭喜你成为月卡用户，耶^_^");
+                    if (mLobby == null)
+                    {
+                        GameScene.Singleton.mBattle.ShowToast("[ffff00]恭喜你成为月卡用户，耶^_^");
+                    }
+                    else
+                    {
+                        mLobby.RefreshVipInfo();
+                        mLobby.ShowToast("[ffff00]恭喜你成为月卡用户，耶^_^");
+                    }
                 }
                 else if (b.ProductId == 100) //金币礼包
                 {               

@@ -236,8 +236,10 @@ public class BattleTests
     [Fact]
     public void GiftPackPausesTheBattleAndGrantsOnlyWhenPaid()
     {
-        // Easy stage 1 drops a gift in each wave (the second added here); online, each offers popup 7.
-        string assets = AssetsWith("Mode00-ItemDropEasy.csv", "\r\n1,2,10003,3,0,0,", "\r\n1,2,10003,3,20003,1,");
+        // Easy stage 1 drops a gift in each wave (the second added here); online, each offers popup 7,
+        // here with the monthly card last.
+        string assets = AssetsWith("Mode00-ItemDropEasy.csv", "\r\n1,2,10003,3,0,0,", "\r\n1,2,10003,3,20003,1,",
+            "KXCR_0_1.0.0_0.csv", "\r\n7,1,0,1,1,0,0,0,2|3|4", "\r\n7,1,0,1,1,0,0,0,2|3|4|11");
         Online(assets, proxy =>
         {
             FightEasyStage(1, assets, proxy);
@@ -250,18 +252,25 @@ public class BattleTests
             Assert.Equal(hero, Scene.mSuperMan.transform.position);
 
             // Unpaid, the buy button grants nothing; each pack's close, shown after 3 s, goes on to
-            // the next pack, and the last resumes the battle.
+            // the next pack; the monthly card, paid, is granted with no lobby and resumes the battle.
             Assert.True(UITap.Tap(gift.getItSprite.gameObject));
             Assert.Equal(diamonds, PlayerInfo.Singleton.TotalDiamond);
-            while (gift.transform.localPosition.x == KXUI.ShowV3X)
+            while (gift.gItem.GiftData.ProductId != BigGiftBag.VIP_GIFT)
             {
                 TestGame.Run(95);
                 Assert.True(UITap.Tap(gift.closeButtonGo));
             }
+            TestGame.Run(95);
+            Billing.AnswerPaidOnce();
+            Assert.True(UITap.Tap(gift.getItSprite.gameObject));
+            Assert.True(PlayerInfo.Singleton.IsVip());
+            Assert.NotEqual(KXUI.ShowV3X, gift.transform.localPosition.x);
             Assert.Equal(1f, Scene.GameTimeScale);
 
-            // The second gift, paid: its 60 diamonds are granted and the battle resumes.
+            // The second gift, paid once the card's order has settled: its 60 diamonds are granted
+            // and the battle resumes.
             TestGame.RunUntil(() => gift.transform.localPosition.x == KXUI.ShowV3X, 900);
+            TestGame.Run((int)(Game.PURCHASE_CD / TestGame.Frame) + 1);
             Billing.AnswerPaidOnce();
             UITap.Tap(gift.getItSprite.gameObject);
             Assert.Equal(diamonds + 60, PlayerInfo.Singleton.TotalDiamond);
