@@ -187,21 +187,22 @@ public class KXPetUpgradePanel : KXPanel
 
 	/// <summary>
 	/// After a purchase the bought pet becomes the single selected fighter, and every other item is
-	/// cleared.
+	/// cleared. CurrentIndex is a PetList index, the name of its item.
 	/// </summary>
 	void BuySucSelcetPet(PetModel p)
 	{
+		GameObject itemGo = ItemParent.transform.FindChild(CurrentIndex.ToString()).gameObject;
 		for(int i = 0; i < PetItemList.Count; i++)
 		{
-			if(i != CurrentIndex)
+			if(PetItemList[i] != itemGo)
 			{
 				PetItemList[i].GetComponent<KXArmorListItem>().IsSelect = false;
 				PetItemList[i].GetComponent<KXArmorListItem>().IsAttack = false;
 			}
 		}
 
-		PetItemList[CurrentIndex].GetComponent<KXArmorListItem>().IsSelect = true;
-		PetItemList[CurrentIndex].GetComponent<KXArmorListItem>().IsAttack = true;
+		itemGo.GetComponent<KXArmorListItem>().IsSelect = true;
+		itemGo.GetComponent<KXArmorListItem>().IsAttack = true;
 
 		GameData.Singleton.GangContainer.SelectPet(p);
         mLobby.ShowToast("选中了[ffff00]" + p.Name);
@@ -341,6 +342,7 @@ public class KXPetUpgradePanel : KXPanel
         {
             if (mLobby.Purchase(p.UpgradeMaxUnitId, p.UpgradeMaxPrice, "宠物一键满级 " + p.Id))
             {
+                int levelsGained = p.MaxLevel - p.Level;
                 p.SetPetLevel(p.MaxLevel);
                 p.CountPetValue();
                 SetPetParams(p);
@@ -351,9 +353,8 @@ public class KXPetUpgradePanel : KXPanel
                 RefreshCombatPower();
                 UpgradeEventGo.SetActive(false);
 
-                // The daily counter is raised by MaxLevel, not by the number of levels actually
-                // gained.
-                PlayerInfo.Singleton.DailyUpgradePet += p.MaxLevel;
+                // The daily counter is raised by the number of levels gained.
+                PlayerInfo.Singleton.DailyUpgradePet += levelsGained;
             }
         }
         else
