@@ -70,7 +70,9 @@ public class KXRewardChestPanel : KXPanel
 
     IEnumerator CreateChest()
     {
-        for (int i = 0; i < mChestCount; i++)
+        // Chests of an earlier show, reset in PanelShow, are used again; only the missing ones are
+        // built.
+        for (int i = LotteryCardItems.Count; i < mChestCount; i++)
         {
             GameObject go = BuildAndAddChild(GoItems, "KXRewardChestItem");
             go.transform.localPosition = ItemPositions[i];
@@ -97,9 +99,10 @@ public class KXRewardChestPanel : KXPanel
 
 	public void continueBtn()
 	{
-        // Rewards are granted before going back; lotteryList is never cleared here, so items
-        // already granted stay in it.
+        // Rewards are granted before going back; lotteryList is then cleared, so a later show
+        // grants only its own chests.
         GetReward();
+        lotteryList.Clear();
         mLobby.Back();
         isGetReward = 0;
 	}
