@@ -156,9 +156,8 @@ public class KXArmorUpgradePanel : KXPanel
         {
             return;
         }
-        // The upper bound is exclusive, so the last unowned entry in nobuysId is never picked;
-        // with a single entry the index is 0.
-        int randomIndex = Random.Range(0,nobuysId.Count-1);
+        // The upper bound is exclusive, so every unowned entry in nobuysId may be picked.
+        int randomIndex = Random.Range(0,nobuysId.Count);
         GameObject armor = ArmorItemList[nobuysId[randomIndex]];
         OnClickSwitchArmor(armor);
     }
