@@ -68,11 +68,9 @@ public class KXGoUITweerQueue
 
             GameObject tmpgo = GoQueue.Dequeue();
 
-            // The name is read before the null check below, so a destroyed or null entry fails
-            // here rather than reaching the else branch.
-            KXDebug.Log(tmpgo.name);
             if (tmpgo != null)
             {
+                KXDebug.Log(tmpgo.name);
                 bool haveanim = false;
                 //依次播放动画 
                 //检查是否存在 非空的 去遍历查找，不存在检查下一个
@@ -182,8 +180,8 @@ public class KXGoUITweerQueue
 
 
     /// <summary>
-    /// Dequeues one tweener and, when it finishes, continues with GoPlay, not with the next UtQueue
-    /// entry, and the tweener is not started here.
+    /// Dequeues one tweener, plays it from the beginning and, when it finishes, continues with the
+    /// next UtQueue entry.
     /// </summary>
     public void UtPlay()
     {
@@ -194,17 +192,17 @@ public class KXGoUITweerQueue
 
             if (ut != null)
             {
-                ut.SetOnFinished(GoPlay);
+                ut.SetOnFinished(UtPlay);
+                ResetTweenAnimAndPlay(ut);
             }
             else
             {
-                // Callback is invoked directly without a null check, unlike EventCallback.
-                Callback();
+                EventCallback();
             }
         }
         else
         {
-            Callback();
+            EventCallback();
         }
     }
     #endregion
