@@ -58,8 +58,8 @@ public class KXMissionContent : KXUI
     }
 
     /// <summary>
-    /// Rebinds each grid row to the mission at the same index in the current list; this assumes the
-    /// list is at least as long as the grid.
+    /// Rebinds each grid row, in order, to the next open, unclaimed mission of the current list, the
+    /// missions UIStart builds rows for; rows past the list's end keep their mission.
     /// </summary>
     public void UpdateData()
     {
@@ -67,13 +67,21 @@ public class KXMissionContent : KXUI
         {
             ArrayList MissionList = GameData.Singleton.MissionContainer.getMissionList(MissionType);
             int count = Grid.transform.childCount;
+            int j = 0;
             for (int i = 0; i < count; i++)
             {
                 GameObject mission = Grid.transform.GetChild(i).gameObject;
                 KXMissionItem mi = mission.GetComponent<KXMissionItem>();
                 if (mi != null)
                 {
-                    mi.SetMission(MissionList[i] as MissionModel);
+                    while (j < MissionList.Count && !((MissionList[j] as MissionModel).IsOpen && !(MissionList[j] as MissionModel).IsGetReward))
+                    {
+                        j++;
+                    }
+                    if (j < MissionList.Count)
+                    {
+                        mi.SetMission(MissionList[j++] as MissionModel);
+                    }
                 }
             }
         }

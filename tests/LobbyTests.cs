@@ -379,7 +379,8 @@ public class LobbyTests
     [Fact]
     public void OnlineTheStartFetchesTheServerTimeSoTheEventMissionsOpenCountAndAreClaimed()
     {
-        Lobby lobby = StartSigned(proxy: Online());
+        string save = TestGame.NewFolder();
+        Lobby lobby = StartSigned(save, Online());
         Assert.NotNull(GameData.Singleton.STime);
         KXMissionPanel missions = (KXMissionPanel)lobby.MissionPanel;
         UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
@@ -405,6 +406,17 @@ public class LobbyTests
         TestGame.Run(1);
         Assert.True(GameData.Singleton.MissionContainer.GetMissionById(3610001).IsGetReward);
         Assert.Equal(diamonds + 30, PlayerInfo.Singleton.TotalDiamond);
+
+        // A daily mission claimed today stays in the daily list at the next start; it gets no row,
+        // and each row shows one of the others.
+        Row(missions.DailyMC, 4740001).MissionModel.UpdateProgress(1);
+        missions.UpdateList();
+        Assert.True(UITap.Tap(Row(missions.DailyMC, 4740001).TakenGameObject));
+        lobby = TestGame.StartToLobby(save, proxy: Online());
+        UITap.Tap(Button(lobby.MainMenuPanel, "GO2Mission"));
+        TestGame.Run(2);
+        Assert.Equal(new[] { 4720001, 4730001, 4800001, 4810001, 4900001 },
+            Rows(((KXMissionPanel)lobby.MissionPanel).DailyMC).Select(r => r.MissionModel.MissionId).OrderBy(id => id));
     }
 
     // ---------------------------------------------------------------- saved progress and the new day
