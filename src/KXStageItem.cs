@@ -73,21 +73,21 @@ public class KXStageItem : KXUI
     
     /// <summary>
     /// Left-pads the id with zeros to three digits, e.g. 7 becomes "007" and 42 becomes "042". Ids
-    /// with three or more digits leave stageString untouched.
+    /// with three or more digits are kept as they are, e.g. 120 gives "120".
     /// </summary>
     private void setStageId(int stage)
     {
         int stagelength = stage.ToString().Length;
+        // Starts over on each call, so an item given a second stage holds only that stage's id.
+        stageString = string.Empty;
         if (stagelength < 3)
         {
             for (int i = 0; i < 3-stagelength; i++)
             {
-                // Appends to the existing value, so calling this twice on one item doubles the
-                // string; it starts empty only once per instance.
                 stageString += "0";
             }
-            stageString += stage;
         }
+        stageString += stage;
     }
 
     /// <summary>
