@@ -119,9 +119,9 @@ public class KXViewPager : KXUI
         }
 
         //清除所有子对象
-        foreach (GameObject item in ItemsTransform)
+        foreach (Transform item in ItemsTransform)
         {
-            Destroy(item);
+            Destroy(item.gameObject);
         }
 
         //初始化
@@ -358,6 +358,9 @@ public class KXViewPager : KXUI
     public void SetPosition(int p)
     {
         Position = p;
+        // The loop counters follow the page, so the next swipe or auto-advance moves on from it.
+        leftIndex = Position;
+        rightIndex = 0;
         UpdatePosition();
     }
 
@@ -376,11 +379,11 @@ public class KXViewPager : KXUI
         int count = ItemCount;
         for (int i = 0; i < count; i++)
         {
-            // Positions follow child order, assumed to match GoList and ItemCount children.
-            Transform tf = ItemsTransform.GetChild(i);
+            // Positions follow GoList order; children cleared in UIStart stay until the frame ends.
+            Transform tf = GoList[i].transform;
             Vector3 v3 = new Vector3(i * MaxX, tf.localPosition.y, tf.localPosition.z);
             // Parent offsets per page, e.g. page 2 with MaxX 300 is x=-600; SetPosition uses these
-            // and ignores loop counters.
+            // and sets the loop counters to match.
             Vector3 updateV3 = new Vector3(i * -MaxX, ItemsTransform.localPosition.y, ItemsTransform.localPosition.z);
 
             tf.localPosition = v3;
