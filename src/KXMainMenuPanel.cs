@@ -184,11 +184,21 @@ public class KXMainMenuPanel : KXPanel
         String resultTips = null;
         if (StringUtil.IsNull(www.error) && www.isDone)
         {
-            JsonData giftData = JsonMapper.ToObject(www.text);
-            String cdk = (String)giftData["cdk"];
-            int giftId = (int)giftData["giftId"];
-            String mark = (String)giftData["mark"];
-            int status = (int)giftData["status"];
+            int giftId = 0;
+            int status = -1;
+            try
+            {
+                JsonData giftData = JsonMapper.ToObject(www.text);
+                String cdk = (String)giftData["cdk"];
+                giftId = (int)giftData["giftId"];
+                String mark = (String)giftData["mark"];
+                status = (int)giftData["status"];
+            }
+            catch (Exception)
+            {
+                // A reply that is not this JSON, or lacks a field, keeps status -1 and is told as
+                // a wrong code, so the loading overlay still closes below.
+            }
             //status 1 表示可用，0表示错误，2表示不可重复使用，3表示已使用
             if (status == 1)
             {
@@ -223,6 +233,7 @@ public class KXMainMenuPanel : KXPanel
         {
             resultTips = "[ff0000]兑换失败，网络异常！";
         }
+        www.Dispose();
         yield return new WaitForSeconds(0.5f);
         ShowToast(resultTips);
         mLobby.HideLoading();
