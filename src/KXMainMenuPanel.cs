@@ -246,7 +246,6 @@ public class KXMainMenuPanel : KXPanel
     /// <param name="isPositive">isPositive为true时显示并向下移动，false时向上移动后隐藏</param>
     public void DoMoveYAnimation(Transform trs, GameObject go, bool isPositive = true)
     {
-        CurrentGo = go;
         if (isPositive)
         {
             go.SetActive(true);
@@ -256,6 +255,8 @@ public class KXMainMenuPanel : KXPanel
         }
         else
         {
+            // Only the object moving out is kept, so one shown meanwhile is not deactivated.
+            CurrentGo = go;
             ShortcutExtensions.DOLocalMoveY(trs, trs.localPosition.y + 1000f, ShowTime);
             Invoke("DelaySetActive", ShowTime);
         }
