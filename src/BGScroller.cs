@@ -383,7 +383,7 @@ public class BGScroller : MonoBehaviour
         {
             Material material = render.material;
             // Alpha is re-rolled between 0.3 and 1 on every respawn.
-            material.color = new Color(255.0f, 255.0f, 255.0f, UnityEngine.Random.Range(0.3f, 1f));
+            material.color = new Color(1.0f, 1.0f, 1.0f, UnityEngine.Random.Range(0.3f, 1f));
         }
     }
     

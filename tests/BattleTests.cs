@@ -277,8 +277,10 @@ public class BattleTests
         float z = background.localPosition.z;
         TestGame.Run(100);
         Assert.True(background.localPosition.z < z);
-        // A drifting layer comes every 3 s.
+        // A drifting layer comes every 3 s, tinted plain white with an alpha of its own.
         Assert.True(UnityEngine.Object.FindObjectsOfType<BGLayer>().Length > 1);
+        Assert.All(UnityEngine.Object.FindObjectsOfType<BGLayer>().Where(l => l != BGScroller.Singleton.Background),
+            l => Assert.Equal(1f, l.Quads[0].GetComponent<Renderer>().material.color.g));
 
         // The armor panel's preview: the hero with its two wingmen.
         lobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.SuperManNPet, 50001, PetModel.MEIRENYU);
