@@ -286,8 +286,8 @@ public partial class Emitter : MonoBehaviour
 
 	/// <summary>
 	/// A child in a sequential group parks in Dummy and lets the parent start the next child. A
-	/// negative Cooldown ends the emitter after one cycle, and otherwise it restarts after Cooldown
-	/// seconds.
+	/// Cooldown of 0 or less ends the emitter after one cycle, and otherwise it restarts after
+	/// Cooldown seconds.
 	/// </summary>
 	protected virtual void ApplyCooldown(float dt)
 	{
@@ -298,7 +298,7 @@ public partial class Emitter : MonoBehaviour
 		}
 		else
 		{
-			if (Cooldown < 0)
+			if (Cooldown <= 0)
 			{
 				DisableEmitter();
 			}

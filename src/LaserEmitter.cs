@@ -180,9 +180,9 @@ public class LaserEmitter : Emitter
             // Duration <= 0 means the beam never expires on its own.
             if (mDurationDt >= Duration && Duration > 0)
             {
-                // With both EmitInterval and Cooldown negative there is no next cycle, so the
+                // With EmitInterval negative and no Cooldown above 0 there is no next cycle, so the
                 // emitter shuts down instead of waiting.
-                if (EmitInterval < 0 && Cooldown < 0)
+                if (EmitInterval < 0 && Cooldown <= 0)
                 {
                     DisableEmitter();
                 }

@@ -29,6 +29,12 @@ public class ToolsTests
         Assert.NotEmpty(Bullets());
         Assert.All(Bullets(), b => Assert.True(Mathf.Abs(b.transform.position.x) <= 6.5f && Mathf.Abs(b.transform.position.z) <= 6.5f,
             b.transform.position.ToString()));
+
+        // A Cooldown of 0 runs a single cycle: two volleys, then no more.
+        TestGame.Reset();
+        ToolScene.Bullets("BulletEmitter", new[] { "EmitTimes=2", "EmitInterval=0.2", "Cooldown=0" });
+        TestGame.Run(150);
+        Assert.Equal(2, Bullets().Count());
     }
 
     [Fact]
