@@ -278,8 +278,8 @@ public class LaserEmitter : Emitter
         // EndPosition is local, so z is the current beam length; the beam only grows while its
         // world tip is between SceneZero.y and SceneHeight.
         Vector3 endPoint = transform.position + transform.forward * mLaser.EndPosition.z;
-        //激光速度
-        float moveDistance = Velocity * dt;
+        //激光速度; with no speed (Velocity <= 0) the beam reaches across the whole scene at once
+        float moveDistance = Velocity > 0 ? Velocity * dt : Game.SceneHeight - Game.SceneZero.y;
         if (endPoint.z >= Game.SceneZero.y && endPoint.z <= Game.SceneHeight)
         {
             endPoint = mLaser.EndPosition + direction * moveDistance;

@@ -35,6 +35,12 @@ public class ToolsTests
         ToolScene.Bullets("BulletEmitter", new[] { "EmitTimes=2", "EmitInterval=0.2", "Cooldown=0" });
         TestGame.Run(150);
         Assert.Equal(2, Bullets().Count());
+
+        // A laser with no speed (Velocity left at -1) never reaches behind its emitter.
+        TestGame.Reset();
+        LaserEmitter laser = ToolScene.Bullets("LaserEmitter", new string[0]).GetComponentInChildren<LaserEmitter>();
+        TestGame.Run(70);
+        Assert.True(laser.Laser.EndPosition.z >= 0f, laser.Laser.EndPosition.ToString());
     }
 
     [Fact]
