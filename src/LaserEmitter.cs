@@ -296,8 +296,18 @@ public class LaserEmitter : Emitter
         if (Penetrate)
         {
             RaycastHit[] hitInfoA = Physics.RaycastAll(transform.position, transform.forward, endPoint.z, 1 << LayerMask.NameToLayer("LaserActive"));
+            // Each collider starts from the frame's hit timer, so a hit that lands lands on all of
+            // them; the timer then keeps what the hits made of it.
+            float hitFrequencyDT = mHitFrequencyDT;
+            float sweepHitFrequencyDT = hitFrequencyDT;
             for (int i = 0; i < hitInfoA.Length; i++)
+            {
+                mHitFrequencyDT = hitFrequencyDT;
                 OnTriggerEnter(hitInfoA[i].collider);
+                if (mHitFrequencyDT != hitFrequencyDT)
+                    sweepHitFrequencyDT = mHitFrequencyDT;
+            }
+            mHitFrequencyDT = sweepHitFrequencyDT;
         }
         else
         {
