@@ -44,7 +44,7 @@ public class Laser : Projectile
     {
         get
         {
-            return (this.transform.position - this.EndPosition).magnitude;       //起始点至终止点的长度
+            return (this.transform.position - this.transform.TransformPoint(this.EndPosition)).magnitude;       //起始点至终止点的长度
         }
     }
     public Vector3[] VertexPosition         //顶点坐标
