@@ -76,8 +76,9 @@ public class InputMgr : MonoBehaviour
         }
 
         // Only the release of the key that was reported clears the state; releasing any other key
-        // has no effect.
-        if (IsDown && TempKC != KeyCode.None && Input.GetKeyUp(TempKC))
+        // has no effect. The key is checked as no longer held, so a release missed while this
+        // object was inactive or the window unfocused still clears it.
+        if (IsDown && TempKC != KeyCode.None && !Input.GetKey(TempKC))
         {
 
             TempKC = KeyCode.None;
