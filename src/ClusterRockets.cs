@@ -10,8 +10,8 @@ public class ClusterRockets : Ability
     public ClusterRockets(Actor actor)
         : base(actor)
     {
-        // The array is sized from count at construction, so changing count later does not resize
-        // it.
+        // The array is sized from count at construction; OnGameUpdate resizes it when count is
+        // changed later.
         mRockets = new GameObject[count];
     }
 
@@ -22,6 +22,10 @@ public class ClusterRockets : Ability
         if (time > 1.5f)
         {
             time = 0;
+        }
+        if (mRockets.Length != count)
+        {
+            System.Array.Resize(ref mRockets, count);
         }
         for (int i = 0; i < count; i++)
         {
