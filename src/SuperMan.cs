@@ -629,13 +629,11 @@ public class SuperMan : Aircraft
     /// <returns></returns>
     public bool CastBomb()
     {
-        if (SuperUlt != null)
+        if (SuperUlt != null && BombNum > 0)
         {
             if (SuperUlt.IsCD())
                 return false;
 
-            // CastBomb does not check whether the stock is 0; the setter ignores the count going
-            // negative.
             BombNum -= 1;
             SuperUlt.Cast();
             return true;
