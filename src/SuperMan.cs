@@ -118,7 +118,7 @@ public class SuperMan : Aircraft
         if (mSafeguardEffect != null)
         {
             mSafeguardEffect.transform.parent   = transform;
-            mSafeguardEffect.transform.position = Vector3.zero;
+            mSafeguardEffect.transform.localPosition = Vector3.zero;
             mSafeguardEffect.SetActive(false);
         }
         else
@@ -131,7 +131,7 @@ public class SuperMan : Aircraft
         if (mPowerMax_Effect != null)
         {
             mPowerMax_Effect.transform.parent = transform;
-            mPowerMax_Effect.transform.position = Vector3.zero;
+            mPowerMax_Effect.transform.localPosition = Vector3.zero;
             mPowerMax_Effect.SetActive(false);
         }
         else
@@ -145,7 +145,7 @@ public class SuperMan : Aircraft
         if (_go != null)
         {
             _go.transform.parent   = body;
-            _go.transform.position = new Vector3(0f,0f,-0.55f);
+            _go.transform.localPosition = new Vector3(0f,0f,-0.55f);
         }
         else
         {
