@@ -44,7 +44,10 @@ public class SuperMan_Boom : ItemAbility
         GameScene.Singleton.Switch2BombProc(false);
         DestroyEnemyAllProjectiles();
         // mCutscene is null if the cut-in prefab or its component failed to load.
-        AssetsManager.Singleton.DestroyGameObject(mCutscene.gameObject, AssetsManager.ResType.Effect, "Skillcutin_");
+        if (mCutscene != null)
+        {
+            AssetsManager.Singleton.DestroyGameObject(mCutscene.gameObject, AssetsManager.ResType.Effect, "Skillcutin_");
+        }
     }
     SpecialEffect CreateCutScene(string effectName)
     {
@@ -84,6 +87,7 @@ public class SuperMan_Boom : ItemAbility
                 else
                 {
                     Game.Singleton.LogError("找不到" + audioName);
+                    AssetsManager.Singleton.DestroyGameObject(root, AssetsManager.ResType.Item, audioName, 1f, 0f);
                 }
                 // The source is returned even when the clip is missing, so Play runs with no clip.
                 return audio;
