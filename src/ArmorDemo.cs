@@ -653,9 +653,8 @@ public class ArmorDemo
         {
             BulletEmitter beu = (BulletEmitter)pet2.GetBulletEmitterByIndex(i);
             Quaternion temptionsu = beu.transform.localRotation;
-            // The x and z passed in are raw quaternion components, not Euler angles. Only y is
-            // rebuilt from Euler angles, as a mirrored value.
-            beu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.x, -temptionsu.eulerAngles.y, temptionsu.z));
+            // x and z keep their Euler angles; only y is mirrored.
+            beu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.eulerAngles.x, -temptionsu.eulerAngles.y, temptionsu.eulerAngles.z));
             beu.DistributionAngle = -beu.DistributionAngle;
             beu.RotatingSpeed = -beu.RotatingSpeed;
         }
@@ -667,7 +666,7 @@ public class ArmorDemo
             {
                 BulletEmitter bu = (BulletEmitter)tempSubEmiters[j];
                 Quaternion temptionsu = bu.transform.localRotation;
-                bu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.x, -temptionsu.eulerAngles.y, temptionsu.z));
+                bu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.eulerAngles.x, -temptionsu.eulerAngles.y, temptionsu.eulerAngles.z));
                 bu.DistributionAngle = -bu.DistributionAngle;
                 bu.RotatingSpeed = -bu.RotatingSpeed;
             }
