@@ -163,14 +163,17 @@ public class ArmorDemo
 	                mSuperMan.OnGameStart();
 
 					// The power-max effect shows only at the top level, matching the hero's
-					// starting state in CreateSuperMan.
-					if (mAttackStateIndex >= (int)SuperMan.AttackState.attack4)
+					// starting state in CreateSuperMan, which also skips a hero without one.
+					if (mSuperMan.PowerMax_Effect != null)
 					{
-						mSuperMan.PowerMax_Effect.SetActive(true);
-					}
-					else
-					{
-						mSuperMan.PowerMax_Effect.SetActive(false);
+						if (mAttackStateIndex >= (int)SuperMan.AttackState.attack4)
+						{
+							mSuperMan.PowerMax_Effect.SetActive(true);
+						}
+						else
+						{
+							mSuperMan.PowerMax_Effect.SetActive(false);
+						}
 					}
 				}
 
