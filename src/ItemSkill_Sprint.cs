@@ -166,9 +166,12 @@ public class ItemSkill_Sprint : ItemAbility
 
     public override void ReplaceOwner(Actor owner)
     {
-        // The effect follows the new owner, so it assumes SpellEffect has already run.
+        // The effect, where SpellEffect loaded one, follows the new owner.
         base.ReplaceOwner(owner);
-        mEffect.SetTarget(owner.gameObject);
+        if (mEffect != null)
+        {
+            mEffect.SetTarget(owner.gameObject);
+        }
     }
 
     public override void Stop()
@@ -177,8 +180,11 @@ public class ItemSkill_Sprint : ItemAbility
         var superMan = Owner as SuperMan;
         BGScroller.Singleton.ToScrollSpeed(3); //背景滚动恢复速度
         superMan.SwitchBehaviorFSM(6);
-        // Stop calls Destroy on mEffect without a null check, so SpellEffect must have run first.
-        mEffect.Destroy();
+        // mEffect is null when the effect or its particle component failed to load.
+        if (mEffect != null)
+        {
+            mEffect.Destroy();
+        }
         mEffect = null;
     }
 }
