@@ -37,13 +37,14 @@ public class SpineEffect : SpecialEffect {
     }
 
     /// <summary>
-    /// A looping animation sets -1; otherwise the longest track-0 duration wins. Each non-looping
-    /// animation needs a current entry on track 0.
+    /// A looping animation sets -1 and ends the search; otherwise the longest track-0 duration
+    /// wins. Each non-looping animation before it needs a current entry on track 0.
     /// </summary>
     private void ComputeMaxDuration() {
         foreach (SkeletonAnimation anim in mSkeletonAnimations) {
             if (anim.loop) {
                 mDuration = -1;
+                break;
             }
             else {
                 float dur = anim.state.GetCurrent(0).Animation.Duration;
