@@ -277,9 +277,8 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 
                             superMan.transform.position += move;
 
-                            // move is added again on top of the already-updated position, so the
-                            // clamped result lands two steps from the frame's start.
-                            pos = superMan.transform.position + (move);
+                            // The position already holds the step, so it is only clamped.
+                            pos = superMan.transform.position;
 
                             superMan.transform.position = new Vector3(Mathf.Clamp(pos.x, left.x, right.x), 0.0f, Mathf.Clamp(pos.z, Game.SceneZero.y, Game.SceneHeight));
 
