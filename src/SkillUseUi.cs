@@ -88,6 +88,7 @@ public class SkillUseUi : MonoBehaviour {
     /// 将其初始化
     /// </summary>
     private void InitializeUi() {
+        mCurrentTime = GameScene.Singleton.Elapsed;
         countTime = 3;
         TimeLimit.text = countTime.ToString();
         front.fillAmount = 1;
