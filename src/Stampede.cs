@@ -27,9 +27,10 @@ public class Stampede : SuperMan_Boom
     public void Emit(float dt)
     {
 
-        if (mIndex > Count)
+        if (mIndex >= Count)
         {
             mCurAction = null;
+            return;
         }
         mTimeDt += dt;
         // The timer resets to 0 instead of subtracting the interval, so leftover time is dropped.
