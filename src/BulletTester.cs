@@ -24,6 +24,7 @@ public class BulletTester : Actor {
 		if ( !msAssetMgrInitialized )
 		{
 			AssetsManager.Singleton.Initialize();
+			msAssetMgrInitialized = true;
 		}
 		Game._RunMode = Game.RunMode.OfflineTest;
 		Battle.SetLevelName( string.Empty );
