@@ -213,6 +213,26 @@ public class BattleTests
 
         // The stones the enemies drop fall to the hero.
         TestGame.RunUntil(() => Result.RoundGemScore > 0, 900);
+
+        // The fourth fighter, bought on the fighter screen, casts its black hole mid-screen.
+        lobby = TestGame.StartToLobby();
+        PlayerInfo.Singleton.TotalDiamond = 200;
+        GameData.Singleton.MaterialPackage.CheckGoods(10006, 1, "test");
+        UITap.Tap(((KXMainPanel)lobby.MainPanel).SuperManSprite.gameObject);
+        TestGame.Run(2);
+        UITap.Tap(((KXArmorUpgradePanel)lobby.ArmorUpgradePanel).ItemParent.transform.Find("3").gameObject);
+        TestGame.Run(2);
+        UITap.Tap(((KXArmorUpgradePanel)lobby.ArmorUpgradePanel).Purchase);
+        TestGame.Run(2);
+        Assert.Equal(1004, GameData.Singleton.CurrentGang.Id);
+        TapStory(lobby);
+        WaitForHeroInControl();
+        screen = UnityEngine.Object.FindObjectOfType<DoubleClick>().gameObject;
+        UITap.Tap(screen);
+        UITap.Tap(screen);
+        TestGame.Run(5);
+        float middle = (Game.SceneZero.y + Game.SceneHeight) / 2;
+        Assert.InRange(UnityEngine.Object.FindObjectOfType<BlackHole>().transform.position.z, middle - 1f, middle + 1f);
     }
 
     [Fact]
