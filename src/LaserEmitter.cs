@@ -180,9 +180,9 @@ public class LaserEmitter : Emitter
             // Duration <= 0 means the beam never expires on its own.
             if (mDurationDt >= Duration && Duration > 0)
             {
-                // With both EmitInterval and Cooldown negative there is no next cycle, so the
+                // With EmitInterval negative and no Cooldown above 0 there is no next cycle, so the
                 // emitter shuts down instead of waiting.
-                if (EmitInterval < 0 && Cooldown < 0)
+                if (EmitInterval < 0 && Cooldown <= 0)
                 {
                     DisableEmitter();
                 }
@@ -278,8 +278,8 @@ public class LaserEmitter : Emitter
         // EndPosition is local, so z is the current beam length; the beam only grows while its
         // world tip is between SceneZero.y and SceneHeight.
         Vector3 endPoint = transform.position + transform.forward * mLaser.EndPosition.z;
-        //激光速度
-        float moveDistance = Velocity * dt;
+        //激光速度; with no speed (Velocity <= 0) the beam reaches across the whole scene at once
+        float moveDistance = Velocity > 0 ? Velocity * dt : Game.SceneHeight - Game.SceneZero.y;
         if (endPoint.z >= Game.SceneZero.y && endPoint.z <= Game.SceneHeight)
         {
             endPoint = mLaser.EndPosition + direction * moveDistance;
@@ -296,8 +296,18 @@ public class LaserEmitter : Emitter
         if (Penetrate)
         {
             RaycastHit[] hitInfoA = Physics.RaycastAll(transform.position, transform.forward, endPoint.z, 1 << LayerMask.NameToLayer("LaserActive"));
+            // Each collider starts from the frame's hit timer, so a hit that lands lands on all of
+            // them; the timer then keeps what the hits made of it.
+            float hitFrequencyDT = mHitFrequencyDT;
+            float sweepHitFrequencyDT = hitFrequencyDT;
             for (int i = 0; i < hitInfoA.Length; i++)
+            {
+                mHitFrequencyDT = hitFrequencyDT;
                 OnTriggerEnter(hitInfoA[i].collider);
+                if (mHitFrequencyDT != hitFrequencyDT)
+                    sweepHitFrequencyDT = mHitFrequencyDT;
+            }
+            mHitFrequencyDT = sweepHitFrequencyDT;
         }
         else
         {

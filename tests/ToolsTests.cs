@@ -29,6 +29,18 @@ public class ToolsTests
         Assert.NotEmpty(Bullets());
         Assert.All(Bullets(), b => Assert.True(Mathf.Abs(b.transform.position.x) <= 6.5f && Mathf.Abs(b.transform.position.z) <= 6.5f,
             b.transform.position.ToString()));
+
+        // A Cooldown of 0 runs a single cycle: two volleys, then no more.
+        TestGame.Reset();
+        ToolScene.Bullets("BulletEmitter", new[] { "EmitTimes=2", "EmitInterval=0.2", "Cooldown=0" });
+        TestGame.Run(150);
+        Assert.Equal(2, Bullets().Count());
+
+        // A laser with no speed (Velocity left at -1) never reaches behind its emitter.
+        TestGame.Reset();
+        LaserEmitter laser = ToolScene.Bullets("LaserEmitter", new string[0]).GetComponentInChildren<LaserEmitter>();
+        TestGame.Run(70);
+        Assert.True(laser.Laser.EndPosition.z >= 0f, laser.Laser.EndPosition.ToString());
     }
 
     [Fact]
