@@ -121,13 +121,14 @@ public class EnemySkill_01_BulletRain : EnemyAbility
         switch (ep)
         {
             case EmitPosition.Top:
-                // Top: random x, starting at the top edge and flying toward the bottom.
-                end = Camera.main.ScreenToWorldPoint(Vector3.right * UnityEngine.Random.Range(0, end.x));
+                // Top: random x within the game area, starting at the top edge and flying toward
+                // the bottom.
+                end = Camera.main.ScreenToWorldPoint(Vector3.right * UnityEngine.Random.Range(begin.x, end.x));
                 point = Camera.main.ScreenToWorldPoint(Vector3.up * (Screen.height));
                 mNormalized = Vector3.back;
                 break;
             case EmitPosition.buttom:
-                end = Camera.main.ScreenToWorldPoint(Vector3.right * UnityEngine.Random.Range(0, end.x));
+                end = Camera.main.ScreenToWorldPoint(Vector3.right * UnityEngine.Random.Range(begin.x, end.x));
                 point = Camera.main.ScreenToWorldPoint(Vector3.zero);
                 mNormalized = Vector3.forward;
                 break;

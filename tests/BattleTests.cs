@@ -143,11 +143,14 @@ public class BattleTests
     [Fact]
     public void BossChallengeIsWonThroughItsLifeBarsAndPhases()
     {
-        // A boss of difficulty level 2 with 600 life: three bars of 200.
-        string assets = AssetsWith("Base-EnemyHP.csv", "11400.0", "600.0");
+        // A boss of difficulty level 2 with 1800 life: three bars of 600; its bullet rain falls
+        // from the top.
+        string assets = AssetsWith("Base-EnemyHP.csv", "11400.0", "1800.0", "../EnemySkillSet/90011_Skill.json", "\"Position\":\"4\"", "\"Position\":\"0\"");
         Online(assets, proxy =>
         {
             Lobby lobby = TestGame.StartToLobby(dataFolder: assets, proxy: proxy);
+            // The TV build (the start scene's Game set so): the play area is a strip in the middle.
+            Game.Singleton.GameVersion = Game._GameVersion.TV;
             // A player with the boss mode open and a fighter of level 5, on the main screen.
             PlayerInfo.Singleton.BossModeIsOpen = true;
             PlayerPrefs.SetInt("tutorial_event_430", 1);
@@ -166,7 +169,24 @@ public class BattleTests
             TestGame.RunUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss>()) != null, 300);
             Assert.Equal("Boss_Prefab_" + bc.BossId, boss.name);
             Boss.AttackState last = boss.attackState;
-            TestGame.RunUntil(() => boss.IsDead || (last = boss.attackState) < 0, 1200);
+            // The boss's bullet rain, seen where each drop appears: inside the TV build's play area.
+            float margin = (Screen.width - Game.Singleton.GameAreaW * Screen.width / Game.Singleton.StandardAspectH) / 2;
+            float left = Camera.main.ScreenToWorldPoint(Vector3.right * margin).x - 0.5f;
+            float right = Camera.main.ScreenToWorldPoint(Vector3.right * (Screen.width - margin)).x + 0.5f;
+            Projectile[] seen = new Projectile[0];
+            int drops = 0;
+            TestGame.RunUntil(() =>
+            {
+                Projectile[] rain = UnityEngine.Object.FindObjectsOfType<Projectile>().Where(p => p.name == "Boss/Bullet_Rain").ToArray();
+                foreach (Projectile p in rain.Except(seen))
+                {
+                    drops++;
+                    Assert.InRange(p.transform.position.x, left, right);
+                }
+                seen = rain;
+                return boss.IsDead || (last = boss.attackState) < 0;
+            }, 1200);
+            Assert.True(drops > 0);
             Assert.Equal(Boss.AttackState.attack3, last);
             Assert.Equal(0, boss.lifebar.Index);
 
