@@ -121,8 +121,16 @@ public class EnemySkill_02_Summon : EnemyAbility
             {
                 spawnIndex = i;
             }
-            // For random no branch matches and spawnIndex stays 0, so craft 0 is started every
-            // tick.
+            // Random swaps a craft not yet started, drawn from i..Count-1, into slot i, so each
+            // craft is started once in a random order.
+            if (sp.mSequential == EnemySkill_02_Schedule.Sequential.random)
+            {
+                int j = Random.Range(i, sp.Count);
+                Aircraft picked = mSequential[j];
+                mSequential[j] = mSequential[i];
+                mSequential[i] = picked;
+                spawnIndex = i;
+            }
             if (sp.mSequential == EnemySkill_02_Schedule.Sequential.inverted)
             {
                 // Inverted order walks from the last craft back; with Count 5, i = 0..4 gives
