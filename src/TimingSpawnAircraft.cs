@@ -124,9 +124,9 @@ public class TimingSpawnAircraft:EnemyAbility
                         pos = GameScene.Singleton.SpawnPointToVector3(mSchedule.SpawnPoint2);
                     }
                     Aircraft enemyAircraft = Spawn(enemyId, path, pos);
-                    // Exactly one aircraft per wave carries the item drop, at the position picked
-                    // in Reset.
-                    if (mQutIndex == mItemIndex)
+                    // The aircraft at the position picked in Reset carries the wave's item drop;
+                    // when that spawn failed (null), the wave drops none.
+                    if (mQutIndex == mItemIndex && enemyAircraft != null)
                     {
 
                         ItemDropInfo info;
