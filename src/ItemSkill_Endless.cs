@@ -529,10 +529,9 @@ public class EndlessManager
                 aNewRound.Waves = new List<NewWaveSchedule>();
                 aNewRound.RoundIndex = round;
                 mNewRoundSchedules.Add(aNewRound);
+                // A new round always starts a new wave, whatever its first wave number.
+                lastWave = 0;
             }
-            // lastWave is not reset on a round change. If the new round's first wave number equals
-            // the previous row's wave, the row is appended to the old wave object instead of
-            // starting one in the new round.
             if (lastWave == wave)
             {
                 aNewWave.CrewQty++;

@@ -23,7 +23,14 @@ public class EndlessAndResultTests : IDisposable
     [Fact]
     public void EndlessRunUsesTheBoostsBuysABuffBetweenRoundsAndEndsWithItsResult()
     {
-        Lobby lobby = Start();
+        // Round 2's waves are listed from the last to the first: its first wave number is round
+        // 1's last.
+        string assets = TestGame.CopyOfAssets();
+        string waves = Path.Combine(assets, "StreamingAssets/RoundWave.json");
+        List<string> rows = new List<string>(File.ReadAllLines(waves));
+        rows.Reverse(6, 5);
+        File.WriteAllLines(waves, rows);
+        Lobby lobby = Start(null, assets);
         PlayerInfo.Singleton.TotalCoin = 10000;
         PlayerInfo.Singleton.TotalDiamond = 100;
         KXEndlessPanel panel = OpenEndless(lobby);
