@@ -538,9 +538,8 @@ public class EndlessManager
             }
             else
             {
-                // CrewQty is copied onto the crews of the finished wave only when the next wave
-                // starts. The final wave in the file never gets this copy, so its crews keep
-                // CrewQty 0.
+                // CrewQty is copied onto the crews of the finished wave when the next wave
+                // starts; the final wave in the file gets it after the last row.
                 if (aNewWave != null && aNewWave.Crews != null)
                 {
                     for (int j = 0; j < aNewWave.Crews.Count; ++j)
@@ -555,6 +554,13 @@ public class EndlessManager
                 lastWave = wave;
             }
             aNewWave.Crews.Add(aNewCrew);
+        }
+        if (aNewWave != null)
+        {
+            for (int j = 0; j < aNewWave.Crews.Count; ++j)
+            {
+                aNewWave.Crews[j].CrewQty = aNewWave.CrewQty;
+            }
         }
     }
 
