@@ -293,8 +293,10 @@ public class EndlessManager
         curRound--;
         curWave--;
         curCrew--;
-        // Rounds past the end of the table wrap around. For example, with 10 rounds, round 23
-        // (index 22) maps to index 2.
+        // Rounds are counted past the shuffle offset, as Shuffle counts them, and past the end of
+        // the table they wrap around. For example, with 10 rounds and no offset, round 23 (index
+        // 22) maps to index 2.
+        curRound -= mShuffleIndex;
         if (curRound >= mNewRoundSchedules.Count)
         {
             int count = curRound / mNewRoundSchedules.Count;
