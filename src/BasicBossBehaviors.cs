@@ -173,7 +173,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		max = Camera.main.ScreenToWorldPoint (max);
 		boss.transform.position = new Vector3
 			(
-				Mathf.Clamp (x, point.x + (boss.BoundSize.x / 2), max.x - (boss.BoundSize.z / 2)),
+				Mathf.Clamp (x, point.x + (boss.BoundSize.x / 2), max.x - (boss.BoundSize.x / 2)),
 				boss.transform.position.y,
 				boss.transform.position.z
 			);
@@ -224,7 +224,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		max = Camera.main.ScreenToWorldPoint(max);
 		boss.transform.position = new Vector3
 		(
-			Mathf.Clamp(x, point.x + (boss.BoundSize.x / 2), max.x - (boss.BoundSize.z / 2)),
+			Mathf.Clamp(x, point.x + (boss.BoundSize.x / 2), max.x - (boss.BoundSize.x / 2)),
 			boss.transform.position.y,
 			Mathf.Clamp(z, boss.PathEndPoint.z - 1f, boss.PathEndPoint.z + 1f)
 		);
@@ -289,7 +289,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		float x = Mathf.MoveTowards (boss.transform.position.x, mTargetManeuver, 1.5f * dt);
 		boss.transform.position = new Vector3
 			(
-				Mathf.Clamp (x, Game.SceneZero.x + boss.BoundSize.x / 2, Game.SceneWidth - (boss.BoundSize.z / 2)),
+				Mathf.Clamp (x, Game.SceneZero.x + boss.BoundSize.x / 2, Game.SceneWidth - (boss.BoundSize.x / 2)),
 				boss.transform.position.y,
 				boss.transform.position.z
 			);
