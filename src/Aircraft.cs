@@ -81,13 +81,13 @@ public class Aircraft: Actor
     public Tiers Tier { get { return mTier; }  set{ mTier = value; } }
     public float Force 
     { 
-        // The getter uses mBaseForce times the multiplier. The value stored by the setter in
-        // mForce is not part of this result.
+        // The getter uses mBaseForce times the multiplier; the setter keeps the base that gives
+        // the value set.
         get { return mBaseForce * mForceIncrease; }
         set { 
-            // The raw value is passed straight to the emitters, so they can end up with a force
-            // that differs from what the Force getter returns.
+            // The emitters get the value set, which the Force getter returns too.
             mForce = value;
+            mBaseForce = mForce / mForceIncrease;
             for (int i = 0;i < mEmitters.Count; i++)
             {
                 mEmitters[i].SetForce(mForce);
@@ -101,18 +101,17 @@ public class Aircraft: Actor
             mBaseForce = value;
             for (int i = 0;i < mEmitters.Count; i++)
             {
-                // Emitters get the base value without ForceIncrease. The ForceIncrease setter
-                // pushes the multiplied Force instead.
-                mEmitters[i].SetForce(mBaseForce);
+                // Emitters get the multiplied Force, as the ForceIncrease setter pushes it.
+                mEmitters[i].SetForce(Force);
             }
         } 
     }//飞机的基础攻击力
 
     /// <summary>
-    /// As with Force, the getter scales BaseDef, and the value passed to the setter is not used in
-    /// the result.
+    /// As with Force, the getter scales BaseDef, and the setter keeps the base that gives the value
+    /// set.
     /// </summary>
-    public float Def { get { return DefIncrease * mBaseDef; } set { mDef = value; } }
+    public float Def { get { return DefIncrease * mBaseDef; } set { mDef = value; mBaseDef = mDef / DefIncrease; } }
     public float BaseDef { get { return mBaseDef; } set { mBaseDef = value; } }
     public float ForceIncrease
     {
