@@ -457,7 +457,7 @@ public class Aircraft: Actor
     {
         if (mLifebar != null)
         {
-            AssetsManager.Singleton.DestroyGameObject(mLifebar.gameObject,AssetsManager.ResType.UIObject,"boss_lifebar");
+            AssetsManager.Singleton.DestroyGameObject(mLifebar.gameObject,AssetsManager.ResType.UIObject,mLifebar.gameObject.name);
         }
     }
     
