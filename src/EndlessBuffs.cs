@@ -312,7 +312,7 @@ public class EndlessOtherPetBuff : EndlessBuff
             BulletEmitter be = pet2.GetBulletEmitterByIndex(i) as BulletEmitter;
             Quaternion temp = be.transform.localRotation;
 
-            be.transform.localRotation = Quaternion.Euler(new Vector3(temp.x, -(temp.eulerAngles.y), temp.z));
+            be.transform.localRotation = Quaternion.Euler(new Vector3(temp.eulerAngles.x, -(temp.eulerAngles.y), temp.eulerAngles.z));
             be.DistributionAngle = -(be.DistributionAngle);
             be.RotatingSpeed = -(be.RotatingSpeed);
         }
@@ -326,7 +326,7 @@ public class EndlessOtherPetBuff : EndlessBuff
                 BulletEmitter be = SubEmitter[j] as BulletEmitter;
                 Quaternion temp = be.transform.localRotation;
 
-                be.transform.localRotation = Quaternion.Euler(new Vector3(temp.x, -(temp.eulerAngles.y), temp.z));
+                be.transform.localRotation = Quaternion.Euler(new Vector3(temp.eulerAngles.x, -(temp.eulerAngles.y), temp.eulerAngles.z));
                 be.DistributionAngle = -(be.DistributionAngle);
                 be.RotatingSpeed = -(be.RotatingSpeed);
             }
