@@ -36,11 +36,10 @@ public class ItemBuilder : MonoBehaviour {
             case Shape.Round:
                 int i;
                 // Clones Go in a ring of radius Dist around Go's position, parented to this
-                // object. The step is integer division: Num 8 gives 45°, while Num 7 gives 51°,
-                // leaving a 54° last gap. A Num of 0 throws DivideByZeroException.
+                // object, evenly spaced: Num 8 gives 45°, Num 7 about 51.4°.
                 for (i = 0; i < Num; i++)
                 {
-                    Vector3 pos = PolarProjection(Go.transform.position, Dist, (360 / Num) * i);
+                    Vector3 pos = PolarProjection(Go.transform.position, Dist, (360f / Num) * i);
                     GameObject go = Instantiate(Go, pos, Go.transform.rotation) as GameObject;
                     go.transform.parent = transform;
                 }
