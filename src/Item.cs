@@ -292,12 +292,13 @@ public class Item : Actor
     //创建音效
     public virtual void CreateAudio(Actor target)
     {
-        // Nothing plays when no sound name is set; the pooled audio object is released after the
-        // clip's length so the sound is not cut short.
+        // Nothing plays when no sound name is set; the pooled audio object goes back to its pool
+        // after the clip's length so the sound is not cut short, or at once when nothing plays.
         if (audioName != null && audioName != string.Empty)
         {
             GameObject audio_item = AssetsManager.Singleton.LoadGameObjectByResType("Item_Audio", AssetsManager.RestType2PathName(AssetsManager.ResType.Item), AssetsManager.ResType.Item, true);
             Item_Audio = audio_item.GetComponent<AudioSource>();
+            float length = 0f;
             if (Item_Audio != null)
             {
                 AudioClip item_clip = (AudioClip)Resources.Load("Audio/" + audioName, typeof(AudioClip));
@@ -306,13 +307,14 @@ public class Item : Actor
                     Item_Audio.clip = item_clip;
                     Item_Audio.Play();
 
-                    AssetsManager.Singleton.DestroyGameObject(audio_item, AssetsManager.ResType.Item, audioName, item_clip.length);
+                    length = item_clip.length;
                 }
                 else
                 {
                     KXDebug.LogError("找不到" + audioName);
                 }
             }
+            AssetsManager.Singleton.DestroyGameObject(audio_item, AssetsManager.ResType.Item, "Item_Audio", length);
         }
         
     }
