@@ -15,7 +15,7 @@ public class BattleTests
 
     static GameScene Scene { get { return GameScene.Singleton; } }
 
-    /// <summary>A copy of Assets with each (table, old text, new text) replaced.</summary>
+    /// <summary>A copy of Assets with each (file from the CSV folder, old text, new text) replaced.</summary>
     static string AssetsWith(params string[] edits)
     {
         string assets = TestGame.CopyOfAssets();
