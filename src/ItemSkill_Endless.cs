@@ -293,8 +293,10 @@ public class EndlessManager
         curRound--;
         curWave--;
         curCrew--;
-        // Rounds past the end of the table wrap around. For example, with 10 rounds, round 23
-        // (index 22) maps to index 2.
+        // Rounds are counted past the shuffle offset, as Shuffle counts them, and past the end of
+        // the table they wrap around. For example, with 10 rounds and no offset, round 23 (index
+        // 22) maps to index 2.
+        curRound -= mShuffleIndex;
         if (curRound >= mNewRoundSchedules.Count)
         {
             int count = curRound / mNewRoundSchedules.Count;
@@ -529,19 +531,17 @@ public class EndlessManager
                 aNewRound.Waves = new List<NewWaveSchedule>();
                 aNewRound.RoundIndex = round;
                 mNewRoundSchedules.Add(aNewRound);
+                // A new round always starts a new wave, whatever its first wave number.
+                lastWave = 0;
             }
-            // lastWave is not reset on a round change. If the new round's first wave number equals
-            // the previous row's wave, the row is appended to the old wave object instead of
-            // starting one in the new round.
             if (lastWave == wave)
             {
                 aNewWave.CrewQty++;
             }
             else
             {
-                // CrewQty is copied onto the crews of the finished wave only when the next wave
-                // starts. The final wave in the file never gets this copy, so its crews keep
-                // CrewQty 0.
+                // CrewQty is copied onto the crews of the finished wave when the next wave
+                // starts; the final wave in the file gets it after the last row.
                 if (aNewWave != null && aNewWave.Crews != null)
                 {
                     for (int j = 0; j < aNewWave.Crews.Count; ++j)
@@ -556,6 +556,13 @@ public class EndlessManager
                 lastWave = wave;
             }
             aNewWave.Crews.Add(aNewCrew);
+        }
+        if (aNewWave != null)
+        {
+            for (int j = 0; j < aNewWave.Crews.Count; ++j)
+            {
+                aNewWave.Crews[j].CrewQty = aNewWave.CrewQty;
+            }
         }
     }
 
