@@ -232,8 +232,8 @@ public class Item : Actor
     {
         if (this.time > StayTime)
         {
-            // StayTime is the prefab's value and stays as it is, so an item reused from the pool
-            // stays as long again.
+            // Clearing StayTime makes any later stay phase of this item end at once.
+            StayTime = 0.0f;
             this.mSwitch = this.OnDropUpdate;
         }
     }
