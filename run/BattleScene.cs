@@ -28,7 +28,7 @@ public static class BattleScene
 
     static readonly string[] Effects = { "Eff_Item_Shield", "Eff_Item_Shield_Pet", "Eff_Item_PowerMax", "Eff_Item_PowerMax_Player",
         "Eff_Plane_Player_Tail", "Eff_Item_PowerUp", "Eff_Item_PowerUp_Text", "Eff_Bullet_Die", "Eff_Plane_Enemy_Alert",
-        "Eff_CloudWall", "Eff_Audio", "Rescue_Bar",
+        "Eff_CloudWall", "Rescue_Bar",
         "Skillcutin_60001", "Skillcutin_60002", "Skillcutin_60003", "Skillcutin_60004", "Skillcutin_60005",
         "Eff_Boss_Die_Small", "Eff_Boss_Die_Normal", "Eff_Boss_Die" };
 
@@ -176,6 +176,7 @@ public static class BattleScene
             Prefab(AssetsManager.ResType.Item, "Item_Prefab_" + item.Key, item.Value, ItemValues);
         }
         Prefab(AssetsManager.ResType.Item, "Item_Audio", typeof(AudioSource));
+        Prefab(AssetsManager.ResType.Effect, "Eff_Audio", typeof(AudioSource));
         foreach (string effect in Effects)
         {
             Prefab(AssetsManager.ResType.Effect, effect, typeof(SpecialEffect));

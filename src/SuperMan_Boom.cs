@@ -81,13 +81,13 @@ public class SuperMan_Boom : ItemAbility
                 if (audioClip != null)
                 {
                     audio.clip = audioClip;
-                    // The audio object is destroyed one second after the clip ends.
-                    AssetsManager.Singleton.DestroyGameObject(root, AssetsManager.ResType.Item, audioName, audioClip.length + 1, 0f);
+                    // The audio object goes back to its own pool one second after the clip ends.
+                    AssetsManager.Singleton.DestroyGameObject(root, AssetsManager.ResType.Effect, "Eff_Audio", audioClip.length + 1, 0f);
                 }
                 else
                 {
                     Game.Singleton.LogError("找不到" + audioName);
-                    AssetsManager.Singleton.DestroyGameObject(root, AssetsManager.ResType.Item, audioName, 1f, 0f);
+                    AssetsManager.Singleton.DestroyGameObject(root, AssetsManager.ResType.Effect, "Eff_Audio", 1f, 0f);
                 }
                 // The source is returned even when the clip is missing, so Play runs with no clip.
                 return audio;
