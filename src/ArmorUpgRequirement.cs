@@ -17,7 +17,7 @@ public class ArmorUpgRequirement : IResolver
         {
             ArmorLv = Int32.Parse(values[idx++]),
 
-            ExpRequired = float.Parse(values[idx++]),
+            ExpRequired = float.Parse(values[idx++], System.Globalization.CultureInfo.InvariantCulture),
             
         };
     }

@@ -54,7 +54,7 @@ public class EnemyModel:CombatantUnit,IResolver {
             int i = 0;
             foreach (string value in values)
             {
-                r.values[i] = float.Parse(value);
+                r.values[i] = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                 i++;
             }
 

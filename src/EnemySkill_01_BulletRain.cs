@@ -42,9 +42,9 @@ public class EnemySkill_01_BulletRain : EnemyAbility
         EnemySkill_01_Schedule s = new EnemySkill_01_Schedule();
         int p = int.Parse((string)jd["Position"]);
         s.Position = (EmitPosition)p;
-        s.Interval = float.Parse((string)jd["Interval"]);
-        s.InitialVeloc = float.Parse((string)jd["InitVelocity"]);
-        s.Acc = float.Parse((string)jd["Acc"]);
+        s.Interval = float.Parse((string)jd["Interval"], System.Globalization.CultureInfo.InvariantCulture);
+        s.InitialVeloc = float.Parse((string)jd["InitVelocity"], System.Globalization.CultureInfo.InvariantCulture);
+        s.Acc = float.Parse((string)jd["Acc"], System.Globalization.CultureInfo.InvariantCulture);
         s.OrientateByParent = bool.Parse((string)jd["Aiming"]);
 
         // Each entry sets the max level again, so the last entry's Level wins.

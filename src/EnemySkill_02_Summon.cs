@@ -91,10 +91,10 @@ public class EnemySkill_02_Summon : EnemyAbility
     {
         EnemySkill_02_Schedule schedule = new EnemySkill_02_Schedule();
         schedule.mSequential = (EnemySkill_02_Schedule.Sequential)int.Parse((string)jd["mSequential"]);
-        schedule.SequentialInterval = float.Parse((string)jd["SequentialInterval"]);
-        schedule.SpawnDistance = float.Parse((string)jd["SpawnDistance"]);
-        schedule.SpawnAngle = float.Parse((string)jd["SpawnAngle"]);
-        schedule.Distance = float.Parse((string)jd["Distance"]);
+        schedule.SequentialInterval = float.Parse((string)jd["SequentialInterval"], System.Globalization.CultureInfo.InvariantCulture);
+        schedule.SpawnDistance = float.Parse((string)jd["SpawnDistance"], System.Globalization.CultureInfo.InvariantCulture);
+        schedule.SpawnAngle = float.Parse((string)jd["SpawnAngle"], System.Globalization.CultureInfo.InvariantCulture);
+        schedule.Distance = float.Parse((string)jd["Distance"], System.Globalization.CultureInfo.InvariantCulture);
         schedule.Effect = (string)jd["Effect"];
         schedule.Id = int.Parse((string)jd["EnemyID"]);
         schedule.Count = int.Parse((string)jd["Count"]);

@@ -79,7 +79,7 @@ public class EnemySkill_03_StationaryEmitter : EnemyAbility
         var schedule = new EnemySkill_03_Schedule();
         schedule.Id = int.Parse((string)jd["enemyID"]);
         schedule.Emitter = (string)jd["Emitter"];
-        schedule.InitVelocity = float.Parse((string)jd["InitVelocity"]);
+        schedule.InitVelocity = float.Parse((string)jd["InitVelocity"], System.Globalization.CultureInfo.InvariantCulture);
         SetMaxLevel(int.Parse((string)jd["Level"]));
         mSchedules.Add(schedule);
     }

@@ -512,8 +512,8 @@ public class EndlessManager
             int formation = int.Parse((string)jd["Formation"]);
             string spawnPoints = (string)jd["SpawnPoints"];
             string path0 = (string)jd["Path"];
-            float speed = float.Parse((string)jd["Speed"]);
-            float offsetZ = float.Parse((string)jd["OffsetZ"]);
+            float speed = float.Parse((string)jd["Speed"], System.Globalization.CultureInfo.InvariantCulture);
+            float offsetZ = float.Parse((string)jd["OffsetZ"], System.Globalization.CultureInfo.InvariantCulture);
 
             NewCrewSchedule aNewCrew = new NewCrewSchedule();
             aNewCrew.Tier = tier;
@@ -599,7 +599,7 @@ public class EndlessManager
             string[] tiers = ((string)jd["Tiers"]).Split('|');
             string[] spawnPoints = ((string)jd["SpawnPoints"]).Split('|');
             string path0 = ((string)jd["Path"]);
-            float speed = float.Parse((string)jd["Speed"]);
+            float speed = float.Parse((string)jd["Speed"], System.Globalization.CultureInfo.InvariantCulture);
             for (int j = 0; j < tiers.Length; j++)
             {
                 string tierStr = tiers[j];

@@ -280,18 +280,18 @@ public class PetModel : CombatantUnit, IResolver {
 		m.FilterPetTypeById(m.Id);
 		
 		//攻击
-		m.Attribute.IntAtt = float.Parse(values [index++]);
-		m.Attribute.AttUp = float.Parse(values [index++]);
-		m.Attribute.AttTimes = float.Parse(values [index++]);
+		m.Attribute.IntAtt = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
+		m.Attribute.AttUp = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
+		m.Attribute.AttTimes = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
 		
 		//技能
 		m.Attribute.Skill = int.Parse(values [index++]);
 		m.Attribute.SkillDesc = values [index++];
-		m.Attribute.SkillParam = float.Parse(values [index++]);
-		m.Attribute.SkillUpgPercent = float.Parse(values [index++]);
+		m.Attribute.SkillParam = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
+		m.Attribute.SkillUpgPercent = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
 		
 		m.PurchaseUnitId = int.Parse(values [index++]);
-		m.Price = float.Parse(values [index++]);
+		m.Price = float.Parse(values [index++], System.Globalization.CultureInfo.InvariantCulture);
 		m.RmbPurchaseId = int.Parse(values [index++]);
 		
 		// Setting false leaves the owned count unchanged; only a later Load of a saved record

@@ -44,9 +44,9 @@ public class RewardModel : IResolver
         r.ItemId = int.Parse(values[index++]);
         r.Name = values[index++];
         r.Qty = r.baseQty = int.Parse(values[index++]);
-        r.Weight = double.Parse(values[index++]);
-        r.qtyLevelUp = float.Parse(values[index++]);
-        r.qtyStageUp = float.Parse(values[index++]);
+        r.Weight = double.Parse(values[index++], System.Globalization.CultureInfo.InvariantCulture);
+        r.qtyLevelUp = float.Parse(values[index++], System.Globalization.CultureInfo.InvariantCulture);
+        r.qtyStageUp = float.Parse(values[index++], System.Globalization.CultureInfo.InvariantCulture);
         return r;
     }
 

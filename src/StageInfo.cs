@@ -41,11 +41,11 @@ public class StageInfo : IResolver
         s.ChapterID = int.Parse(values[index++]);
         s.StageBg = values[index++];
         s.StageDiffLv = int.Parse(values[index++]);
-        s.SuggestCf = float.Parse(values[index++]);
+        s.SuggestCf = float.Parse(values[index++], CultureInfo.InvariantCulture);
         s.RequiredStamina = int.Parse(values[index++]);
         s.PortraitID = int.Parse(values[index++]);
-        s.PosX = float.Parse(values[index++]);
-        s.PosY = float.Parse(values[index++]);
+        s.PosX = float.Parse(values[index++], CultureInfo.InvariantCulture);
+        s.PosY = float.Parse(values[index++], CultureInfo.InvariantCulture);
         s.IsAvailable = int.Parse(values[index++]) != 0;
         return s;
     }

@@ -39,6 +39,7 @@ public class StartTests
         ArmorModel armor = GameData.Singleton.GangContainer.GetArmorById(50002);
         Assert.Equal(2.5f, armor.Attribute.DefUp);
         Assert.Equal(0.02f, armor.Attribute.AttMult);
+        Assert.Equal(1.5f, GameData.Singleton.GangContainer.GetPetById(71001).Attribute.AttUp);
     }
 
     [Fact]
