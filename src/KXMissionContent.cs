@@ -74,13 +74,15 @@ public class KXMissionContent : KXUI
                 KXMissionItem mi = mission.GetComponent<KXMissionItem>();
                 if (mi != null)
                 {
-                    while (j < MissionList.Count && !((MissionList[j] as MissionModel).IsOpen && !(MissionList[j] as MissionModel).IsGetReward))
+                    for (; j < MissionList.Count; j++)
                     {
-                        j++;
-                    }
-                    if (j < MissionList.Count)
-                    {
-                        mi.SetMission(MissionList[j++] as MissionModel);
+                        MissionModel mm = MissionList[j] as MissionModel;
+                        if (mm.IsOpen && !mm.IsGetReward)
+                        {
+                            mi.SetMission(mm);
+                            j++;
+                            break;
+                        }
                     }
                 }
             }
