@@ -58,7 +58,7 @@ public class Aircraft: Actor
     private float               mDef;
     private float               mBaseDef;
     private float               mRegenHP;
-    protected float             mTwinkleTimer = 0.25f;
+    protected float             mTwinkleTimer = TwinkleTime;
     private bool                mInvincible;
     public virtual int Id
     {
@@ -294,7 +294,7 @@ public class Aircraft: Actor
         mBehaviorProvider = new BasicAircraftBehaviors();                                  // 初始化基本飞机行为
         mBehaviorProvider.InitializeFSM(mBehaviorFSM);
         // The FSM must be set up by the provider before it is started in state 0.
-        mBehaviorFSM.Start(0);                                          // 启动
+        mBehaviorFSM.Start((int)AircraftBehaviorCatalog.Move);          // 启动
 
         // 设置自身的默认属性
         SetMaxHP(100f);

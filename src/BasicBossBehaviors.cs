@@ -129,7 +129,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		boss.ActorAnimator_.loop = false;
 		boss.OrderAttack ();
         // Puts the player's FSM into its state 6 as the boss becomes attackable.
-        GameScene.Singleton.mSuperMan.BehaviorFSM.Switch2(6, false);
+        GameScene.Singleton.mSuperMan.BehaviorFSM.Switch2(BasicSuperManBehaviors.MOVE_ATTACK, false);
 	}
 	//------------------------------------------------------[MOVE 移动]
 	public static void MoveEnter (Actor ac, ActorBehavior last)
