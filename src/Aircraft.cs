@@ -508,25 +508,25 @@ public class Aircraft: Actor
 
         
         // 迭代器遍历buff和Ability
-        List<BasicAbility> aList = new List<BasicAbility>();
-        List<Buff>  bList = new List<Buff>();
-        foreach (KeyValuePair<Type, BasicAbility> kip in mAbilityMap)
+        List<BasicAbility> abilities = new List<BasicAbility>();
+        List<Buff>  buffs = new List<Buff>();
+        foreach (KeyValuePair<Type, BasicAbility> pair in mAbilityMap)
         {
-            aList.Add(kip.Value);
+            abilities.Add(pair.Value);
         }
-        foreach (KeyValuePair<Type, Buff> kip2 in mBuffMap)
+        foreach (KeyValuePair<Type, Buff> pair in mBuffMap)
         {
-            bList.Add(kip2.Value);
-        }
-        
-        for (int i = 0; i < aList.Count; i++)
-        {
-            aList[i].OnGameUpdate(dt);
+            buffs.Add(pair.Value);
         }
         
-        for (int i=0;i < bList.Count;i++)
+        for (int i = 0; i < abilities.Count; i++)
         {
-            bList[i].OnGameUpdate(dt);
+            abilities[i].OnGameUpdate(dt);
+        }
+        
+        for (int i=0;i < buffs.Count;i++)
+        {
+            buffs[i].OnGameUpdate(dt);
         }
         
         //更新时间间隔内的血量变化
@@ -547,14 +547,14 @@ public class Aircraft: Actor
         if (mAnimator != null && mAnimator.SpineAnim != null && mTwinkleTimer < TwinkleTime)
         {
             mTwinkleTimer += dt;
-            float SinX = 0f;
-            float rh = TwinkleTime / 2;
+            float twinkleWeight = 0f;
+            float halfTime = TwinkleTime / 2;
             
-            if (mTwinkleTimer < rh)
-                SinX = (mTwinkleTimer) / rh;
+            if (mTwinkleTimer < halfTime)
+                twinkleWeight = (mTwinkleTimer) / halfTime;
             else
-                SinX = (TwinkleTime - mTwinkleTimer) / rh;
-            mAnimator.SpineAnim.renderer.material.SetFloat("_TwinkeWeight", SinX);
+                twinkleWeight = (TwinkleTime - mTwinkleTimer) / halfTime;
+            mAnimator.SpineAnim.renderer.material.SetFloat("_TwinkeWeight", twinkleWeight);
             if (mTwinkleTimer >= TwinkleTime)
             {
                 mAnimator.SpineAnim.renderer.material.SetFloat("_TwinkeWeight", 0);
