@@ -36,10 +36,10 @@ public class BasicAircraftBehaviors :ActorBehaivorProvider
             {
                 if (lifeValue != null)
                 {
-                    Vector3 viewport = Camera.main.WorldToScreenPoint(aft.transform.position);
+                    Vector3 screenPos = Camera.main.WorldToScreenPoint(aft.transform.position);
                     // The life bar is placed 26 screen pixels below the aircraft's screen position
                     // and then converted into the NGUI camera's world space.
-                    Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(viewport.x, viewport.y - 26, 0));
+                    Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y - 26, 0));
                     lifeValue.transform.position = fixpos;
                 }
             });
@@ -61,8 +61,8 @@ public class BasicAircraftBehaviors :ActorBehaivorProvider
         {
             if (lifeValue != null)
             {
-                Vector3 viewport = Camera.main.WorldToScreenPoint(airc.transform.position);
-                Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(viewport.x, viewport.y - 26, 0));
+                Vector3 screenPos = Camera.main.WorldToScreenPoint(airc.transform.position);
+                Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y - 26, 0));
                 lifeValue.transform.position = fixpos;
             }
         });
@@ -132,8 +132,8 @@ public class BasicAircraftBehaviors :ActorBehaivorProvider
         {
             if (lifeValue != null)
             {
-                Vector3 viewport = Camera.main.WorldToScreenPoint(aft.transform.position);
-                Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(viewport.x, viewport.y - 26, 0));
+                Vector3 screenPos = Camera.main.WorldToScreenPoint(aft.transform.position);
+                Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y - 26, 0));
                 lifeValue.transform.position = fixpos;
             }
         });
@@ -203,8 +203,8 @@ public class BasicAircraftBehaviors :ActorBehaivorProvider
             {
                 if (lifeValue != null)
                 {
-                    Vector3 viewport = Camera.main.WorldToScreenPoint(aft.transform.position);
-                    Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(viewport.x, viewport.y - 26, 0));
+                    Vector3 screenPos = Camera.main.WorldToScreenPoint(aft.transform.position);
+                    Vector3 fixpos = Game.NGUICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y - 26, 0));
                     lifeValue.transform.position = fixpos;
                 }
             });
