@@ -135,7 +135,7 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 	public static void MoveEnter (Actor ac, ActorBehavior last)
 	{
 	}
-    protected static float mRandomTime2 = Random.Range(2, 2);
+    protected static float mManeuverInterval = Random.Range(2, 2);
 	public static int MoveUpdate (Actor ac)
 	{
 		float dt = ac.SelfTimeScale * GameScene.Singleton.TimeDelta;
@@ -144,10 +144,10 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		Boss boss = ac as Boss;
 		// When the interval passes, the boss attacks and picks a target on the other side of x =
 		// 0. The integer Random.Range returns 1 or 2, so a boss at x = 3 heads for -1 or -2.
-		if (mRandomTime > mRandomTime2) {
+		if (mRandomTime > mManeuverInterval) {
 			boss.OrderAttack ();
 			mRandomTime = 0;
-			mRandomTime2 = 1.5f;
+			mManeuverInterval = 1.5f;
 			mTargetManeuverX = Random.Range (1, 3) * -Mathf.Sign(boss.transform.position.x);
 		}
 		// Outside Battle the timer still runs, but the boss does not move.
@@ -206,11 +206,11 @@ public class BasicBossBehaviors : ActorBehaivorProvider
 		{
 			max = Vector3.right * Screen.width;
 		}
-		if (mRandomTime > mRandomTime2)
+		if (mRandomTime > mManeuverInterval)
 		{
 			boss.OrderAttack();
 			mRandomTime = 0;
-			mRandomTime2 = 1f;
+			mManeuverInterval = 1f;
 			mTargetManeuverX = Random.Range(1, 3) * -Mathf.Sign(boss.transform.position.x);
 			mTargetManeuverZ = Random.Range(1, 3) * ((Random.Range(-100, 100) * 0.01f));
 		}
