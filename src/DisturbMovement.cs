@@ -38,7 +38,7 @@ public class DisturbMovement
 		mSpeed = sp <= 0 ? (UnityEngine.Random.Range(DisturbMovement.MinDisturbSpeed, DisturbMovement.MaxDisturbSpeed)) : sp;
 		// A total time below one slice is zeroed, so UpdateMovement then does nothing.
 		if (mTimedout < MinDisturbTimeSlice) {
-			KXDebug.LogError(new object[]{"扰动时间小于MinDisturbTimeSlice"});
+			KXDebug.LogError("扰动时间小于MinDisturbTimeSlice");
 			mTimedout = 0;
 		}
 	}
