@@ -28,14 +28,14 @@ public class DisturbMovement
 	public DisturbMovement()
 	{
 	}
-	public void Start(ActorPathMotor apm, float r, float t,Vector3 initialPos, float sp = 0)
+	public void Start(ActorPathMotor apm, float radius, float timeout,Vector3 initialPos, float speed = 0)
 	{
 		mMotor				= apm;
-		mRadius				= r;
-		mTimedout			= t;
+		mRadius				= radius;
+		mTimedout			= timeout;
 		mInitialPos = initialPos;
 		mDisturbTimedout	= 0;
-		mSpeed = sp <= 0 ? (UnityEngine.Random.Range(DisturbMovement.MinDisturbSpeed, DisturbMovement.MaxDisturbSpeed)) : sp;
+		mSpeed = speed <= 0 ? (UnityEngine.Random.Range(DisturbMovement.MinDisturbSpeed, DisturbMovement.MaxDisturbSpeed)) : speed;
 		// A total time below one slice is zeroed, so UpdateMovement then does nothing.
 		if (mTimedout < MinDisturbTimeSlice) {
 			KXDebug.LogError("扰动时间小于MinDisturbTimeSlice");
