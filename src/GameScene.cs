@@ -1053,9 +1053,9 @@ public class GameScene
         {
             return;
         }
-        BuffItem tmp = new BuffItem();
-        tmp.setBuffType(rad.gainList, rad.percent);
-        if (tmp.BuffType == EndlessBuyBuff.BuffType.EnergyMaxBuff)
+        BuffItem buffItem = new BuffItem();
+        buffItem.setBuffType(rad.gainList, rad.percent);
+        if (buffItem.BuffType == EndlessBuyBuff.BuffType.EnergyMaxBuff)
         {
             EndlessEnergyMaxBuff buff = new EndlessEnergyMaxBuff(mSuperMan);
             buff.Percent = rad.percent;
@@ -1064,7 +1064,7 @@ public class GameScene
         }
         else if (mBattle.BuyBuff != null)
         {
-            mBattle.BuyBuff.RealizeGlobalEndlessBuff(tmp, rad.percent);
+            mBattle.BuyBuff.RealizeGlobalEndlessBuff(buffItem, rad.percent);
         }
     }
 
