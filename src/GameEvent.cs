@@ -34,7 +34,7 @@ public class SwitchSceneEvent : GameEvent
 {
     public override int GetEventType()
     {
-        return 3;
+        return (int)EventType.SwitchScene;
     }
 }
 
@@ -44,7 +44,7 @@ public class ActorCollideWithActor : GameEvent
     public Actor mOther;
     public override int GetEventType()
     {
-        return 4;
+        return (int)EventType.ActorCollideWithActor;
     }
 }
 
@@ -54,7 +54,7 @@ public class ActorCollideWithProj : GameEvent
     public Projectile mProj;
     public override int GetEventType()
     {
-        return 5;
+        return (int)EventType.ActorCollideWithProj;
     }
 
 }
@@ -65,7 +65,7 @@ public class ProjCollideWithProj : GameEvent
     public Projectile mOtherProj;
     public override int GetEventType()
     {
-        return 16;
+        return (int)EventType.ProjCollideWithProj;
     }
 }
 
@@ -75,7 +75,7 @@ public class SuperManCollideWithItem : GameEvent
     public Item mItem;
     public override int GetEventType()
     {
-        return 6;
+        return (int)EventType.SuperManCollideWithItem;
     }
 }
 
@@ -84,7 +84,7 @@ public class WaveSpawnEvent : GameEvent
     public int mWaveIndex = 0;
     public override int GetEventType()
     {
-        return 13;
+        return (int)EventType.WaveSpawn;
     }
 }
 
@@ -93,7 +93,7 @@ public class ActorSpawnEvent : GameEvent
     public Actor mActor;
     public override int GetEventType()
     {
-        return 7;
+        return (int)EventType.ActorSpawn;
     }
 }
 
@@ -106,7 +106,7 @@ public class ActorDieEvent : GameEvent
     public bool Destroy = false;
     public override int GetEventType()
     {
-        return 8;
+        return (int)EventType.ActorDie;
     }
 }
 
@@ -114,7 +114,7 @@ public class DoubleClickEvent : GameEvent
 {
     public override int GetEventType()
     {
-        return 9;
+        return (int)EventType.DoubleClick;
     }
 }
 
@@ -122,7 +122,7 @@ public class AllWavesSpawnedEvent : GameEvent
 {
     public override int GetEventType()
     {
-        return 10;
+        return (int)EventType.AllWavesSpawned;
     }
 }
 
@@ -130,7 +130,7 @@ public class AllWavesDieEvent : GameEvent
 {
     public override int GetEventType()
     {
-        return 15;
+        return (int)EventType.AllWavesDie;
     }
 }
 
@@ -139,7 +139,7 @@ public class RestartEvent : GameEvent
     public int actionType = 0;
     public override int GetEventType()
     {
-        return 11;
+        return (int)EventType.Restart;
     }
 }
 
@@ -152,6 +152,6 @@ public class NotifyTutorialEvent : GameEvent
     public bool mRestoreInput = false;
     public override int GetEventType()
     {
-        return 14;
+        return (int)EventType.TUTORIAL_REQUEST;
     }
 }
