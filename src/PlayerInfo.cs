@@ -315,7 +315,7 @@ public class PlayerInfo : DataLoder
             return false;
         }
         Put("VipRewardDate", today);
-        GameData.Singleton.MaterialPackage.CheckGoods(10007, VIP_DAILY_DIAMOND, "月卡福利");
+        GameData.Singleton.MaterialPackage.CheckGoods(KXMaterial.DIAMOND_ID, VIP_DAILY_DIAMOND, "月卡福利");
         return true;
     }
     #endregion
