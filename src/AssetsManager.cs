@@ -78,7 +78,7 @@ public class AssetsManager
         {
             return prefab;
         }
-        GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(prefab);
         go.SetActive(true);
         return go;
     }
@@ -104,7 +104,7 @@ public class AssetsManager
                 KXDebug.LogError("prefab not found: " + path + "/" + name);
                 return null;
             }
-            go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            go = UnityEngine.Object.Instantiate(prefab);
             if (pooled)
             {
                 go.name = name;

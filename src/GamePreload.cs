@@ -54,7 +54,7 @@ public class GamePreload
         GameObject go = AssetsManager.Singleton.FindNPopFromPool(name, t);
         if (go == null)
         {
-            go = Object.Instantiate(prefab) as GameObject;
+            go = Object.Instantiate(prefab);
             go.name = name;
             go.SetActive(true);
         }
