@@ -79,7 +79,7 @@ public class Initializing : GameState
 
     private void GetServerFile()
     {
-        KXDebug.Log(new object[] { "load csv start: " + Time.time });
+        KXDebug.Log("load csv start: " + Time.time);
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
             StartCoroutine(CheckVersion(new System.Action<Dictionary<string, object>>(CheckVersionCallback)));
@@ -135,13 +135,13 @@ public class Initializing : GameState
                     {
                         if (newVersion.versionCode > oldVersion.versionCode)
                         {
-                            KXDebug.Log(new object[] { "更新" });
+                            KXDebug.Log("更新");
                             needUpdate = true;
                         }
                         else if (newVersion.versionCode == oldVersion.versionCode)
                         {
 
-                            KXDebug.Log(new object[] { "读取本地csv" });
+                            KXDebug.Log("读取本地csv");
 
                             callbackValue.Add("intNeedUpdate", CsvHelper.Csv.ACTION_LOCAL);
                             needUpdate = false;
@@ -151,7 +151,7 @@ public class Initializing : GameState
                         else
                         {
 
-                            KXDebug.Log(new object[] { "服务器版本更小,资源重置" });
+                            KXDebug.Log("服务器版本更小,资源重置");
 
                             needUpdate = true;
                         }
@@ -159,7 +159,7 @@ public class Initializing : GameState
                     else
                     {
 
-                        KXDebug.Log(new object[] { "本地文件已经被损坏,更新" });
+                        KXDebug.Log("本地文件已经被损坏,更新");
 
                         needUpdate = true;
                     }
@@ -167,7 +167,7 @@ public class Initializing : GameState
                 else
                 {
                     //第一次登陆
-                    KXDebug.Log(new object[] { "第一次登陆" });
+                    KXDebug.Log("第一次登陆");
 
                     needUpdate = true;
                 }
@@ -192,10 +192,10 @@ public class Initializing : GameState
                 {
                     error += ",本地文件也被损坏,不能进入游戏";
                     isSuc = false;
-                    KXDebug.LogError(new object[] { error });
+                    KXDebug.LogError(error);
                 }
 
-                KXDebug.Log(new object[] { error });
+                KXDebug.Log(error);
 
             }
 
@@ -224,7 +224,7 @@ public class Initializing : GameState
                 }
                 else
                 {
-                    KXDebug.LogError(new object[] { "StreamingAssets没有version.csv或者读取失败" });
+                    KXDebug.LogError("StreamingAssets没有version.csv或者读取失败");
                     isSuc = false;
                     yield return new WaitForSeconds(1);
                 }
@@ -284,7 +284,7 @@ public class Initializing : GameState
             }
             else
             {
-                KXDebug.LogError(new object[] { "StreamingAssets没有version.csv或者读取失败" });
+                KXDebug.LogError("StreamingAssets没有version.csv或者读取失败");
                 isSuc = false;
                 yield return new WaitForSeconds(1);
             }
@@ -317,7 +317,7 @@ public class Initializing : GameState
         {
 
             reloadCount = 0;
-            KXDebug.LogError(new object[] { "读取失败:illegal csv" });
+            KXDebug.LogError("读取失败:illegal csv");
             Application.Quit();
         }
         else
@@ -347,7 +347,7 @@ public class Initializing : GameState
         {
             if (!CsvHelper.CsvMgr.GetInstance().Parser(csv, www.text))
             {
-                KXDebug.LogError(new object[] { csv.CsvName + "导入失败" });
+                KXDebug.LogError(csv.CsvName + "导入失败");
                 //如果本地加载先不管，会再去抓取服务器文件的，
                 csv.CsvActionType = CsvHelper.Csv.ACTION_SERVER;
             }
@@ -355,7 +355,7 @@ public class Initializing : GameState
         }
         else
         {
-            KXDebug.LogError(new object[] { "导入" + csv.Url + "失败" });
+            KXDebug.LogError("导入" + csv.Url + "失败");
         }
 
         if (www != null)
@@ -368,7 +368,7 @@ public class Initializing : GameState
     private void CheckVersionCallback(Dictionary<string, object> map)
     {
         bool isSuc = (bool)map["isSuc"];
-        KXDebug.Log(new object[] { "callback result : 下载结果" + isSuc });
+        KXDebug.Log("callback result : 下载结果" + isSuc);
         if (isSuc)
         {
             bool needUpdate = (bool)map["needUpdate"];
@@ -397,7 +397,7 @@ public class Initializing : GameState
         }
         else
         {
-            KXDebug.LogError(new object[] { "进入游戏失败" });
+            KXDebug.LogError("进入游戏失败");
             Application.Quit();
         }
 
@@ -408,7 +408,7 @@ public class Initializing : GameState
         loadCount++;
         if (CsvHelper.CsvMgr.GetInstance().CheckAllCsvLoadComplete())
         {
-            KXDebug.Log(new object[] { "load csv end : " + Time.time });
+            KXDebug.Log("load csv end : " + Time.time);
             GameData.Singleton.LoadData();
             mIsCsvComplete = true;
             EndLoadingAnim();

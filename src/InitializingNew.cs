@@ -162,7 +162,7 @@ public class InitializingNew : GameState
     /// </summary>
     public IEnumerator CheckConfig()
     {
-        KXDebug.Log(new object[] { "load csv start: " + Time.time });
+        KXDebug.Log("load csv start: " + Time.time);
         AddLog("load csv start: " + Time.time);
         //加载本地的ES2
         if (ES2.Exists(ES2Manager.FileNameHashCode("Config.csv"), ES2Manager.OPEN_SETTING))
@@ -201,7 +201,7 @@ public class InitializingNew : GameState
             }
             else
             {
-                KXDebug.Log(new object[] { www.error + ":" + url });
+                KXDebug.Log(www.error + ":" + url);
 
                 //不曾保存过的话
                 if (mLocalConfigDict.Count == 0)
@@ -304,7 +304,7 @@ public class InitializingNew : GameState
                 mHandlerConfigDict.Add(popup, BuildCsv(popup, true));
             }
 
-            KXDebug.Log(new object[] { mHandlerConfigDict.Count });
+            KXDebug.Log(mHandlerConfigDict.Count);
             foreach (CsvHelper.Csv c in mHandlerConfigDict.Values)
             {
                 //加载,save
@@ -332,7 +332,7 @@ public class InitializingNew : GameState
         string fileName = c.CsvName;
         string content = null;
 
-        KXDebug.Log(new object[] { "load file : " + (url == null ? "ES2[" + fileName + "]" : url) });
+        KXDebug.Log("load file : " + (url == null ? "ES2[" + fileName + "]" : url));
         if (url != null)
         {
             //有网
@@ -438,11 +438,11 @@ public class InitializingNew : GameState
     {
         //加载完成切换
         bool isComplete = CheckComplecte();
-        KXDebug.Log(new object[] { "CompleteCallback :" + isComplete });
+        KXDebug.Log("CompleteCallback :" + isComplete);
 
         if (isComplete)
         {
-            KXDebug.Log(new object[] { "load csv end : " + Time.time });
+            KXDebug.Log("load csv end : " + Time.time);
             AddLog("load csv end : " + Time.time);
             GameData.Singleton.LoadData();
             mIsCsvComplete = true;
