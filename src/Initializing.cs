@@ -82,11 +82,11 @@ public class Initializing : GameState
         KXDebug.Log("load csv start: " + Time.time);
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            StartCoroutine(CheckVersion(new System.Action<Dictionary<string, object>>(CheckVersionCallback)));
+            StartCoroutine(CheckVersion(CheckVersionCallback));
         }
         else
         {
-            StartCoroutine(CheckVersionNoNet(new System.Action<Dictionary<string, object>>(CheckVersionCallback)));
+            StartCoroutine(CheckVersionNoNet(CheckVersionCallback));
         }
         StartLoadingAnim();
     }
@@ -332,7 +332,7 @@ public class Initializing : GameState
                 else
                 {
 
-                    StartCoroutine(LoadCsv(c, new System.Action(CheckCsvComplete)));
+                    StartCoroutine(LoadCsv(c, CheckCsvComplete));
                 }
             }
 
@@ -391,7 +391,7 @@ public class Initializing : GameState
 
                 csv.CsvActionType = csvIsNeedUpdate;
                 CsvHelper.CsvMgr.GetInstance().CsvFileArrayList.Add(csv);
-                StartCoroutine(LoadCsv(csv, new System.Action(CheckCsvComplete)));
+                StartCoroutine(LoadCsv(csv, CheckCsvComplete));
             }
 
         }
@@ -447,7 +447,7 @@ public class Initializing : GameState
             System.Random ran = new System.Random();
             double progress = ran.NextDouble();
             if (progress >= 1) progress = 0.3;
-            StartCoroutine(LoadAnimation(progress, new System.Action(StartLoadingAnimCallback)));
+            StartCoroutine(LoadAnimation(progress, StartLoadingAnimCallback));
         }
 
     }
@@ -458,7 +458,7 @@ public class Initializing : GameState
     {
         if (mIsCsvComplete)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(Initialized)));
+            StartCoroutine(LoadAnimation(1, Initialized));
         }
         mIsLoading = false;
     }
@@ -469,7 +469,7 @@ public class Initializing : GameState
     {
         if (mIsCsvComplete && !mIsLoading)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(Initialized)));
+            StartCoroutine(LoadAnimation(1, Initialized));
         }
     }
 

@@ -129,7 +129,7 @@ public class InitializingNew : GameState
             System.Random ran = new System.Random();
             double progress = ran.NextDouble();
             if (progress >= 1) progress = 0.3;
-            StartCoroutine(LoadAnimation(progress, new System.Action(StartLoadingAnimCallback)));
+            StartCoroutine(LoadAnimation(progress, StartLoadingAnimCallback));
         }
     }
     /// <summary>
@@ -140,7 +140,7 @@ public class InitializingNew : GameState
         mIsLoading = false;
         if (mIsCsvComplete)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(SwitchLogo)));
+            StartCoroutine(LoadAnimation(1, SwitchLogo));
         }
     }
     /// <summary>
@@ -150,7 +150,7 @@ public class InitializingNew : GameState
     {
         if (mIsCsvComplete && !mIsLoading)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(SwitchLogo)));
+            StartCoroutine(LoadAnimation(1, SwitchLogo));
         }
     }
 
