@@ -12,19 +12,19 @@ public class CsvResolver
 		if (resolver == null || StringUtil.IsNull (parserContent)) {
 			return null;
 		}
-		string[] strArray = parserContent.Split (new char[]{'\r'});
+		string[] rows = parserContent.Split (new char[]{'\r'});
 		
-		if (strArray != null) {
-			int numx = strArray.Length;
-			if (numx > 1) {
+		if (rows != null) {
+			int rowCount = rows.Length;
+			if (rowCount > 1) {
 				ArrayList list = new ArrayList ();
-				for (int k = 1; k < numx; k++) {
+				for (int k = 1; k < rowCount; k++) {
 					try {
-						if (!StringUtil.IsNull (strArray [k])) {
-							list.Add (resolver.onLoadCsvToObject (strArray [k].Split (new char[]{','})));
+						if (!StringUtil.IsNull (rows [k])) {
+							list.Add (resolver.onLoadCsvToObject (rows [k].Split (new char[]{','})));
 						}
 					} catch {
-						KXDebug.LogError ("row : " + strArray [k] + "====" + StringUtil.IsNull (strArray [k]));
+						KXDebug.LogError ("row : " + rows [k] + "====" + StringUtil.IsNull (rows [k]));
 					}
 				}
 				return list;

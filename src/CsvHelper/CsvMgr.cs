@@ -52,18 +52,18 @@ namespace CsvHelper
 			ArrayList list = CsvResolver.Parser (new Version (), text);
 			if (list != null) {
 				fileCount = 0;
-				Version mVersion = list [0] as Version;
+				Version version = list [0] as Version;
 				foreach (Version v in list) {
 					if (!StringUtil.IsNull (v.fileName) && !StringUtil.IsNull (v.md5)) {
 						Dictionary<string, object> map = new Dictionary<string, object> ();
 						map.Add ("fileName", v.fileName);
 						map.Add ("md5", v.md5);
 						map.Add ("intNeedUpdate", v.needUpdate);
-						mVersion.files.Add (v.fileName, map);
+						version.files.Add (v.fileName, map);
 						fileCount++;
 					}
 				}
-				return mVersion;
+				return version;
 			}
 			return null;
 		}
