@@ -453,7 +453,7 @@ public class InitializingNew : GameState
 
 
 
-    private CsvHelper.Csv BuildCsv(string fileName, bool f)
+    private CsvHelper.Csv BuildCsv(string fileName, bool needDownload)
     {
         CsvHelper.Csv csv = new CsvHelper.Csv(fileName);
         csv.IsComplete = false;
@@ -461,7 +461,7 @@ public class InitializingNew : GameState
         string url = null;
         if (GameData.Singleton.IsNetWork)
         {
-            if (f)
+            if (needDownload)
             {
                 url = ServerConfig.ConfigFileServerUrl(fileName);
             }
@@ -553,22 +553,22 @@ public class InitializingNew : GameState
 
     private IEnumerator GetPopupProvinceLevel()
     {
-        ProvinceLevelPostParams ppp = new ProvinceLevelPostParams();
-        ppp.ckAppId = "YOUR_APP_ID";
-        ppp.simNO = Game.Singleton.GetSimNO();
-        ppp.imsi = Game.Singleton.GetIMSI();
-        ppp.ckChannelId = Game.Singleton._GetChannelId();
-        ppp.versionName = Game.Singleton.GetVersionName();
+        ProvinceLevelPostParams postParams = new ProvinceLevelPostParams();
+        postParams.ckAppId = "YOUR_APP_ID";
+        postParams.simNO = Game.Singleton.GetSimNO();
+        postParams.imsi = Game.Singleton.GetIMSI();
+        postParams.ckChannelId = Game.Singleton._GetChannelId();
+        postParams.versionName = Game.Singleton.GetVersionName();
 
 
-        string ss = string.Empty;
-        ss += "?ckAppId=" + ppp.ckAppId;
-        ss += "&simNO=" + ppp.simNO;
-        ss += "&imsi=" + ppp.imsi;
-        ss += "&ckChannelId=" + ppp.ckChannelId;
-        ss += "&versionName=" + ppp.versionName;
+        string query = string.Empty;
+        query += "?ckAppId=" + postParams.ckAppId;
+        query += "&simNO=" + postParams.simNO;
+        query += "&imsi=" + postParams.imsi;
+        query += "&ckChannelId=" + postParams.ckChannelId;
+        query += "&versionName=" + postParams.versionName;
         string url = "http://open.service.example/app/provincelevel";
-        url += ss;
+        url += query;
 
         Debug.Log(url);
         WWW www = new WWW(url);
