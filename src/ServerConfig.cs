@@ -77,9 +77,9 @@ public class ServerConfig:IResolver
 	public IResolver onLoadCsvToObject (string[] values)
 	{
 		ServerConfig sc=new ServerConfig();
-		int id=0;
-		sc.FileName=values[id++].Trim();
-		sc.FileNO=int.Parse(values[id++]);
+		int index=0;
+		sc.FileName=values[index++].Trim();
+		sc.FileNO=int.Parse(values[index++]);
 		return sc;
 	}
 	/** 判断是否联网 */
