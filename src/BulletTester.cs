@@ -40,7 +40,7 @@ public class BulletTester : Actor {
 			// This runs in the first Update, after every scene object's Start has been called.
 			GameScene.Singleton.OnGameInitialize();
 			GameScene.Singleton.OnGameStart();
-			GameScene.Singleton.SetProjectileCliper( new System.Predicate<Projectile>(ClipProjectile) );
+			GameScene.Singleton.SetProjectileCliper( ClipProjectile );
 
             // Only direct, active children are searched, so emitters deeper in the hierarchy are
             // not picked up.
