@@ -129,7 +129,7 @@ public class InitializingNew : GameState
             System.Random ran = new System.Random();
             double progress = ran.NextDouble();
             if (progress >= 1) progress = 0.3;
-            StartCoroutine(LoadAnimation(progress, new System.Action(StartLoadingAnimCallback)));
+            StartCoroutine(LoadAnimation(progress, StartLoadingAnimCallback));
         }
     }
     /// <summary>
@@ -140,7 +140,7 @@ public class InitializingNew : GameState
         mIsLoading = false;
         if (mIsCsvComplete)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(SwitchLogo)));
+            StartCoroutine(LoadAnimation(1, SwitchLogo));
         }
     }
     /// <summary>
@@ -150,7 +150,7 @@ public class InitializingNew : GameState
     {
         if (mIsCsvComplete && !mIsLoading)
         {
-            StartCoroutine(LoadAnimation(1, new System.Action(SwitchLogo)));
+            StartCoroutine(LoadAnimation(1, SwitchLogo));
         }
     }
 
@@ -162,7 +162,7 @@ public class InitializingNew : GameState
     /// </summary>
     public IEnumerator CheckConfig()
     {
-        KXDebug.Log(new object[] { "load csv start: " + Time.time });
+        KXDebug.Log("load csv start: " + Time.time);
         AddLog("load csv start: " + Time.time);
         //加载本地的ES2
         if (ES2.Exists(ES2Manager.FileNameHashCode("Config.csv"), ES2Manager.OPEN_SETTING))
@@ -201,7 +201,7 @@ public class InitializingNew : GameState
             }
             else
             {
-                KXDebug.Log(new object[] { www.error + ":" + url });
+                KXDebug.Log(www.error + ":" + url);
 
                 //不曾保存过的话
                 if (mLocalConfigDict.Count == 0)
@@ -304,7 +304,7 @@ public class InitializingNew : GameState
                 mHandlerConfigDict.Add(popup, BuildCsv(popup, true));
             }
 
-            KXDebug.Log(new object[] { mHandlerConfigDict.Count });
+            KXDebug.Log(mHandlerConfigDict.Count);
             foreach (CsvHelper.Csv c in mHandlerConfigDict.Values)
             {
                 //加载,save
@@ -332,7 +332,7 @@ public class InitializingNew : GameState
         string fileName = c.CsvName;
         string content = null;
 
-        KXDebug.Log(new object[] { "load file : " + (url == null ? "ES2[" + fileName + "]" : url) });
+        KXDebug.Log("load file : " + (url == null ? "ES2[" + fileName + "]" : url));
         if (url != null)
         {
             //有网
@@ -438,11 +438,11 @@ public class InitializingNew : GameState
     {
         //加载完成切换
         bool isComplete = CheckComplecte();
-        KXDebug.Log(new object[] { "CompleteCallback :" + isComplete });
+        KXDebug.Log("CompleteCallback :" + isComplete);
 
         if (isComplete)
         {
-            KXDebug.Log(new object[] { "load csv end : " + Time.time });
+            KXDebug.Log("load csv end : " + Time.time);
             AddLog("load csv end : " + Time.time);
             GameData.Singleton.LoadData();
             mIsCsvComplete = true;
@@ -453,7 +453,7 @@ public class InitializingNew : GameState
 
 
 
-    private CsvHelper.Csv BuildCsv(string fileName, bool f)
+    private CsvHelper.Csv BuildCsv(string fileName, bool needDownload)
     {
         CsvHelper.Csv csv = new CsvHelper.Csv(fileName);
         csv.IsComplete = false;
@@ -461,7 +461,7 @@ public class InitializingNew : GameState
         string url = null;
         if (GameData.Singleton.IsNetWork)
         {
-            if (f)
+            if (needDownload)
             {
                 url = ServerConfig.ConfigFileServerUrl(fileName);
             }
@@ -553,22 +553,22 @@ public class InitializingNew : GameState
 
     private IEnumerator GetPopupProvinceLevel()
     {
-        ProvinceLevelPostParams ppp = new ProvinceLevelPostParams();
-        ppp.ckAppId = "YOUR_APP_ID";
-        ppp.simNO = Game.Singleton.GetSimNO();
-        ppp.imsi = Game.Singleton.GetIMSI();
-        ppp.ckChannelId = Game.Singleton._GetChannelId();
-        ppp.versionName = Game.Singleton.GetVersionName();
+        ProvinceLevelPostParams postParams = new ProvinceLevelPostParams();
+        postParams.ckAppId = "YOUR_APP_ID";
+        postParams.simNO = Game.Singleton.GetSimNO();
+        postParams.imsi = Game.Singleton.GetIMSI();
+        postParams.ckChannelId = Game.Singleton._GetChannelId();
+        postParams.versionName = Game.Singleton.GetVersionName();
 
 
-        string ss = string.Empty;
-        ss += "?ckAppId=" + ppp.ckAppId;
-        ss += "&simNO=" + ppp.simNO;
-        ss += "&imsi=" + ppp.imsi;
-        ss += "&ckChannelId=" + ppp.ckChannelId;
-        ss += "&versionName=" + ppp.versionName;
+        string query = string.Empty;
+        query += "?ckAppId=" + postParams.ckAppId;
+        query += "&simNO=" + postParams.simNO;
+        query += "&imsi=" + postParams.imsi;
+        query += "&ckChannelId=" + postParams.ckChannelId;
+        query += "&versionName=" + postParams.versionName;
         string url = "http://open.service.example/app/provincelevel";
-        url += ss;
+        url += query;
 
         Debug.Log(url);
         WWW www = new WWW(url);
