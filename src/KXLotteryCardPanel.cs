@@ -74,14 +74,14 @@ public class KXLotteryCardPanel : KXPanel
 
 	protected override void PanelShow()
 	{
-		ShowUI(-2, new Title(false, "title_LVCReward"));
+		ShowUI(Lobby.TITLE, new Title(false, "title_LVCReward"));
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
         SetGOActive(BtnSprite.gameObject, false);
 
-        mLobby.BackId = 30;
-        ShowUI(-4);
-        HideUI(-6);
+        mLobby.BackId = Lobby.BATTLE_RESULT;
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
 		// midIndex resets on every show, so middle rewards are dealt from the start of the freshly
 		// rolled list.
 		midIndex = 0;
@@ -124,12 +124,12 @@ public class KXLotteryCardPanel : KXPanel
                     // On IsDianxin builds with an odd StageID, the take-all button stays hidden.
                     if (Game.Singleton.IsDianxin() && GameData.Singleton.CurrentStage.StageID % 2 != 0)
                     {
-                        ShowUI(-2, new Title(false, "title_LVCReward", true));
+                        ShowUI(Lobby.TITLE, new Title(false, "title_LVCReward", true));
                     }
                     else
                     {
                         SetGOActive(BtnSprite.gameObject, true);
-                        ShowUI(-2, new Title(false, "title_GetAllRewards", true)); //修改抽奖文字
+                        ShowUI(Lobby.TITLE, new Title(false, "title_GetAllRewards", true)); //修改抽奖文字
                     }
                 }
             }

@@ -90,10 +90,10 @@ public class KXLuckyDrawPanel : KXPanel
     {
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel, 0, 0);
-        mLobby.BackId = 1;
-        ShowUI(-4);
-        HideUI(-6);
-        ShowUI(-2, new Title(true, "title_DrawTreasures"));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
+        ShowUI(Lobby.TITLE, new Title(true, "title_DrawTreasures"));
 
         UpdateEnable = true;
 
@@ -209,8 +209,8 @@ public class KXLuckyDrawPanel : KXPanel
 
     private void Step2()
     {
-        mLobby.BackId = -1000;//禁止返回
-        HideUI(-2);
+        mLobby.BackId = Lobby.BACK_LOCKED;//禁止返回
+        HideUI(Lobby.TITLE);
 
         SetGOActive(mStep1, false);
         Step3();
@@ -218,7 +218,7 @@ public class KXLuckyDrawPanel : KXPanel
     ///LuckDraw
     private void Step3()
     {
-        mLobby.BackId = 1;
+        mLobby.BackId = Lobby.MAIN;
         if (mStep3 != null)
         {
             mStep3.SetActive(true);
@@ -350,7 +350,7 @@ public class KXLuckyDrawPanel : KXPanel
 
     public void ShowClose()
     {
-        ShowUI(-2, new Title(false, "title_DTResult_", true));
+        ShowUI(Lobby.TITLE, new Title(false, "title_DTResult_", true));
         SetGOActive(mStep3Btns, true);
         isCanHander = true;
 
@@ -365,7 +365,7 @@ public class KXLuckyDrawPanel : KXPanel
     private void ResetStep3()
     {
     	mLobby.ShowLoading();
-        HideUI(-2);
+        HideUI(Lobby.TITLE);
         if (mCurrentAction == ONE)
         {
             SetGOActive(mStep3One, false);

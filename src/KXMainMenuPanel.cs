@@ -138,14 +138,14 @@ public class KXMainMenuPanel : KXPanel
 
     public void GO2Mission()
     {
-        SwitchUI(15);
+        SwitchUI(Lobby.MISSION);
     }
 
     public void Go2Shop()
     {
         Game.Singleton.toStore();
-        Game.Singleton.CurrentPanelID = 10;
-        SwitchUI(17);
+        Game.Singleton.CurrentPanelID = PanelID.Shop;
+        SwitchUI(Lobby.SHOP);
     }
 
     public void doExchangeGift()

@@ -85,10 +85,10 @@ public class KXMainPanel : KXPanel
             Game.Singleton.StopCountDownExtremeTime();
             SetGOActive(ExtremeGo, false);
         }
-        mLobby.BackId = -1003;//禁止返回
-        HideUI(-2);
-        ShowUI(-4);
-        ShowUI(-6);
+        mLobby.BackId = Lobby.BACK_EXIT_GAME;//禁止返回
+        HideUI(Lobby.TITLE);
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        ShowUI(Lobby.MAIN_MENU);
 
         Gang gang = GameData.Singleton.CurrentGang;
 
@@ -201,7 +201,7 @@ public class KXMainPanel : KXPanel
         }
         else
         {
-            SwitchUI(23, true);
+            SwitchUI(Lobby.STAGE_SELECT, true);
         }
     }
     /// <summary>
@@ -215,7 +215,7 @@ public class KXMainPanel : KXPanel
             //已完成第二次新手教程事件了，才能进入选择无尽异次元模式
             if (KXTutorial.Singleton.IsEventFinished(430))
             {
-                SwitchUI(13);
+                SwitchUI(Lobby.ENDLESS_MODE);
             }
         }
         else
@@ -237,7 +237,7 @@ public class KXMainPanel : KXPanel
             Game._GameMode = Game.GameMode.BossMode;
             if (KXTutorial.Singleton.IsEventFinished(430))//已完成第二次新手教程事件了，才能进入攻boss模式
             {
-                SwitchUI(14);
+                SwitchUI(Lobby.BOSS_MODE);
             }
         }
         else
@@ -251,27 +251,27 @@ public class KXMainPanel : KXPanel
 
     public void Go2GifiPackage()
     {
-        SwitchUI(28);
+        SwitchUI(Lobby.GIFI_PACKAGE);
     }
 
     public void Go2LuckyDraw()
     {
-        SwitchUI(16);
+        SwitchUI(Lobby.LUCKY_DRAW);
     }
 
     public void Go2UpgradeArmor()
     {
-        SwitchUI(20);
+        SwitchUI(Lobby.ARMOR_UPGRADE);
     }
 
     public void Go2UpgradePet()
     {
-        SwitchUI(21);
+        SwitchUI(Lobby.PET_UPGRADE);
     }
 
     public void ShowTestUpgrade()
     {
-        SwitchUI(-5);
+        SwitchUI(Lobby.TEST_UPGRADE);
     }
 
     public void ShowVip()

@@ -53,7 +53,7 @@ public class KXMissionItem : KXUI {
             }
         }
         //首页连续3天登陆奖励和连续7天登陆奖励特殊处理，不显示前往按钮
-        if (mm != null && mm.SwitchId == -10000)
+        if (mm != null && mm.SwitchId == Lobby.PANEL_NONE)
         {
             SetGOActive(GoGameObject, false);
         }

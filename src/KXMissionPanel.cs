@@ -72,10 +72,10 @@ public class KXMissionPanel : KXPanel
 	{
 		mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Null);
-        mLobby.BackId = 1;
-        ShowUI(-2, new Title(true, "title_TaskList"));
-        ShowUI(-4);
-        HideUI(-6);
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.TITLE, new Title(true, "title_TaskList"));
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
 
         UpdateNotification();
 
@@ -123,15 +123,15 @@ public class KXMissionPanel : KXPanel
     /// </summary>
     public void SwitchPanel(int id)
     {
-        if (id == 23)
+        if (id == Lobby.STAGE_SELECT)
         {
             mLobby.MainPanel.GetComponent<KXMainPanel>().Go2StoryMode();
         }
-        else if (id == 14)
+        else if (id == Lobby.BOSS_MODE)
         {
             mLobby.MainPanel.GetComponent<KXMainPanel>().Go2BossMode();
         }
-        else if (id == 13)
+        else if (id == Lobby.ENDLESS_MODE)
         {
             mLobby.MainPanel.GetComponent<KXMainPanel>().Go2EndlessMode();
         }

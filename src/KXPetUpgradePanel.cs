@@ -100,10 +100,10 @@ public class KXPetUpgradePanel : KXPanel
 
 	protected override void PanelShow()
 	{
-		mLobby.BackId = 1;
-		ShowUI(-4);
-		ShowUI(-6);
-		ShowUI(-2, new Title(true, "title_PetsInfo"));
+		mLobby.BackId = Lobby.MAIN;
+		ShowUI(Lobby.PLAYER_PROPERTY);
+		ShowUI(Lobby.MAIN_MENU);
+		ShowUI(Lobby.TITLE, new Title(true, "title_PetsInfo"));
         RefreshCombatPower();
         PetModel pm = GameData.Singleton.GangContainer.PetList[CurrentIndex] as PetModel;
         SetPetParams(pm);

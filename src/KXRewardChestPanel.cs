@@ -38,8 +38,8 @@ public class KXRewardChestPanel : KXPanel
 	{
 		mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
-		mLobby.BackId = 30;
-		ShowUI(-4);
+		mLobby.BackId = Lobby.BATTLE_RESULT;
+		ShowUI(Lobby.PLAYER_PROPERTY);
 
 		GameData.Singleton.Lottery();
 		int count = LotteryCardItems.Count;

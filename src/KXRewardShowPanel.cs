@@ -16,9 +16,8 @@ public class KXRewardShowPanel : KXPanel
     public void ShowContent(SignModel signModel, KXUI.UIdelegate ud)
     {
         Show();
-        // Setting BackId to -1000 appears to keep the back action from closing this popup while it
-        // is showing.
-        mLobby.BackId = -1000;
+        // BackId is locked, so the back action cannot close this popup while it is showing.
+        mLobby.BackId = Lobby.BACK_LOCKED;
         KXUIdelegate = ud;
         if (signModel != null)
         {
@@ -39,7 +38,7 @@ public class KXRewardShowPanel : KXPanel
     public void ShowContent(RewardModel rewardModel, KXUI.UIdelegate ud)
     {
         Show();
-        mLobby.BackId = -1000;
+        mLobby.BackId = Lobby.BACK_LOCKED;
         KXUIdelegate = ud;
         if (rewardModel != null)
         {

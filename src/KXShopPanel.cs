@@ -139,7 +139,7 @@ public class KXShopPanel : KXPanel
         }
         ViewPager.Reset();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
-        mLobby.BackId = 1;
+        mLobby.BackId = Lobby.MAIN;
         ShowUI((int)KXUIStruct.BOTTOM, null);
         HideUI((int)KXUIStruct.TOP, null);
         ShowUI((int)KXUIStruct.MIDDLE, new Title(true, Title.SHOP, false));

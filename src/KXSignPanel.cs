@@ -73,7 +73,7 @@ public class KXSignPanel : KXPanel
     {
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Null);
-        mLobby.BackId = -1000;
+        mLobby.BackId = Lobby.BACK_LOCKED;
         ShowUI((int)KXUIStruct.MIDDLE, new Title(false, Title.LOGIN, false));
     }
 

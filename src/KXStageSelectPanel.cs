@@ -107,7 +107,7 @@ public class KXStageSelectPanel : KXPanel
         mLobby.RefreshPlayerProperty();
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
-        mLobby.BackId = 1;
+        mLobby.BackId = Lobby.MAIN;
         ShowUI((int)KXUIStruct.BOTTOM, null);
         HideUI((int)KXUIStruct.TOP, null);
         ShowUI((int)KXUIStruct.MIDDLE, new Title(true, Title.STAGE_SELECT, false));
@@ -420,7 +420,7 @@ public class KXStageSelectPanel : KXPanel
 
     private void FightAnimation(KXStageItem _si)
     {
-        mLobby.BackId = -1000;
+        mLobby.BackId = Lobby.BACK_LOCKED;
         mLobby.mStaminaEneryCost.StartAniamtion(delegate(string state)
         {
             // A null state means the stamina animation has finished. energy_state3 plays the
