@@ -74,7 +74,7 @@ public class KXLotteryCardPanel : KXPanel
 
 	protected override void PanelShow()
 	{
-		ShowUI(Lobby.TITLE, new Title(false, "title_LVCReward"));
+		ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_REWARD_CARD));
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
         SetGOActive(BtnSprite.gameObject, false);
@@ -124,12 +124,12 @@ public class KXLotteryCardPanel : KXPanel
                     // On IsDianxin builds with an odd StageID, the take-all button stays hidden.
                     if (Game.Singleton.IsDianxin() && GameData.Singleton.CurrentStage.StageID % 2 != 0)
                     {
-                        ShowUI(Lobby.TITLE, new Title(false, "title_LVCReward", true));
+                        ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_REWARD_CARD, true));
                     }
                     else
                     {
                         SetGOActive(BtnSprite.gameObject, true);
-                        ShowUI(Lobby.TITLE, new Title(false, "title_GetAllRewards", true)); //修改抽奖文字
+                        ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_GET_ALL_REWARDS, true)); //修改抽奖文字
                     }
                 }
             }

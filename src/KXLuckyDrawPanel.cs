@@ -93,7 +93,7 @@ public class KXLuckyDrawPanel : KXPanel
         mLobby.BackId = Lobby.MAIN;
         ShowUI(Lobby.PLAYER_PROPERTY);
         HideUI(Lobby.MAIN_MENU);
-        ShowUI(Lobby.TITLE, new Title(true, "title_DrawTreasures"));
+        ShowUI(Lobby.TITLE, new Title(true, Title.LUCKY_DRAW));
 
         UpdateEnable = true;
 
@@ -350,7 +350,7 @@ public class KXLuckyDrawPanel : KXPanel
 
     public void ShowClose()
     {
-        ShowUI(Lobby.TITLE, new Title(false, "title_DTResult_", true));
+        ShowUI(Lobby.TITLE, new Title(false, Title.LUCKY_DRAW_RESULT, true));
         SetGOActive(mStep3Btns, true);
         isCanHander = true;
 

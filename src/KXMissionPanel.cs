@@ -73,7 +73,7 @@ public class KXMissionPanel : KXPanel
 		mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Null);
         mLobby.BackId = Lobby.MAIN;
-        ShowUI(Lobby.TITLE, new Title(true, "title_TaskList"));
+        ShowUI(Lobby.TITLE, new Title(true, Title.TASK));
         ShowUI(Lobby.PLAYER_PROPERTY);
         HideUI(Lobby.MAIN_MENU);
 

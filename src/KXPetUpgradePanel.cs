@@ -103,7 +103,7 @@ public class KXPetUpgradePanel : KXPanel
 		mLobby.BackId = Lobby.MAIN;
 		ShowUI(Lobby.PLAYER_PROPERTY);
 		ShowUI(Lobby.MAIN_MENU);
-		ShowUI(Lobby.TITLE, new Title(true, "title_PetsInfo"));
+		ShowUI(Lobby.TITLE, new Title(true, Title.PET_INFO));
         RefreshCombatPower();
         PetModel pm = GameData.Singleton.GangContainer.PetList[CurrentIndex] as PetModel;
         SetPetParams(pm);
