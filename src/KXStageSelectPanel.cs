@@ -97,8 +97,8 @@ public class KXStageSelectPanel : KXPanel
         SetStageSpriteState();
         BuildStages();
         // show or hide normalMode and hardmode according to the progress of the previous mode
-        StageSprites[1].gameObject.SetActive(GameData.Singleton.EastStageContainer.Stage12AndStar32());
-        StageSprites[2].gameObject.SetActive(GameData.Singleton.NormalStageContainer.Stage12AndStar32());
+        StageSprites[NORAML].gameObject.SetActive(GameData.Singleton.EastStageContainer.Stage12AndStar32());
+        StageSprites[HARD].gameObject.SetActive(GameData.Singleton.NormalStageContainer.Stage12AndStar32());
     }
 
     protected override void PanelShow()
@@ -176,14 +176,14 @@ public class KXStageSelectPanel : KXPanel
         {
             // Each difficulty is built by its own coroutine, and only when it is unlocked. A
             // locked tab keeps an empty scroll view.
-            StartCoroutine(CreateStageByCsvData(GameData.Singleton.EastStageContainer, mScrollViews[0]));
+            StartCoroutine(CreateStageByCsvData(GameData.Singleton.EastStageContainer, mScrollViews[EASY]));
             if (GameData.Singleton.EastStageContainer.Stage12AndStar32())
             {
-                StartCoroutine(CreateStageByCsvData(GameData.Singleton.NormalStageContainer, mScrollViews[1]));
+                StartCoroutine(CreateStageByCsvData(GameData.Singleton.NormalStageContainer, mScrollViews[NORAML]));
             }
             if (GameData.Singleton.NormalStageContainer.Stage12AndStar32())
             {
-                StartCoroutine(CreateStageByCsvData(GameData.Singleton.HardStageContainer, mScrollViews[2]));
+                StartCoroutine(CreateStageByCsvData(GameData.Singleton.HardStageContainer, mScrollViews[HARD]));
             }
         }
     }
