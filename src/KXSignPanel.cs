@@ -49,20 +49,20 @@ public class KXSignPanel : KXPanel
             int dayIndex = (continuousSign - 1) % 7;
             if (i == dayIndex)
             {
-                nextSignItem.UpdateStatus("_active");
+                nextSignItem.UpdateStatus(KXSignItem.ACTIVE);
                 TodaySign = nextSignItem;
             }
             else
             {
                 if (i < (dayIndex))
                 {
-                    nextSignItem.UpdateStatus("_taken");
+                    nextSignItem.UpdateStatus(KXSignItem.TAKEN);
                 }
                 else
                 {
                     if (i > dayIndex)
                     {
-                        nextSignItem.UpdateStatus("_locked");
+                        nextSignItem.UpdateStatus(KXSignItem.LOCKED);
                     }
                 }
             }
