@@ -248,8 +248,7 @@ public class KXLotteryCardPanel : KXPanel
         }
         for (int i = 0; i < cardCount; i++)
         {
-            KXLotteryCardItem kXLotteryCardItem = LotteryCardItems[i];
-            kXLotteryCardItem.SetCardState(true);
+            LotteryCardItems[i].SetCardState(true);
         }
     }
 

@@ -109,8 +109,7 @@ public class KXSignPanel : KXPanel
 
     void ItemTakenCallback(object o)
     {
-        string s = (string)o;
-        mLobby.ShowToast(s);
+        mLobby.ShowToast((string)o);
     }
 
 

@@ -128,8 +128,7 @@ public class KXUI : MonoBehaviour
     
     public static GameObject BuildPrefab(string prefabName, AssetsManager.ResType type, bool instantiate = true)
     {
-        GameObject obj = AssetsManager.Singleton.LoadObjectFromPath(prefabName, type, instantiate);
-        return obj;
+        return AssetsManager.Singleton.LoadObjectFromPath(prefabName, type, instantiate);
     }
     
     public void ShowGameObject(GameObject go)

@@ -1094,7 +1094,7 @@ public class Lobby : GameState {
 
 	public void ShowLevelUp()
 	{
-		GameObject go = Instantiate(LevelUpGo) as GameObject;
+		GameObject go = Instantiate(LevelUpGo);
 		
 		if(go != null)
 		{
@@ -1110,7 +1110,7 @@ public class Lobby : GameState {
 
 	public void ShowToast(string text)
 	{
-		 GameObject go = Instantiate(ToastGo) as GameObject;
+		 GameObject go = Instantiate(ToastGo);
 		if(go != null)
 		{
 			Transform tt = go.transform;
@@ -1143,7 +1143,7 @@ public class Lobby : GameState {
 		{
 			GameData.Singleton.MissionContainer.IsShowToast = false;
 
-			GameObject go = Instantiate(ToastForTaskGo) as GameObject;
+			GameObject go = Instantiate(ToastForTaskGo);
 			if(go != null)
 			{
 				go.transform.parent = Game.NGUICamera.transform.parent;

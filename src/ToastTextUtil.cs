@@ -110,9 +110,7 @@ public class ToastTextUtil
 
         // The int Range excludes the upper bound, so any index 0..count-1 can be picked.
         int d = UnityEngine.Random.Range(0, count);
-        string word = LoadingToast[d];
-
-		return word;
+		return LoadingToast[d];
 	}
 
 
