@@ -251,13 +251,13 @@ public class KXMainMenuPanel : KXPanel
             go.SetActive(true);
             Vector3 orgPos = trs.localPosition;
             trs.localPosition = new Vector2(orgPos.x, 1050f);
-            ShortcutExtensions.DOLocalMoveY(trs, trs.localPosition.y - 1000f, ShowTime);
+            trs.DOLocalMoveY(trs.localPosition.y - 1000f, ShowTime);
         }
         else
         {
             // Only the object moving out is kept, so one shown meanwhile is not deactivated.
             CurrentGo = go;
-            ShortcutExtensions.DOLocalMoveY(trs, trs.localPosition.y + 1000f, ShowTime);
+            trs.DOLocalMoveY(trs.localPosition.y + 1000f, ShowTime);
             Invoke("DelaySetActive", ShowTime);
         }
     }
