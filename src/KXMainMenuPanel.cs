@@ -45,13 +45,13 @@ public class KXMainMenuPanel : KXPanel
 
     protected override void PanelShow()
     {
-        bool flag = GameData.Singleton.MissionContainer.CheckNotication();
-        if (KXTutorial.Singleton.IsEventFinished(430) && flag)
+        bool hasReward = GameData.Singleton.MissionContainer.CheckNotication();
+        if (KXTutorial.Singleton.IsEventFinished(430) && hasReward)
         {
             ShowToast("[ffff00]你有新的任务奖励可领取！");
         }
-        MissionNotification.SetActive(flag);
-        MissionAnimationGo.SetActive(flag);
+        MissionNotification.SetActive(hasReward);
+        MissionAnimationGo.SetActive(hasReward);
         SetGOActive(mLobby.MissionPanel.gameObject, true);
     }
 
