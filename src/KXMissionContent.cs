@@ -14,7 +14,7 @@ public class KXMissionContent : KXUI
     public GameObject NetStatusGo;
 
     KXMissionPanel mKXMissionPanel;
-    bool status;
+    bool lacksServerTime;
 
     protected override void UIStart()
     {
@@ -22,19 +22,19 @@ public class KXMissionContent : KXUI
         // object and build no rows.
         if (MissionType == "4" || MissionType == "3")
         {
-            status = GameData.Singleton.STime == null;
+            lacksServerTime = GameData.Singleton.STime == null;
         }else{
-            status = false;
+            lacksServerTime = false;
         }
-        SetGOActive(NetStatusGo , status);
+        SetGOActive(NetStatusGo , lacksServerTime);
 
-        if (!status)
+        if (!lacksServerTime)
         {
             ArrayList MissionList = GameData.Singleton.MissionContainer.getMissionList(MissionType);
             if (MissionList != null)
             {
-                int m = MissionList.Count;
-                for (int j = 0; j < m; j++)
+                int missionCount = MissionList.Count;
+                for (int j = 0; j < missionCount; j++)
                 {
                     MissionModel mm = MissionList[j] as MissionModel;
                     // Rows are built only for open missions whose reward has not been taken, so
@@ -63,7 +63,7 @@ public class KXMissionContent : KXUI
     /// </summary>
     public void UpdateData()
     {
-        if (!status)
+        if (!lacksServerTime)
         {
             ArrayList MissionList = GameData.Singleton.MissionContainer.getMissionList(MissionType);
             int count = Grid.transform.childCount;
@@ -113,21 +113,21 @@ public class KXMissionContent : KXUI
         for (int i = 0; i < count; i++)
         {
             GameObject mission = Grid.transform.GetChild(i).gameObject;
-            KXMissionItem mia = mission.GetComponent<KXMissionItem>();
-            if (mia != null && mi.MissionModel.MissionId == mia.MissionModel.MissionId)
+            KXMissionItem rowItem = mission.GetComponent<KXMissionItem>();
+            if (rowItem != null && mi.MissionModel.MissionId == rowItem.MissionModel.MissionId)
             {
                 if (mission != null)
                 {
                     ArrayList MissionList = GameData.Singleton.MissionContainer.getAllMissionList(MissionType);
-                    int tempInt = 0;
+                    int sameActionCount = 0;
                     foreach (MissionModel mm in MissionList)
                     {
                         if (mm.ActionID == mi.MissionModel.ActionID)
                         {
-                            tempInt += 1;
+                            sameActionCount += 1;
                         }
                     }
-                    if (tempInt == 0)
+                    if (sameActionCount == 0)
                     {
                         GameObject.Destroy(mission);
                         Grid.repositionNow = true;
