@@ -121,15 +121,15 @@ public class KXStageSelectPanel : KXPanel
         {
             if (PanelParams != null)
             {
-                bool b = (bool)PanelParams;
-                if (GameData.Singleton.PopContainer.CheckPopup5() && b)
+                bool allowPopup = (bool)PanelParams;
+                if (GameData.Singleton.PopContainer.CheckPopup5() && allowPopup)
                 {
                     mLobby.GiftPackagePanel.PurchaseStateCallback = LuckyConfigCallback;
                     mLobby.ShowGift(GameData.Singleton.PopContainer.GetPCById(5));
                 }
             }
-            BigGiftBag b2 = BigGiftBag.GetGiftByProductId((int)Game.RMB_GOODS.goods_12);
-            if (b2 != null && b2.CanBuyCount != 0)
+            BigGiftBag luckyGift = BigGiftBag.GetGiftByProductId((int)Game.RMB_GOODS.goods_12);
+            if (luckyGift != null && luckyGift.CanBuyCount != 0)
             {
                 luckyGoodsShow = true;
             }
@@ -142,8 +142,8 @@ public class KXStageSelectPanel : KXPanel
 
     public void RefreshLuckGift()
     {
-        BigGiftBag b2 = BigGiftBag.GetGiftByProductId((int)Game.RMB_GOODS.goods_12);
-        if (b2 != null && b2.CanBuyCount != 0)
+        BigGiftBag luckyGift = BigGiftBag.GetGiftByProductId((int)Game.RMB_GOODS.goods_12);
+        if (luckyGift != null && luckyGift.CanBuyCount != 0)
         {
             SetGOActive(LuckyGiftGo, true);
         }
@@ -212,20 +212,20 @@ public class KXStageSelectPanel : KXPanel
         for (int i = 0; i < count; i++)
         {
             StageInfo stageInfo = stageContainer.StageList[i] as StageInfo;
-            GameObject _gObject = BuildUIPrefab(KXItemUIStruct.PREFAB_UI_ITEM_STAGE);
-            Vector3 _vector = new Vector3(stageInfo.PosX, stageInfo.PosY);
-            KXUI.AddChild(ScrollView.gameObject, _gObject);
-            _gObject.transform.localPosition = _vector;
-            KXStageItem stageItem = _gObject.GetComponent<KXStageItem>();
+            GameObject stageGo = BuildUIPrefab(KXItemUIStruct.PREFAB_UI_ITEM_STAGE);
+            Vector3 stagePosition = new Vector3(stageInfo.PosX, stageInfo.PosY);
+            KXUI.AddChild(ScrollView.gameObject, stageGo);
+            stageGo.transform.localPosition = stagePosition;
+            KXStageItem stageItem = stageGo.GetComponent<KXStageItem>();
             //关卡点击事件
             stageItem.SetStageInfo(stageInfo, stageContainer.MaxStage);
             stageItem.setOnClickListener(Fight);
-            Vector3 temp = _gObject.transform.localPosition;
+            Vector3 itemPosition = stageGo.transform.localPosition;
             if (i > 0)
             {
-                BuildYellowPoint(temp - lastIndexV3, lastIndexV3, ScrollView);
+                BuildYellowPoint(itemPosition - lastIndexV3, lastIndexV3, ScrollView);
             }
-            lastIndexV3 = temp;
+            lastIndexV3 = itemPosition;
         }
         int locationStageIndex = stageContainer.MaxStage;
         float offsetY = 0;
@@ -373,7 +373,7 @@ public class KXStageSelectPanel : KXPanel
         SuggestCFDialog(mKXStageItem);
     }
 
-    private void SuggestCFDialog(KXStageItem _si)
+    private void SuggestCFDialog(KXStageItem stageItem)
     {
         mLobby.ShowDialog(KXDialog.Style.BUTTON_TIPS, delegate(KXDialog.State s, object d)
         {
@@ -389,11 +389,11 @@ public class KXStageSelectPanel : KXPanel
                         mLobby.DismissDialog();
                         // Option 0 enters battle and option 2 switches to BT_RIGHT. Any other
                         // value is logged and shown as an error toast.
-                        int j = (int)o;
-                        if (j == 0)
+                        int option = (int)o;
+                        if (option == 0)
                         {
                             //进入战斗*************************************************************
-                            GameData.Singleton.CurrentStage = _si.StageInfo;
+                            GameData.Singleton.CurrentStage = stageItem.StageInfo;
                             // Order matters: the stage is set first, the current game is
                             // uninitialized, then stamina is consumed with the stage's cost before
                             // the scene switch.
@@ -403,13 +403,13 @@ public class KXStageSelectPanel : KXPanel
                             DCItem.consume("体力", "道具", GameData.Singleton.CurrentStage.RequiredStamina, "故事模式消耗体力");
                             Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
                         }
-                        else if (j == 2)
+                        else if (option == 2)
                         {
                             SwitchUI((int)KXUIStruct.BT_RIGHT, null);
                         }
                         else
                         {
-                            Game.Singleton.LogError("战机升级界面去寻宝弹出框,逻辑错误 : " + j);
+                            Game.Singleton.LogError("战机升级界面去寻宝弹出框,逻辑错误 : " + option);
                             mLobby.ShowToast("出错啦~");
                         }
                     };
@@ -418,7 +418,7 @@ public class KXStageSelectPanel : KXPanel
         });
     }
 
-    private void FightAnimation(KXStageItem _si)
+    private void FightAnimation(KXStageItem stageItem)
     {
         mLobby.BackId = Lobby.BACK_LOCKED;
         mLobby.mStaminaEneryCost.StartAniamtion(delegate(string state)
@@ -430,7 +430,7 @@ public class KXStageSelectPanel : KXPanel
 
                 mLobby.DismissDialog();
                 //进入战斗*************************************************************
-                GameData.Singleton.CurrentStage = _si.StageInfo;
+                GameData.Singleton.CurrentStage = stageItem.StageInfo;
                 GameScene.Singleton.OnGameUninitialize();
                 GameData.Singleton.ConsumeStamina(GameData.Singleton.CurrentStage.RequiredStamina);
                 Game.Singleton.SwitchSceneAsyncWaitSignal("Battle", GameScene.Singleton.ResetSignal, GameScene.Singleton.SignalCheck, true);
@@ -449,11 +449,11 @@ public class KXStageSelectPanel : KXPanel
     /// </summary>
     private float GetCombatPower()
     {
-        float pCp = 0;
+        float petPower = 0;
         if (GameData.Singleton.CurrentPetModel != null)
         {
-            pCp = GameData.Singleton.CurrentPetModel.CombatPower;
+            petPower = GameData.Singleton.CurrentPetModel.CombatPower;
         }
-        return GameData.Singleton.CurrentGang.CombatPower + pCp;
+        return GameData.Singleton.CurrentGang.CombatPower + petPower;
     }
 }
