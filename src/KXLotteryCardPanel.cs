@@ -86,7 +86,7 @@ public class KXLotteryCardPanel : KXPanel
 		// rolled list.
 		midIndex = 0;
 		GameData.Singleton.Lottery();
-		for (int j = LotteryCardItems.Count, k = 0; k < j; k++)
+		for (int cardCount = LotteryCardItems.Count, k = 0; k < cardCount; k++)
 		{
 			LotteryCardItems[k].Reset();
 		}
@@ -116,7 +116,7 @@ public class KXLotteryCardPanel : KXPanel
         }
         else if (state == 1)
         {
-            for (int j = LotteryCardItems.Count, k = 0; k < j; k++)
+            for (int cardCount = LotteryCardItems.Count, k = 0; k < cardCount; k++)
             {
                 LotteryCardItems[k].OpenCard();
                 if (!BtnSprite.gameObject.activeSelf)

@@ -110,10 +110,10 @@ public class KXLuckyDrawPanel : KXPanel
             JsonData timeData = JsonMapper.ToObject(www.text);
             if ((int)timeData["iRet"] == 0)
             {
-                JsonData _tempArray = timeData["list"];
-                if (_tempArray.IsArray && _tempArray.Count > 0)
+                JsonData timeList = timeData["list"];
+                if (timeList.IsArray && timeList.Count > 0)
                 {
-                    GameData.Singleton.STime = new ServerTime((long)_tempArray[0]["serverTime"]);
+                    GameData.Singleton.STime = new ServerTime((long)timeList[0]["serverTime"]);
 					if(!StringUtil.IsNull(lucky_draw_one_freetime))
 					{
 						DateTime dat1 = DateUtil.GetTime(lucky_draw_one_freetime.Trim());

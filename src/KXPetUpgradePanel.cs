@@ -56,12 +56,12 @@ public class KXPetUpgradePanel : KXPanel
 
         // If no pet is current, index 0 is highlighted.
         int currentIndex = GameData.Singleton.GangContainer.GetCurrentPetIndexById();
-		int m = GameData.Singleton.GangContainer.PetList.Count;
+		int petCount = GameData.Singleton.GangContainer.PetList.Count;
 		if (currentIndex == -1)
 		{
 			currentIndex = 0;
 		}
-		for(int i = 0; i < m; i++)
+		for(int i = 0; i < petCount; i++)
 		{
  			PetModel pm = GameData.Singleton.GangContainer.PetList[i] as PetModel;
             if (pm.IsAvailability)

@@ -33,13 +33,13 @@ public class KXSignPanel : KXPanel
         ArrayList signList = GameData.Singleton.SignContainer.SignList;
         for (int i = 0; i < listLength; i++)
         {
-            GameObject _gObject = KXUI.BuildAndAddChild(ItemTotal, KXItemUIStruct.PREFAB_UI_ITEM_SIGN);
-            _gObject.transform.localPosition = this.itemPositions[i];
-            KXSignItem nextSignItem = _gObject.GetComponent<KXSignItem>();
+            GameObject signGo = KXUI.BuildAndAddChild(ItemTotal, KXItemUIStruct.PREFAB_UI_ITEM_SIGN);
+            signGo.transform.localPosition = this.itemPositions[i];
+            KXSignItem nextSignItem = signGo.GetComponent<KXSignItem>();
             nextSignItem.KXUIdelegate = ItemTakenCallback;
-            if (_gObject == null)
+            if (signGo == null)
             {
-                nextSignItem = _gObject.AddComponent<KXSignItem>();
+                nextSignItem = signGo.AddComponent<KXSignItem>();
             }
             // SignList must hold at least seven SignModel entries in day order.
             nextSignItem.setGift((SignModel)signList[i]);

@@ -409,9 +409,9 @@ public class KXViewPager : KXUI
     private void UpdatePositionAnimation()
     {
         ItemsTp.from = ItemsTransform.localPosition;
-        int tmpCount = leftIndex - rightIndex;
+        int pageOffset = leftIndex - rightIndex;
 
-        ItemsTp.to = new Vector3(tmpCount * -MaxX, ItemsTransform.localPosition.y, ItemsTransform.localPosition.z);
+        ItemsTp.to = new Vector3(pageOffset * -MaxX, ItemsTransform.localPosition.y, ItemsTransform.localPosition.z);
 
         ResetTweenAnimAndPlay(ItemsTp);
 

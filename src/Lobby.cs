@@ -1119,10 +1119,10 @@ public class Lobby : GameState {
 			tt.localRotation = Quaternion.identity;
 			tt.localScale = Vector3.one;
 
-			UIPanel up = go.GetComponent<UIPanel>();
+			UIPanel panel = go.GetComponent<UIPanel>();
 			// Each new toast is drawn one depth above the one before: with a count of 3 the toast
 			// gets depth 102. The count only goes up here and never comes down.
-			up.depth = 99+GameScene.Singleton.SceneToastNum;
+			panel.depth = 99+GameScene.Singleton.SceneToastNum;
 			Toast toast = go.GetComponent<Toast>();
 			if(toast != null)
 			{

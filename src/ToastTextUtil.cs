@@ -109,8 +109,8 @@ public class ToastTextUtil
 		int count = LoadingToast.Count;
 
         // The int Range excludes the upper bound, so any index 0..count-1 can be picked.
-        int d = UnityEngine.Random.Range(0, count);
-		return LoadingToast[d];
+        int index = UnityEngine.Random.Range(0, count);
+		return LoadingToast[index];
 	}
 
 
