@@ -130,7 +130,7 @@ public class KXShopPanel : KXPanel
             if (dd == null || dd.CanBuyCount == 0
                 || (dd.ProductId == (int)Game.RMB_GOODS.goods_10 && GameData.Singleton.GangContainer.IsByGangById((int)Game.SpecialReward.GangAssistant)))
             {
-                ViewPager.RemoveItem1(index);
+                ViewPager.RemoveItemKeepLayout(index);
             }
             else
             {
@@ -179,7 +179,7 @@ public class KXShopPanel : KXPanel
                 if (dd == null || dd.CanBuyCount == 0
                     || (dd.ProductId == (int)Game.RMB_GOODS.goods_10 && GameData.Singleton.GangContainer.IsByGangById((int)Game.SpecialReward.GangAssistant)))
                 {
-                    ViewPager.RemoveItem1(index);
+                    ViewPager.RemoveItemKeepLayout(index);
                 }
                 else
                 {

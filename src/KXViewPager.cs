@@ -175,7 +175,7 @@ public class KXViewPager : KXUI
     /// <summary>
     /// 移除某一个子对象
     /// </summary>
-    public void RemoveItem1(int index)
+    public void RemoveItemKeepLayout(int index)
     {
         // Unlike RemoveItem, this leaves position, loop counters and layout unchanged, so Reset or
         // RemoveItem is needed afterwards.
