@@ -10,9 +10,6 @@ public class KXRewardShowPanel : KXPanel
     public TweenAlpha BgTa;
     public TweenScale RewardTa;
     public TweenAlpha TitleTa;
-    public KXRewardShowPanel()
-    {
-            }
     public void ShowContent(SignModel signModel, KXUI.UIdelegate ud)
     {
         Show();
