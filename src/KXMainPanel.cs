@@ -75,7 +75,7 @@ public class KXMainPanel : KXPanel
 	
     protected override void PanelShow()
     {
-    	if (KXTutorial.Singleton.IsEventFinished(430) && !GameData.Singleton.GangContainer.IsByGangById(1005))
+    	if (KXTutorial.Singleton.IsEventFinished(430) && !GameData.Singleton.GangContainer.IsByGangById((int)SpecialReward.GangMuscle))
         {
             Game.Singleton.StartCountDownExtremeTime();
             SetGOActive(ExtremeGo, true);

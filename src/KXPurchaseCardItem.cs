@@ -24,7 +24,7 @@ public class KXPurchaseCardItem : KXItemUI
     public void SetDiamond(Diamond d)
     {
         o = d;
-        Game.Singleton.SetSpriteName(ObjectSprite, ResourceNameUtil.BuildResourceName(10007, ResourceDetail.ICON));
+        Game.Singleton.SetSpriteName(ObjectSprite, ResourceNameUtil.BuildResourceName((int)CardTypeUtil.CardTypeEnum.DIAMOND_BAG, ResourceDetail.ICON));
         Game.Singleton.SetSpriteName(PurchaseBtn, "btn_Purchase_WS");
         SetGOActive(DiamondPriceLabel.gameObject, true);
         SetGOActive(CoinPriceLabel.gameObject, false);
@@ -59,7 +59,7 @@ public class KXPurchaseCardItem : KXItemUI
     public void SetCoin(Coin c)
     {
         o = c;
-        Game.Singleton.SetSpriteName(ObjectSprite, ResourceNameUtil.BuildResourceName(10003, ResourceDetail.ICON));
+        Game.Singleton.SetSpriteName(ObjectSprite, ResourceNameUtil.BuildResourceName((int)CardTypeUtil.CardTypeEnum.COIN_BAG, ResourceDetail.ICON));
         Game.Singleton.SetSpriteName(PurchaseBtn, "btn_Exchange_W");
         SetGOActive(DiamondPriceLabel.gameObject, false);
         SetGOActive(CoinPriceLabel.gameObject, true);
