@@ -116,10 +116,10 @@ public class KXLuckyDrawPanel : KXPanel
                     GameData.Singleton.STime = new ServerTime((long)timeList[0]["serverTime"]);
 					if(!StringUtil.IsNull(lucky_draw_one_freetime))
 					{
-						DateTime dat1 = DateUtil.GetTime(lucky_draw_one_freetime.Trim());
-						DateTime dat2 = GameData.Singleton.STime.DateTime;
-						int dayDiff = DateUtil.DateDiffOfHour(dat2, dat1);
-					    mNeddTime = DateUtil.DateDiffOfSecond(dat2, dat1);
+						DateTime lastFreeDraw = DateUtil.GetTime(lucky_draw_one_freetime.Trim());
+						DateTime now = GameData.Singleton.STime.DateTime;
+						int hourDiff = DateUtil.DateDiffOfHour(now, lastFreeDraw);
+					    mNeddTime = DateUtil.DateDiffOfSecond(now, lastFreeDraw);
 						//转化为秒
 						mNeddTime = Luck_Draw_One_NeddTime * 3600 - mNeddTime;
 						InvokeRepeating("LuckyDrawTimeRepeating", 0, 1.0f);
