@@ -94,7 +94,7 @@ public class KXStageItem : KXUI
     /// The tween and sprite components are looked up once and cached, because setStageStatus and
     /// setStar below use them.
     /// </summary>
-    private void setStage(int star, bool status,StageDifficulty s)
+    private void setStage(int star, bool status,StageDifficulty difficulty)
     {
         this.mStatus = status;
         if (mAnimationTs == null)
@@ -111,7 +111,7 @@ public class KXStageItem : KXUI
         }
         // Status must be set before stars: setStar may hide the star group that this leaves in
         // place.
-        setStageStatus(status,s);
+        setStageStatus(status,difficulty);
         setStar(star, status);
     }
 
@@ -175,7 +175,7 @@ public class KXStageItem : KXUI
     }
 
 
-    private void setStageStatus(bool status,StageDifficulty s)
+    private void setStageStatus(bool status,StageDifficulty difficulty)
     {
         if (mStageStatus != null)
         {
@@ -195,17 +195,17 @@ public class KXStageItem : KXUI
                     SetGOActive(this.mBossEffect, false);
                     // Difficulty maps to sprite names as EASY to Normal, NORMAL to Elite and HARD
                     // to Master; any other value keeps the previous sprite.
-                    if (s == StageDifficulty.EASY)
+                    if (difficulty == StageDifficulty.EASY)
                     {
                         Game.Singleton.SetSpriteName(mStageStatus, "LevelMark_Normal_active");
                         Game.Singleton.SetSpriteName(mAnimationSprite, "LevelMark_Normal_active");
                     }
-                    else if (s == StageDifficulty.NORMAL)
+                    else if (difficulty == StageDifficulty.NORMAL)
                     {
                         Game.Singleton.SetSpriteName(mStageStatus, "LevelMark_Elite_active");
                         Game.Singleton.SetSpriteName(mAnimationSprite, "LevelMark_Elite_active");
                     }
-                    else if (s == StageDifficulty.HARD)
+                    else if (difficulty == StageDifficulty.HARD)
                     {
                         Game.Singleton.SetSpriteName(mStageStatus, "LevelMark_Master_active");
                         Game.Singleton.SetSpriteName(mAnimationSprite, "LevelMark_Master_active");
