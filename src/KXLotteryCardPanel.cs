@@ -74,19 +74,19 @@ public class KXLotteryCardPanel : KXPanel
 
 	protected override void PanelShow()
 	{
-		ShowUI(-2, new Title(false, "title_LVCReward"));
+		ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_REWARD_CARD));
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
         SetGOActive(BtnSprite.gameObject, false);
 
-        mLobby.BackId = 30;
-        ShowUI(-4);
-        HideUI(-6);
+        mLobby.BackId = Lobby.BATTLE_RESULT;
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
 		// midIndex resets on every show, so middle rewards are dealt from the start of the freshly
 		// rolled list.
 		midIndex = 0;
 		GameData.Singleton.Lottery();
-		for (int j = LotteryCardItems.Count, k = 0; k < j; k++)
+		for (int cardCount = LotteryCardItems.Count, k = 0; k < cardCount; k++)
 		{
 			LotteryCardItems[k].Reset();
 		}
@@ -116,7 +116,7 @@ public class KXLotteryCardPanel : KXPanel
         }
         else if (state == 1)
         {
-            for (int j = LotteryCardItems.Count, k = 0; k < j; k++)
+            for (int cardCount = LotteryCardItems.Count, k = 0; k < cardCount; k++)
             {
                 LotteryCardItems[k].OpenCard();
                 if (!BtnSprite.gameObject.activeSelf)
@@ -124,12 +124,12 @@ public class KXLotteryCardPanel : KXPanel
                     // On IsDianxin builds with an odd StageID, the take-all button stays hidden.
                     if (Game.Singleton.IsDianxin() && GameData.Singleton.CurrentStage.StageID % 2 != 0)
                     {
-                        ShowUI(-2, new Title(false, "title_LVCReward", true));
+                        ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_REWARD_CARD, true));
                     }
                     else
                     {
                         SetGOActive(BtnSprite.gameObject, true);
-                        ShowUI(-2, new Title(false, "title_GetAllRewards", true)); //修改抽奖文字
+                        ShowUI(Lobby.TITLE, new Title(false, Title.RESULT_GET_ALL_REWARDS, true)); //修改抽奖文字
                     }
                 }
             }
@@ -248,8 +248,7 @@ public class KXLotteryCardPanel : KXPanel
         }
         for (int i = 0; i < cardCount; i++)
         {
-            KXLotteryCardItem kXLotteryCardItem = LotteryCardItems[i];
-            kXLotteryCardItem.SetCardState(true);
+            LotteryCardItems[i].SetCardState(true);
         }
     }
 

@@ -90,10 +90,10 @@ public class KXLuckyDrawPanel : KXPanel
     {
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel, 0, 0);
-        mLobby.BackId = 1;
-        ShowUI(-4);
-        HideUI(-6);
-        ShowUI(-2, new Title(true, "title_DrawTreasures"));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
+        ShowUI(Lobby.TITLE, new Title(true, Title.LUCKY_DRAW));
 
         UpdateEnable = true;
 
@@ -110,16 +110,16 @@ public class KXLuckyDrawPanel : KXPanel
             JsonData timeData = JsonMapper.ToObject(www.text);
             if ((int)timeData["iRet"] == 0)
             {
-                JsonData _tempArray = timeData["list"];
-                if (_tempArray.IsArray && _tempArray.Count > 0)
+                JsonData timeList = timeData["list"];
+                if (timeList.IsArray && timeList.Count > 0)
                 {
-                    GameData.Singleton.STime = new ServerTime((long)_tempArray[0]["serverTime"]);
+                    GameData.Singleton.STime = new ServerTime((long)timeList[0]["serverTime"]);
 					if(!StringUtil.IsNull(lucky_draw_one_freetime))
 					{
-						DateTime dat1 = DateUtil.GetTime(lucky_draw_one_freetime.Trim());
-						DateTime dat2 = GameData.Singleton.STime.DateTime;
-						int dayDiff = DateUtil.DateDiffOfHour(dat2, dat1);
-					    mNeddTime = DateUtil.DateDiffOfSecond(dat2, dat1);
+						DateTime lastFreeDraw = DateUtil.GetTime(lucky_draw_one_freetime.Trim());
+						DateTime now = GameData.Singleton.STime.DateTime;
+						int hourDiff = DateUtil.DateDiffOfHour(now, lastFreeDraw);
+					    mNeddTime = DateUtil.DateDiffOfSecond(now, lastFreeDraw);
 						//转化为秒
 						mNeddTime = Luck_Draw_One_NeddTime * 3600 - mNeddTime;
 						InvokeRepeating("LuckyDrawTimeRepeating", 0, 1.0f);
@@ -209,8 +209,8 @@ public class KXLuckyDrawPanel : KXPanel
 
     private void Step2()
     {
-        mLobby.BackId = -1000;//禁止返回
-        HideUI(-2);
+        mLobby.BackId = Lobby.BACK_LOCKED;//禁止返回
+        HideUI(Lobby.TITLE);
 
         SetGOActive(mStep1, false);
         Step3();
@@ -218,7 +218,7 @@ public class KXLuckyDrawPanel : KXPanel
     ///LuckDraw
     private void Step3()
     {
-        mLobby.BackId = 1;
+        mLobby.BackId = Lobby.MAIN;
         if (mStep3 != null)
         {
             mStep3.SetActive(true);
@@ -350,7 +350,7 @@ public class KXLuckyDrawPanel : KXPanel
 
     public void ShowClose()
     {
-        ShowUI(-2, new Title(false, "title_DTResult_", true));
+        ShowUI(Lobby.TITLE, new Title(false, Title.LUCKY_DRAW_RESULT, true));
         SetGOActive(mStep3Btns, true);
         isCanHander = true;
 
@@ -365,7 +365,7 @@ public class KXLuckyDrawPanel : KXPanel
     private void ResetStep3()
     {
     	mLobby.ShowLoading();
-        HideUI(-2);
+        HideUI(Lobby.TITLE);
         if (mCurrentAction == ONE)
         {
             SetGOActive(mStep3One, false);

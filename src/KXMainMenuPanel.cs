@@ -45,13 +45,13 @@ public class KXMainMenuPanel : KXPanel
 
     protected override void PanelShow()
     {
-        bool flag = GameData.Singleton.MissionContainer.CheckNotication();
-        if (KXTutorial.Singleton.IsEventFinished(430) && flag)
+        bool hasReward = GameData.Singleton.MissionContainer.CheckNotication();
+        if (KXTutorial.Singleton.IsEventFinished(430) && hasReward)
         {
             ShowToast("[ffff00]你有新的任务奖励可领取！");
         }
-        MissionNotification.SetActive(flag);
-        MissionAnimationGo.SetActive(flag);
+        MissionNotification.SetActive(hasReward);
+        MissionAnimationGo.SetActive(hasReward);
         SetGOActive(mLobby.MissionPanel.gameObject, true);
     }
 
@@ -138,14 +138,14 @@ public class KXMainMenuPanel : KXPanel
 
     public void GO2Mission()
     {
-        SwitchUI(15);
+        SwitchUI(Lobby.MISSION);
     }
 
     public void Go2Shop()
     {
         Game.Singleton.toStore();
-        Game.Singleton.CurrentPanelID = 10;
-        SwitchUI(17);
+        Game.Singleton.CurrentPanelID = PanelID.Shop;
+        SwitchUI(Lobby.SHOP);
     }
 
     public void doExchangeGift()
@@ -251,13 +251,13 @@ public class KXMainMenuPanel : KXPanel
             go.SetActive(true);
             Vector3 orgPos = trs.localPosition;
             trs.localPosition = new Vector2(orgPos.x, 1050f);
-            ShortcutExtensions.DOLocalMoveY(trs, trs.localPosition.y - 1000f, ShowTime);
+            trs.DOLocalMoveY(trs.localPosition.y - 1000f, ShowTime);
         }
         else
         {
             // Only the object moving out is kept, so one shown meanwhile is not deactivated.
             CurrentGo = go;
-            ShortcutExtensions.DOLocalMoveY(trs, trs.localPosition.y + 1000f, ShowTime);
+            trs.DOLocalMoveY(trs.localPosition.y + 1000f, ShowTime);
             Invoke("DelaySetActive", ShowTime);
         }
     }

@@ -56,12 +56,12 @@ public class KXPetUpgradePanel : KXPanel
 
         // If no pet is current, index 0 is highlighted.
         int currentIndex = GameData.Singleton.GangContainer.GetCurrentPetIndexById();
-		int m = GameData.Singleton.GangContainer.PetList.Count;
+		int petCount = GameData.Singleton.GangContainer.PetList.Count;
 		if (currentIndex == -1)
 		{
 			currentIndex = 0;
 		}
-		for(int i = 0; i < m; i++)
+		for(int i = 0; i < petCount; i++)
 		{
  			PetModel pm = GameData.Singleton.GangContainer.PetList[i] as PetModel;
             if (pm.IsAvailability)
@@ -100,10 +100,10 @@ public class KXPetUpgradePanel : KXPanel
 
 	protected override void PanelShow()
 	{
-		mLobby.BackId = 1;
-		ShowUI(-4);
-		ShowUI(-6);
-		ShowUI(-2, new Title(true, "title_PetsInfo"));
+		mLobby.BackId = Lobby.MAIN;
+		ShowUI(Lobby.PLAYER_PROPERTY);
+		ShowUI(Lobby.MAIN_MENU);
+		ShowUI(Lobby.TITLE, new Title(true, Title.PET_INFO));
         RefreshCombatPower();
         PetModel pm = GameData.Singleton.GangContainer.PetList[CurrentIndex] as PetModel;
         SetPetParams(pm);

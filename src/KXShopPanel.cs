@@ -130,7 +130,7 @@ public class KXShopPanel : KXPanel
             if (dd == null || dd.CanBuyCount == 0
                 || (dd.ProductId == (int)Game.RMB_GOODS.goods_10 && GameData.Singleton.GangContainer.IsByGangById((int)Game.SpecialReward.GangAssistant)))
             {
-                ViewPager.RemoveItem1(index);
+                ViewPager.RemoveItemKeepLayout(index);
             }
             else
             {
@@ -139,7 +139,7 @@ public class KXShopPanel : KXPanel
         }
         ViewPager.Reset();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
-        mLobby.BackId = 1;
+        mLobby.BackId = Lobby.MAIN;
         ShowUI((int)KXUIStruct.BOTTOM, null);
         HideUI((int)KXUIStruct.TOP, null);
         ShowUI((int)KXUIStruct.MIDDLE, new Title(true, Title.SHOP, false));
@@ -179,7 +179,7 @@ public class KXShopPanel : KXPanel
                 if (dd == null || dd.CanBuyCount == 0
                     || (dd.ProductId == (int)Game.RMB_GOODS.goods_10 && GameData.Singleton.GangContainer.IsByGangById((int)Game.SpecialReward.GangAssistant)))
                 {
-                    ViewPager.RemoveItem1(index);
+                    ViewPager.RemoveItemKeepLayout(index);
                 }
                 else
                 {

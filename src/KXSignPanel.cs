@@ -33,13 +33,13 @@ public class KXSignPanel : KXPanel
         ArrayList signList = GameData.Singleton.SignContainer.SignList;
         for (int i = 0; i < listLength; i++)
         {
-            GameObject _gObject = KXUI.BuildAndAddChild(ItemTotal, KXItemUIStruct.PREFAB_UI_ITEM_SIGN);
-            _gObject.transform.localPosition = this.itemPositions[i];
-            KXSignItem nextSignItem = _gObject.GetComponent<KXSignItem>();
+            GameObject signGo = KXUI.BuildAndAddChild(ItemTotal, KXItemUIStruct.PREFAB_UI_ITEM_SIGN);
+            signGo.transform.localPosition = this.itemPositions[i];
+            KXSignItem nextSignItem = signGo.GetComponent<KXSignItem>();
             nextSignItem.KXUIdelegate = ItemTakenCallback;
-            if (_gObject == null)
+            if (signGo == null)
             {
-                nextSignItem = _gObject.AddComponent<KXSignItem>();
+                nextSignItem = signGo.AddComponent<KXSignItem>();
             }
             // SignList must hold at least seven SignModel entries in day order.
             nextSignItem.setGift((SignModel)signList[i]);
@@ -49,20 +49,20 @@ public class KXSignPanel : KXPanel
             int dayIndex = (continuousSign - 1) % 7;
             if (i == dayIndex)
             {
-                nextSignItem.UpdateStatus("_active");
+                nextSignItem.UpdateStatus(KXSignItem.ACTIVE);
                 TodaySign = nextSignItem;
             }
             else
             {
                 if (i < (dayIndex))
                 {
-                    nextSignItem.UpdateStatus("_taken");
+                    nextSignItem.UpdateStatus(KXSignItem.TAKEN);
                 }
                 else
                 {
                     if (i > dayIndex)
                     {
-                        nextSignItem.UpdateStatus("_locked");
+                        nextSignItem.UpdateStatus(KXSignItem.LOCKED);
                     }
                 }
             }
@@ -73,7 +73,7 @@ public class KXSignPanel : KXPanel
     {
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.Null);
-        mLobby.BackId = -1000;
+        mLobby.BackId = Lobby.BACK_LOCKED;
         ShowUI((int)KXUIStruct.MIDDLE, new Title(false, Title.LOGIN, false));
     }
 
@@ -109,8 +109,7 @@ public class KXSignPanel : KXPanel
 
     void ItemTakenCallback(object o)
     {
-        string s = (string)o;
-        mLobby.ShowToast(s);
+        mLobby.ShowToast((string)o);
     }
 
 

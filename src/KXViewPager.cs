@@ -175,7 +175,7 @@ public class KXViewPager : KXUI
     /// <summary>
     /// 移除某一个子对象
     /// </summary>
-    public void RemoveItem1(int index)
+    public void RemoveItemKeepLayout(int index)
     {
         // Unlike RemoveItem, this leaves position, loop counters and layout unchanged, so Reset or
         // RemoveItem is needed afterwards.
@@ -409,9 +409,9 @@ public class KXViewPager : KXUI
     private void UpdatePositionAnimation()
     {
         ItemsTp.from = ItemsTransform.localPosition;
-        int tmpCount = leftIndex - rightIndex;
+        int pageOffset = leftIndex - rightIndex;
 
-        ItemsTp.to = new Vector3(tmpCount * -MaxX, ItemsTransform.localPosition.y, ItemsTransform.localPosition.z);
+        ItemsTp.to = new Vector3(pageOffset * -MaxX, ItemsTransform.localPosition.y, ItemsTransform.localPosition.z);
 
         ResetTweenAnimAndPlay(ItemsTp);
 

@@ -1094,7 +1094,7 @@ public class Lobby : GameState {
 
 	public void ShowLevelUp()
 	{
-		GameObject go = Instantiate(LevelUpGo) as GameObject;
+		GameObject go = Instantiate(LevelUpGo);
 		
 		if(go != null)
 		{
@@ -1110,7 +1110,7 @@ public class Lobby : GameState {
 
 	public void ShowToast(string text)
 	{
-		 GameObject go = Instantiate(ToastGo) as GameObject;
+		 GameObject go = Instantiate(ToastGo);
 		if(go != null)
 		{
 			Transform tt = go.transform;
@@ -1119,10 +1119,10 @@ public class Lobby : GameState {
 			tt.localRotation = Quaternion.identity;
 			tt.localScale = Vector3.one;
 
-			UIPanel up = go.GetComponent<UIPanel>();
+			UIPanel panel = go.GetComponent<UIPanel>();
 			// Each new toast is drawn one depth above the one before: with a count of 3 the toast
 			// gets depth 102. The count only goes up here and never comes down.
-			up.depth = 99+GameScene.Singleton.SceneToastNum;
+			panel.depth = 99+GameScene.Singleton.SceneToastNum;
 			Toast toast = go.GetComponent<Toast>();
 			if(toast != null)
 			{
@@ -1143,7 +1143,7 @@ public class Lobby : GameState {
 		{
 			GameData.Singleton.MissionContainer.IsShowToast = false;
 
-			GameObject go = Instantiate(ToastForTaskGo) as GameObject;
+			GameObject go = Instantiate(ToastForTaskGo);
 			if(go != null)
 			{
 				go.transform.parent = Game.NGUICamera.transform.parent;
