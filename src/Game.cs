@@ -108,11 +108,11 @@ public class Game : MonoBehaviour
     public int CurrentBossIndex;
 
     /// <summary>Stamina refill countdown text; empty when stamina is full.</summary>
-    public SecondCallback SCallback1;
+    public SecondCallback StaminaTimeCallback;
     /// <summary>Stamina changed; the text is the new amount.</summary>
-    public SecondCallback SCallback2;
+    public SecondCallback StaminaChangedCallback;
     /// <summary>Extreme gift countdown text; null when the offer has expired.</summary>
-    public SecondCallback SCallback3;
+    public SecondCallback ExtremeTimeCallback;
 
     public const int MAX_STAMINA = 100;
     public const int STAMINA_RECOVER_SECONDS = 300;
@@ -274,9 +274,9 @@ public class Game : MonoBehaviour
         StopState();
         // The handlers and callbacks belong to the objects of the scene being left.
         mEventHandlers.Clear();
-        SCallback1 = null;
-        SCallback2 = null;
-        SCallback3 = null;
+        StaminaTimeCallback = null;
+        StaminaChangedCallback = null;
+        ExtremeTimeCallback = null;
         mExtremeCounting = false;
         mSignalCheck = null;
         mSceneName = name;
@@ -365,9 +365,9 @@ public class Game : MonoBehaviour
         {
             PlayerPrefs.DeleteKey(STAMINA_TIME_KEY);
         }
-        if (SCallback2 != null)
+        if (StaminaChangedCallback != null)
         {
-            SCallback2(cur.ToString());
+            StaminaChangedCallback(cur.ToString());
         }
         ShowStaminaTime();
     }
@@ -400,9 +400,9 @@ public class Game : MonoBehaviour
                 {
                     PlayerPrefs.SetString(STAMINA_TIME_KEY, start.AddSeconds((double)points * STAMINA_RECOVER_SECONDS).Ticks.ToString());
                 }
-                if (SCallback2 != null)
+                if (StaminaChangedCallback != null)
                 {
-                    SCallback2(info.CurStamina.ToString());
+                    StaminaChangedCallback(info.CurStamina.ToString());
                 }
             }
         }
@@ -411,7 +411,7 @@ public class Game : MonoBehaviour
 
     private void ShowStaminaTime()
     {
-        if (SCallback1 == null)
+        if (StaminaTimeCallback == null)
         {
             return;
         }
@@ -422,7 +422,7 @@ public class Game : MonoBehaviour
             int left = STAMINA_RECOVER_SECONDS - (int)(DateTime.Now - start).TotalSeconds;
             text = DateUtil.TransTimeSecondIntToString(Math.Max(left, 0));
         }
-        SCallback1(text);
+        StaminaTimeCallback(text);
     }
     #endregion
 
@@ -457,9 +457,9 @@ public class Game : MonoBehaviour
         {
             mExtremeCounting = false;
         }
-        if (SCallback3 != null)
+        if (ExtremeTimeCallback != null)
         {
-            SCallback3(left > 0 ? DateUtil.TransTimeSecondIntToString(left) : null);
+            ExtremeTimeCallback(left > 0 ? DateUtil.TransTimeSecondIntToString(left) : null);
         }
     }
     #endregion

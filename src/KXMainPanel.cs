@@ -38,7 +38,7 @@ public class KXMainPanel : KXPanel
 
     protected override void UIStart()
     {
-        Game.Singleton.SCallback3 = new Game.SecondCallback(ExtremeTimeCallback);
+        Game.Singleton.ExtremeTimeCallback = ExtremeTimeCallback;
     }
 	
 	private void ExtremeTimeCallback(string time)

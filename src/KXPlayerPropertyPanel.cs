@@ -33,15 +33,15 @@ public class KXPlayerPropertyPanel : KXPanel
 		}
 
         // These callbacks take over Game's stamina hooks, replacing whatever was set before.
-        Game.Singleton.SCallback1 = StaminaCallback1;
-        Game.Singleton.SCallback2 = StaminaCallback2;
+        Game.Singleton.StaminaTimeCallback = StaminaTimeCallback;
+        Game.Singleton.StaminaChangedCallback = StaminaChangedCallback;
 
 		SetStamina(PlayerInfo.Singleton.CurStamina);
 		SetCoin(PlayerInfo.Singleton.TotalCoin);
 		SetDiamond(PlayerInfo.Singleton.TotalDiamond);
 	}
 
-    private void StaminaCallback1(string text)
+    private void StaminaTimeCallback(string text)
     {
         if (TimeUILabel != null)
         {
@@ -59,7 +59,7 @@ public class KXPlayerPropertyPanel : KXPanel
         }
     }
 
-    private void StaminaCallback2(string text)
+    private void StaminaChangedCallback(string text)
     {
         SetStamina(PlayerInfo.Singleton.CurStamina);
        
