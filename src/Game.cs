@@ -532,7 +532,7 @@ public class Game : MonoBehaviour
     #endregion
 
     #region device and carrier
-    public string _GetChannelId()
+    public string GetChannelId()
     {
         return Device.ChannelId;
     }

@@ -38,7 +38,7 @@ public class Initializing : GameState
         PathManager.Singleton.Initialize();
 
         GetServerFile();
-        testLable.text = "运营商 : " + Game.Singleton.GetCarriersSubfix() + "\n渠道号 : " + Game.Singleton._GetChannelId();
+        testLable.text = "运营商 : " + Game.Singleton.GetCarriersSubfix() + "\n渠道号 : " + Game.Singleton.GetChannelId();
     }
 
     public override void PostInitialize()
@@ -99,7 +99,7 @@ public class Initializing : GameState
 
         string url;
 
-        if (int.Parse(Game.Singleton._GetChannelId()) == 0)
+        if (int.Parse(Game.Singleton.GetChannelId()) == 0)
         {
             url = CsvHelper.Csv.VERSION_CSV_URL_LOCAL;
         }

@@ -78,7 +78,7 @@ public class InitializingNew : GameState
 
         PathManager.Singleton.Initialize();
 
-        DCUtils.Init("KXCR_" + Game.Singleton._GetChannelId());
+        DCUtils.Init("KXCR_" + Game.Singleton.GetChannelId());
         //并发
         GetServerFile();
     }
@@ -557,7 +557,7 @@ public class InitializingNew : GameState
         postParams.ckAppId = "YOUR_APP_ID";
         postParams.simNO = Game.Singleton.GetSimNO();
         postParams.imsi = Game.Singleton.GetIMSI();
-        postParams.ckChannelId = Game.Singleton._GetChannelId();
+        postParams.ckChannelId = Game.Singleton.GetChannelId();
         postParams.versionName = Game.Singleton.GetVersionName();
 
 

@@ -30,7 +30,7 @@ public class ServerConfig:IResolver
 	}
 	//强制作废 服务器地址
 	public static string ConfigFileServerUrl(string fn=null){
-		if (int.Parse (Game.Singleton._GetChannelId ()) == 0) {
+		if (int.Parse (Game.Singleton.GetChannelId ()) == 0) {
 			BASE_URL= SERVER_LOCAL_URL;
 			if(fn!=null){
 				return SERVER_LOCAL_URL+fn;
@@ -94,6 +94,6 @@ public class ServerConfig:IResolver
 	/** 获得此弹窗加载的名字 */
 	public static string GetPopupFileName ()
 	{
-		return "KXCR_" + Game.Singleton._GetChannelId () + "_" + Game.Singleton.GetVersionName () + "_" + Game.Singleton.ProvinceLevel + ".csv";
+		return "KXCR_" + Game.Singleton.GetChannelId () + "_" + Game.Singleton.GetVersionName () + "_" + Game.Singleton.ProvinceLevel + ".csv";
 	}
 }

@@ -66,7 +66,7 @@ namespace CsvHelper
 					if (FileUtils.exists (LOCAL_BASE_PATH + csvName)) {
 						local_url = "file:///" + LOCAL_BASE_PATH + csvName;
 					} else {
-						if (int.Parse (Game.Singleton._GetChannelId ()) == 0) {
+						if (int.Parse (Game.Singleton.GetChannelId ()) == 0) {
 							local_url = download_base_url_local + csvName;
 						} else if (Game.Singleton.GetVersionName ().StartsWith ("2")) {
 							local_url = download_base_url + csvName;
@@ -76,7 +76,7 @@ namespace CsvHelper
 						csvActionType = ACTION_SERVER;
 					}
 				} else if (csvActionType == ACTION_SERVER) {
-					if (int.Parse (Game.Singleton._GetChannelId ()) == 0) {
+					if (int.Parse (Game.Singleton.GetChannelId ()) == 0) {
 						local_url = download_base_url_local + csvName;
 					} else if (Game.Singleton.GetVersionName ().StartsWith ("2")) {
 						local_url = download_base_url + csvName;
