@@ -108,10 +108,10 @@ public class KXArmorUpgradePanel : KXPanel
 
     protected override void PanelShow()
     {
-        mLobby.BackId = 1;
-        ShowUI(-4, null);
-        ShowUI(-6, null);
-        ShowUI(-2, new Title(true, "title_ArmorInfo"));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY, null);
+        ShowUI(Lobby.MAIN_MENU, null);
+        ShowUI(Lobby.TITLE, new Title(true, "title_ArmorInfo"));
         RefreshCombatPower();
         RefreshExpSelect();
         this.mLobby.ShowCombatPower();
@@ -658,7 +658,7 @@ public class KXArmorUpgradePanel : KXPanel
                         int index = (int)o;
                         if (index == 1)
                         {
-                            SwitchUI(16, null);
+                            SwitchUI(Lobby.LUCKY_DRAW, null);
                         }else
                         {
                             Game.Singleton.LogError("战机升级界面去寻宝弹出框,逻辑错误 : " + index);

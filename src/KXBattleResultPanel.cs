@@ -472,7 +472,7 @@ public class KXBattleResultPanel : KXPanel
         mLobby.HideCombatPower();
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel, 0, 0);
         // Sets the lobby back target while this panel is open.
-        mLobby.BackId = -1000;
+        mLobby.BackId = Lobby.BACK_LOCKED;
 
         BattleResultModel brm = GameData.Singleton.BattleResultModel;
         BattleResultModel.Status status = brm.BattleStatus;

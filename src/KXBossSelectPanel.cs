@@ -67,10 +67,10 @@ public class KXBossSelectPanel : KXPanel
 
         mLobby.HideCombatPower();
         RefreshBossInfo();
-        mLobby.BackId = 1;
-        ShowUI(-4, null);
-        HideUI(-6, null);
-        ShowUI(-2, new Title(true, KXDialog.TITLE_BOSS_INFO,false));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY, null);
+        HideUI(Lobby.MAIN_MENU, null);
+        ShowUI(Lobby.TITLE, new Title(true, KXDialog.TITLE_BOSS_INFO,false));
         ChallengeCountLabel.text = "今日剩余挑战次数：[ffff00]" + GameData.Singleton.BossChallengeCount + "/3";
         if (KXTutorial.Singleton.IsEventFinished(460, true))
         {
@@ -254,7 +254,7 @@ public class KXBossSelectPanel : KXPanel
     /// <param name="o"></param>
     private void UpgradeListener(object o)
     {
-        SwitchUI(20, null);
+        SwitchUI(Lobby.ARMOR_UPGRADE, null);
         mLobby.DismissDialog();
     }
 

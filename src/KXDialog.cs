@@ -174,7 +174,7 @@ public class KXDialog : KXPanel
     /// </summary>
     /// <param name="b"></param>
     private bool closeMode = true;
-    private int cacheId = -1000;
+    private int cacheId = Lobby.BACK_LOCKED;
     public void SetCloseMode(bool b) { closeMode = b; }
 
     public void SetStyle(Style style)
@@ -495,10 +495,10 @@ public class KXDialog : KXPanel
 
     protected override void PanelShow()
     {
-        if (mLobby.BackId != -1002)
+        if (mLobby.BackId != Lobby.BACK_DIALOG)
         {
             cacheId = mLobby.BackId;
-            mLobby.BackId = -1002;
+            mLobby.BackId = Lobby.BACK_DIALOG;
         }
     }
 

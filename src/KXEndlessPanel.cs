@@ -31,10 +31,10 @@ public class KXEndlessPanel : KXPanel
         mLobby.SwitchArmorDemoEnum(ArmorDemo.DemoType.AllStarSkyBgPanel);
         mLobby.RefreshPlayerProperty();
         mLobby.HideCombatPower();
-        mLobby.BackId = 1;
-        ShowUI(-4);
-        HideUI(-6);
-        ShowUI(-2, new Title(true, "title_ChallengeDetails"));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY);
+        HideUI(Lobby.MAIN_MENU);
+        ShowUI(Lobby.TITLE, new Title(true, "title_ChallengeDetails"));
         // The denominator is a fixed 3, but PayDiamondListener raises the count with no cap, so
         // the label can read above /3.
         ChallengeCountLabel.text = "今日剩余挑战次数：" + "[ffff00]" + GameData.Singleton.EndlessChallengeCount + "/3";

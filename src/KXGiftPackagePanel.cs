@@ -53,7 +53,7 @@ public class KXGiftPackagePanel : KXPanel
             {
                 if (mLobby != null)
                 {
-                    mLobby.BackId = -1000;
+                    mLobby.BackId = Lobby.BACK_LOCKED;
                 }
 
                 // ClickRect 0 fits the collider to the button sprite. ClickRect 1 scales it 1.5x:
