@@ -342,7 +342,7 @@ public class ArmorDemo
 	{
 		if (id <= 0) return;
 
-		Vector3[] pets = new Vector3[] { Vector3.zero, Vector3.zero };
+		Vector3[] petPositions = new Vector3[] { Vector3.zero, Vector3.zero };
 
 		// If either load fails the method returns at once, which can leave only the first pet in
 		// place.
@@ -414,7 +414,7 @@ public class ArmorDemo
 				mSuperMan.PetPoint1 = Polar.PolarProjection(Vector3.zero, pet.Polar);
                 mSuperMan.AddPet(pet, Vector3.zero);
                 
-				pets[i] = mSuperMan.PetPoint1;
+				petPositions[i] = mSuperMan.PetPoint1;
 			}
 			else
 			{
@@ -430,13 +430,13 @@ public class ArmorDemo
 				
 	            mSuperMan.AddPet(pet, Vector3.zero);
 
-				pets[i] = mSuperMan.PetPoint2;
+				petPositions[i] = mSuperMan.PetPoint2;
 			}
 			
 			pet.attackState = Pet.AttackState.attack4;
 			
 			pet.transform.parent = mSuperMan.transform;
-			pet.transform.localPosition = pets[i];
+			pet.transform.localPosition = petPositions[i];
 			
 			pet.OnGameStart();
 			pet.StartRotate();
@@ -446,20 +446,20 @@ public class ArmorDemo
 	private void CreateBoss(int id)
 	{
 		// No id check is made here. The boss id also picks the skill-set JSON file.
-		GameObject petRes = AssetsManager.Singleton.LoadGameObjectByResType("Boss_Prefab_" + id,
+		GameObject bossRes = AssetsManager.Singleton.LoadGameObjectByResType("Boss_Prefab_" + id,
 		                                                                    AssetsManager.RestType2PathName(AssetsManager.ResType.Boss),
 		                                                                    AssetsManager.ResType.Boss,
 		                                                                    true, false);
         
 		Boss boss = null;
 
-		if (petRes != null)
+		if (bossRes != null)
 		{
-			petRes.SetActive(true);
-			petRes.transform.rotation = Quaternion.identity;
-			petRes.transform.position = Vector3.forward * 1;
+			bossRes.SetActive(true);
+			bossRes.transform.rotation = Quaternion.identity;
+			bossRes.transform.position = Vector3.forward * 1;
 
-			boss = petRes.GetComponent<Boss>();
+			boss = bossRes.GetComponent<Boss>();
 			
 			// UITweeners on the boss and its direct children are disabled. Only one level of
 			// children is checked.
@@ -543,39 +543,39 @@ public class ArmorDemo
 			}
 			else
 			{
-				KXDebug.LogError(new object[] { petRes.name + " 没有Boss组件!" });
+				KXDebug.LogError(new object[] { bossRes.name + " 没有Boss组件!" });
 			}
 		}
 	}
 
 	private void CreateEnemy(int id, Vector3 position)
 	{
-		GameObject petRes = AssetsManager.Singleton.LoadGameObjectByResType("Enemy_Prefab_" + id,
+		GameObject enemyRes = AssetsManager.Singleton.LoadGameObjectByResType("Enemy_Prefab_" + id,
 		                                                                     AssetsManager.RestType2PathName(AssetsManager.ResType.Aircraft),
 		                                                                     AssetsManager.ResType.Aircraft,
 		                                                                     true, false);
-		Aircraft boss = null;
+		Aircraft enemy = null;
 		
-		if (petRes != null)
+		if (enemyRes != null)
 		{
-			petRes.SetActive(true);
-			petRes.transform.rotation = Quaternion.identity;
+			enemyRes.SetActive(true);
+			enemyRes.transform.rotation = Quaternion.identity;
 			// The spawn point is lifted by 5 in y and moved 1.55 forward in z. An entry of
 			// (-5,0,10), for example, ends up at (-5,5,11.55).
-			petRes.transform.position = position + new Vector3(0, 5, 1.55f);
+			enemyRes.transform.position = position + new Vector3(0, 5, 1.55f);
 			
-			boss = petRes.GetComponent<Aircraft>();
+			enemy = enemyRes.GetComponent<Aircraft>();
 			
-			if (boss != null)
+			if (enemy != null)
 			{
 				AircraftInfo info = new AircraftInfo();
-				boss.SetAircraftInfo(info);
+				enemy.SetAircraftInfo(info);
 				
-				mAircrafts.Add(boss);
+				mAircrafts.Add(enemy);
 				
-				boss.ParameterId = 6;
-				boss.Towards2Target = false;
-				boss.SetFaction(1);
+				enemy.ParameterId = 6;
+				enemy.Towards2Target = false;
+				enemy.SetFaction(1);
 				
 				string pathName = "path_default";
 				ActorPath path = PathManager.Singleton.CreatePath(pathName);
@@ -586,15 +586,15 @@ public class ArmorDemo
 					KXDebug.LogError(new object[] { "创建Path " + pathName + "失败" });
 				}
 				
-				boss.InitEmittersBySubTransfroms();
-				boss.OnGameInitialize();
-				boss.OnGameStart();
+				enemy.InitEmittersBySubTransfroms();
+				enemy.OnGameInitialize();
+				enemy.OnGameStart();
 				
-				boss.tag = "Enemy";
+				enemy.tag = "Enemy";
 			}
 			else
 			{
-				KXDebug.LogError(new object[] { petRes.name + " 没有Aircraft组件!" });
+				KXDebug.LogError(new object[] { enemyRes.name + " 没有Aircraft组件!" });
 			}
 		}
 	}
@@ -654,12 +654,12 @@ public class ArmorDemo
 	{
         for (int i = 0; i < pet2.NumBulletEmitters; i++)
         {
-            BulletEmitter beu = (BulletEmitter)pet2.GetBulletEmitterByIndex(i);
-            Quaternion temptionsu = beu.transform.localRotation;
+            BulletEmitter emitter = (BulletEmitter)pet2.GetBulletEmitterByIndex(i);
+            Quaternion rotation = emitter.transform.localRotation;
             // x and z keep their Euler angles; only y is mirrored.
-            beu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.eulerAngles.x, -temptionsu.eulerAngles.y, temptionsu.eulerAngles.z));
-            beu.DistributionAngle = -beu.DistributionAngle;
-            beu.RotatingSpeed = -beu.RotatingSpeed;
+            emitter.transform.localRotation = Quaternion.Euler(new Vector3(rotation.eulerAngles.x, -rotation.eulerAngles.y, rotation.eulerAngles.z));
+            emitter.DistributionAngle = -emitter.DistributionAngle;
+            emitter.RotatingSpeed = -emitter.RotatingSpeed;
         }
 
         for (int i = 0; i < pet2.NumBulletEmitters; i++)
@@ -667,11 +667,11 @@ public class ArmorDemo
             List<Emitter> tempSubEmiters = pet2.GetBulletEmitterByIndex(i).SubEmiters;
             for (int j = 0; j < tempSubEmiters.Count; j++)
             {
-                BulletEmitter bu = (BulletEmitter)tempSubEmiters[j];
-                Quaternion temptionsu = bu.transform.localRotation;
-                bu.transform.localRotation = Quaternion.Euler(new Vector3(temptionsu.eulerAngles.x, -temptionsu.eulerAngles.y, temptionsu.eulerAngles.z));
-                bu.DistributionAngle = -bu.DistributionAngle;
-                bu.RotatingSpeed = -bu.RotatingSpeed;
+                BulletEmitter subEmitter = (BulletEmitter)tempSubEmiters[j];
+                Quaternion rotation = subEmitter.transform.localRotation;
+                subEmitter.transform.localRotation = Quaternion.Euler(new Vector3(rotation.eulerAngles.x, -rotation.eulerAngles.y, rotation.eulerAngles.z));
+                subEmitter.DistributionAngle = -subEmitter.DistributionAngle;
+                subEmitter.RotatingSpeed = -subEmitter.RotatingSpeed;
             }
         }
 
