@@ -63,10 +63,10 @@ public class KXArmorUpgradePanel : KXPanel
         base.UIAwake();
         if (Purchase != null)
         {
-            Transform transform = Purchase.transform;
-            mPurchaseUnit = transform.FindChild("Unit").GetComponent<UISprite>();
-            mPriceText = transform.FindChild("PriceText").GetComponent<UILabel>();
-            mPurchaseRMB = transform.FindChild("RMB").GetComponent<UISprite>();
+            Transform purchaseTransform = Purchase.transform;
+            mPurchaseUnit = purchaseTransform.FindChild("Unit").GetComponent<UISprite>();
+            mPriceText = purchaseTransform.FindChild("PriceText").GetComponent<UILabel>();
+            mPurchaseRMB = purchaseTransform.FindChild("RMB").GetComponent<UISprite>();
         }
         // Item names hold the index in GangList, which OnClickSwitchArmor parses back. Unavailable
         // entries are skipped, so ArmorItemList indexes line up with GangList only while every
@@ -237,8 +237,8 @@ public class KXArmorUpgradePanel : KXPanel
     {       
         // Fill is leftover experience over the need for the current level, e.g. 30 of 120 gives
         // 0.25.
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
-        float expRequired = arg.ExpRequired;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        float expRequired = requirement.ExpRequired;
         float curExpLeft = g.ExpLeft;
 
         ExpProgressBar.value = curExpLeft / expRequired;
@@ -446,8 +446,8 @@ public class KXArmorUpgradePanel : KXPanel
     /// </summary>
     private void ResumeExpToUpgradeGang(Gang g,float totalExp)
     {
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
-        float expRequired = arg.ExpRequired;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        float expRequired = requirement.ExpRequired;
         if (totalExp >= expRequired)
         {
             g.UpgradeArmorLevel();
@@ -609,9 +609,9 @@ public class KXArmorUpgradePanel : KXPanel
         // One card is spent per press, before checking whether it levels the aircraft.
         exp.Qty--;
         DCItem.consume(exp.Name,"道具",1,"升级战机消耗经验卡");
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
         float curExp = g.ExpLeft;
-        float expRequired = arg.ExpRequired;
+        float expRequired = requirement.ExpRequired;
         if (curExp + exp.ExpValue >= expRequired)
         {
             mLobby.ShowLevelUp();
