@@ -267,10 +267,10 @@ public class KXBattleResultPanel : KXPanel
 
         if (Buttons != null)
         {
-            Transform Buttons1 = Buttons.transform;
-            UISprite Sprite = Buttons1.FindChild("RewardIcon").GetComponent<UISprite>();
-            UILabel Name = Buttons1.FindChild("RewardIcon/RewardName").GetComponent<UILabel>();
-            UILabel Qty = Buttons1.FindChild("RewardIcon/RewardQty").GetComponent<UILabel>();
+            Transform ButtonsTransform = Buttons.transform;
+            UISprite Sprite = ButtonsTransform.FindChild("RewardIcon").GetComponent<UISprite>();
+            UILabel Name = ButtonsTransform.FindChild("RewardIcon/RewardName").GetComponent<UILabel>();
+            UILabel Qty = ButtonsTransform.FindChild("RewardIcon/RewardQty").GetComponent<UILabel>();
             Game.Singleton.SetSpriteName(Sprite, ResourceNameUtil.BuildResourceName(GameData.Singleton.CurrentBC.RewardItem, ResourceDetail.ICON));
             Name.text = KXMaterial.GetName(GameData.Singleton.CurrentBC.RewardItem);
             Qty.text = "+" + GameData.Singleton.CurrentBC.RewardQty;
@@ -350,7 +350,7 @@ public class KXBattleResultPanel : KXPanel
             Transform ResultTT = Result.transform;
 
             UILabel TimeText = ResultTT.Find("CompleteTurn/TimeText").GetComponent<UILabel>();
-            UILabel Kill = ResultTT.Find("TotalCombo/TimeText").GetComponent<UILabel>();
+            UILabel MaxComboText = ResultTT.Find("TotalCombo/TimeText").GetComponent<UILabel>();
 
             UILabel ExpNum = ResultTT.Find("ExpAddition/Num").GetComponent<UILabel>();
             UILabel ScoreNum = ResultTT.Find("ScoreAddition/Num").GetComponent<UILabel>();
@@ -361,7 +361,7 @@ public class KXBattleResultPanel : KXPanel
             if (currentBattleResult != null)
             {
                 TimeText.text = "" + currentBattleResult.EndlessRoundNum;
-                Kill.text = "" + currentBattleResult.RoundMaxCombo;
+                MaxComboText.text = "" + currentBattleResult.RoundMaxCombo;
 
                 //加成做特殊处理
                 if (currentBattleResult.SettleExpIncrease == 0)
@@ -407,8 +407,8 @@ public class KXBattleResultPanel : KXPanel
        "无尽模式战斗奖励");
         // Example: FinalSettleExp 15 with MultipleExp 1.5 gives 22 after truncation, or 44 for a
         // VIP.
-        int _num = (int)(currentBattleResult.FinalSettleExp * currentBattleResult.MultipleExp);
-        CountExp(PlayerInfo.Singleton.IsVip() ? _num * 2 : _num);
+        int settleExp = (int)(currentBattleResult.FinalSettleExp * currentBattleResult.MultipleExp);
+        CountExp(PlayerInfo.Singleton.IsVip() ? settleExp * 2 : settleExp);
 
         Play(false);
 
@@ -450,10 +450,10 @@ public class KXBattleResultPanel : KXPanel
         }
         else if (Game._GameMode == Game.GameMode.Endless)
         {
-            UILabel Num = mEndlessWinCount.transform.FindChild("Coin/Group/ScoreText").GetComponent<UILabel>();
-            UILabel Num1 = mEndlessWinCount.transform.FindChild("Exp/Group/ScoreText").GetComponent<UILabel>();
-            Num.text = "" + currentBattleResult.FinalSettleCoin * 2;
-            Num1.text = "" + ((int)(currentBattleResult.FinalSettleExp * currentBattleResult.MultipleExp) * 2);
+            UILabel CoinNum = mEndlessWinCount.transform.FindChild("Coin/Group/ScoreText").GetComponent<UILabel>();
+            UILabel ExpNum = mEndlessWinCount.transform.FindChild("Exp/Group/ScoreText").GetComponent<UILabel>();
+            CoinNum.text = "" + currentBattleResult.FinalSettleCoin * 2;
+            ExpNum.text = "" + ((int)(currentBattleResult.FinalSettleExp * currentBattleResult.MultipleExp) * 2);
         }
     }
 
@@ -542,64 +542,64 @@ public class KXBattleResultPanel : KXPanel
     private void CountAndSaveResult()
     {
         StageResult OldResult = GameData.Singleton.CurrentStage.Result;
-        StageResult StageResult1 = new StageResult();
+        StageResult NewResult = new StageResult();
         Star = currentBattleResult.RoundStars;
-        StageResult1.StageID = GameData.Singleton.CurrentStage.StageID;
-        StageResult1.StageTotalCoin = (int)currentBattleResult.RoundCoin;
-        StageResult1.StageTotalDistance = currentBattleResult.RoundDistance;
-        StageResult1.StageTotalTime = currentBattleResult.RoundTime;
-        StageResult1.StageTotalKill = currentBattleResult.RoundKill;
-        StageResult1.StageTotalResurrect = currentBattleResult.RoundResurrect;
-        StageResult1.StageTotalRescue = currentBattleResult.RoundRescue;
-        StageResult1.StageTotalShieldConsumed = currentBattleResult.RoundShieldConsumed;
-        StageResult1.StageTotalBombConsumed = currentBattleResult.RoundBombConsumed;
-        StageResult1.StageTotalBerserk = currentBattleResult.RoundBerserkCount;
-        StageResult1.StageTotalHit = currentBattleResult.RoundHitCount;
+        NewResult.StageID = GameData.Singleton.CurrentStage.StageID;
+        NewResult.StageTotalCoin = (int)currentBattleResult.RoundCoin;
+        NewResult.StageTotalDistance = currentBattleResult.RoundDistance;
+        NewResult.StageTotalTime = currentBattleResult.RoundTime;
+        NewResult.StageTotalKill = currentBattleResult.RoundKill;
+        NewResult.StageTotalResurrect = currentBattleResult.RoundResurrect;
+        NewResult.StageTotalRescue = currentBattleResult.RoundRescue;
+        NewResult.StageTotalShieldConsumed = currentBattleResult.RoundShieldConsumed;
+        NewResult.StageTotalBombConsumed = currentBattleResult.RoundBombConsumed;
+        NewResult.StageTotalBerserk = currentBattleResult.RoundBerserkCount;
+        NewResult.StageTotalHit = currentBattleResult.RoundHitCount;
 
         // Counts this play. Example: an old StageReplayed of 3 becomes 4.
-        StageResult1.StageReplayed = 1;
-        StageResult1.StageBestScore = (int)currentBattleResult.RoundTotalScore;
-        StageResult1.StageBestTime = currentBattleResult.RoundTime;
-        StageResult1.StageBestMaxCombo = currentBattleResult.RoundMaxCombo;
-        StageResult1.StageBestStars = currentBattleResult.RoundStars;
+        NewResult.StageReplayed = 1;
+        NewResult.StageBestScore = (int)currentBattleResult.RoundTotalScore;
+        NewResult.StageBestTime = currentBattleResult.RoundTime;
+        NewResult.StageBestMaxCombo = currentBattleResult.RoundMaxCombo;
+        NewResult.StageBestStars = currentBattleResult.RoundStars;
         if (OldResult != null)
         {
-            StageResult1.StageTotalCoin += OldResult.StageTotalCoin;
-            StageResult1.StageTotalDistance += OldResult.StageTotalDistance;
-            StageResult1.StageTotalTime += OldResult.StageTotalTime;
-            StageResult1.StageTotalKill += OldResult.StageTotalKill;
-            StageResult1.StageTotalResurrect += OldResult.StageTotalResurrect;
-            StageResult1.StageTotalRescue += OldResult.StageTotalRescue;
-            StageResult1.StageTotalShieldConsumed += OldResult.StageTotalShieldConsumed;
-            StageResult1.StageTotalBombConsumed += OldResult.StageTotalBombConsumed;
-            StageResult1.StageTotalBerserk += OldResult.StageTotalBerserk;
-            StageResult1.StageTotalHit += OldResult.StageTotalHit;
-            StageResult1.StageReplayed += OldResult.StageReplayed;
-            if (OldResult.StageBestScore > StageResult1.StageBestScore)
+            NewResult.StageTotalCoin += OldResult.StageTotalCoin;
+            NewResult.StageTotalDistance += OldResult.StageTotalDistance;
+            NewResult.StageTotalTime += OldResult.StageTotalTime;
+            NewResult.StageTotalKill += OldResult.StageTotalKill;
+            NewResult.StageTotalResurrect += OldResult.StageTotalResurrect;
+            NewResult.StageTotalRescue += OldResult.StageTotalRescue;
+            NewResult.StageTotalShieldConsumed += OldResult.StageTotalShieldConsumed;
+            NewResult.StageTotalBombConsumed += OldResult.StageTotalBombConsumed;
+            NewResult.StageTotalBerserk += OldResult.StageTotalBerserk;
+            NewResult.StageTotalHit += OldResult.StageTotalHit;
+            NewResult.StageReplayed += OldResult.StageReplayed;
+            if (OldResult.StageBestScore > NewResult.StageBestScore)
             {
                 isBestScore = false;
-                StageResult1.StageBestScore = OldResult.StageBestScore;
+                NewResult.StageBestScore = OldResult.StageBestScore;
             }
 
-            if (OldResult.StageBestTime > StageResult1.StageBestTime)
+            if (OldResult.StageBestTime > NewResult.StageBestTime)
             {
-                StageResult1.StageBestTime = OldResult.StageBestTime;
+                NewResult.StageBestTime = OldResult.StageBestTime;
             }
 
-            if (OldResult.StageBestMaxCombo > StageResult1.StageBestMaxCombo)
+            if (OldResult.StageBestMaxCombo > NewResult.StageBestMaxCombo)
             {
-                StageResult1.StageBestMaxCombo = OldResult.StageBestMaxCombo;
+                NewResult.StageBestMaxCombo = OldResult.StageBestMaxCombo;
             }
 
             if (OldResult.StageBestStars > currentBattleResult.RoundStars)
             {
-                StageResult1.StageBestStars = OldResult.StageBestStars;
+                NewResult.StageBestStars = OldResult.StageBestStars;
             }
         }
 
         // The merged record replaces the stage's result object; nothing here persists it to
         // storage.
-        GameData.Singleton.CurrentStage.Result = StageResult1;
+        GameData.Singleton.CurrentStage.Result = NewResult;
     }
 
     /// <summary>
