@@ -402,7 +402,7 @@ public class KXBattleResultPanel : KXPanel
         // Endless mode pays its coins and experience here, when the screen is shown, not when the
         // player leaves. Both are doubled for VIPs. The experience is doubled after the
         // MultipleExp multiplier is applied.
-        GameData.Singleton.MaterialPackage.CheckGoods(10003,
+        GameData.Singleton.MaterialPackage.CheckGoods(KXMaterial.COIN_ID,
        PlayerInfo.Singleton.IsVip() ? (int)currentBattleResult.FinalSettleCoin * 2 : (int)currentBattleResult.FinalSettleCoin,
        "无尽模式战斗奖励");
         // Example: FinalSettleExp 15 with MultipleExp 1.5 gives 22 after truncation, or 44 for a
@@ -611,7 +611,7 @@ public class KXBattleResultPanel : KXPanel
         if (currentBattleResult.BattleStatus == BattleResultModel.Status.Success)
         {
             //金钱经验
-            GameData.Singleton.MaterialPackage.CheckGoods(10003, (int)currentBattleResult.RoundCoin, "故事模式战斗奖励");
+            GameData.Singleton.MaterialPackage.CheckGoods(KXMaterial.COIN_ID, (int)currentBattleResult.RoundCoin, "故事模式战斗奖励");
             //玩家信息保存游戏数据
             PlayerInfo.Singleton.TotalScore += (int)currentBattleResult.RoundScore;
             PlayerInfo.Singleton.TotalDistance += currentBattleResult.RoundDistance;
