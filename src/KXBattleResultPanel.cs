@@ -481,7 +481,7 @@ public class KXBattleResultPanel : KXPanel
         {
             ShowUI((int)UIType.__1, new Title(false, "title_GameResult", false));
             ShowUI((int)UIType._TREASUREBOX, null);
-            if (Game._GameMode == global::Game.GameMode.StoryMode)
+            if (Game._GameMode == Game.GameMode.StoryMode)
             {
                 mStoryWinCount.SetActive(true);
                 mBossWinCount.SetActive(false);
@@ -499,7 +499,7 @@ public class KXBattleResultPanel : KXPanel
         }
         else if (status == BattleResultModel.Status.Fail)
         {
-            if (Game._GameMode == global::Game.GameMode.Endless)
+            if (Game._GameMode == Game.GameMode.Endless)
             {
                 ShowUI((int)UIType.__1, new Title(false, "title_GameResult", false));
                 ShowUI((int)UIType._TREASUREBOX, null);
@@ -704,7 +704,7 @@ public class KXBattleResultPanel : KXPanel
     public void BackHome()
     {
         switchID = (int)UIType._ADVENTURE;//默认
-        if (Game._GameMode == global::Game.GameMode.StoryMode)
+        if (Game._GameMode == Game.GameMode.StoryMode)
         {
             SaveData();
 
@@ -734,7 +734,7 @@ public class KXBattleResultPanel : KXPanel
     /// </summary>
     public void ContinueLevel()
     {
-        if (Game._GameMode == global::Game.GameMode.StoryMode)
+        if (Game._GameMode == Game.GameMode.StoryMode)
         {
             switchID = (int)UIType._STORYSTAGE;
 
@@ -793,12 +793,12 @@ public class KXBattleResultPanel : KXPanel
             KXDialog k = (KXDialog)d;
             if (s == KXDialog.State.REFRESH_UI)
             {
-                KXDialogItemFast kx = (KXDialogItemFast)k.CurrentChild.GetComponent<KXDialogItemFast>();
+                KXDialogItemFast kx = k.CurrentChild.GetComponent<KXDialogItemFast>();
                 if (kx != null)
                 {
                     kx.KXUIdelegate = new KXUI.UIdelegate(FailListener);
                 }
-                if (Game._GameMode == global::Game.GameMode.StoryMode)
+                if (Game._GameMode == Game.GameMode.StoryMode)
                 {
                     kx.SetUpgradePetActive(true);
                 }
