@@ -531,8 +531,7 @@ public class KXArmorUpgradePanel : KXPanel
                 KXDialogItemUpgradeSkill item = kxd.CurrentChild.GetComponent<KXDialogItemUpgradeSkill>();
                 if (item != null)
                 {
-                    Gang g3 = (Gang)kxd.Params;
-                    item.SetGang(g3);
+                    item.SetGang((Gang)kxd.Params);
                     item.KXUIdelegate = UpgradeSkill;
                 }
             }

@@ -92,7 +92,7 @@ public class KXEndlessPanel : KXPanel
 				if (endlessShoplist.priority < endlessShoplist2.priority)
 				{
 					EndlessShoplist endlessShoplist3 = slist[j + 1] as EndlessShoplist;
-					slist[j + 1] = (slist[j] as EndlessShoplist);
+					slist[j + 1] = slist[j];
 					slist[j] = endlessShoplist3;
 				}
 			}
