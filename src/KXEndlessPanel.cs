@@ -55,23 +55,23 @@ public class KXEndlessPanel : KXPanel
 		shopList = StickJuge(shopList);
 		for (int i = 0; i < shopList.Count; i++)
 		{
-			GameObject gameObject = AssetsManager.Singleton.LoadGameObjectByResType("KXEndlessItem", AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject), AssetsManager.ResType.UIObject);
-			KXEndlessItem component = gameObject.GetComponent<KXEndlessItem>();
+			GameObject itemGo = AssetsManager.Singleton.LoadGameObjectByResType("KXEndlessItem", AssetsManager.RestType2PathName(AssetsManager.ResType.UIObject), AssetsManager.ResType.UIObject);
+			KXEndlessItem shopItem = itemGo.GetComponent<KXEndlessItem>();
 			EndlessShoplist slist = shopList[i] as EndlessShoplist;
-			component.CreateItem(gameObject, slist);
-			EventDelegate item = new EventDelegate(this, "SetOnClick");
-			item.parameters[0] = new EventDelegate.Parameter(gameObject, "GameObject");
-			gameObject.transform.FindChild("Purchase").GetComponent<KXButton>().onSpineClick.Add(item);
-			GameObject gameObject2 = mUIDragScrollView.transform.FindChild("Scroll View").gameObject;
-			gameObject.transform.parent = gameObject2.transform;
-			gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-			gameObject.transform.localPosition = Vector3.zero;
+			shopItem.CreateItem(itemGo, slist);
+			EventDelegate clickDelegate = new EventDelegate(this, "SetOnClick");
+			clickDelegate.parameters[0] = new EventDelegate.Parameter(itemGo, "GameObject");
+			itemGo.transform.FindChild("Purchase").GetComponent<KXButton>().onSpineClick.Add(clickDelegate);
+			GameObject scrollViewGo = mUIDragScrollView.transform.FindChild("Scroll View").gameObject;
+			itemGo.transform.parent = scrollViewGo.transform;
+			itemGo.transform.localScale = new Vector3(1f, 1f, 1f);
+			itemGo.transform.localPosition = Vector3.zero;
 
             // Rows stack downward 145 units apart from y = 220: row 0 at 220, row 1 at 75, row 3
             // at -215.
-            gameObject.transform.localPosition = new Vector3(0f, posY - (float)(145 * i), 0f);
+            itemGo.transform.localPosition = new Vector3(0f, posY - (float)(145 * i), 0f);
 
-            itemList.Add(component);
+            itemList.Add(shopItem);
 		}
 		mUIDragScrollView.GetComponent<BoxCollider>().enabled = true;
 	}
@@ -87,13 +87,13 @@ public class KXEndlessPanel : KXPanel
 		{
 			for (int j = 0; j < slist.Count - i - 1; j++)
 			{
-				EndlessShoplist endlessShoplist = slist[j] as EndlessShoplist;
-				EndlessShoplist endlessShoplist2 = slist[j + 1] as EndlessShoplist;
-				if (endlessShoplist.priority < endlessShoplist2.priority)
+				EndlessShoplist current = slist[j] as EndlessShoplist;
+				EndlessShoplist next = slist[j + 1] as EndlessShoplist;
+				if (current.priority < next.priority)
 				{
-					EndlessShoplist endlessShoplist3 = slist[j + 1] as EndlessShoplist;
+					EndlessShoplist moved = slist[j + 1] as EndlessShoplist;
 					slist[j + 1] = slist[j];
-					slist[j] = endlessShoplist3;
+					slist[j] = moved;
 				}
 			}
 		}
@@ -106,13 +106,13 @@ public class KXEndlessPanel : KXPanel
         // Other states are ignored.
         mLobby.ShowDialog(KXDialog.Style.PAYDIAMOND_CHALLENGE, delegate (KXDialog.State s, object d)
         {
-            KXDialog kXDialog = (KXDialog)d;
+            KXDialog dialog = (KXDialog)d;
             if (s == KXDialog.State.REFRESH_UI)
             {
-                KXDialogItemPayDiamondChallengeCount component = kXDialog.CurrentChild.GetComponent<KXDialogItemPayDiamondChallengeCount>();
-                if (component != null)
+                KXDialogItemPayDiamondChallengeCount item = dialog.CurrentChild.GetComponent<KXDialogItemPayDiamondChallengeCount>();
+                if (item != null)
                 {
-                    component.KXUIdelegate = new KXUI.UIdelegate(PayDiamondListener);
+                    item.KXUIdelegate = new KXUI.UIdelegate(PayDiamondListener);
                 }
             }
         }
