@@ -10,11 +10,11 @@ public class KXBossChallengeItem : KXItemUI {
     private bool btnState;
 
     /// <summary>
-    /// f decides whether the button looks usable and whether clicks are passed on; it is stored
+    /// usable decides whether the button shows open and whether clicks are passed on; it is stored
     /// even when b is null, while the shown content is kept from the previous boss.
     /// </summary>
-    public void SetContent(BossConfig b, bool f) {
-        btnState = f;
+    public void SetContent(BossConfig b, bool usable) {
+        btnState = usable;
         if (b != null) {
             bossConfig = b;
             // White recommended-power text when ChallengeState is true, red otherwise.
@@ -27,7 +27,7 @@ public class KXBossChallengeItem : KXItemUI {
 
             Game.Singleton.SetSpriteName(RewardIconSprite, ResourceNameUtil.BuildResourceName(b.RewardItem, ResourceDetail.ICON));
             RewardQtyLabel.text = b.RewardQty.ToString();
-            Game.Singleton.SetSpriteName(ChallengeBtn, f ? "btn_ChallengeBoss_" : "btn_ChallengeBoss_locked");
+            Game.Singleton.SetSpriteName(ChallengeBtn, usable ? "btn_ChallengeBoss_" : "btn_ChallengeBoss_locked");
         }
     }
 
