@@ -63,10 +63,10 @@ public class KXArmorUpgradePanel : KXPanel
         base.UIAwake();
         if (Purchase != null)
         {
-            Transform transform = Purchase.transform;
-            mPurchaseUnit = transform.FindChild("Unit").GetComponent<UISprite>();
-            mPriceText = transform.FindChild("PriceText").GetComponent<UILabel>();
-            mPurchaseRMB = transform.FindChild("RMB").GetComponent<UISprite>();
+            Transform purchaseTransform = Purchase.transform;
+            mPurchaseUnit = purchaseTransform.FindChild("Unit").GetComponent<UISprite>();
+            mPriceText = purchaseTransform.FindChild("PriceText").GetComponent<UILabel>();
+            mPurchaseRMB = purchaseTransform.FindChild("RMB").GetComponent<UISprite>();
         }
         // Item names hold the index in GangList, which OnClickSwitchArmor parses back. Unavailable
         // entries are skipped, so ArmorItemList indexes line up with GangList only while every
@@ -108,10 +108,10 @@ public class KXArmorUpgradePanel : KXPanel
 
     protected override void PanelShow()
     {
-        mLobby.BackId = 1;
-        ShowUI(-4, null);
-        ShowUI(-6, null);
-        ShowUI(-2, new Title(true, "title_ArmorInfo"));
+        mLobby.BackId = Lobby.MAIN;
+        ShowUI(Lobby.PLAYER_PROPERTY, null);
+        ShowUI(Lobby.MAIN_MENU, null);
+        ShowUI(Lobby.TITLE, new Title(true, "title_ArmorInfo"));
         RefreshCombatPower();
         RefreshExpSelect();
         this.mLobby.ShowCombatPower();
@@ -237,8 +237,8 @@ public class KXArmorUpgradePanel : KXPanel
     {       
         // Fill is leftover experience over the need for the current level, e.g. 30 of 120 gives
         // 0.25.
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
-        float expRequired = arg.ExpRequired;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        float expRequired = requirement.ExpRequired;
         float curExpLeft = g.ExpLeft;
 
         ExpProgressBar.value = curExpLeft / expRequired;
@@ -446,8 +446,8 @@ public class KXArmorUpgradePanel : KXPanel
     /// </summary>
     private void ResumeExpToUpgradeGang(Gang g,float totalExp)
     {
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
-        float expRequired = arg.ExpRequired;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        float expRequired = requirement.ExpRequired;
         if (totalExp >= expRequired)
         {
             g.UpgradeArmorLevel();
@@ -531,8 +531,7 @@ public class KXArmorUpgradePanel : KXPanel
                 KXDialogItemUpgradeSkill item = kxd.CurrentChild.GetComponent<KXDialogItemUpgradeSkill>();
                 if (item != null)
                 {
-                    Gang g3 = (Gang)kxd.Params;
-                    item.SetGang(g3);
+                    item.SetGang((Gang)kxd.Params);
                     item.KXUIdelegate = UpgradeSkill;
                 }
             }
@@ -609,9 +608,9 @@ public class KXArmorUpgradePanel : KXPanel
         // One card is spent per press, before checking whether it levels the aircraft.
         exp.Qty--;
         DCItem.consume(exp.Name,"道具",1,"升级战机消耗经验卡");
-        ArmorUpgRequirement arg = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
+        ArmorUpgRequirement requirement = ExpRequirementList[g.ArmorM.Level] as ArmorUpgRequirement;
         float curExp = g.ExpLeft;
-        float expRequired = arg.ExpRequired;
+        float expRequired = requirement.ExpRequired;
         if (curExp + exp.ExpValue >= expRequired)
         {
             mLobby.ShowLevelUp();
@@ -658,7 +657,7 @@ public class KXArmorUpgradePanel : KXPanel
                         int index = (int)o;
                         if (index == 1)
                         {
-                            SwitchUI(16, null);
+                            SwitchUI(Lobby.LUCKY_DRAW, null);
                         }else
                         {
                             Game.Singleton.LogError("战机升级界面去寻宝弹出框,逻辑错误 : " + index);
