@@ -214,7 +214,7 @@ public class ArmorDemo
 		}
 		else
 		{
-			KXDebug.Log(new object[] { "创建超人: " + superManResName + "失败！" });
+			KXDebug.Log("创建超人: " + superManResName + "失败！");
 			return;
 		}
 		
@@ -321,7 +321,7 @@ public class ArmorDemo
 		}
 		else
 		{
-			KXDebug.Log(new object[] { "创建超人: " + superManResName + "失败！" });
+			KXDebug.Log("创建超人: " + superManResName + "失败！");
 			return;
 		}
 
@@ -355,7 +355,7 @@ public class ArmorDemo
 			                                                                     true, false);
 			if (petRes == null)
 			{
-				KXDebug.Log(new object[] { "创建宠物: " + petResName + "失败！" });
+				KXDebug.Log("创建宠物: " + petResName + "失败！");
 				return;
 			}
 			
@@ -518,7 +518,7 @@ public class ArmorDemo
 		        // null.
 		        if (path == null)
 		        {
-		            KXDebug.LogError(new object[] { "创建Path " + pathName + "失败" });
+		            KXDebug.LogError("创建Path " + pathName + "失败");
 		        }
 				
 				boss.InitEmittersBySubTransfroms();
@@ -543,7 +543,7 @@ public class ArmorDemo
 			}
 			else
 			{
-				KXDebug.LogError(new object[] { bossRes.name + " 没有Boss组件!" });
+				KXDebug.LogError(bossRes.name + " 没有Boss组件!");
 			}
 		}
 	}
@@ -583,7 +583,7 @@ public class ArmorDemo
 				// This path is only checked and logged. Sample enemies never have it assigned.
 				if (path == null)
 				{
-					KXDebug.LogError(new object[] { "创建Path " + pathName + "失败" });
+					KXDebug.LogError("创建Path " + pathName + "失败");
 				}
 				
 				enemy.InitEmittersBySubTransfroms();
@@ -594,7 +594,7 @@ public class ArmorDemo
 			}
 			else
 			{
-				KXDebug.LogError(new object[] { enemyRes.name + " 没有Aircraft组件!" });
+				KXDebug.LogError(enemyRes.name + " 没有Aircraft组件!");
 			}
 		}
 	}

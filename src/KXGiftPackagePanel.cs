@@ -321,7 +321,7 @@ public class KXGiftPackagePanel : KXPanel
                     {
                         // With no current stage, nothing is granted. Flow falls through to the
                         // shared close path and still reports true.
-                        KXDebug.Log(new object[] { "购买失败！" });
+                        KXDebug.Log("购买失败！");
                     }
                 }
                 else if (b.ProductId == 101) //经验升级礼包
@@ -355,7 +355,7 @@ public class KXGiftPackagePanel : KXPanel
                     }
                     else
                     {
-                        KXDebug.Log(new object[] { "购买失败！" });
+                        KXDebug.Log("购买失败！");
                     }
                 }
                 else if (b.ProductId == 102)//道具礼包

@@ -156,7 +156,7 @@ public class KXLotteryCardPanel : KXPanel
             if (i == cardIndex)
             {
                 LotteryCardItems[i].SetReward(mLotteryContainer.LowReward);
-                KXDebug.Log(new object[] { "翻牌 :" + mLotteryContainer.LowReward.Name + "===" + mLotteryContainer.LowReward.Qty });
+                KXDebug.Log("翻牌 :" + mLotteryContainer.LowReward.Name + "===" + mLotteryContainer.LowReward.Qty);
                 if (PlayerInfo.Singleton.IsVip())
                 {
                     LotteryCardItems[5].LightEffectEnable = true;
@@ -192,7 +192,7 @@ public class KXLotteryCardPanel : KXPanel
             {
                 mLotteryContainer.CacheVipAndLow();
                 LotteryCardItems[i].SetReward(mLotteryContainer.VipReward);
-                KXDebug.Log(new object[] { "翻牌 :" + mLotteryContainer.VipReward.Name + "===" + mLotteryContainer.VipReward.Qty });
+                KXDebug.Log("翻牌 :" + mLotteryContainer.VipReward.Name + "===" + mLotteryContainer.VipReward.Qty);
                 mLobby.ShowToast("[ffde00]普通奖励 [ffffff]" + mLotteryContainer.LowReward.Name + " x"
                                  + "[ffff00]" + mLotteryContainer.LowReward.Qty + "\n"
                                  + "[ffde00]月卡专属奖励 [ffffff]" + mLotteryContainer.VipReward.Name + " x" 
@@ -238,7 +238,7 @@ public class KXLotteryCardPanel : KXPanel
         SetGOActive(BtnSprite.gameObject, false);
         mLotteryContainer.CacheAll();
         mLobby.ShowToast(mLotteryContainer.GetString());
-        KXDebug.Log(new object[] { mLotteryContainer.GetString() });
+        KXDebug.Log(mLotteryContainer.GetString());
         int cardCount = LotteryCardItems.Count;
         // Non-VIP players have every card turned except the last (VIP) one. CacheAll is called
         // either way.

@@ -126,7 +126,7 @@ public class KXLuckyDrawPanel : KXPanel
 					}
 					else 
 					{
-						KXDebug.Log(new object[] { "第一次登陆" });
+						KXDebug.Log("第一次登陆");
 					}
                 }
             }
