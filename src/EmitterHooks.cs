@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The rest of Emitter: what a plain emitter does when its turn to emit comes. A plain emitter
-/// only groups sub-emitters, which run on their own, so it has nothing to fire and stays idle.
+/// The members of Emitter that each kind of emitter overrides (Emit, CalcBPS, GetEmitterType), as
+/// a plain emitter has them. A plain emitter only groups sub-emitters, which run on their own, so
+/// it has nothing to fire and stays idle.
 /// </summary>
 public partial class Emitter
 {
