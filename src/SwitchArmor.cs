@@ -23,7 +23,7 @@ public class SwitchArmor : Ability
         // Ends on arrival once the new hero has passed the stay point, or after 1.5 s at most.
         if ((Vector3.Distance(Owner.transform.position, mDestination) < 0.1f && mNewSuperMan.transform.position.z > GameScene.Singleton.SuperStayPoint.z) || mTimeDt > 1.5f)
         {
-            mNewSuperMan.BehaviorFSM.Switch2(6);
+            mNewSuperMan.BehaviorFSM.Switch2(BasicSuperManBehaviors.MOVE_ATTACK);
             mCurAction = null;
         }
         if (mNewSuperMan.transform.position.z <= GameScene.Singleton.SuperStayPoint.z)
@@ -56,7 +56,7 @@ public class SwitchArmor : Ability
     {
         mTimeDt = 0;
         Vector3 mCenter = GameScene.Singleton.SuperStayPoint;
-        mSuperMan.BehaviorFSM.Switch2(5);
+        mSuperMan.BehaviorFSM.Switch2(BasicSuperManBehaviors.ATTACK);
         // The old hero moves 2 units to whichever side of the stay point it is already on.
         mDestination = (Owner.transform.position.x < mCenter.x) ? (mCenter + Vector3.left * 2) : mCenter + Vector3.right * 2;
         // mSuperMan is read only after this call, so mNewSuperMan is the hero this swap creates.
@@ -68,7 +68,7 @@ public class SwitchArmor : Ability
     public void Leave()
     {
         mTimeDt = 0;
-        mSuperMan.BehaviorFSM.Switch2(0);
+        mSuperMan.BehaviorFSM.Switch2(BasicSuperManBehaviors.IDLE);
         mCurAction = Leave;
     }
     //技能公有接口
