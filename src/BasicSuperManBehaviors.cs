@@ -122,7 +122,6 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 				// 0.016 frame grows the size by about 0.1.
 				float tempDt = tempZoom / 4f;
 				float tempLerpZoom = Mathf.Lerp(tempZoom, orthographicSize, tempDt * dt);
-				Vector3 vec=Vector3.Lerp(Vector3.zero, Vector3.zero, dt);
 				Camera.main.orthographicSize = tempLerpZoom;
 			}
 		}
