@@ -112,16 +112,16 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 				Vector3 normalizedVector3=(StayPiont-sm.transform.position).normalized;
 				// Speed equals the remaining distance per second, so the approach eases out. For
 				// example, 3 units away at dt 0.016 moves 0.048.
-				float tempDt = distance / 1.0f;
-				sm.transform.position +=normalizedVector3*tempDt* dt;
+				float speed = distance / 1.0f;
+				sm.transform.position +=normalizedVector3*speed* dt;
 			}
 			if(Camera.main.orthographicSize<orthographicSize)
 			{
 				float tempZoom=Camera.main.orthographicSize;
 				// The zoom rate scales with the current size. From 5 toward 10, t is 1.25*dt, so a
 				// 0.016 frame grows the size by about 0.1.
-				float tempDt = tempZoom / 4f;
-				float tempLerpZoom = Mathf.Lerp(tempZoom, orthographicSize, tempDt * dt);
+				float zoomRate = tempZoom / 4f;
+				float tempLerpZoom = Mathf.Lerp(tempZoom, orthographicSize, zoomRate * dt);
 				Camera.main.orthographicSize = tempLerpZoom;
 			}
 		}

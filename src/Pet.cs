@@ -193,8 +193,8 @@ public class Pet : Aircraft
             Aircraft aircraft = cs[i].gameObject.GetComponent<Aircraft>();
             if (aircraft != null && aircraft.FactionId != FactionId && !aircraft.Invincible)
             {
-                Vector3 temp02 = aircraft.transform.position - transform.position;
-                Vector3 forward = temp02.normalized;
+                Vector3 toAircraft = aircraft.transform.position - transform.position;
+                Vector3 forward = toAircraft.normalized;
                 // The yaw is measured around Game.Up in [0, 360). Yaw >= 270 or <= 90 keeps
                 // targets within 90 degrees of world forward, for example 300 is accepted and 180
                 // is rejected.
@@ -250,11 +250,11 @@ public class Pet : Aircraft
     /// <summary>
     /// 设置每种攻击的时间表
     /// </summary>
-    /// <param name="asss"></param>
-    public void SetAttackStateSchedule(List<AttackStateSchedule> asss)
+    /// <param name="schedules"></param>
+    public void SetAttackStateSchedule(List<AttackStateSchedule> schedules)
     {
         // The list is indexed by AttackState value, so using attack4 needs at least four entries.
-        mAttackStateSchedules = asss;
+        mAttackStateSchedules = schedules;
     }
     /// <summary>
     /// 设置各种攻击状态进行显示

@@ -193,8 +193,8 @@ public class SuperMan : Aircraft
         Transform _mask = Game.NGUICamera.transform.parent.Find("mask/top");
         if (_mask != null)
         {
-            UISprite _tt = _mask.GetComponent<UISprite>();
-            maskY = _tt.CalculateBounds().size.y;
+            UISprite maskSprite = _mask.GetComponent<UISprite>();
+            maskY = maskSprite.CalculateBounds().size.y;
         }
         
         //注册新手引导事件
@@ -795,8 +795,8 @@ public class SuperMan : Aircraft
         }
     }
 
-    public void SetAttackStateSchedule(List<AttackStateSchedule> asss)
+    public void SetAttackStateSchedule(List<AttackStateSchedule> schedules)
     {
-        mAttackStateSchedules = asss;
+        mAttackStateSchedules = schedules;
     }
 }

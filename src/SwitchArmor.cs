@@ -55,10 +55,10 @@ public class SwitchArmor : Ability
     public void Into()
     {
         mTimeDt = 0;
-        Vector3 mCenter = GameScene.Singleton.SuperStayPoint;
+        Vector3 center = GameScene.Singleton.SuperStayPoint;
         mSuperMan.BehaviorFSM.Switch2(BasicSuperManBehaviors.ATTACK);
         // The old hero moves 2 units to whichever side of the stay point it is already on.
-        mDestination = (Owner.transform.position.x < mCenter.x) ? (mCenter + Vector3.left * 2) : mCenter + Vector3.right * 2;
+        mDestination = (Owner.transform.position.x < center.x) ? (center + Vector3.left * 2) : center + Vector3.right * 2;
         // mSuperMan is read only after this call, so mNewSuperMan is the hero this swap creates.
         GameScene.Singleton.TutorialSwitchSuperMan(AfterSwitchGangID);
         GameData.Singleton.GangContainer.SelectGang(beforeSwitchGangID);
