@@ -15,7 +15,7 @@ public class TXSM_Boom_Pop : SuperMan_Boom
 
 
     }
-    void Test(float dt)
+    void TrapTargets(float dt)
     {
         mRunTime += dt;
         // After 4 s every pop still alive explodes and the skill stops.
@@ -76,6 +76,6 @@ public class TXSM_Boom_Pop : SuperMan_Boom
     {
         base.SpellCast();
         mRunTime = 0;
-        mCurAction = Test;
+        mCurAction = TrapTargets;
     }
 }

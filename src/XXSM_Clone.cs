@@ -93,32 +93,32 @@ public class XXSM_Clone : SuperMan_Boom {
     private Aircraft Spawn(Vector3 position)
     {
         GameObject item = AssetsManager.Singleton.LoadGameObjectByResType(Bomb, AssetsManager.RestType2PathName(AssetsManager.ResType.Armor), AssetsManager.ResType.Armor, true, false);
-        Aircraft enemyAircraft = item.GetComponent<Aircraft>();
+        Aircraft clone = item.GetComponent<Aircraft>();
 
-        if (enemyAircraft != null)
+        if (clone != null)
         {
-            enemyAircraft.transform.position = position;
-            enemyAircraft.transform.rotation = Owner.transform.rotation;
+            clone.transform.position = position;
+            clone.transform.rotation = Owner.transform.rotation;
             // Only direct children are scanned for emitters.
-            foreach (Transform bone in enemyAircraft.transform)
+            foreach (Transform bone in clone.transform)
             {
                 Emitter emitter = bone.GetComponent<Emitter>();
                 if (emitter != null)
                 {
-                    emitter.SetOwner(enemyAircraft);
+                    emitter.SetOwner(clone);
                     emitter.Initialize(true);
 
-                    enemyAircraft.InitialAddEmiter(emitter);
+                    clone.InitialAddEmiter(emitter);
                 }
             }
-            enemyAircraft.OnGameInitialize();
-            enemyAircraft.SetFaction(Owner.FactionId);
+            clone.OnGameInitialize();
+            clone.SetFaction(Owner.FactionId);
             // The bomb's Force is split evenly, e.g. 100 over 5 clones gives 20 each.
-            enemyAircraft.Force = Force / count;
-            enemyAircraft.Invincible = true;
-            enemyAircraft.OnGameStart();
-            enemyAircraft.Towards2Target = false;
+            clone.Force = Force / count;
+            clone.Invincible = true;
+            clone.OnGameStart();
+            clone.Towards2Target = false;
         }
-        return enemyAircraft;
+        return clone;
     }
 }
