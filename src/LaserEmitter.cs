@@ -73,17 +73,17 @@ public class LaserEmitter : Emitter
     /// </summary>
     public override float CalcBPS()
     {
-        float buffet = 1.0f;
+        float bps = 1.0f;
         float interval = HitFrequency > 0 ? HitFrequency : 0.01f;
         if (Duration > 0)
         {
-            buffet = Duration / (interval * (Duration + EmitInterval));
+            bps = Duration / (interval * (Duration + EmitInterval));
         }
         else
         {
-            buffet = 1.0f / interval;
+            bps = 1.0f / interval;
         }
-        return buffet;
+        return bps;
     }
 
     public override void Initialize(bool resetTimer = true)
@@ -547,8 +547,8 @@ public class LaserEmitter : Emitter
         mLaser.SetVertexCount(VertexCount);
         mLaser.SetWidth(LaserWidth, LaserWidth);
         SetAim(IsAim);
-        float mLaserDistance = Mathf.Abs(Game.SceneZero.y) + Mathf.Abs(Game.SceneHeight);
-        mHitPoint = transform.forward * (mLaserDistance - transform.position.z);
+        float laserDistance = Mathf.Abs(Game.SceneZero.y) + Mathf.Abs(Game.SceneHeight);
+        mHitPoint = transform.forward * (laserDistance - transform.position.z);
     }
 
     private void OnTriggerEnter(Collider other)
