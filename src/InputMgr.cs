@@ -9,7 +9,7 @@ public class InputMgr : MonoBehaviour
     private bool IsDown = false;
     private bool IsUp = true;
 
-    private KeyCode TempKC = KeyCode.None;
+    private KeyCode PressedKey = KeyCode.None;
 
     /// <summary>
     /// 按键按下的监听
@@ -30,47 +30,47 @@ public class InputMgr : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Escape)) //返回
             {
                 KXDebug.Log("返回");
-                TempKC = KeyCode.Escape;
+                PressedKey = KeyCode.Escape;
             }
             else if (Input.GetKeyDown(KeyCode.Return)) //确认
             {
 
                 KXDebug.Log("确定");
-                TempKC = KeyCode.Return;
+                PressedKey = KeyCode.Return;
             }
             else if (Input.GetKeyDown(KeyCode.UpArrow))   //上
             {
 
                 KXDebug.Log("上");
-                TempKC = KeyCode.UpArrow;
+                PressedKey = KeyCode.UpArrow;
             }
             else if (Input.GetKeyDown(KeyCode.DownArrow))  //下
             {
                 KXDebug.Log("下");
-                TempKC = KeyCode.DownArrow;
+                PressedKey = KeyCode.DownArrow;
             }
             else if (Input.GetKeyDown(KeyCode.LeftArrow))   //左
             {
                 KXDebug.Log("左");
-                TempKC = KeyCode.LeftArrow;
+                PressedKey = KeyCode.LeftArrow;
             }
             else if (Input.GetKeyDown(KeyCode.RightArrow))  //右
             {
 
                 KXDebug.Log("右");
-                TempKC = KeyCode.RightArrow;
+                PressedKey = KeyCode.RightArrow;
             }
 
-            // TempKC stays set until release, so the listener fires once per press, not once per
-            // frame.
-            if (TempKC != KeyCode.None)
+            // PressedKey stays set until release, so the listener fires once per press, not once
+            // per frame.
+            if (PressedKey != KeyCode.None)
             {
                 IsDown = true;
                 IsUp = false;
 
                 if (mKeyDownListener != null)
                 {
-                    mKeyDownListener(TempKC);
+                    mKeyDownListener(PressedKey);
                 }
             }
         }
@@ -78,10 +78,10 @@ public class InputMgr : MonoBehaviour
         // Only the release of the key that was reported clears the state; releasing any other key
         // has no effect. The key is checked as no longer held, so a release missed while this
         // object was inactive or the window unfocused still clears it.
-        if (IsDown && TempKC != KeyCode.None && !Input.GetKey(TempKC))
+        if (IsDown && PressedKey != KeyCode.None && !Input.GetKey(PressedKey))
         {
 
-            TempKC = KeyCode.None;
+            PressedKey = KeyCode.None;
             IsDown = false;
             IsUp = true;
         }
