@@ -37,8 +37,8 @@ public class SkillUseUi : MonoBehaviour {
         if (GameScene.Singleton.Elapsed - mCurrentTime >= 1.0f)
         {
             mCurrentTime = GameScene.Singleton.Elapsed;
-            float temp=float.Parse(TimeLimit.text);
-            TimeLimit.text = (temp-1).ToString();
+            float secondsLeft=float.Parse(TimeLimit.text);
+            TimeLimit.text = (secondsLeft-1).ToString();
         }
         float frontAmount = front.fillAmount;
         if (frontAmount > 0) {
