@@ -41,7 +41,7 @@ public class BGLayer : MonoBehaviour
 
         // Only the main background may scroll slower than its Speed. At multiplier 0.5 with Speed
         // 2, the background moves 1 unit/s and other layers move 2.
-        if (this != (UnityEngine.Object)(BGScroller.Singleton.Background) && multipiler < 1)
+        if (this != BGScroller.Singleton.Background && multipiler < 1)
         {
             multipiler = 1;
         }

@@ -139,7 +139,7 @@ public class BGScroller : MonoBehaviour
             mLayerTimeDt += dt;
             if (mLayerTimeDt > 3) {
                 mLayerTimeDt = 0;
-                BGLayer Layer = CreateLayer();
+                CreateLayer();
             }
         }
 
@@ -339,17 +339,17 @@ public class BGScroller : MonoBehaviour
         GameObject BGObj = AssetsManager.Singleton.LoadGameObjectByResType("BGLayer", AssetsManager.RestType2PathName(AssetsManager.ResType.Effect), AssetsManager.ResType.Effect, true, false);
         if (BGObj != null)
         {
-            BGLayer BGobjpool = BGObj.GetComponent<BGLayer>();
-            if (BGobjpool != null)
+            BGLayer layer = BGObj.GetComponent<BGLayer>();
+            if (layer != null)
             {
-                BGobjpool.OnStart();
-                BGobjpool.transform.parent = this.transform;
-                BGobjpool.transform.localPosition = Vector3.up * -8f;
-                BGobjpool.Type = BGLayer.BGType.Repeat;
+                layer.OnStart();
+                layer.transform.parent = this.transform;
+                layer.transform.localPosition = Vector3.up * -8f;
+                layer.Type = BGLayer.BGType.Repeat;
 
-                mBGLayers.Add(BGobjpool);
-                ResetLayer(BGobjpool);
-                return BGobjpool;
+                mBGLayers.Add(layer);
+                ResetLayer(layer);
+                return layer;
             }
         }
         return null;
@@ -366,8 +366,8 @@ public class BGScroller : MonoBehaviour
 
         // The int overload excludes the max, giving 5 to 10. Height is then clamped to no more
         // than width.
-        float rndScale2x = UnityEngine.Random.Range((int)5, (int)11);
-        float rndScale2y = UnityEngine.Random.Range((int)5, (int)11);
+        float rndScale2x = UnityEngine.Random.Range(5, 11);
+        float rndScale2y = UnityEngine.Random.Range(5, 11);
         if (rndScale2y > rndScale2x)
         {
             rndScale2y = rndScale2x;
