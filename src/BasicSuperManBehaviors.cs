@@ -117,12 +117,11 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 			}
 			if(Camera.main.orthographicSize<orthographicSize)
 			{
-				float tempZoom=Camera.main.orthographicSize;
+				float currentZoom=Camera.main.orthographicSize;
 				// The zoom rate scales with the current size. From 5 toward 10, t is 1.25*dt, so a
 				// 0.016 frame grows the size by about 0.1.
-				float zoomRate = tempZoom / 4f;
-				float tempLerpZoom = Mathf.Lerp(tempZoom, orthographicSize, zoomRate * dt);
-				Camera.main.orthographicSize = tempLerpZoom;
+				float zoomRate = currentZoom / 4f;
+				Camera.main.orthographicSize = Mathf.Lerp(currentZoom, orthographicSize, zoomRate * dt);
 			}
 		}
 		else if(sm.transform.position.z <= (StayPiont*0.1f).z)
@@ -553,8 +552,7 @@ public class BasicSuperManBehaviors : ActorBehaivorProvider
 		    else 
 		    	petPoint = sm.PetPoint2;
 			// Each frame covers dt*3 of the remaining gap. At dt 0.02 that is 6%.
-			Vector3 localPos = Vector3.Lerp(sm.Pet[i].transform.localPosition, petPoint, dt*3.0f);
-			sm.Pet[i].transform.localPosition = localPos;
+			sm.Pet[i].transform.localPosition = Vector3.Lerp(sm.Pet[i].transform.localPosition, petPoint, dt*3.0f);
 		}
 
 		return TRANS_FORM;
