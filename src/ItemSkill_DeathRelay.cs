@@ -16,9 +16,9 @@ public class ItemSkill_DeathRelay : ItemAbility
 
         if (mGangs.Count > 0)
         {
-            DeathRelayBuff load_00009 = new DeathRelayBuff(actor);
-            load_00009.AttachTarget(actor);
-            load_00009.Initializing(); // 直接添加到角色身上
+            DeathRelayBuff relayBuff = new DeathRelayBuff(actor);
+            relayBuff.AttachTarget(actor);
+            relayBuff.Initializing(); // 直接添加到角色身上
         }
     }
 

@@ -7,8 +7,8 @@ public class ItemSkill_DeathSprint : ItemAbility
     /// </summary>
     public ItemSkill_DeathSprint(Actor actor) : base(actor)
     {
-        DeathSprintBuff load_00009 = new DeathSprintBuff(actor);
-        load_00009.AttachTarget(actor);
-        load_00009.Initializing(); // 直接添加到角色身上
+        DeathSprintBuff sprintBuff = new DeathSprintBuff(actor);
+        sprintBuff.AttachTarget(actor);
+        sprintBuff.Initializing(); // 直接添加到角色身上
     }
 }

@@ -26,8 +26,8 @@ public class ItemSkill_Sprint : ItemAbility
 
     public ItemSkill_Sprint(Actor actor) : base(actor)
     {
-        SprintBuff load_00007 = new SprintBuff(actor);
-        load_00007.Initializing(); // 直接添加到角色身上
+        SprintBuff sprintBuff = new SprintBuff(actor);
+        sprintBuff.Initializing(); // 直接添加到角色身上
     }
 
     public void SetType(SprintType type)
@@ -153,8 +153,8 @@ public class ItemSkill_Sprint : ItemAbility
         // The effect is loaded only once per cast; Stop clears it so the next cast loads it again.
         if (mEffect == null)
         {
-            GameObject load_00008 = AssetsManager.Singleton.LoadGameObjectByResType("Eff_Item_Rush", AssetsManager.RestType2PathName(AssetsManager.ResType.Effect), AssetsManager.ResType.Effect); // 加载Eff_Item_Rush的prefab
-            mEffect = load_00008.GetComponent<ParticleEffect>();
+            GameObject effectObj = AssetsManager.Singleton.LoadGameObjectByResType("Eff_Item_Rush", AssetsManager.RestType2PathName(AssetsManager.ResType.Effect), AssetsManager.ResType.Effect); // 加载Eff_Item_Rush的prefab
+            mEffect = effectObj.GetComponent<ParticleEffect>();
             if (mEffect != null)
             {
                 mEffect.PrefabName = "Eff_Item_Rush";
