@@ -982,13 +982,13 @@ public class EndlessProcessor
                     // The settlement countdown is set inside the cloud-wall callback, to the bonus
                     // pickup travel time plus 2 seconds.
                     mTimeDt = EndlessManager.Singleton.LoadBonusGemSetup(p) + 2.0f;
-                    SuperMan mSuperMan = GameScene.Singleton.mSuperMan;
-                    ItemSkill_Sprint aBomb = mSuperMan.GetAbility<ItemSkill_Sprint>();
-                    if (aBomb == null)
+                    SuperMan superMan = GameScene.Singleton.mSuperMan;
+                    ItemSkill_Sprint sprint = superMan.GetAbility<ItemSkill_Sprint>();
+                    if (sprint == null)
                     {
-                        aBomb = new ItemSkill_Sprint(mSuperMan);
+                        sprint = new ItemSkill_Sprint(superMan);
                     }
-                    aBomb.Cast();
+                    sprint.Cast();
                 });
                 // The stage changes before the callback runs. Settlement then counts down whatever
                 // mTimeDt holds until the callback replaces it.
@@ -1013,11 +1013,11 @@ public class EndlessProcessor
                 GameScene.Singleton.mBattle.ShowBuyBuffUI();
                 BGScroller.Singleton.HideCloudWall(() =>
                 {
-                    SuperMan mSuperMan = GameScene.Singleton.mSuperMan;
-                    ItemSkill_Sprint aBomb = mSuperMan.GetAbility<ItemSkill_Sprint>();
-                    if (aBomb != null)
+                    SuperMan superMan = GameScene.Singleton.mSuperMan;
+                    ItemSkill_Sprint sprint = superMan.GetAbility<ItemSkill_Sprint>();
+                    if (sprint != null)
                     {
-                        aBomb.Stop();
+                        sprint.Stop();
                     }
                 });
                 mCurStage = eStage.SignalCheck;
