@@ -135,8 +135,7 @@ public class EndlessBuyBuff : MonoBehaviour {
     {
         string str = string.Empty;
         SuperMan superman = GameScene.Singleton.mSuperMan;
-        // This local shadows the field; "this." marks the buff that is currently active.
-        EndlessBuff mEndlessBuff = null;
+        EndlessBuff newBuff = null;
 
         // The old buff is removed first, so its factor is divided out before the new one is
         // applied.
@@ -151,51 +150,51 @@ public class EndlessBuyBuff : MonoBehaviour {
         switch (bi.BuffType)
         {
             case BuffType.AttackBuff:
-                mEndlessBuff = new EndlessAttackBuff(superman);
+                newBuff = new EndlessAttackBuff(superman);
                 str = "攻击力加成" + value + "%";
                 break;
             case BuffType.DefenseBuff:
-                mEndlessBuff = new EndlessDefenseBuff(superman);
+                newBuff = new EndlessDefenseBuff(superman);
                 str = "防御力加成" + value + "%";
                 break;
             case BuffType.HPBuff:
-                mEndlessBuff = new EndlessHPBuff(superman);
+                newBuff = new EndlessHPBuff(superman);
                 str = "生命值加成" + value + "%";
                 break;
             case BuffType.ScoreBuff:
-                mEndlessBuff = new EndlessScoreBuff(superman);
+                newBuff = new EndlessScoreBuff(superman);
                 str = "得分加成" + value + "%";
                 break;
             case BuffType.GemAdsorbDistanceBuff:
-                mEndlessBuff = new EndlessGemAdsorbDistanceBuff(superman);
+                newBuff = new EndlessGemAdsorbDistanceBuff(superman);
                 str = "道具吸附距离加成" + value + "%";
                 break;
             case BuffType.EnemyAttackDeBuff:
-                mEndlessBuff = new EndlessEnemyAttackDeBuff(superman);
+                newBuff = new EndlessEnemyAttackDeBuff(superman);
                 str = "敌机攻击力下降" + value + "%";
                 break;
             case BuffType.EnemyDefenseDeBuff:
-                mEndlessBuff = new EndlessEnemyDefenseDeBuff(superman);
+                newBuff = new EndlessEnemyDefenseDeBuff(superman);
                 str = "敌机防御力下降" + value + "%";
                 break;
             case BuffType.EnemyHPDeBuff:
-                mEndlessBuff = new EndlessEnemyHPDeBuff(superman);
+                newBuff = new EndlessEnemyHPDeBuff(superman);
                 str = "敌机生命值下降" + value + "%";
                 break;
             case BuffType.EnergyMaxBuff:
-                mEndlessBuff = new EndlessEnergyMaxBuff(superman);
+                newBuff = new EndlessEnergyMaxBuff(superman);
                 str = "全程暴走";
                 break;
             case BuffType.OtherArmorBuff:
-                mEndlessBuff = new EndlessOtherArmorBuff(superman);
+                newBuff = new EndlessOtherArmorBuff(superman);
                 str = "某某角色参加战斗";
                 break;
             case BuffType.OtherPetBuff:
-                mEndlessBuff = new EndlessOtherPetBuff(superman);
+                newBuff = new EndlessOtherPetBuff(superman);
                 str = "某某宠物参加战斗";
                 break;
             case BuffType.RevertHpBuff:
-                mEndlessBuff = new EndlessRevertHpDeBuff(superman);
+                newBuff = new EndlessRevertHpDeBuff(superman);
                 str = "每秒回复生命" + value + "%";
                 break;
         }
@@ -203,14 +202,14 @@ public class EndlessBuyBuff : MonoBehaviour {
         // The existing slot is reused, so only one slot shows at a time.
         if (this.mEndlessBuff != null && this.mEndlessBuff.Slot != null)
         {
-            mEndlessBuff.AdapterSlot(this.mEndlessBuff.Slot);
+            newBuff.AdapterSlot(this.mEndlessBuff.Slot);
         }
         else
         {
-            mEndlessBuff.AdapterSlot(CreateSlot());
+            newBuff.AdapterSlot(CreateSlot());
         }
 
-        this.mEndlessBuff = mEndlessBuff;
+        this.mEndlessBuff = newBuff;
         this.mEndlessBuff.Slot.SetSprite(bi.Background.spriteName);
         // Percent must be set before AttachTarget, which derives the factor from it; for example,
         // 20 gives 1.2.
@@ -225,32 +224,32 @@ public class EndlessBuyBuff : MonoBehaviour {
     {
         string str = string.Empty;
         SuperMan superman = GameScene.Singleton.mSuperMan;
-        EndlessGlobalBuff mEndlessGlobalBuff = null;
+        EndlessGlobalBuff newGlobalBuff = null;
 
         switch (bi.BuffType)
         {
             case BuffType.HPBuff:
-                mEndlessGlobalBuff = new EndlessGlobalHPBuff(superman);
+                newGlobalBuff = new EndlessGlobalHPBuff(superman);
                 str = "生命值加成" + value + "%";
                 break;
            case BuffType.SettleScoreBuff:
-                mEndlessGlobalBuff = new EndlessGlobalSettleScoreBuff(superman);
+                newGlobalBuff = new EndlessGlobalSettleScoreBuff(superman);
                 str = "结算得分加成" + value + "%";
                 break;
             case BuffType.GoldBuff:
-                mEndlessGlobalBuff = new EndlessGlobalGoldBuff(superman);
+                newGlobalBuff = new EndlessGlobalGoldBuff(superman);
                 str = "结算金币加成" + value + "%";
                 break;
             case BuffType.SettleExpBuff:
-                mEndlessGlobalBuff = new EndlessGlobalSettleExpBuff(superman);
+                newGlobalBuff = new EndlessGlobalSettleExpBuff(superman);
                 str = "结算经验加成" + value + "%";
                 break;
             case BuffType.KillBossScoreBuff:
-                mEndlessGlobalBuff = new EndlessGlobalKillBossScoreBuff(superman);
+                newGlobalBuff = new EndlessGlobalKillBossScoreBuff(superman);
                 str = "击杀BOSS得分加成" + value + "%";
                 break;
             case BuffType.EnergyOnePointBuff:
-                mEndlessGlobalBuff = new EndlessGlobalEnergyOnePointBuff(superman);
+                newGlobalBuff = new EndlessGlobalEnergyOnePointBuff(superman);
                 str = "战机能量+1";
                 break;
         }
@@ -258,14 +257,14 @@ public class EndlessBuyBuff : MonoBehaviour {
         // The first global buff creates a slot, and later ones take over the existing slot.
         if (this.mEndlessGlobalBuff == null)
         {
-            mEndlessGlobalBuff.AdapterSlot(CreateSlot());
+            newGlobalBuff.AdapterSlot(CreateSlot());
         }
         else
         {
-            mEndlessGlobalBuff.AdapterSlot(this.mEndlessGlobalBuff.Slot);
+            newGlobalBuff.AdapterSlot(this.mEndlessGlobalBuff.Slot);
         }
 
-        this.mEndlessGlobalBuff = mEndlessGlobalBuff;
+        this.mEndlessGlobalBuff = newGlobalBuff;
         // Same order rule as above: Percent is set before AttachTarget.
         this.mEndlessGlobalBuff.Percent = value;
         this.mEndlessGlobalBuff.AttachTarget(superman);
