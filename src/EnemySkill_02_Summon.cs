@@ -9,7 +9,7 @@ public class EnemySkill_02_Summon : EnemyAbility
     List<Aircraft> mSequential = new List<Aircraft>();
     AircraftInfo mAircraftInfo;
     float mTimeDt;
-    int i;
+    int mLaunchIndex;
 
     public EnemySkill_02_Summon(Actor actor, string shot) : base(actor, shot) { }
 
@@ -119,23 +119,23 @@ public class EnemySkill_02_Summon : EnemyAbility
             var sp = mSchedules[Level - 1];
             if (sp.mSequential == EnemySkill_02_Schedule.Sequential.positive)
             {
-                spawnIndex = i;
+                spawnIndex = mLaunchIndex;
             }
-            // Random swaps a craft not yet started, drawn from i..Count-1, into slot i, so each
-            // craft is started once in a random order.
+            // Random swaps a craft not yet started, drawn from mLaunchIndex..Count-1, into slot
+            // mLaunchIndex, so each craft is started once in a random order.
             if (sp.mSequential == EnemySkill_02_Schedule.Sequential.random)
             {
-                int j = Random.Range(i, sp.Count);
+                int j = Random.Range(mLaunchIndex, sp.Count);
                 Aircraft picked = mSequential[j];
-                mSequential[j] = mSequential[i];
-                mSequential[i] = picked;
-                spawnIndex = i;
+                mSequential[j] = mSequential[mLaunchIndex];
+                mSequential[mLaunchIndex] = picked;
+                spawnIndex = mLaunchIndex;
             }
             if (sp.mSequential == EnemySkill_02_Schedule.Sequential.inverted)
             {
-                // Inverted order walks from the last craft back; with Count 5, i = 0..4 gives
-                // indices 4,3,2,1,0.
-                spawnIndex = sp.Count - i - 1;
+                // Inverted order walks from the last craft back; with Count 5, mLaunchIndex = 0..4
+                // gives indices 4,3,2,1,0.
+                spawnIndex = sp.Count - mLaunchIndex - 1;
             }
             // Spawn returns null when the prefab or component is missing, so null slots are
             // skipped but still use up a tick.
@@ -143,10 +143,10 @@ public class EnemySkill_02_Summon : EnemyAbility
             {
                 mSequential[spawnIndex].OnGameStart();
             }
-            i++;
-            if (i >= sp.Count)
+            mLaunchIndex++;
+            if (mLaunchIndex >= sp.Count)
             {
-                i = 0;
+                mLaunchIndex = 0;
                 mSequential.Clear();
                 mCurAction = null;
             }
@@ -166,8 +166,8 @@ public class EnemySkill_02_Summon : EnemyAbility
             Aircraft aircraft = Spawn(spawnPos);
             mSequential.Add(aircraft);
         }
-        // Emit indexes mSequential by i, so the list must hold exactly Count entries, which this
-        // loop guarantees.
+        // Emit indexes mSequential by mLaunchIndex, so the list must hold exactly Count entries,
+        // which this loop guarantees.
         mCurAction = Emit;
     }
 }
