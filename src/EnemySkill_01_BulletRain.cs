@@ -66,7 +66,7 @@ public class EnemySkill_01_BulletRain : EnemyAbility
 
     }
 
-    void Spawn(Vector3 EmitPosition)
+    void Spawn(Vector3 position)
     {
         GameObject go = GameScene.Singleton.PreloadStuff.FetchPreloadedItem("Boss/" + Bullet, AssetsManager.ResType.Projectile, true);
         Quaternion q = Quaternion.identity;
@@ -74,15 +74,15 @@ public class EnemySkill_01_BulletRain : EnemyAbility
         {
             // Aimed shots point at the player ship's current position and need
             // GameScene.Singleton.mSuperMan to be set.
-            Vector3 normalized = GameScene.Singleton.mSuperMan.transform.position - EmitPosition;
-            q = Quaternion.LookRotation(normalized.normalized, Game.Up);
+            Vector3 direction = GameScene.Singleton.mSuperMan.transform.position - position;
+            q = Quaternion.LookRotation(direction.normalized, Game.Up);
         }
         else
         {
             // Uses the direction CalcRandomPoint stored just before. Spawn must follow that call.
             q = Quaternion.LookRotation(mNormalized, Game.Up);
         }
-        go.transform.position = EmitPosition;
+        go.transform.position = position;
         go.transform.rotation = q;
         Projectile p = go.GetComponent<Projectile>();
         if (p != null)
