@@ -40,8 +40,7 @@ public class EnemySkill_01_BulletRain : EnemyAbility
     public override void SetSchedule(JsonData jd)
     {
         EnemySkill_01_Schedule s = new EnemySkill_01_Schedule();
-        int p = int.Parse((string)jd["Position"]);
-        s.Position = (EmitPosition)p;
+        s.Position = (EmitPosition)int.Parse((string)jd["Position"]);
         s.Interval = float.Parse((string)jd["Interval"], System.Globalization.CultureInfo.InvariantCulture);
         s.InitialVeloc = float.Parse((string)jd["InitVelocity"], System.Globalization.CultureInfo.InvariantCulture);
         s.Acc = float.Parse((string)jd["Acc"], System.Globalization.CultureInfo.InvariantCulture);

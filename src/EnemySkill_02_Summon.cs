@@ -163,8 +163,7 @@ public class EnemySkill_02_Summon : EnemyAbility
             // Centres the row on spawnCenter: with Count 5 and Distance 1 the offsets are
             // -2,-1,0,1,2 along x.
             Vector3 spawnPos = spawnCenter + (-(sp.Count - 1) / 2f + i) * sp.Distance * Vector3.right;
-            Aircraft aircraft = Spawn(spawnPos);
-            mSequential.Add(aircraft);
+            mSequential.Add(Spawn(spawnPos));
         }
         // Emit indexes mSequential by mLaunchIndex, so the list must hold exactly Count entries,
         // which this loop guarantees.

@@ -254,8 +254,7 @@ public class EnemySkill_03_MobilizedEmitter : EnemyAbility
     protected override void SpellCast()
     {
         base.SpellCast();
-        var wp = CalcWayPoint(mWayPoint);
-        Spawn(wp);
+        Spawn(CalcWayPoint(mWayPoint));
         mCurAction = MoveNAttack;
     }
 

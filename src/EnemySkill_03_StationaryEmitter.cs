@@ -229,8 +229,7 @@ public class EnemySkill_03_StationaryEmitter : EnemyAbility
     protected override void SpellCast()
     {
         base.SpellCast();
-        var wp = CalcWayPoint(mWayPoint);
-        Spawn(wp);
+        Spawn(CalcWayPoint(mWayPoint));
     }
 
     public override void Stop()

@@ -202,8 +202,7 @@ public class StoryMode : GameMode
                     // for example 900 and 2 give "EnemySkillSet/9002".
                     string _EnemyPath = Battle.MakeFileName("EnemySkillSet/" + bossIdNum + bossDifIdNum, "json");
 
-                    string ARTpath = BinaryReadNWrite.ReadAsString(_EnemyPath);
-                    GameScene.Singleton.AllAircraftInfo[parameterIdNum].EmitterSchedules = ARTpath;
+                    GameScene.Singleton.AllAircraftInfo[parameterIdNum].EmitterSchedules = BinaryReadNWrite.ReadAsString(_EnemyPath);
                 }
                 // Parameters 90010 to 90089 preload the prefab variant for the resolved
                 // difficulty; other bosses load by their exact name.
