@@ -37,8 +37,7 @@ public class EndlessBuyBuff : MonoBehaviour {
             for (int i = 0; i < 3; i++)
             {
                 var gain = gainList[i] as EndlessGainList;
-                var item = BuildItem(gain,mPositions[i]);
-                Items.Add(item);
+                Items.Add(BuildItem(gain,mPositions[i]));
             }
 
             // Seconds left to choose. The label truncates, so 5.7 shows "5" and the final second
@@ -48,8 +47,7 @@ public class EndlessBuyBuff : MonoBehaviour {
 
     void Update()
     {
-        float Dt = Time.deltaTime;
-        mTimeDt -= Dt;      
+        mTimeDt -= Time.deltaTime;      
 
         if (mTimeDt > 0)
         {

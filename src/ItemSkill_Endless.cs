@@ -308,11 +308,7 @@ public class EndlessManager
 
 
         //具体每小兵数量
-        NewCrewSchedule crew = wave.Crews[curCrew];
-
-
-
-        return crew;
+        return wave.Crews[curCrew];
     }
 
     public Aircraft.Tiers GetWaveTier(int curRound, int curWave)
@@ -336,8 +332,7 @@ public class EndlessManager
                     List<Aircraft.Tiers> tiers = wave.Tiers;
                     if (tiers != null)
                     {
-                        var tier = tiers[UnityEngine.Random.Range(0, tiers.Count)];
-                        return tier;
+                        return tiers[UnityEngine.Random.Range(0, tiers.Count)];
                     }
                 }
             }
@@ -688,8 +683,7 @@ public class EndlessManager
             var cells = mBonusGemSetups[i].mGemCells;
             for (int j = 0; j < cells.Count; j++)
             {
-                var cell = cells[j];
-                var aCell = BonusMapImport.WGemCellMatch(cell);
+                var aCell = BonusMapImport.WGemCellMatch(cells[j]);
                 GameScene.Singleton.PreloadStuff.AddLoadTask(aCell.mPrefab, AssetsManager.ResType.Item);
             }
         }
@@ -831,8 +825,7 @@ public class EndlessManager
         // old ones.
         for (int i = 0; i < roundN.Waves.Count; i++)
         {
-            List<NewCrewSchedule> newList = Misc.Permute<NewCrewSchedule>(roundN.Waves[i].Crews);
-            roundN.Waves[i].Crews = newList;
+            roundN.Waves[i].Crews = Misc.Permute<NewCrewSchedule>(roundN.Waves[i].Crews);
         }
 
         for (int i = 0; i < roundN.Waves.Count; ++i)
