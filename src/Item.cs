@@ -133,8 +133,8 @@ public class Item : Actor
             this.mCurrentUpdate(dt);
         }
 
-        SuperMan smseed = GameScene.Singleton.mSuperMan;
-        if (smseed == null || smseed.gameObject.activeSelf == false)
+        SuperMan superMan = GameScene.Singleton.mSuperMan;
+        if (superMan == null || superMan.gameObject.activeSelf == false)
         {
             return;
         }
@@ -145,7 +145,7 @@ public class Item : Actor
         // A fresh delegate compares equal when its target and method match, so this keeps an
         // already-attracting item from being re-switched; attraction range scales with the ship's
         // multiplier, e.g. 1.5 × 2 = 3 units.
-        if (this.mCurrentUpdate != new System.Action<float>(this.OnAdsorbUpdate) && (smseed.transform.position - this.transform.position).magnitude < this.AdsorbDistance * smseed.MultipeItemAdsorbDistance)
+        if (this.mCurrentUpdate != new System.Action<float>(this.OnAdsorbUpdate) && (superMan.transform.position - this.transform.position).magnitude < this.AdsorbDistance * superMan.MultipeItemAdsorbDistance)
         {
             this.mSwitch = this.OnAdsorbUpdate;
         }
@@ -252,12 +252,12 @@ public class Item : Actor
     //吸附时更新
     public virtual void OnAdsorbUpdate(float dt)
     {
-        SuperMan smseed = GameScene.Singleton.mSuperMan;                            //获取超人
-        if (smseed == null || smseed.gameObject.activeSelf == false)                //如果超人丢失
+        SuperMan superMan = GameScene.Singleton.mSuperMan;                          //获取超人
+        if (superMan == null || superMan.gameObject.activeSelf == false)            //如果超人丢失
         {
             return;                                                                 //退出
         }
-        Vector3 v = (smseed.transform.position - this.transform.position).normalized;//方向等于“（超人位置 - 当前位置）归一”
+        Vector3 v = (superMan.transform.position - this.transform.position).normalized;//方向等于“（超人位置 - 当前位置）归一”
         // Attraction moves at a fixed 20 units per second toward the ship whatever the distance.
         this.transform.position += v * 20 * dt;                                      //当前位置等于速度乘以时间
     }
