@@ -770,13 +770,13 @@ public class EndlessManager
             screenPos.y = 0;
             
             BonusMapImport.GemCell aCell = BonusMapImport.WGemCellMatch(setupCells[i]);
-            var seed = GameScene.Singleton.PreloadStuff.FetchPreloadedItem(aCell.mPrefab, AssetsManager.ResType.Item, true);
+            var go = GameScene.Singleton.PreloadStuff.FetchPreloadedItem(aCell.mPrefab, AssetsManager.ResType.Item, true);
 
-            if (seed != null)
+            if (go != null)
             {
-                seed.SetActive(true);
-                seed.transform.position = screenPos + mSpawnPosition;
-                Item item = seed.GetComponent<Item>();
+                go.SetActive(true);
+                go.transform.position = screenPos + mSpawnPosition;
+                Item item = go.GetComponent<Item>();
                 if (item != null)
                 {
                     GameScene.Singleton.OnItemSpawn(item);
