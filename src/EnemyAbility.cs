@@ -78,14 +78,14 @@ public class EnemyAbility : Ability
             {
                 continue;
             }
-            JsonData jd_shot = JsonMapper.ToObject(lines[i]);
-            string crewName = (string)jd_shot["SkillName"];
+            JsonData jd_skill = JsonMapper.ToObject(lines[i]);
+            string skillName = (string)jd_skill["SkillName"];
 
             // Only entries whose SkillName equals this runtime type's full name apply. Each match
             // calls SetSchedule once, in file order.
-            if (crewName == GetType().FullName)
+            if (skillName == GetType().FullName)
             {
-                SetSchedule(jd_shot);
+                SetSchedule(jd_skill);
             }
         }
     }
