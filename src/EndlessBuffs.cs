@@ -25,7 +25,7 @@ public class EndlessAttackBuff:EndlessBuff
     public override bool Remove()
     {
         SuperMan superman = (SuperMan)Target;
-        superman.ForceIncrease /= mIncrease; ;
+        superman.ForceIncrease /= mIncrease;
         return base.Remove();
     }
 
@@ -50,7 +50,7 @@ public class EndlessDefenseBuff : EndlessBuff
     public override bool Remove()
     {
         SuperMan superman = (SuperMan)Target;
-        superman.DefIncrease /= mIncrease; ;
+        superman.DefIncrease /= mIncrease;
         return base.Remove();
     }
 
@@ -72,7 +72,7 @@ public class EndlessHPBuff : EndlessBuff
     public override bool Remove()
     {
         SuperMan superman = (SuperMan)Target;
-        superman.HpIncrease /= mIncrease; ;
+        superman.HpIncrease /= mIncrease;
         return base.Remove();
     }
 
@@ -216,10 +216,10 @@ public class EndlessOtherArmorBuff : EndlessBuff
         GameScene.Singleton.RealizeRadGain();
     }
 
-    private void SetArmorLevel(Gang mGang, int level)
+    private void SetArmorLevel(Gang gang, int level)
     {
-        mGang.ArmorM.Level = level;
-        mGang.CountTemp();
+        gang.ArmorM.Level = level;
+        gang.CountTemp();
     }
 }
 
@@ -368,9 +368,9 @@ public class EndlessEnemyAttackDeBuff : EndlessBuff
     public override bool Remove()
     {
         //移出减益范围
-        SuperMan Owner0 = (SuperMan)Owner;//使敌机删除buff
-        AttackHalo ah = Owner0.GetAbility<AttackHalo>();
-        Owner0.RemoveAbility(ah);
+        SuperMan superman = (SuperMan)Owner;//使敌机删除buff
+        AttackHalo ah = superman.GetAbility<AttackHalo>();
+        superman.RemoveAbility(ah);
 
         return base.Remove();
     }
