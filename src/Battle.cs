@@ -94,7 +94,7 @@ public class Battle : GameState
 
     public void ShowToast(string text)
     {
-        GameObject go = Instantiate(ToastGo) as GameObject;
+        GameObject go = Instantiate(ToastGo);
         if (go != null)
         {
             go.transform.parent = Game.NGUIRoot.transform;

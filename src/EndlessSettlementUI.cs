@@ -30,7 +30,7 @@ public class EndlessSettlementUI : MonoBehaviour
     /// </summary>
     public EndlessSettlementUI AddLine(string text, string num)
     {
-        GameObject go = Instantiate(Line) as GameObject;
+        GameObject go = Instantiate(Line);
         if (go != null)
         {
             Transform text_t = go.transform.Find("text");
