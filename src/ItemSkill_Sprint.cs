@@ -135,14 +135,14 @@ public class ItemSkill_Sprint : ItemAbility
         BGScroller.Singleton.ToScrollSpeed(mSpeed);
 
         var superMan = Owner as SuperMan;
-        // A living hero enters state 4 and a dead one enters state 0.
+        // A living hero enters MOVE and a dead one enters IDLE.
         if (superMan.IsAlive)
         {
-            superMan.SwitchBehaviorFSM(4);
+            superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.MOVE);
         }
         else
         {
-            superMan.SwitchBehaviorFSM(0);
+            superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.IDLE);
         }
     }
     // 创建风效果
@@ -179,7 +179,7 @@ public class ItemSkill_Sprint : ItemAbility
         base.Stop();
         var superMan = Owner as SuperMan;
         BGScroller.Singleton.ToScrollSpeed(3); //背景滚动恢复速度
-        superMan.SwitchBehaviorFSM(6);
+        superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.MOVE_ATTACK);
         // mEffect is null when the effect or its particle component failed to load.
         if (mEffect != null)
         {
