@@ -229,8 +229,8 @@ public class EndlessMode : GameMode
 	private Vector3 ScreenToWorldPoint(Vector3 position)
 	{
 		Vector3 pos = position;
-		pos.x = pos.x * Screen.width / 640;
-		pos.y = pos.y * Screen.height / 960;
+		pos.x = pos.x * Screen.width / BonusMapImport.ScreenWidth;
+		pos.y = pos.y * Screen.height / BonusMapImport.ScreenHeight;
 		pos.z = Camera.main.nearClipPlane;
 		Vector3 v = Camera.main.ScreenToWorldPoint (pos);
 		v.x -= Camera.main.transform.position.x;

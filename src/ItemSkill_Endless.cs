@@ -717,10 +717,10 @@ public class EndlessManager
         }
         mCurAction = LoadWaveBonusGem;
         // Layout units assume a 640×960 reference screen and are scaled to the actual resolution.
-        float y = mCurWaveBonusGemSetups[mCurWaveBonusGemSetups.Count - 1].mHeight * Screen.height / 960f;
+        float y = mCurWaveBonusGemSetups[mCurWaveBonusGemSetups.Count - 1].mHeight * Screen.height / BonusMapImport.ScreenHeight;
         Vector3 pos = setupCells[setupCells.Count - 1].mPos;
-        pos.x = pos.x * Screen.width / 640;
-        pos.y = pos.y * Screen.height / 960f;
+        pos.x = pos.x * Screen.width / BonusMapImport.ScreenWidth;
+        pos.y = pos.y * Screen.height / BonusMapImport.ScreenHeight;
         pos.y += y;
         pos.z = Camera.main.nearClipPlane;
         Vector3 screenPos = Camera.main.ScreenToWorldPoint(pos);
@@ -755,12 +755,12 @@ public class EndlessManager
         // Each setup is offset by the previous setup's cumulative height, matching the stacking
         // computed in LoadBonusGemSetup.
         float setupHeight = mWaveIndex == 0 ? 0 : mCurWaveBonusGemSetups[mWaveIndex - 1].mHeight ;
-        float y = setupHeight * Screen.height / 960f;
+        float y = setupHeight * Screen.height / BonusMapImport.ScreenHeight;
         for (int i = 0; i < setupCells.Count; i++)
         {
             Vector3 pos = setupCells[i].mPos;
-            pos.x = pos.x * Screen.width / 640;
-            pos.y = pos.y * Screen.height / 960f;
+            pos.x = pos.x * Screen.width / BonusMapImport.ScreenWidth;
+            pos.y = pos.y * Screen.height / BonusMapImport.ScreenHeight;
             pos.y += y;
             pos.z = Camera.main.nearClipPlane;
             Vector3 screenPos = Camera.main.ScreenToWorldPoint(pos);
