@@ -31,11 +31,11 @@ public class ItemSkill_DeathRelay : ItemAbility
 
         for (int i = 0, len = gangList.Count; i < len; i++)
         {
-            var addItem = gangList[i] as Gang;
+            var gang = gangList[i] as Gang;
             // The hero in play is left out, so a relay always switches to a different hero.
-            if (addItem != null && addItem.IsBuy && addItem.ArmorId != GameScene.Singleton.Gang.ArmorId)
+            if (gang != null && gang.IsBuy && gang.ArmorId != GameScene.Singleton.Gang.ArmorId)
             {
-                mGangs.Add(addItem);
+                mGangs.Add(gang);
             }
         }
     }
