@@ -27,7 +27,7 @@ public class SelfDestruction : Ability
         // Allows 100 pixels beyond the screen edges before the owner counts as off-screen.
         float boundNum = 100f;
 
-        Vector3 shoulderPos = GameScene.Singleton.mSuperMan.transform.position;
+        Vector3 superManPos = GameScene.Singleton.mSuperMan.transform.position;
         if ((enemyVec.x <= Game.SceneZero.x - boundNum) ||
             (enemyVec.x >= Screen.width + boundNum) ||
             (enemyVec.y <= Game.SceneZero.y - boundNum) ||
@@ -38,7 +38,7 @@ public class SelfDestruction : Ability
             ac.Destroy();
             mCurAction = null;
         }
-        else if (Vector3.Distance(Owner.transform.position, shoulderPos) < 0.1f)
+        else if (Vector3.Distance(Owner.transform.position, superManPos) < 0.1f)
         {
             var ac = Owner as Aircraft;
             ac.CreateDieEffect();
