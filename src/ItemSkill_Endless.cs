@@ -231,8 +231,8 @@ public class EndlessManager
     public EndlessCF GetRoundDiff(int curRound)
     {
         EndlessCF results = null;
-        bool isExit = mEndlessCF.TryGetValue(curRound, out results);
-        if (!isExit)
+        bool exists = mEndlessCF.TryGetValue(curRound, out results);
+        if (!exists)
         {
             // An unknown round falls back to the entry keyed by the table's count. With rounds
             // 1..N loaded, that is the last round. It throws if that key is absent, and also when
