@@ -57,7 +57,7 @@ public class TimingSpawnAircraft:EnemyAbility
                 ActorPath path = PathManager.Singleton.CreatePath(pathName);
                 if (path == null)
                 {
-                    KXDebug.LogError(new object[] { "创建Path " + pathName + "失败" });
+                    KXDebug.LogError("创建Path " + pathName + "失败");
                 }
                 enemyAircraft.BaseForce = amodel.FinalAtk;
                 enemyAircraft.InitEmittersBySubTransfroms();
@@ -73,9 +73,7 @@ public class TimingSpawnAircraft:EnemyAbility
             }
             else
             {
-                KXDebug.LogError(new object[]{
-                    enemy.name + " 没有Aircraft组件!"
-                });
+                KXDebug.LogError(enemy.name + " 没有Aircraft组件!");
             }
         }
         return enemyAircraft;
