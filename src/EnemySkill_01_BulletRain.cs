@@ -40,8 +40,7 @@ public class EnemySkill_01_BulletRain : EnemyAbility
     public override void SetSchedule(JsonData jd)
     {
         EnemySkill_01_Schedule s = new EnemySkill_01_Schedule();
-        int p = int.Parse((string)jd["Position"]);
-        s.Position = (EmitPosition)p;
+        s.Position = (EmitPosition)int.Parse((string)jd["Position"]);
         s.Interval = float.Parse((string)jd["Interval"], System.Globalization.CultureInfo.InvariantCulture);
         s.InitialVeloc = float.Parse((string)jd["InitVelocity"], System.Globalization.CultureInfo.InvariantCulture);
         s.Acc = float.Parse((string)jd["Acc"], System.Globalization.CultureInfo.InvariantCulture);
@@ -66,7 +65,7 @@ public class EnemySkill_01_BulletRain : EnemyAbility
 
     }
 
-    void Spawn(Vector3 EmitPosition)
+    void Spawn(Vector3 position)
     {
         GameObject go = GameScene.Singleton.PreloadStuff.FetchPreloadedItem("Boss/" + Bullet, AssetsManager.ResType.Projectile, true);
         Quaternion q = Quaternion.identity;
@@ -74,15 +73,15 @@ public class EnemySkill_01_BulletRain : EnemyAbility
         {
             // Aimed shots point at the player ship's current position and need
             // GameScene.Singleton.mSuperMan to be set.
-            Vector3 normalized = GameScene.Singleton.mSuperMan.transform.position - EmitPosition;
-            q = Quaternion.LookRotation(normalized.normalized, Game.Up);
+            Vector3 direction = GameScene.Singleton.mSuperMan.transform.position - position;
+            q = Quaternion.LookRotation(direction.normalized, Game.Up);
         }
         else
         {
             // Uses the direction CalcRandomPoint stored just before. Spawn must follow that call.
             q = Quaternion.LookRotation(mNormalized, Game.Up);
         }
-        go.transform.position = EmitPosition;
+        go.transform.position = position;
         go.transform.rotation = q;
         Projectile p = go.GetComponent<Projectile>();
         if (p != null)

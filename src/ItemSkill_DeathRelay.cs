@@ -16,9 +16,9 @@ public class ItemSkill_DeathRelay : ItemAbility
 
         if (mGangs.Count > 0)
         {
-            DeathRelayBuff load_00009 = new DeathRelayBuff(actor);
-            load_00009.AttachTarget(actor);
-            load_00009.Initializing(); // 直接添加到角色身上
+            DeathRelayBuff relayBuff = new DeathRelayBuff(actor);
+            relayBuff.AttachTarget(actor);
+            relayBuff.Initializing(); // 直接添加到角色身上
         }
     }
 
@@ -31,11 +31,11 @@ public class ItemSkill_DeathRelay : ItemAbility
 
         for (int i = 0, len = gangList.Count; i < len; i++)
         {
-            var addItem = gangList[i] as Gang;
+            var gang = gangList[i] as Gang;
             // The hero in play is left out, so a relay always switches to a different hero.
-            if (addItem != null && addItem.IsBuy && addItem.ArmorId != GameScene.Singleton.Gang.ArmorId)
+            if (gang != null && gang.IsBuy && gang.ArmorId != GameScene.Singleton.Gang.ArmorId)
             {
-                mGangs.Add(addItem);
+                mGangs.Add(gang);
             }
         }
     }

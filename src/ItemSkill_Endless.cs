@@ -231,8 +231,8 @@ public class EndlessManager
     public EndlessCF GetRoundDiff(int curRound)
     {
         EndlessCF results = null;
-        bool isExit = mEndlessCF.TryGetValue(curRound, out results);
-        if (!isExit)
+        bool exists = mEndlessCF.TryGetValue(curRound, out results);
+        if (!exists)
         {
             // An unknown round falls back to the entry keyed by the table's count. With rounds
             // 1..N loaded, that is the last round. It throws if that key is absent, and also when
@@ -308,11 +308,7 @@ public class EndlessManager
 
 
         //具体每小兵数量
-        NewCrewSchedule crew = wave.Crews[curCrew];
-
-
-
-        return crew;
+        return wave.Crews[curCrew];
     }
 
     public Aircraft.Tiers GetWaveTier(int curRound, int curWave)
@@ -336,8 +332,7 @@ public class EndlessManager
                     List<Aircraft.Tiers> tiers = wave.Tiers;
                     if (tiers != null)
                     {
-                        var tier = tiers[UnityEngine.Random.Range(0, tiers.Count)];
-                        return tier;
+                        return tiers[UnityEngine.Random.Range(0, tiers.Count)];
                     }
                 }
             }
@@ -688,8 +683,7 @@ public class EndlessManager
             var cells = mBonusGemSetups[i].mGemCells;
             for (int j = 0; j < cells.Count; j++)
             {
-                var cell = cells[j];
-                var aCell = BonusMapImport.WGemCellMatch(cell);
+                var aCell = BonusMapImport.WGemCellMatch(cells[j]);
                 GameScene.Singleton.PreloadStuff.AddLoadTask(aCell.mPrefab, AssetsManager.ResType.Item);
             }
         }
@@ -723,10 +717,10 @@ public class EndlessManager
         }
         mCurAction = LoadWaveBonusGem;
         // Layout units assume a 640×960 reference screen and are scaled to the actual resolution.
-        float y = mCurWaveBonusGemSetups[mCurWaveBonusGemSetups.Count - 1].mHeight * Screen.height / 960f;
+        float y = mCurWaveBonusGemSetups[mCurWaveBonusGemSetups.Count - 1].mHeight * Screen.height / BonusMapImport.ScreenHeight;
         Vector3 pos = setupCells[setupCells.Count - 1].mPos;
-        pos.x = pos.x * Screen.width / 640;
-        pos.y = pos.y * Screen.height / 960f;
+        pos.x = pos.x * Screen.width / BonusMapImport.ScreenWidth;
+        pos.y = pos.y * Screen.height / BonusMapImport.ScreenHeight;
         pos.y += y;
         pos.z = Camera.main.nearClipPlane;
         Vector3 screenPos = Camera.main.ScreenToWorldPoint(pos);
@@ -761,12 +755,12 @@ public class EndlessManager
         // Each setup is offset by the previous setup's cumulative height, matching the stacking
         // computed in LoadBonusGemSetup.
         float setupHeight = mWaveIndex == 0 ? 0 : mCurWaveBonusGemSetups[mWaveIndex - 1].mHeight ;
-        float y = setupHeight * Screen.height / 960f;
+        float y = setupHeight * Screen.height / BonusMapImport.ScreenHeight;
         for (int i = 0; i < setupCells.Count; i++)
         {
             Vector3 pos = setupCells[i].mPos;
-            pos.x = pos.x * Screen.width / 640;
-            pos.y = pos.y * Screen.height / 960f;
+            pos.x = pos.x * Screen.width / BonusMapImport.ScreenWidth;
+            pos.y = pos.y * Screen.height / BonusMapImport.ScreenHeight;
             pos.y += y;
             pos.z = Camera.main.nearClipPlane;
             Vector3 screenPos = Camera.main.ScreenToWorldPoint(pos);
@@ -776,13 +770,13 @@ public class EndlessManager
             screenPos.y = 0;
             
             BonusMapImport.GemCell aCell = BonusMapImport.WGemCellMatch(setupCells[i]);
-            var seed = GameScene.Singleton.PreloadStuff.FetchPreloadedItem(aCell.mPrefab, AssetsManager.ResType.Item, true);
+            var go = GameScene.Singleton.PreloadStuff.FetchPreloadedItem(aCell.mPrefab, AssetsManager.ResType.Item, true);
 
-            if (seed != null)
+            if (go != null)
             {
-                seed.SetActive(true);
-                seed.transform.position = screenPos + mSpawnPosition;
-                Item item = seed.GetComponent<Item>();
+                go.SetActive(true);
+                go.transform.position = screenPos + mSpawnPosition;
+                Item item = go.GetComponent<Item>();
                 if (item != null)
                 {
                     GameScene.Singleton.OnItemSpawn(item);
@@ -831,8 +825,7 @@ public class EndlessManager
         // old ones.
         for (int i = 0; i < roundN.Waves.Count; i++)
         {
-            List<NewCrewSchedule> newList = Misc.Permute<NewCrewSchedule>(roundN.Waves[i].Crews);
-            roundN.Waves[i].Crews = newList;
+            roundN.Waves[i].Crews = Misc.Permute<NewCrewSchedule>(roundN.Waves[i].Crews);
         }
 
         for (int i = 0; i < roundN.Waves.Count; ++i)
@@ -982,13 +975,13 @@ public class EndlessProcessor
                     // The settlement countdown is set inside the cloud-wall callback, to the bonus
                     // pickup travel time plus 2 seconds.
                     mTimeDt = EndlessManager.Singleton.LoadBonusGemSetup(p) + 2.0f;
-                    SuperMan mSuperMan = GameScene.Singleton.mSuperMan;
-                    ItemSkill_Sprint aBomb = mSuperMan.GetAbility<ItemSkill_Sprint>();
-                    if (aBomb == null)
+                    SuperMan superMan = GameScene.Singleton.mSuperMan;
+                    ItemSkill_Sprint sprint = superMan.GetAbility<ItemSkill_Sprint>();
+                    if (sprint == null)
                     {
-                        aBomb = new ItemSkill_Sprint(mSuperMan);
+                        sprint = new ItemSkill_Sprint(superMan);
                     }
-                    aBomb.Cast();
+                    sprint.Cast();
                 });
                 // The stage changes before the callback runs. Settlement then counts down whatever
                 // mTimeDt holds until the callback replaces it.
@@ -1013,11 +1006,11 @@ public class EndlessProcessor
                 GameScene.Singleton.mBattle.ShowBuyBuffUI();
                 BGScroller.Singleton.HideCloudWall(() =>
                 {
-                    SuperMan mSuperMan = GameScene.Singleton.mSuperMan;
-                    ItemSkill_Sprint aBomb = mSuperMan.GetAbility<ItemSkill_Sprint>();
-                    if (aBomb != null)
+                    SuperMan superMan = GameScene.Singleton.mSuperMan;
+                    ItemSkill_Sprint sprint = superMan.GetAbility<ItemSkill_Sprint>();
+                    if (sprint != null)
                     {
-                        aBomb.Stop();
+                        sprint.Stop();
                     }
                 });
                 mCurStage = eStage.SignalCheck;

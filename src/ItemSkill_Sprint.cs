@@ -26,8 +26,8 @@ public class ItemSkill_Sprint : ItemAbility
 
     public ItemSkill_Sprint(Actor actor) : base(actor)
     {
-        SprintBuff load_00007 = new SprintBuff(actor);
-        load_00007.Initializing(); // 直接添加到角色身上
+        SprintBuff sprintBuff = new SprintBuff(actor);
+        sprintBuff.Initializing(); // 直接添加到角色身上
     }
 
     public void SetType(SprintType type)
@@ -135,14 +135,14 @@ public class ItemSkill_Sprint : ItemAbility
         BGScroller.Singleton.ToScrollSpeed(mSpeed);
 
         var superMan = Owner as SuperMan;
-        // A living hero enters state 4 and a dead one enters state 0.
+        // A living hero enters MOVE and a dead one enters IDLE.
         if (superMan.IsAlive)
         {
-            superMan.SwitchBehaviorFSM(4);
+            superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.MOVE);
         }
         else
         {
-            superMan.SwitchBehaviorFSM(0);
+            superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.IDLE);
         }
     }
     // 创建风效果
@@ -153,8 +153,8 @@ public class ItemSkill_Sprint : ItemAbility
         // The effect is loaded only once per cast; Stop clears it so the next cast loads it again.
         if (mEffect == null)
         {
-            GameObject load_00008 = AssetsManager.Singleton.LoadGameObjectByResType("Eff_Item_Rush", AssetsManager.RestType2PathName(AssetsManager.ResType.Effect), AssetsManager.ResType.Effect); // 加载Eff_Item_Rush的prefab
-            mEffect = load_00008.GetComponent<ParticleEffect>();
+            GameObject effectObj = AssetsManager.Singleton.LoadGameObjectByResType("Eff_Item_Rush", AssetsManager.RestType2PathName(AssetsManager.ResType.Effect), AssetsManager.ResType.Effect); // 加载Eff_Item_Rush的prefab
+            mEffect = effectObj.GetComponent<ParticleEffect>();
             if (mEffect != null)
             {
                 mEffect.PrefabName = "Eff_Item_Rush";
@@ -179,7 +179,7 @@ public class ItemSkill_Sprint : ItemAbility
         base.Stop();
         var superMan = Owner as SuperMan;
         BGScroller.Singleton.ToScrollSpeed(3); //背景滚动恢复速度
-        superMan.SwitchBehaviorFSM(6);
+        superMan.SwitchBehaviorFSM(BasicSuperManBehaviors.MOVE_ATTACK);
         // mEffect is null when the effect or its particle component failed to load.
         if (mEffect != null)
         {
