@@ -483,14 +483,14 @@ public class MissionContainer:DataLoder
 		if(!PlayerInfo.Singleton.BossModeIsOpen){
 			PlayerInfo.Singleton.BossModeIsOpen = true;
 			
-			int missionId = MissionContainer.MAIN_STAGE_ALL_CLEARED_NORMAL;
+			int switchId = Lobby.BOSS_MODE;
 			string title = "BOSS模式";
 			string text = "[ffd200]首领试炼[ffffff]已开启，我们去看看吧！";
 			Vector4 vector = Vector4.zero;
 			
 			GameObject go = AssetsManager.Singleton.LoadObjectFromPath("Dialog_SecondTutorial", "Prefabs/UI/Dialog", true);
 			DialogueSecondTutorial d = go.GetComponent<DialogueSecondTutorial>();
-			d.CreateDialogue(go, title, text, missionId, vector, false);
+			d.CreateDialogue(go, title, text, switchId, vector, false);
 		}
 	}
 	
@@ -498,14 +498,14 @@ public class MissionContainer:DataLoder
 		if(!PlayerInfo.Singleton.EndlessModeIsOpen){
 			PlayerInfo.Singleton.EndlessModeIsOpen = true;
 			
-			int missionId = MissionContainer.MAIN_STAGE_ALL_CLEARED_EASY;
+			int switchId = Lobby.ENDLESS_MODE;
 			string title = "无尽模式";
 			string text = "[ffd200]无尽模式[ffffff]已开启，我们去看看吧！";
 			Vector4 vector = Vector4.zero;
 			
 			GameObject go = AssetsManager.Singleton.LoadObjectFromPath("Dialog_SecondTutorial", "Prefabs/UI/Dialog", true);
 			DialogueSecondTutorial d = go.GetComponent<DialogueSecondTutorial>();
-			d.CreateDialogue(go, title, text, missionId, vector, false);
+			d.CreateDialogue(go, title, text, switchId, vector, false);
 		}
 	}
 	
@@ -515,9 +515,9 @@ public class MissionContainer:DataLoder
 			
 			GameScene.Singleton.mLobby.ShowToast("您已达成条件，精英难度开启");
 			
-			// Two different unlock dialogs pass the same mission id. They differ only in text and
+			// Two different unlock dialogs pass the same switch id. They differ only in text and
 			// in the highlight rectangle given in the vector.
-			int missionId = 23;
+			int switchId = Lobby.STAGE_SELECT;
 			string title = "精英难度";
 			string text = "[ffd200]新的难度[ffffff]开启了，难度越高，奖励越多哦。点这里，我们去看看吧！";
 			
@@ -528,7 +528,7 @@ public class MissionContainer:DataLoder
 			// the reference to the first.
 			GameScene.Singleton.mDialog_SecondBubble = go;
 			DialogueSecondTutorial d = go.GetComponent<DialogueSecondTutorial>();
-			d.CreateDialogue(go, title, text, missionId, vector, true);
+			d.CreateDialogue(go, title, text, switchId, vector, true);
 		}
 	}
 	
@@ -538,7 +538,7 @@ public class MissionContainer:DataLoder
 			
 			GameScene.Singleton.mLobby.ShowToast("您已达成条件，大师难度开启");
 			
-			int missionId = 23;
+			int switchId = Lobby.STAGE_SELECT;
 			string title = "大师难度";
 			string text = "[ffd200]新的难度[ffffff]开启了，难度越高，奖励越多哦。点这里，我们去看看吧！";
 			
@@ -547,7 +547,7 @@ public class MissionContainer:DataLoder
 			GameObject go = AssetsManager.Singleton.LoadObjectFromPath("Dialog_SecondBubble", "Prefabs/UI/Dialog", true);
 			GameScene.Singleton.mDialog_SecondBubble = go;
 			DialogueSecondTutorial d = go.GetComponent<DialogueSecondTutorial>();
-			d.CreateDialogue(go, title, text, missionId, vector, true);
+			d.CreateDialogue(go, title, text, switchId, vector, true);
 		}
 	}
 	
