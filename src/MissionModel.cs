@@ -138,7 +138,7 @@ public class MissionModel : IResolver
 
             // Actions 45 to 48 use the condition as an aircraft id, so one event completes them
             // and the "Z" is filled with the aircraft name by UpdateMissionDesc instead.
-            if (ActionID == 45 || ActionID == 46 || ActionID == 47 || ActionID == 48)
+            if (ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_ONE || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_TWO || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_THREE || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_FOUR)
             {
                 this.completeTotal = 1;
             }
@@ -159,7 +159,7 @@ public class MissionModel : IResolver
     {
         // Needs GangContainer already loaded, since the aircraft name is looked up by the id
         // stored in condition.
-        if (ActionID == 45 || ActionID == 46 || ActionID == 47 || ActionID == 48)
+        if (ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_ONE || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_TWO || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_THREE || ActionID == MissionContainer.ACHIEVE_ACTIVATE_ARMOR_FOUR)
         {
             ArmorModel am = GameData.Singleton.GangContainer.GetArmorById(condition);
             if (am != null)
@@ -318,7 +318,7 @@ public class MissionModel : IResolver
     public void ChceckEventTime()
     {
         // Only type "3" missions depend on a time window; every other type is always open.
-        if (this.MissionType.Equals("3"))
+        if (this.MissionType.Equals(MissionContainer.EVENT_MISSION))
         {
             //1. 先获取这个任务的开始时间和结束时间
             try
