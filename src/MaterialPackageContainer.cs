@@ -110,26 +110,26 @@ public class MaterialPackageContainer : DataLoder {
 	/// </summary>
 	public void CheckGoods(int materialId,int qty,string reason="")
 	{
-		if(materialId==10003)
+		if(materialId==KXMaterial.COIN_ID)
 		{
 			PlayerInfo.Singleton.TotalCoin += qty;
 			
 			if(reason!=null)
 				DCCoin.gain(reason,"金币",qty,PlayerInfo.Singleton.TotalCoin);
 		}
-		else if(materialId==10004)
+		else if(materialId==KXMaterial.SHIELD_ID)
 		{
 			PlayerInfo.Singleton.TotalShield += qty;
 		}
-		else if(materialId==10005)
+		else if(materialId==KXMaterial.STAMINA_ID)
 		{
 			GameData.Singleton.ResumeStamina (qty);
 		}
-		else if(materialId==10006)
+		else if(materialId==KXMaterial.BOMB_ID)
 		{
 			PlayerInfo.Singleton.TotalBomb += qty;
 		}
-		else if(materialId==10007)
+		else if(materialId==KXMaterial.DIAMOND_ID)
 		{
 			PlayerInfo.Singleton.TotalDiamond += qty;
 			
@@ -141,8 +141,8 @@ public class MaterialPackageContainer : DataLoder {
 			PetModel model = GameData.Singleton.GangContainer.PetList[materialId] as PetModel;
 			GameData.Singleton.GangContainer.PurchasePet( model );
 		}
-		else if(materialId==20002||materialId==20003 || materialId== 20004
-			||materialId==30301||materialId==30302||materialId==30303)
+		else if(materialId==KXMaterial.RUSH_3_WAVES_ID||materialId==KXMaterial.DEATH_RUSH_3_WAVES_ID || materialId== KXMaterial.DEATH_RALLY_ID
+			||materialId==KXMaterial.EXP_SMALL_ID||materialId==KXMaterial.EXP_MEDIUM_ID||materialId==KXMaterial.EXP_LARGE_ID)
 		{
 			ResumeMaterialQty(materialId,qty);
 		}
@@ -150,7 +150,7 @@ public class MaterialPackageContainer : DataLoder {
 		// Coins and diamonds are logged once above through DCCoin; every other id, including pets
 		// and unmatched ids, is logged here as an item. A null reason skips all logging, while the
 		// default empty string still logs.
-		if(materialId!=10003&&materialId!=10007&&reason!=null)
+		if(materialId!=KXMaterial.COIN_ID&&materialId!=KXMaterial.DIAMOND_ID&&reason!=null)
 			DCItem.get(KXMaterial.GetName(materialId),"道具",qty,reason);
 	}
 	
