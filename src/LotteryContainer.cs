@@ -164,12 +164,12 @@ public class LotteryContainer : DataLoder
         }
         else
         {
-            lowReward = new RewardModel(1001, 10003, 1, "金币", 2000);
-            midlotteryRewardResut.Add(new RewardModel(1001, 10004, 1, "护盾", 1));
-            midlotteryRewardResut.Add(new RewardModel(1001, 10007, 1, "钻石", 5));
-            midlotteryRewardResut.Add(new RewardModel(1001, 10006, 1, "必杀技", 1));
-            midlotteryRewardResut.Add(new RewardModel(1001, 30301, 1, "初级经验卡", 1));
-            vipReward = new RewardModel(3001, 10003, 1, "金币", 5000);
+            lowReward = new RewardModel(1001, KXMaterial.COIN_ID, 1, "金币", 2000);
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.SHIELD_ID, 1, "护盾", 1));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.DIAMOND_ID, 1, "钻石", 5));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.BOMB_ID, 1, "必杀技", 1));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.EXP_SMALL_ID, 1, "初级经验卡", 1));
+            vipReward = new RewardModel(3001, KXMaterial.COIN_ID, 1, "金币", 5000);
         }
 
     }
