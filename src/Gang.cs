@@ -499,9 +499,9 @@ public class Gang : IResolver
             rightPm.CountBaseValue();
         }
 
-        float finalAtkTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 0);
-        float finalDefTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 1);
-        float finalHpTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 2);
+        float finalAtkTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.ATK);
+        float finalDefTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.DEF);
+        float finalHpTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.HP);
 
         float tmpBombUp = 0;
 
