@@ -75,12 +75,12 @@ public class ArmorModel : CombatantUnit, IResolver
         // into 220.
         if (pet != null)
         {
-            if (pet.Id == 72002)
+            if (pet.Id == PetModel.ZHIMAHU)
             {
                 FinalAtk *= (1 + pet.GetSkillBuffValue());
                 NextFinalAtk *= (1 + pet.GetSkillBuffValue());
             }
-            else if (pet.Id == 72003)
+            else if (pet.Id == PetModel.LELE)
             {
                 FinalDef *= (1 + pet.GetSkillBuffValue());
                 NextFinalDef *= (1 + pet.GetSkillBuffValue());
