@@ -159,7 +159,7 @@ public class PopConfigContainer:DataLoder
             LuckyConfig.IsNeedMatchOperator = false;
             LuckyConfig.Enabled = true;
             //套餐组ID
-            LuckyConfig.PackageList.Add(12);
+            LuckyConfig.PackageList.Add(BigGiftBag.LUCKY_GIFT);
             LuckyConfig.PopSequence = fixedPopup.PopSequence;
             LuckyConfig.PopType = fixedPopup.PopType;
             LuckyConfig.CloseStyle = fixedPopup.CloseStyle;
@@ -175,7 +175,7 @@ public class PopConfigContainer:DataLoder
         MainVipConfig.IsNeedMatchOperator = false;
         MainVipConfig.Enabled = true;
         //套餐组ID
-        MainVipConfig.PackageList.Add(11);
+        MainVipConfig.PackageList.Add(BigGiftBag.VIP_GIFT);
         MainVipConfig.PopSequence = fixedPopup.PopSequence;
         MainVipConfig.PopType = fixedPopup.PopType;
         MainVipConfig.CloseStyle = fixedPopup.CloseStyle;
@@ -186,7 +186,7 @@ public class PopConfigContainer:DataLoder
         // Enabled only offline and only when the channel allows popups.
         GodLikeConfig.Enabled = IsLocalConfig && Enabled;
         //套餐组ID
-        GodLikeConfig.PackageList.Add(14);
+        GodLikeConfig.PackageList.Add(BigGiftBag.BigGod_GIFT);
         GodLikeConfig.PopSequence = fixedPopup.PopSequence;
         GodLikeConfig.PopType = fixedPopup.PopType;
         GodLikeConfig.CloseStyle = fixedPopup.CloseStyle;
@@ -196,7 +196,7 @@ public class PopConfigContainer:DataLoder
         ExtremeConfig.IsNeedMatchOperator = false;
         ExtremeConfig.Enabled = IsLocalConfig && Enabled; 
         //套餐组ID
-        ExtremeConfig.PackageList.Add(13);
+        ExtremeConfig.PackageList.Add(BigGiftBag.XXSuperMan_GIFT);
         ExtremeConfig.PopSequence = fixedPopup.PopSequence;
         ExtremeConfig.PopType = fixedPopup.PopType;
         ExtremeConfig.CloseStyle = fixedPopup.CloseStyle;
@@ -207,7 +207,7 @@ public class PopConfigContainer:DataLoder
         // Enabled unconditionally, unlike the ExtremeConfig built from the same package group 13.
         ExtremeConfigMain.Enabled = true;
         //套餐组ID
-        ExtremeConfigMain.PackageList.Add(13);
+        ExtremeConfigMain.PackageList.Add(BigGiftBag.XXSuperMan_GIFT);
         ExtremeConfigMain.PopSequence = fixedPopup.PopSequence;
         ExtremeConfigMain.PopType = fixedPopup.PopType;
         ExtremeConfigMain.CloseStyle = fixedPopup.CloseStyle;
@@ -217,7 +217,7 @@ public class PopConfigContainer:DataLoder
         TeamConfig.IsNeedMatchOperator = false;
         TeamConfig.Enabled = IsLocalConfig && Enabled;
         //套餐组ID
-        TeamConfig.PackageList.Add(10);
+        TeamConfig.PackageList.Add(BigGiftBag.TEAM_GIFT);
         TeamConfig.PopSequence = fixedPopup.PopSequence;
         TeamConfig.PopType = fixedPopup.PopType;
         TeamConfig.CloseStyle = fixedPopup.CloseStyle;
@@ -232,8 +232,8 @@ public class PopConfigContainer:DataLoder
         GameFailConfig.CloseStyle = fixedPopup.CloseStyle;
         GameFailConfig.ClickRect = fixedPopup.ClickRect;
         // Package order is kept: 100 comes before 13.
-        GameFailConfig.PackageList.Add(100);
-        GameFailConfig.PackageList.Add(13);
+        GameFailConfig.PackageList.Add(BigGiftBag.COIN_GIFT);
+        GameFailConfig.PackageList.Add(BigGiftBag.XXSuperMan_GIFT);
         GameFailConfig.IsFinger = false;
     }
 
