@@ -276,7 +276,7 @@ public class PopConfigContainer:DataLoder
     /// <returns></returns>
     public bool CheckPopup2()
     {
-        if (Lobby.LocationName.Equals(1.ToString()))
+        if (Lobby.LocationName.Equals(Lobby.MAIN.ToString()))
         {
             return true;
         }
