@@ -56,9 +56,7 @@ public class EndlessChestItemPoolContainer : DataLoder {
          	// lists were filled in the same order.
          	int lowIndex = LotteryUtil.lottery(lowWeight);
             
-        	EndlessChestItemPool lowGain = this.lowGain[lowIndex] as EndlessChestItemPool;
-        	
-        	lists.Add(lowGain);
+        	lists.Add(lowGain[lowIndex]);
 
         }
         return lists;

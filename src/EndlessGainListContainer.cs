@@ -86,20 +86,14 @@ public class EndlessGainListContainer : DataLoder {
 		ArrayList lists = new ArrayList();
          	int lowIndex = LotteryUtil.lottery(lowWeight);
         	
-        	EndlessGainList lowGain = this.lowGain[lowIndex] as EndlessGainList;
-        	
-        	lists.Add(lowGain);
+        	lists.Add(lowGain[lowIndex]);
          
         	int midIndex = LotteryUtil.lottery(midWeight);
         	
-        	EndlessGainList midGain = this.midGain[midIndex] as EndlessGainList;
-        	
-        	lists.Add(midGain);
+        	lists.Add(midGain[midIndex]);
         	
         	int highIndex = LotteryUtil.lottery(highWeight);
-        	EndlessGainList highGain = this.highGain[highIndex] as EndlessGainList;
-         
-        	lists.Add(highGain);
+        	lists.Add(highGain[highIndex]);
         return lists;
     }
     

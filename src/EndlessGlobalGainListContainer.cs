@@ -55,9 +55,7 @@ public class EndlessGlobalGainListContainer : DataLoder {
          SetGain();
 		ArrayList lists = new ArrayList();
          int lowIndex = LotteryUtil.lottery(lowWeight);
-		EndlessGlobalGainList lowGain = this.lowGain[lowIndex] as EndlessGlobalGainList;
-		
-        lists.Add(lowGain);
+        lists.Add(lowGain[lowIndex]);
      
         return lists;
     }
