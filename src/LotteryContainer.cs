@@ -109,8 +109,7 @@ public class LotteryContainer : DataLoder
         if (count == 1)
         {
             int lowIndex = LotteryUtil.lottery(lowWeights);
-            RewardModel lowReward = lowRewards[lowIndex] as RewardModel;
-            list.Add(lowReward);
+            list.Add(lowRewards[lowIndex]);
         }
         else if (count == 10)
         {
@@ -118,14 +117,12 @@ public class LotteryContainer : DataLoder
             for (int i = 0; i < 9; i++)
             {
                 int midIndex = LotteryUtil.lottery(midWeights);
-                RewardModel midReward = midRewards[midIndex] as RewardModel;
-                list.Add(midReward);
+                list.Add(midRewards[midIndex]);
             }
 
             //抽最后一个大礼
             int vipIndex = LotteryUtil.lottery(vipWeights);
-            RewardModel vipReward = vipRewards[vipIndex] as RewardModel;
-            list.Add(vipReward);
+            list.Add(vipRewards[vipIndex]);
         }
         else
         {

@@ -42,9 +42,7 @@ public class LotteryUtil
         newRateList.Add(nextDouble);
         newRateList.Sort();
         // On a tie IndexOf returns the first equal value, the boundary, so the lower index wins.
-        int index = newRateList.IndexOf(nextDouble);
-
-        return index;
+        return newRateList.IndexOf(nextDouble);
     }
 
     /// <param name="probability">0-1边界 0和1都包含在内</param>
