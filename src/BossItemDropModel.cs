@@ -17,14 +17,12 @@ public class BossItemDropModel : IResolver
 	/// </summary>
 	public IResolver onLoadCsvToObject(string[] values)
 	{
-		BossItemDropModel bossItemDropModel = new BossItemDropModel()
+		return new BossItemDropModel()
 		{
 			itemID = int.Parse(values[0]),
 			qty = int.Parse(values[1]),
 			weight = double.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture)
 		};
-
-		return bossItemDropModel;
 	}
 
 	#endregion

@@ -16,7 +16,7 @@ public class EndlessChestItemPool : IResolver
                 itemID = int.Parse(values[0]), 
                 qty    = int.Parse(values[1]),
                 weight = double.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture),
-                name   = values[3].ToString()
+                name   = values[3]
             };
         }
      
