@@ -459,8 +459,7 @@ public class PetModel : CombatantUnit, IResolver {
 		if (ES2.Exists(path,ES2Manager.OPEN_SETTING)) {
 			es2Dict = ES2.LoadDictionary<string, string>(path, ES2Manager.OPEN_SETTING);
 			// Throws if the stored dictionary lacks "petLevel" or holds a non-integer.
-			int lv = int.Parse(es2Dict["petLevel"]);
-			Level = lv;
+			Level = int.Parse(es2Dict["petLevel"]);
 			IsBuy = true;
 			IsAvailability = true;
 		}else{
