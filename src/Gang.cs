@@ -430,11 +430,11 @@ public class Gang : IResolver
     /// <param name="dps"></param>
     /// <param name="enemyDef"></param>
     /// <param name="level"></param>
-    /// <param name="r"></param>
+    /// <param name="recommendCombatPower"></param>
     /// <returns></returns>
-    public float Damage(float dps, float enemyDef, int level, float r)
+    public float Damage(float dps, float enemyDef, int level, float recommendCombatPower)
     {
-        return FormulaUtil.DamageFormula(dps, enemyDef, level, r, this.CombatPower);
+        return FormulaUtil.DamageFormula(dps, enemyDef, level, recommendCombatPower, this.CombatPower);
     }
 
     /// <summary>
