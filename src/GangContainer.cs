@@ -146,10 +146,10 @@ public class GangContainer : DataLoder
         //初始化默认gang 以及 pet
         if (haveArmorCount == 0)
         {
-            Gang l = gangList[0] as Gang;
-            l.IsBuy = true;
-            l.Save();
-            SelectGang(l);
+            Gang defaultGang = gangList[0] as Gang;
+            defaultGang.IsBuy = true;
+            defaultGang.Save();
+            SelectGang(defaultGang);
         }
         else
         {
