@@ -177,18 +177,18 @@ public class LotteryContainer : DataLoder
     /// </summary>
     public string GetString()
     {
-        String s1 = string.Empty;
+        String rewardText = string.Empty;
         for (int all = lotteryList.Count, i = 0; i < all; i++)
         {
             RewardModel reward = lotteryList[i] as RewardModel;
-            s1 += "[ffffff]" + reward.Name + "x[ffff00]" + reward.Qty;
+            rewardText += "[ffffff]" + reward.Name + "x[ffff00]" + reward.Qty;
             if (i != (all - 1))
             {
-                s1 += "[ffffff],";
+                rewardText += "[ffffff],";
             }
         }
         lotteryList.Clear();
-        return s1;
+        return rewardText;
     }
 
     /// <summary>
