@@ -433,20 +433,20 @@ public class MissionContainer:DataLoder
 		for(int i = 0; i < 2; i++){
 			foreach(MissionModel mission in temp){
 				if(!mission.IsComplete){
-					int missionType = MissionContainer.ACTION_NONE_ID;
+					int actionId = MissionContainer.ACTION_NONE_ID;
 					if(si.SDifficulty == StageDifficulty.EASY){
-						missionType = MissionContainer.MAIN_STAGE_CLEARED_EASY;
+						actionId = MissionContainer.MAIN_STAGE_CLEARED_EASY;
 					} else if(si.SDifficulty == StageDifficulty.NORMAL){
-						missionType = MissionContainer.MAIN_STAGE_CLEARED_NORMAL;
+						actionId = MissionContainer.MAIN_STAGE_CLEARED_NORMAL;
 					} else if(si.SDifficulty == StageDifficulty.HARD){
-						missionType = MissionContainer.MAIN_STAGE_CLEARED_HARD;
+						actionId = MissionContainer.MAIN_STAGE_CLEARED_HARD;
 					} else {
-						// An unknown difficulty leaves missionType at -1. The ALL_CLEARED branches
+						// An unknown difficulty leaves actionId at -1. The ALL_CLEARED branches
 						// below still check their own difficulty.
 						Game.Singleton.LogError("没有该类型的关卡", null);
 					}
 	
-					if(mission.ActionID == missionType){
+					if(mission.ActionID == actionId){
 						if(mission.UpdateProgress(si.IsLastStage ? si.ChapterID : si.ChapterID-1)){
 							SetNotification(mission.MissionType, true);
 							// The boss dialog is only opened when a chapter-1 clear completes a
@@ -847,15 +847,15 @@ public class MissionContainer:DataLoder
 			}
 		}
 		
-		bool hvMission = false;
+		bool hasRewardToClaim = false;
 		foreach(MissionModel temp in missionList){
 			if(temp.IsComplete && !temp.IsGetReward){
-				hvMission = true;
+				hasRewardToClaim = true;
 				break;
 			}
 		}
 		// The badge is recalculated from the display list alone, which can also clear it.
-		SetNotification(mm.MissionType, hvMission);
+		SetNotification(mm.MissionType, hasRewardToClaim);
 	}
 	
 	public MissionModel GetMissionById(int id){
