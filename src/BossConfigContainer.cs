@@ -23,26 +23,26 @@ public class BossConfigContainer: DataLoder
 	 	foreach(BossConfig conf in list)
 	 	{
 	 		conf.Load();
-	 		bool state=false;
+	 		bool found=false;
 	 		for(int i=0;i<configList.Count;i++)
 	 		{
 	 			BossConfig boss=configList[i];
 	 			if(boss.SpriteNameEnd.Equals(conf.SpriteNameEnd))
 	 			{
 	 				boss.DiffList.Add(conf);
-	 				state=true;
+	 				found=true;
 	 				break;
 	 			}
 	 		}
 	 		//没找到boss外形，添加一个boss外形列表
-	 		if(!state)
+	 		if(!found)
 	 		{
 	 			// The group entry is a fresh BossConfig that only carries SpriteNameEnd and
 	 			// DiffList; it is never loaded from a row itself.
-	 			BossConfig bss=new BossConfig();
-	 			bss.SpriteNameEnd=conf.SpriteNameEnd;
-	 			bss.DiffList.Add(conf);
-	 			configList.Add(bss);
+	 			BossConfig appearance=new BossConfig();
+	 			appearance.SpriteNameEnd=conf.SpriteNameEnd;
+	 			appearance.DiffList.Add(conf);
+	 			configList.Add(appearance);
 	 		}
 	 	}
 	 }
