@@ -62,10 +62,10 @@ public class GiftCard : IResolver
                 break;
             }
 
-            int mid = int.Parse(materialID);
+            int itemId = int.Parse(materialID);
             int materialQty = int.Parse(qty);
 
-            result.RewardList.Add(new RewardModel(mid, materialQty));
+            result.RewardList.Add(new RewardModel(itemId, materialQty));
         }
 
         return result;
