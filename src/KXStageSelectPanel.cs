@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Stage map with three difficulty tabs. Each tab has its own scroll view. Normal opens only once
-/// Easy passes Stage12AndStar32, and Hard only once Normal does.
+/// Easy passes ReachedOpenStageAndStars, and Hard only once Normal does.
 /// </summary>
 public class KXStageSelectPanel : KXPanel
 {
@@ -97,8 +97,8 @@ public class KXStageSelectPanel : KXPanel
         SetStageSpriteState();
         BuildStages();
         // show or hide normalMode and hardmode according to the progress of the previous mode
-        StageSprites[1].gameObject.SetActive(GameData.Singleton.EastStageContainer.Stage12AndStar32());
-        StageSprites[2].gameObject.SetActive(GameData.Singleton.NormalStageContainer.Stage12AndStar32());
+        StageSprites[1].gameObject.SetActive(GameData.Singleton.EastStageContainer.ReachedOpenStageAndStars());
+        StageSprites[2].gameObject.SetActive(GameData.Singleton.NormalStageContainer.ReachedOpenStageAndStars());
     }
 
     protected override void PanelShow()
@@ -177,11 +177,11 @@ public class KXStageSelectPanel : KXPanel
             // Each difficulty is built by its own coroutine, and only when it is unlocked. A
             // locked tab keeps an empty scroll view.
             StartCoroutine(CreateStageByCsvData(GameData.Singleton.EastStageContainer, mScrollViews[0]));
-            if (GameData.Singleton.EastStageContainer.Stage12AndStar32())
+            if (GameData.Singleton.EastStageContainer.ReachedOpenStageAndStars())
             {
                 StartCoroutine(CreateStageByCsvData(GameData.Singleton.NormalStageContainer, mScrollViews[1]));
             }
-            if (GameData.Singleton.NormalStageContainer.Stage12AndStar32())
+            if (GameData.Singleton.NormalStageContainer.ReachedOpenStageAndStars())
             {
                 StartCoroutine(CreateStageByCsvData(GameData.Singleton.HardStageContainer, mScrollViews[2]));
             }
@@ -190,11 +190,11 @@ public class KXStageSelectPanel : KXPanel
 
     private void JudgeNormalAndHardMode()
     {
-        if (GameData.Singleton.EastStageContainer.Stage12AndStar32())
+        if (GameData.Singleton.EastStageContainer.ReachedOpenStageAndStars())
         {
             GameData.Singleton.MissionContainer.NormalModeOpenAction();
         }
-        if (GameData.Singleton.NormalStageContainer.Stage12AndStar32())
+        if (GameData.Singleton.NormalStageContainer.ReachedOpenStageAndStars())
         {
             GameData.Singleton.MissionContainer.HardModeOpenAction();
         }

@@ -4,7 +4,7 @@ using System.Collections;
 public class StageContainer : DataLoder
 {
     /// <summary>
-    /// Minimum cleared stage before Stage12AndStar32 counts stars.
+    /// Minimum cleared stage before ReachedOpenStageAndStars counts stars.
     /// </summary>
     public	const int STAGE_OPEN_INDEX			= 8;
 
@@ -137,7 +137,7 @@ public class StageContainer : DataLoder
     /// 是否达到开放服务器所需的关卡数与星数
     /// </summary>
     /// <returns></returns>
-    public bool Stage12AndStar32()
+    public bool ReachedOpenStageAndStars()
     {
         
         if(MaxStage >= STAGE_OPEN_INDEX)
