@@ -430,11 +430,11 @@ public class Gang : IResolver
     /// <param name="dps"></param>
     /// <param name="enemyDef"></param>
     /// <param name="level"></param>
-    /// <param name="r"></param>
+    /// <param name="recommendCombatPower"></param>
     /// <returns></returns>
-    public float Damage(float dps, float enemyDef, int level, float r)
+    public float Damage(float dps, float enemyDef, int level, float recommendCombatPower)
     {
-        return FormulaUtil.DamageFormula(dps, enemyDef, level, r, this.CombatPower);
+        return FormulaUtil.DamageFormula(dps, enemyDef, level, recommendCombatPower, this.CombatPower);
     }
 
     /// <summary>
@@ -499,9 +499,9 @@ public class Gang : IResolver
             rightPm.CountBaseValue();
         }
 
-        float finalAtkTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 0);
-        float finalDefTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 1);
-        float finalHpTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, 2);
+        float finalAtkTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.ATK);
+        float finalDefTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.DEF);
+        float finalHpTemp = CombatantUnit.CountValue(am, smm, leftPm, rightPm, CombatantUnit.HP);
 
         float tmpBombUp = 0;
 

@@ -109,8 +109,7 @@ public class LotteryContainer : DataLoder
         if (count == 1)
         {
             int lowIndex = LotteryUtil.lottery(lowWeights);
-            RewardModel lowReward = lowRewards[lowIndex] as RewardModel;
-            list.Add(lowReward);
+            list.Add(lowRewards[lowIndex]);
         }
         else if (count == 10)
         {
@@ -118,14 +117,12 @@ public class LotteryContainer : DataLoder
             for (int i = 0; i < 9; i++)
             {
                 int midIndex = LotteryUtil.lottery(midWeights);
-                RewardModel midReward = midRewards[midIndex] as RewardModel;
-                list.Add(midReward);
+                list.Add(midRewards[midIndex]);
             }
 
             //抽最后一个大礼
             int vipIndex = LotteryUtil.lottery(vipWeights);
-            RewardModel vipReward = vipRewards[vipIndex] as RewardModel;
-            list.Add(vipReward);
+            list.Add(vipRewards[vipIndex]);
         }
         else
         {
@@ -164,12 +161,12 @@ public class LotteryContainer : DataLoder
         }
         else
         {
-            lowReward = new RewardModel(1001, 10003, 1, "金币", 2000);
-            midlotteryRewardResut.Add(new RewardModel(1001, 10004, 1, "护盾", 1));
-            midlotteryRewardResut.Add(new RewardModel(1001, 10007, 1, "钻石", 5));
-            midlotteryRewardResut.Add(new RewardModel(1001, 10006, 1, "必杀技", 1));
-            midlotteryRewardResut.Add(new RewardModel(1001, 30301, 1, "初级经验卡", 1));
-            vipReward = new RewardModel(3001, 10003, 1, "金币", 5000);
+            lowReward = new RewardModel(1001, KXMaterial.COIN_ID, 1, "金币", 2000);
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.SHIELD_ID, 1, "护盾", 1));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.DIAMOND_ID, 1, "钻石", 5));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.BOMB_ID, 1, "必杀技", 1));
+            midlotteryRewardResut.Add(new RewardModel(1001, KXMaterial.EXP_SMALL_ID, 1, "初级经验卡", 1));
+            vipReward = new RewardModel(3001, KXMaterial.COIN_ID, 1, "金币", 5000);
         }
 
     }
@@ -180,18 +177,18 @@ public class LotteryContainer : DataLoder
     /// </summary>
     public string GetString()
     {
-        String s1 = string.Empty;
+        String rewardText = string.Empty;
         for (int all = lotteryList.Count, i = 0; i < all; i++)
         {
             RewardModel reward = lotteryList[i] as RewardModel;
-            s1 += "[ffffff]" + reward.Name + "x[ffff00]" + reward.Qty;
+            rewardText += "[ffffff]" + reward.Name + "x[ffff00]" + reward.Qty;
             if (i != (all - 1))
             {
-                s1 += "[ffffff],";
+                rewardText += "[ffffff],";
             }
         }
         lotteryList.Clear();
-        return s1;
+        return rewardText;
     }
 
     /// <summary>
