@@ -80,7 +80,7 @@ public class BulletEmitter : Emitter
         GameObject go = AssetsManager.Singleton.FindNPopFromPool(BulletPrefab.name, AssetsManager.ResType.Projectile);
         if (go == null)
         {
-            go = Instantiate(BulletPrefab.gameObject) as GameObject;
+            go = Instantiate(BulletPrefab.gameObject);
         }
         Vector3 pos = transform.position;
         if (PositionRandomness > 0)

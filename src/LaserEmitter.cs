@@ -526,7 +526,7 @@ public class LaserEmitter : Emitter
         // Takes a pooled instance first and only instantiates when the pool has none.
         var target = AssetsManager.Singleton.FindNPopFromPool(BulletPrefab.name, AssetsManager.ResType.Projectile);
         if (target == null)
-            target = Instantiate(BulletPrefab.gameObject) as GameObject;
+            target = Instantiate(BulletPrefab.gameObject);
         mLaser = target.GetComponent<Laser>();
         if (mLaser == null)
         {
