@@ -111,7 +111,7 @@ public class KXArmorUpgradePanel : KXPanel
         mLobby.BackId = Lobby.MAIN;
         ShowUI(Lobby.PLAYER_PROPERTY, null);
         ShowUI(Lobby.MAIN_MENU, null);
-        ShowUI(Lobby.TITLE, new Title(true, "title_ArmorInfo"));
+        ShowUI(Lobby.TITLE, new Title(true, Title.ARMOR_INFO));
         RefreshCombatPower();
         RefreshExpSelect();
         this.mLobby.ShowCombatPower();

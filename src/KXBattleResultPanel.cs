@@ -479,7 +479,7 @@ public class KXBattleResultPanel : KXPanel
         currentBattleResult = brm;
         if (status == BattleResultModel.Status.Success)
         {
-            ShowUI((int)UIType.__1, new Title(false, "title_GameResult", false));
+            ShowUI((int)UIType.__1, new Title(false, Title.RESULT, false));
             ShowUI((int)UIType._TREASUREBOX, null);
             if (Game._GameMode == Game.GameMode.StoryMode)
             {
@@ -501,7 +501,7 @@ public class KXBattleResultPanel : KXPanel
         {
             if (Game._GameMode == Game.GameMode.Endless)
             {
-                ShowUI((int)UIType.__1, new Title(false, "title_GameResult", false));
+                ShowUI((int)UIType.__1, new Title(false, Title.RESULT, false));
                 ShowUI((int)UIType._TREASUREBOX, null);
                 mStoryWinCount.SetActive(false);
                 mBossWinCount.SetActive(false);
